@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CameraResolution : MonoBehaviour
+{
+    void OnPreCull()
+    {
+        GL.Clear(true, true, Color.black);
+    }
+}

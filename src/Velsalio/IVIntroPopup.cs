@@ -1,0 +1,6 @@
+namespace VELSALIO
+{
+  public class IVIntroPopup : IVBasePopup
+  {
+  }
+}
