@@ -22,7 +22,23 @@ public class DRANOFENConnector : SingletonMonoBehaviour<DRANOFENConnector>
         DISCONNECTED = 0,
         CONNECTING = 1,
         CONNECTED = 2,
-        DISCONNECTING = 3
+        DISCONNECTING = 3,
+        SCANNING = 4
+    }
+
+    // state of the native WriteChunk progress callback (state, total, current)
+    public enum UpdateBegin {
+        UPDATE_BEGIN_ERROR = -1,
+        UPDATE_BEGIN_NONE_UPDATEABLE = 0,
+        UPDATE_BEGIN_PROCESS = 1
+    }
+
+    // first byte of a value of 86602102; 0x11 is also the type of the commands sent (MQTT message)
+    public enum MessageProtocol : byte {
+        TYPE_EVENT_MESSAGE = 0x11,
+        TYPE_IR_MESSAG = 0x12,
+        TYPE_HEART_BEAT_MESSAG = 0x13,
+        TYPE_BATTERY_MESSAGE = 0x14
     }
 
     private enum MODULES {
@@ -531,7 +547,7 @@ public class DRANOFENConnector : SingletonMonoBehaviour<DRANOFENConnector>
             chargingStatus = message[1];
         }
         Debug.Log($"battery: {batteryLevel}, {chargingStatus}");
-        VELSALIO.IVBatteryUI._currentLevel = batteryLevel;
+        IVBatteryUI._currentLevel = batteryLevel;
 
         if (_batteryMessageHandler != null)
         {
@@ -867,7 +883,7 @@ public class DRANOFENConnector : SingletonMonoBehaviour<DRANOFENConnector>
                             chargingStatus = value[1];
                         }
                         Debug.Log($"battery: {batteryLevel}, {chargingStatus}");
-                        VELSALIO.IVBatteryUI._currentLevel = batteryLevel;
+                        IVBatteryUI._currentLevel = batteryLevel;
 
                         if (_batteryMessageHandler != null)
                         {

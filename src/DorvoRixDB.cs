@@ -169,6 +169,9 @@ public class IVDatabase : SingletonMonoBehaviour<IVDatabase>
     
     const string _tag = "Database";
 
+    // name of the settings table (the DorvoRixDB rows)
+    public const string TN = "DorvoRixDB";
+
     /// <summary>
     /// Points the working database file at persistentDataPath so it survives app updates, then
     /// makes sure the settings table exists.
@@ -318,8 +321,7 @@ public class IVDatabase : SingletonMonoBehaviour<IVDatabase>
             IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Display_Mode, setup.Display_Mode);
             IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Distance_by_Club, setup.Distance_by_Club);
             IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.AspectRatio, setup.AspectRatio);
-            // BallType is written to the AspectRatio setting key.
-            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.AspectRatio, setup.BallType);            
+            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.BallType, setup.BallType);            
         }
 
         // The language is applied from the setting just stored, or from the earlier value if the

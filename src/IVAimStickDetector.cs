@@ -30,6 +30,7 @@ public class IVAimStickDetector : MonoBehaviour
         // varies.
         _randomPos = new Vector3(UnityEngine.Random.Range(10f, 30f), UnityEngine.Random.Range(-10f, 10f), 0f);
 
+        IVGameData._gameDataDelegate += GameDataEvent;
     }
 
     private void GameDataEvent(IVGameData.GameDataEnum key, object value)
@@ -61,6 +62,7 @@ public class IVAimStickDetector : MonoBehaviour
 
     private void OnDestroy()
     {
+        IVGameData._gameDataDelegate -= GameDataEvent;
     }
 
     private void Update()

@@ -25,6 +25,7 @@ public static class IVClubData
         driver = 12,
         putter = 13,
         aiming__stick = 14,
+        util = 15,
     }
 
     public struct ClubInfo

@@ -142,11 +142,11 @@ public class IVClubUI : MonoBehaviour
     {
         switch (key)
         {
-            case IVGameSetting.GameSettingEnum.Club_1W:
-            case IVGameSetting.GameSettingEnum.Club_3W:
-            case IVGameSetting.GameSettingEnum.Club_5W:
-            case IVGameSetting.GameSettingEnum.Club_7W:
-            case IVGameSetting.GameSettingEnum.Club_4I:
+            case IVGameSetting.GameSettingEnum.Driver:
+            case IVGameSetting.GameSettingEnum.Wood_3:
+            case IVGameSetting.GameSettingEnum.wood_4:
+            case IVGameSetting.GameSettingEnum.Wood_5:
+            case IVGameSetting.GameSettingEnum.Iron_4:
                 // Assigns the current club to itself, presumably so a setter reacts to the changed
                 // distance for clubs 1W to 4I; other clubs are not listed.
                 IVClubData.currentClub = IVClubData.currentClub;

@@ -254,7 +254,7 @@ public class IVDataModeShotSimulator
                     {
                         previous = phy._sim_pos[count];
 
-                        IVUtil.SetGameData(IVGameData.GameDataEnum.Indicator, phy._sim_pos[count++]);
+                        IVUtil.SetGameData(IVGameData.GameDataEnum.RealtimeBallPos, phy._sim_pos[count++]);
                     }
                 }
             }

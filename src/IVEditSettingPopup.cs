@@ -66,9 +66,9 @@ public class IVEditSettingPopup: VELSALIO.IVBasePopup
 
         
 
-        if (Model.Me.Instance.IsLogin)
+        if (VELSALIO.Model.Me.Instance.IsLogin)
         {
-            _creditValue.text = string.Format("{0:#,###}", (Model.Me.Instance.CreditBalance + Model.Me.Instance.Device_CreditBalance));
+            _creditValue.text = string.Format("{0:#,###}", (VELSALIO.Model.Me.Instance.CreditBalance + VELSALIO.Model.Me.Instance.Device_CreditBalance));
         }
         else
         {

@@ -27,7 +27,17 @@ public class IVFieldChecker
         MT_OTHER,
         MT_OB,
         MT_HAZARD,
+        MT_CARTPATH,
     };
+
+    // Field kinds that IVNearPinSceneManager compares with GetFieldMask values.
+    public enum FieldMask
+    {
+        Out = (int)MaskType.MT_OTHER,
+        OB = (int)MaskType.MT_OB,
+        Green = (int)MaskType.MT_GREEN,
+        Rough = (int)MaskType.MT_ROUGH,
+    }
 
     private static Renderer renderer   = null;
     private static MeshCollider collider = null;

@@ -80,10 +80,10 @@ public class IVFieldLayerUI : MonoBehaviour
                 {
                     // Penalty tiers: at or below -40 uses badge 2, from -40 up to -20 badge 1,
                     // anything higher badge 0. For example, -30 shows badge 1.
-                    float value = IVUtil.FieldDependentSpeed((int)_currentField);
-                    if (value <= -40)
+                    float speed = IVUtil.FieldDependentSpeed((int)_currentField);
+                    if (speed <= -40)
                         _panelty[2].SetActive(true);
-                    else if (value <= -20)
+                    else if (speed <= -20)
                         _panelty[1].SetActive(true);
                     else
                         _panelty[0].SetActive(true);

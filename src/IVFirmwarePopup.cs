@@ -94,7 +94,7 @@ public class IVFirmwarePopup : IVBasePopup
     
     private void onConnectionStateChanged(int state)
     {
-        if(state == (int)DRANOFENConnector.Connection.CONNECTED)
+        if(state == (int)DRANOFENConnector.ConnectionStatus.CONNECTED)
         {
             OnSuccess();
         }

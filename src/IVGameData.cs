@@ -90,7 +90,20 @@ public static class IVGameData
         SetReadyUI,
 
         ClubData,
-        SetClubData
+        SetClubData,
+        Approve_Panal
+    }
+
+    // Values sent with GameDataEnum.After_Shot: 1 for a shot in flight (2 is sent for a putt).
+    public enum AfterShot
+    {
+        Doing = 1
+    }
+
+    // Value sent with GameDataEnum.Shot_Done once the shot's results are set.
+    public enum ShotDone
+    {
+        Calculated = 1
     }
 
     /// <summary>

@@ -21,13 +21,13 @@ public class IVGameSceneEntrancePopup : IVBasePopup
     {
         _onFinish = callback;
 
-        if(Model.Me.Instance.CreditBalance + Model.Me.Instance.Device_CreditBalance <= 0)
+        if(VELSALIO.Model.Me.Instance.CreditBalance + VELSALIO.Model.Me.Instance.Device_CreditBalance <= 0)
         {
             _yourCreditsText.text = 0.ToString();
         }
         else
         {
-            _yourCreditsText.text = string.Format("{0:#,###}", (Model.Me.Instance.CreditBalance + Model.Me.Instance.Device_CreditBalance));
+            _yourCreditsText.text = string.Format("{0:#,###}", (VELSALIO.Model.Me.Instance.CreditBalance + VELSALIO.Model.Me.Instance.Device_CreditBalance));
         }
 
         _cancelButton.onClick.AddListener(() =>
@@ -40,7 +40,7 @@ public class IVGameSceneEntrancePopup : IVBasePopup
             callback(true);
         });
 
-        if((Model.Me.Instance.CreditBalance + Model.Me.Instance.Device_CreditBalance) < (18 * (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Number_of_players__gm)))
+        if((VELSALIO.Model.Me.Instance.CreditBalance + VELSALIO.Model.Me.Instance.Device_CreditBalance) < (18 * (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Number_of_players__gm)))
         {
             _creditAlert.SetActive(true);
             _playButton.GetComponent<CanvasGroup>().alpha = 0.3f;

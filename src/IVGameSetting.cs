@@ -1,4 +1,3 @@
-using VELSALIO.Cut;
 using System.Collections.Generic;
 using System.ComponentModel;
 using UnityEngine;
@@ -2143,7 +2142,7 @@ public static class IVGameSetting
 
         surfaceType = PlayerPrefs.GetInt("SurfaceType", 0);
 
-        tee = PlayerPrefs.GetInt("TS_teebox", 0);
+        tee = PlayerPrefs.GetInt("Tee", 0);
         holepass_ts = PlayerPrefs.GetInt("TS_holepass", 0);
 
         distanceMode_np = PlayerPrefs.GetInt("Distance_Mode__np", 0);
@@ -2210,12 +2209,12 @@ public static class IVGameSetting
         if (distanceFixed_pt > 13)
             distanceFixed_pt = 13;
         slope = PlayerPrefs.GetInt("PT_slopeMin", 0);
-        slant = PlayerPrefs.GetInt("PT_slopeMax", 0);
+        slant = PlayerPrefs.GetInt("_slant", 0);
         holePass_pt = PlayerPrefs.GetInt("PT_holePass", 0);
 
         ball_tracjectory = PlayerPrefs.GetInt("BallTracjectory", 0);
 
-        club_mode_pt = PlayerPrefs.GetInt("club_mode", 0);
+        club_mode_pt = PlayerPrefs.GetInt("Club_mode__pt", 0);
 
         player_p1 = PlayerPrefs.GetString("Player__p1", "Player1");
         player_p2 = PlayerPrefs.GetString("Player__p2", "Player2");

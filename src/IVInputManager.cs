@@ -303,7 +303,7 @@ public class IVInputManager : SingletonMonoBehaviour<IVInputManager>
     /// When the queue already holds work, this call is chained behind it; otherwise it runs at
     /// once.
     /// </summary>
-    public void QueueIR(Event eventID, int action)
+    public void QueueIR(Event eventID, int action = 0)
     {
         Debug.Log($"{TAG}:QueueIR({eventID}, queue: {_irQueue.Count})");
 

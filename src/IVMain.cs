@@ -265,7 +265,7 @@ public class IVMain : MonoBehaviour
                 {
                     if (SingletonInstance<VELSALIO.Model.Me>.Instance.IsLogin == true)
                     {
-                        VELSALIO.Web.Api.Logout(SingletonInstance<VELSALIO.Model.Me>.Instance.Nickname,
+                        VELSALIO.Web.Api.Logout(SingletonInstance<VELSALIO.Model.Me>.Instance.UserName,
                             (res) =>
                             {
                                 // Success is judged by whether the status code text contains "20",

@@ -29,6 +29,8 @@ public class IVMemoryWatcher : MonoBehaviour
 
         Instance = this;
         DontDestroyOnLoad(this.gameObject);
+
+        _coMemoryWatcher = StartCoroutine(CoMemoryWatcher(60f));
     }
 
     private IEnumerator CoMemoryWatcher(float seconds)

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Vectrosity;
-using IV;
 using System.Threading;
 
 /// <summary>

@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using static IVClub;
 using static IVGameSetting;
 using static IVGameData;
 

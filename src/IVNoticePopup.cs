@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 using UnityEngine;
 using BestHTTP;
-using LightJson;
 using VELSALIO;
 using UnityEngine.UI;
 using UnityEngine.Networking;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IV;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -20,16 +20,16 @@ public class IVPaymentConfirmPopup : IVBasePopup
         if(success)
         {
             _progress.SetActive(true);
-            int previousCredit = Model.Me.Instance.CreditBalance;
-            Web.Api.GetUserProfile(Model.Me.Instance.Uuid, (Web.Api.Response res) =>
+            int previousCredit = VELSALIO.Model.Me.Instance.CreditBalance;
+            VELSALIO.Web.Api.GetUserProfile(VELSALIO.Model.Me.Instance.Uuid, (VELSALIO.Web.Api.Response res) =>
             {
                 if (res.statuscode.ToString().Contains("20") || res.statuscode.ToString().Contains("30"))
                 {
-                    Model.User user = JsonConvert.DeserializeObject<Model.User>(res.data.ToString());
-                    Model.Me.Instance.Update(user);
+                    VELSALIO.Model.User user = JsonConvert.DeserializeObject<VELSALIO.Model.User>(res.data.ToString());
+                    VELSALIO.Model.Me.Instance.Update(user);
 
                     IVUtil.SetUserCreditUI();
-                    SingletonMonoBehaviour<IVUserActivityManager>.Instance.LogCreditChanged(previousCredit, Model.Me.Instance.CreditBalance, "Charge credits", notify: false);
+                    SingletonMonoBehaviour<IVUserActivityManager>.Instance.LogCreditChanged(previousCredit, VELSALIO.Model.Me.Instance.CreditBalance, "Charge credits", isDeviceCredit: false);
 
                     _progress.SetActive(false);
 

@@ -21,8 +21,8 @@ public class IVPlayInfoUnitItem : MonoBehaviour
             _text = this.GetComponent<TMP_Text>();
         }
 
-        var speedUnit = IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Speed_unit);
-        var distanceUnit = IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Distance_unit);
+        var speedUnit = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Speed_unit);
+        var distanceUnit = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Distance_unit);
 
         // Keys not listed here keep whatever text the label already had.
         switch (key)

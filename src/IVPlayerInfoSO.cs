@@ -271,11 +271,11 @@ public class IVPlayerInfoSO : ScriptableObject
             if (this.id == 0) this.nickName = IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Player__p1).ToString();
 
             // Per-player settings are laid out consecutively from the Player_1 entry, so adding
-            // the id picks this player's entry, e.g. id 2 reads Player_1_Hander + 2.
-            this.hander = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Player_1_Hander + this.id);
-            this.tee = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Player_1_Tee + this.id);
-            this.level = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Player_1_Level + this.id);
-            this.profile = IVUtil.GetProfileImage((string)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Player_1_ProfilePath + this.id));
+            // the id picks this player's entry, e.g. id 2 reads Handed__p1 + 2.
+            this.hander = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Handed__p1 + this.id);
+            this.tee = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Tee__p1 + this.id);
+            this.level = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Level__p1 + this.id);
+            this.profile = IVUtil.GetProfileImage((string)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Emoji__p1 + this.id));
         }
 
         this.teeShot = true;

@@ -925,12 +925,12 @@ public class IVPuttingDataModeSystem : MonoBehaviour
                                                            dir: shotData.dir,
                                                            srate: shotData.srate,
                                                            saxis: shotData.saxis,
-                                                           backspin: shotData.backspin,
-                                                           sidespin: shotData.sidespin,
-                                                           club_attack_angle: shotData.club_attack_angle,
-                                                           club_path: shotData.club_path,
-                                                           club_dynamic_loft: shotData.club_dynamic_loft,
-                                                           club_face_angle: shotData.club_face_angle);
+                                                           sback: shotData.backspin,
+                                                           sside: shotData.sidespin,
+                                                           descending: shotData.club_attack_angle,
+                                                           intoOut: shotData.club_path,
+                                                           dynamicLoft: shotData.club_dynamic_loft,
+                                                           faceAngle: shotData.club_face_angle);
                 }
                 break;
 

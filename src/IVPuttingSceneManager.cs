@@ -1,8 +1,6 @@
 #define IV_DEBUG_ON
 using System.Collections;
 using System.Collections.Generic;
-using Beyond.PopupDefine;
-using DRAROMEX.UAP.PopdownForm;
 using System;
 
 #if UNITY_EDITOR
@@ -11,7 +9,6 @@ using UnityEditor;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static UnityEngine.GraphicsBuffer;
 
 public class IVPuttingSceneManager : IVSceneManager
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// Encrypts request parameters, adds an MD5 check value per field and appends the device ID before

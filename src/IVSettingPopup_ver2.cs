@@ -100,7 +100,7 @@ public class IVSettingPopup_ver2 : IVBasePopup
         // subscription apply to them.
         if (_settingKey < IVGameSetting.GameSettingEnum.Player__p1 || _settingKey > IVGameSetting.GameSettingEnum.Player__p1 + 3)
         {
-            if (_settingKey >= IVGameSetting.GameSettingEnum.Emoji_Neuro && _settingKey <= IVGameSetting.GameSettingEnum.Emoji_Glukos)
+            if (_settingKey >= IVGameSetting.GameSettingEnum.Emoji__p1 && _settingKey <= IVGameSetting.GameSettingEnum.Emoji__p4)
             {
                 _emojiContainer.SetActive(true);
 
@@ -619,17 +619,16 @@ public class IVSettingPopup_ver2 : IVBasePopup
         string title;
         switch (IVLocalizationManager.Instance.CurrentLanguage)
         {
-            case IVLocalizationManager.Language.English:
+            case IVLocalizationManager.Language.english:
                 title = IVUtil.Localize("GameSetting.Set") + " " + IVUtil.Localize(IVUtil.GetGameSettingLocalizationKey(key));
                 break;
 
-            case IVLocalizationManager.Language.Korean:
-            case IVLocalizationManager.Language.Japanese:
-            case IVLocalizationManager.Language.Vietnamese:
+            case IVLocalizationManager.Language.korean:
+            case IVLocalizationManager.Language.japanese:
+            case IVLocalizationManager.Language.vietnamese:
                 title = IVUtil.Localize(IVUtil.GetGameSettingLocalizationKey(key)) + " " + IVUtil.Localize("GameSetting.Set");
                 break;
 
-            case IVLocalizationManager.Language.Chinese:
             default:
                 title = IVUtil.GetGameSettingName(key) + " " + IVUtil.Localize("GameSetting.Set");
                 break;

@@ -1,14 +1,30 @@
 using UnityEngine;
 using System;
 using Vectrosity;
-using Vectrosity.Examples;
 using System.Collections.Generic;
 using TMPro;
 using System.Collections;
-using it.unimi.dsi.util;
 
 public class IVShot : MonoBehaviour
 {
+    // Passed as Shot's player_level by putting practice; Shot does not use the level.
+    public enum HitType
+    {
+        HT_PUTTING
+    }
+
+    // Mqtt_Setup value sent when play resumes after a setup popup closes.
+    public enum ShotResult
+    {
+        Normal = 1
+    }
+
+    // After_Shot value sent when the ball is played from the green (a putt).
+    public enum LandingPosition
+    {
+        Green = 2
+    }
+
     public TMP_InputField _LaunchSpeed;
     public TMP_InputField _LaunchAngle;
     public TMP_InputField _LaunchDir;
@@ -208,7 +224,7 @@ public class IVShot : MonoBehaviour
 	/// Clears velocity and constraints before handing the body to the physics, and scales speed and
 	/// spin by the ball type before the launch vector is built.
 	/// </summary>
-	public void Shot(Rigidbody irb, Vector3 targetPos, float speed, float ang, float dir, float srate, float saxis, float wspd, float wdir, float deg, bool putt_mode, int player_level = 2)
+	public void Shot(Rigidbody irb, Vector3 targetPos, float speed, float ang, float dir, float srate, float saxis, float wspd, float wdir, float deg, bool putt_mode = false, int player_level = 2)
 	{
         Count++;
 

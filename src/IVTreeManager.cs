@@ -165,7 +165,7 @@ public class IVTreeManager : MonoBehaviour
 	/// With preload, every recognized marker gets a copy and all stay active; otherwise only
 	/// markers within _maxDistance are copied and a per-bucket visible set is built.
 	/// </summary>
-	public void CollectTreeData(Transform camTransform, bool preload)
+	public void CollectTreeData(Transform camTransform, bool preload = false)
     {
         if (_graphicsSetting == 0)
             return;

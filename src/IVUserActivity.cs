@@ -21,7 +21,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
         _entered = System.DateTime.Now;
     }
 
-    void OnDestoy()
+    void OnDestroy()
     {
         IVUtil.IVMoveToLandingPageDelegate -= LogSceneEntrance;
     }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using Assets.SimpleLocalization.Scripts;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System;

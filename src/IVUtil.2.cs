@@ -7,14 +7,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json;
 using LightBuzz.Jpeg;
-using Ookii.Dialogs;
 using BestHTTP;
-using BestHTTP.SocketIO;
 using SimpleSQL;
 
 using VELSALIO;
 using VELSALIO.Model;
-using TouchScript.Examples.Manipulation;
 
 
 /// <summary>
@@ -676,7 +673,7 @@ public sealed partial class IVUtil
     }
 
     //common
-    public static void ShowTutorial(Action callback)
+    public static void ShowTutorial(Action callback = null)
     {
         GameObject obj = IVUtil.CreatePopup(Resources.Load<GameObject>("Popup2/IVTutorial"));
         IVTutorial popup = obj.GetComponent<IVTutorial>();

@@ -3,12 +3,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.PlayerLoop;
-using UnityEngine.SocialPlatforms;
-using static DistanceTool;
-using static GPCalibration;
 using static IVGameSetting;
-using static IVScoreCard;
 using static IVUtil;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SavingData;
 using static IVGameSetting;
 using System;
 using UnityEngine.Rendering;
@@ -198,7 +197,7 @@ public sealed partial class IVUtil
     {
         // The output unit comes from the Speed_unit setting, not from toUnit. Index 0 means m/s
         // and index 1 means mph.
-        int showIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Speed_unit);
+        int showIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Speed_unit);
 
         float mph = meterPerSec;
 
@@ -230,7 +229,7 @@ public sealed partial class IVUtil
     {
         //local var
 
-        int showIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Distance_unit);
+        int showIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Distance_unit);
 
         float cur = meter;
 
@@ -272,7 +271,7 @@ public sealed partial class IVUtil
     {
         //local var
 
-        int showIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Distance_unit);
+        int showIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Distance_unit);
 
         // Under index 1, putts are shown in feet and other shots in yards. Index 2 uses yards even
         // for putts.
@@ -304,7 +303,7 @@ public sealed partial class IVUtil
     /// <returns></returns>
     public static string GetDistanceUIText(float meter, bool isPutt = false, string MFormat= "N1", string FtFormat = "N0", string YdFormat="N1")
     {
-        int showIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Distance_unit);
+        int showIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Distance_unit);
 
         // The value is already converted here, so each branch below only formats it. The branch
         // conditions must stay in step with ConvertMeterToCurrentUnitSetting.
@@ -333,9 +332,17 @@ public sealed partial class IVUtil
         return m.ToString(MFormat) + " m";
     }
 
-    public static string GetSpeedUIText(float ms, string format)
+    /// <summary>
+    /// The current wind speed setting as speed text.
+    /// </summary>
+    public static string GetSpeedUIText()
     {
-        int showIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Speed_unit);
+        return GetSpeedUIText((float)IVUtil.GetGameSetting(GameSettingEnum.Wind_speed));
+    }
+
+    public static string GetSpeedUIText(float ms, string format = "N1")
+    {
+        int showIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Speed_unit);
 
         // ConvertMsToMph picks the unit from the setting itself, so the second argument has no
         // effect on the result.
@@ -401,7 +408,7 @@ public sealed partial class IVUtil
     {
         
         //可以用來判斷要顯示什麼的值
-        int showIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Distance_unit);
+        int showIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Distance_unit);
         // This default is built before the switch. It keeps the " m" label for index 0 and for any
         // unknown index.
         string ret = ConvertMeterToYardOrFeet(meter, toUnit).ToString("N1") + " m";
@@ -551,7 +558,7 @@ public sealed partial class IVUtil
             case GameSettingEnum.Wind_speed:
             case GameSettingEnum.Speed_unit:
                 {
-                    int unitIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Speed_unit);
+                    int unitIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Speed_unit);
                     // An index read from settings that falls outside the list returns null instead
                     // of throwing.
                     if (unitIndex < 0 || unitIndex >= unitList.Count)
@@ -565,7 +572,7 @@ public sealed partial class IVUtil
             case GameSettingEnum.Temperature:
             case GameSettingEnum.Temperature_unit:
                 {
-                    int unitIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Temperature_unit);
+                    int unitIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Temperature_unit);
                     if (unitIndex < 0 || unitIndex >= unitList.Count)
                     {
                         return null;
@@ -581,7 +588,7 @@ public sealed partial class IVUtil
             //Spin Type
             case GameSettingEnum.Spin_type:
                 {
-                    int unitIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Spin_type);
+                    int unitIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Spin_type);
                     if (unitIndex < 0 || unitIndex >= unitList.Count)
                     {
                         return null;
@@ -591,7 +598,7 @@ public sealed partial class IVUtil
                 }
             case GameSettingEnum.Number_of_holes:
                 {
-                    int unitIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Number_of_holes_unit);
+                    int unitIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Number_of_holes_unit);
                     if (unitIndex < 0 || unitIndex >= unitList.Count)
                     {
                         return null;
@@ -601,7 +608,7 @@ public sealed partial class IVUtil
             case GameSettingEnum.Number_of_players__gm:
             case GameSettingEnum.Number_of_players__mt:
                 {
-                    int unitIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Number_of_players_unit);
+                    int unitIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Number_of_players_unit);
                     if (unitIndex < 0 || unitIndex >= unitList.Count)
                     {
                         return null;
@@ -636,7 +643,7 @@ public sealed partial class IVUtil
             case GameSettingEnum.Sw:
             case GameSettingEnum.Putter:
                 {
-                    int unitIndex = (int)IVGameSetting.GetGameSetting(GameSettingEnum.Distance_unit);
+                    int unitIndex = (int)IVUtil.GetGameSetting(GameSettingEnum.Distance_unit);
                     // Index 0 gives " m" and every other index gives " yd". The " ft" entry is
                     // never returned here.
                     if (unitIndex == 0)
@@ -663,9 +670,9 @@ public sealed partial class IVUtil
         {
             case GameSettingEnum.Wind_speed:
                 // Wind speed uses the shared speed unit setting.
-                return (int)IVGameSetting.GetGameSetting(GameSettingEnum.Speed_unit);
+                return (int)IVUtil.GetGameSetting(GameSettingEnum.Speed_unit);
             case GameSettingEnum.Temperature:
-                return (int)IVGameSetting.GetGameSetting(GameSettingEnum.Temperature_unit);
+                return (int)IVUtil.GetGameSetting(GameSettingEnum.Temperature_unit);
             case GameSettingEnum.Distance_Min__np:
             case GameSettingEnum.Distance_Max__np:
             case GameSettingEnum.Distance_Fixed__np:
@@ -692,7 +699,7 @@ public sealed partial class IVUtil
             case GameSettingEnum.Gw:
             case GameSettingEnum.Sw:
             case GameSettingEnum.Putter:
-                return (int)IVGameSetting.GetGameSetting(GameSettingEnum.Distance_unit);
+                return (int)IVUtil.GetGameSetting(GameSettingEnum.Distance_unit);
         }
 
         // -1 means the key has no unit setting.

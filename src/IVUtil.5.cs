@@ -6,7 +6,6 @@ using LightBuzz.Jpeg;
 using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 

@@ -13,12 +13,8 @@ using UnityEngine.Purchasing.Security;
 
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Sprites;
 using static IVClubData;
 using UnityEngine.U2D;
-using static OBPutt;
-using Backtrace.Unity.Model;
-using static IV_3DMeshText;
 
 public sealed partial class IVUtil
 {

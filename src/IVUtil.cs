@@ -13,8 +13,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using UnityEngine.Rendering;
-using UnityEngine.Experimental.Rendering;
-using Typography.OpenFont;
 
 using System.Runtime.InteropServices;
 
@@ -508,12 +506,12 @@ public sealed partial class IVUtil {
     /// collapse duplicate slashes.
     /// </summary>
     public static string GetSpotPathFromLocalNetwork(string name) {
-        string path = IVConfig.IV_MAP_CDN_ROOT + IVUtil.GetCourseNameFolder(VELSALIO.IVGameSetting._course) + name;
+        string path = IVConfig.IV_MAP_CDN_ROOT + IVUtil.GetCourseNameFolder(IVGameSetting._course) + name;
         Debug.Log("######## 360 JSON URL :: " + path);
         return CleanURL(path);
     }
     public static string GetSpotPathCube_FromServer(string name) {
-        string path = IVConfig.IV_MAP_CDN_ROOT + IVUtil.GetCourseNameFolder(VELSALIO.IVGameSetting._course) + name;
+        string path = IVConfig.IV_MAP_CDN_ROOT + IVUtil.GetCourseNameFolder(IVGameSetting._course) + name;
         Debug.Log(" ::IVUtil.cs :: SERVER JSON URL :: " + path);
         return CleanURL(path);
     }

@@ -97,6 +97,7 @@ public class IV_Ball_Physics
     {
         MT_TEE = 0, MT_FAIRWAY, MT_GREEN, MT_ROUGH, MT_ROUGH_HEAVY, MT_APRON, MT_BUNKER, MT_ROAD, MT_WATER 
         , MT_TREE, MT_LEAF, MT_STRUCTURE, MT_ROCK, MT_HOLEFLAG, MT_OTHER
+        , MT_GRASS = MT_FAIRWAY
     }
 
     // 골프볼이 퍼팅시 속도에 따라 skid를 발생시키기 위한 데이터

@@ -75,7 +75,7 @@ namespace BLEClient
         private static extern int _read(
             [MarshalAs(UnmanagedType.LPWStr)] string uuid,
             int uuidLength, 
-            [MarshalAs(UnmanagedType.LPArray)] ref byte[] value, 
+            [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] ref byte[] value, 
             ref int valueLength);
 
         [DllImport(Constants.DLLPath, CallingConvention = CallingConvention.Cdecl)]

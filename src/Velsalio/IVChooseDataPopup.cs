@@ -3,7 +3,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static VELSALIO.IVGameData;
+using static IVGameData;
 
 namespace VELSALIO
 {

@@ -219,6 +219,7 @@ namespace VELSALIO
             else if (res.response != null && res.response.DataAsText.StartsWith("Already"))
             {
               VELSALIO.Web.Api.Logout(_loginID, (e) => { });
+              retry_flg++;
             }
             else
             {

@@ -92,7 +92,7 @@ namespace VELSALIO.Model
         }
 
         /// <summary>
-        /// Unknown teePosition maps to 1, the value TeeToString turns into "Back".
+        /// Unknown teePosition maps to 1, the value TeeToString turns into "Front".
         /// </summary>
         public int TeeToInt(string teePosition) {
             if (teePosition == "Lady") {
@@ -105,17 +105,16 @@ namespace VELSALIO.Model
         }
 
         /// <summary>
-        /// 1 maps to "Back" here, but TeeToInt("Back") is 2 and "Front" reads back as 1, so the two
-        /// methods are not inverses.
+        /// The inverse of TeeToInt: 0 Lady, 1 Front, 2 Back, as the Tee setting lists them.
         /// </summary>
         public string TeeToString(int tee) {
             if (tee == 0) {
                 return "Lady";
             }
             else if (tee == 1) {
-                return "Back";
+                return "Front";
             }
-            return "Front";
+            return "Back";
         }
 
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using BestHTTP;
-using BestHTTP.Extensions;
 
 using VELSALIO.Model;
 

@@ -1,0 +1,9 @@
+namespace IVWebnAPI.Enums
+{
+    // values of the Distance_unit game setting: 0 = m, 1 = yd
+    public enum Distance_Unit
+    {
+        METER = 0,
+        YARD = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace Velsalio
+{
+    // camera of putting practice (IVPuttingSettings.CameraType)
+    public enum CameraType
+    {
+        REGULAR
+    }
+}

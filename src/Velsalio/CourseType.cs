@@ -1,0 +1,10 @@
+namespace Velsalio
+{
+    // side of the green used by putting practice (IVPuttingSettings.CourseType); the course item
+    // sets FRONT or BACK and the cup is placed in front of or behind the pivot
+    public enum CourseType
+    {
+        FRONT,
+        BACK
+    }
+}

@@ -1,0 +1,80 @@
+// Part of the player stand-in: a builder for each scene that the game loads by name. Each makes the root objects that
+// the game's code finds by name, path and tag ("/Canvas" with "Modal Windows" and "Main Panels", an EventSystem, a main
+// camera, the system objects) and the component that runs the scene; every other reference is a placeholder.
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+
+namespace StandIn.Player
+{
+    public static class GameScenes
+    {
+        public static readonly string[] Names =
+        {
+            "Intro", "DRANOFENConnect", "Main", "LoadingScene", "DrivingRange", "DrivingRangeDataMode",
+            "Mode_Putting", "PuttingDataMode", "Mode_NearPin", "NearPinDataMode", "Game", "Multi"
+        };
+
+        public static void Register()
+        {
+            Scenes.Register("Intro", () =>
+            {
+                Ui();
+                var intro = Root("Intro", typeof(IVIntro));
+                var database = Placeholders.MakePrefab("Database", typeof(IVDatabase));
+                database.tag = "Database";
+                Placeholders.MakePrefabChild(database, "SimpleSQL", typeof(SimpleSQL.SimpleSQLManager));
+                Set(intro.GetComponent<IVIntro>(), "Database", database);
+            });
+            Scenes.Register("DRANOFENConnect", () => Root("DRANOFENConnector", typeof(DRANOFENConnector)));
+            Scenes.Register("Main", () =>
+            {
+                var canvas = Ui();
+                Child(canvas, "Main Panels", typeof(RectTransform), typeof(IVMain));
+            });
+            Scenes.Register("LoadingScene", () => { Ui(); Root("LoadingSystem", typeof(IVLoadingSystem)); });
+            Scenes.Register("DrivingRange", () => { Ui(); Root("DrivingRangeSystem", typeof(IVDrivingRangesSystem)); });
+            Scenes.Register("DrivingRangeDataMode", () => { Ui(); Root("DrivingRangeDataModeSystem", typeof(IVDrivingRangesDataModeSystem)); });
+            Scenes.Register("Mode_Putting", () => { Ui(); Child(Root("PuttingSystem"), "System", typeof(IVPuttingSceneManager)); });
+            Scenes.Register("PuttingDataMode", () => { Ui(); Root("PuttingDataModeSystem", typeof(IVPuttingDataModeSystem)); });
+            Scenes.Register("Mode_NearPin", () => { Ui(); Root("NearpinSystem", typeof(IVNearPinSceneManager)); });
+            Scenes.Register("NearPinDataMode", () => { Ui(); Root("NearPinDataModeSystem", typeof(IVNearPinDataModeSystem)); });
+            Scenes.Register("Game", () => { Ui(); Child(Root("GameSystem"), "System", typeof(IVGameSystem)); });
+            Scenes.Register("Multi", () => { Ui(); Child(Root("GameSystem"), "System", typeof(IVGameSystem)); });
+        }
+
+        /// <summary>The canvas with its modal-window root, and the EventSystem, as every scene of the game holds them.</summary>
+        public static GameObject Ui()
+        {
+            Camera3D();
+            var canvas = Root("Canvas", typeof(RectTransform), typeof(Canvas));
+            canvas.tag = IVConfig.TAG_CANVAS;
+            Child(canvas, "Modal Windows", typeof(RectTransform)).tag = IVConfig.TAG_MODAL_WINDOWS;
+            Root("EventSystem", typeof(EventSystem)).tag = "EventSystem";
+            return canvas;
+        }
+
+        static void Camera3D() => Root("Main Camera", typeof(Camera)).tag = "MainCamera";
+
+        public static GameObject Root(string name, params Type[] components) => new GameObject(name, components);
+
+        public static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        /// <summary>Sets a serialized field, as the authored scene would have held it.</summary>
+        public static void Set(object target, string field, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+    }
+}

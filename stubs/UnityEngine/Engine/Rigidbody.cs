@@ -1,0 +1,196 @@
+// Stand-in for Unity's UnityEngine.Rigidbody, ForceMode, RigidbodyConstraints, RigidbodyInterpolation and
+// CollisionDetectionMode: the body keeps its settings and is integrated at each fixed step (gravity, forces in each
+// ForceMode, drag, constraints), writing its transform; bodies do not collide with each other or with colliders
+// (raycasts, sphere casts and trigger messages are in Physics.cs).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ForceMode
+    {
+        Force = 0,
+        Acceleration = 5,
+        Impulse = 1,
+        VelocityChange = 2
+    }
+
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0,
+        FreezePositionX = 2,
+        FreezePositionY = 4,
+        FreezePositionZ = 8,
+        FreezeRotationX = 16,
+        FreezeRotationY = 32,
+        FreezeRotationZ = 64,
+        FreezePosition = 14,
+        FreezeRotation = 112,
+        FreezeAll = 126
+    }
+
+    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
+
+    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
+
+    public class Rigidbody : Component
+    {
+        static readonly List<Rigidbody> s_all = new List<Rigidbody>();
+
+        static Rigidbody()
+        {
+            StandIn.Frames.PhysicsStep += Step;
+        }
+
+        public Rigidbody()
+        {
+            lock (s_all) s_all.Add(this);
+        }
+
+        Vector3 _velocity;
+        Vector3 _angularVelocity;
+        Vector3 _force;          // accumulated Force-mode forces, applied at the next step
+        Vector3 _acceleration;   // accumulated Acceleration-mode accelerations
+        Vector3 _deltaV;         // accumulated Impulse/VelocityChange, applied at the next step
+        Vector3 _torque;
+        Vector3 _deltaW;
+        bool _sleeping;
+        Vector3? _movePosition;
+
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+        public bool detectCollisions { get; set; } = true;
+        public RigidbodyConstraints constraints { get; set; }
+        public RigidbodyInterpolation interpolation { get; set; }
+        public CollisionDetectionMode collisionDetectionMode { get; set; }
+        public float maxAngularVelocity { get; set; } = 7f;
+
+        public Vector3 velocity
+        {
+            get => _velocity;
+            set { _velocity = value; _sleeping = false; }
+        }
+
+        public Vector3 angularVelocity
+        {
+            get => _angularVelocity;
+            set { _angularVelocity = value; _sleeping = false; }
+        }
+
+        public Vector3 position
+        {
+            get => transform.position;
+            set => transform.position = value;
+        }
+
+        public Quaternion rotation
+        {
+            get => transform.rotation;
+            set => transform.rotation = value;
+        }
+
+        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
+
+        public void AddForce(Vector3 force, ForceMode mode)
+        {
+            if (isKinematic) return;
+            switch (mode)
+            {
+                case ForceMode.Force: _force += force; break;
+                case ForceMode.Acceleration: _acceleration += force; break;
+                case ForceMode.Impulse: _deltaV += force / (mass > 0f ? mass : 1f); break;
+                case ForceMode.VelocityChange: _deltaV += force; break;
+            }
+            _sleeping = false;
+        }
+
+        // Torque acts through a unit inertia tensor (the stand-in has no shapes to derive one from).
+        public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
+
+        public void AddTorque(Vector3 torque, ForceMode mode)
+        {
+            if (isKinematic) return;
+            float m = mode == ForceMode.Force || mode == ForceMode.Impulse ? (mass > 0f ? mass : 1f) : 1f;
+            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) _torque += torque / m;
+            else _deltaW += torque / m;
+            _sleeping = false;
+        }
+
+        public void MovePosition(Vector3 position)
+        {
+            _movePosition = position;
+            if (!isKinematic) this.position = position;
+        }
+
+        public void Sleep()
+        {
+            _sleeping = true;
+            _velocity = Vector3.zero;
+            _angularVelocity = Vector3.zero;
+            _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
+        }
+
+        public void WakeUp() { _sleeping = false; }
+        public bool IsSleeping() => _sleeping;
+
+        internal bool Simulated => this != null && gameObject != null && gameObject.activeInHierarchy;
+
+        static void Step(float dt)
+        {
+            Rigidbody[] bodies;
+            lock (s_all)
+            {
+                s_all.RemoveAll(b => b == null);
+                bodies = s_all.ToArray();
+            }
+            foreach (Rigidbody b in bodies)
+                if (b.Simulated) b.Integrate(dt);
+            Physics.RunTriggers(bodies);
+        }
+
+        static Vector3 Freeze(Vector3 v, RigidbodyConstraints c, RigidbodyConstraints fx, RigidbodyConstraints fy, RigidbodyConstraints fz)
+        {
+            if ((c & fx) != 0) v.x = 0f;
+            if ((c & fy) != 0) v.y = 0f;
+            if ((c & fz) != 0) v.z = 0f;
+            return v;
+        }
+
+        void Integrate(float dt)
+        {
+            if (isKinematic)
+            {
+                if (_movePosition.HasValue) position = _movePosition.Value;
+                _movePosition = null;
+                _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
+                return;
+            }
+            _movePosition = null;
+            if (_sleeping) return;
+
+            float invMass = mass > 0f ? 1f / mass : 1f;
+            Vector3 v = _velocity + _deltaV;
+            if (useGravity) v += Physics.gravity * dt;
+            v += (_force * invMass + _acceleration) * dt;
+            v *= 1f / (1f + drag * dt);
+            v = Freeze(v, constraints, RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
+
+            Vector3 w = _angularVelocity + _deltaW + _torque * dt;
+            w *= 1f / (1f + angularDrag * dt);
+            w = Freeze(w, constraints, RigidbodyConstraints.FreezeRotationX, RigidbodyConstraints.FreezeRotationY, RigidbodyConstraints.FreezeRotationZ);
+            if (w.magnitude > maxAngularVelocity) w = w.normalized * maxAngularVelocity;
+
+            _velocity = v;
+            _angularVelocity = w;
+            _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
+
+            if (v != Vector3.zero) transform.position = transform.position + v * dt;
+            float angle = w.magnitude * dt * Mathf.Rad2Deg;
+            if (angle > 0f) transform.rotation = Quaternion.AngleAxis(angle, w.normalized) * transform.rotation;
+        }
+    }
+}
