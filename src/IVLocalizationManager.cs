@@ -182,8 +182,8 @@ public class IVLocalizationManager : SingletonMonoBehaviour<IVLocalizationManage
 
     public string Localize(string key)
     {
-        // Throws KeyNotFoundException for a missing key.
-        return languageDic[_currentLanguage][key];
+        // A missing key answers with the "No Key:" marker that the callers test for.
+        return languageDic[_currentLanguage].TryGetValue(key, out string text) ? text : "No Key: " + key;
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ using UnityEngine.StandIn;
 
 namespace StandIn.Player
 {
-    public static class GameScenes
+    public static partial class GameScenes
     {
         public static readonly string[] Names =
         {
@@ -18,6 +18,8 @@ namespace StandIn.Player
 
         public static void Register()
         {
+            Placeholders.PrefabBuilders["Popup2/IVLoginPopup"] = LoginPopupPrefab;
+            RegisterAccounts(); RegisterCredits(); RegisterSensor(); RegisterModes(); RegisterModeTools(); RegisterGame(); RegisterMenu(); RegisterHud();
             Scenes.Register("Intro", () =>
             {
                 Ui();
@@ -28,11 +30,7 @@ namespace StandIn.Player
                 Set(intro.GetComponent<IVIntro>(), "Database", database);
             });
             Scenes.Register("DRANOFENConnect", () => Root("DRANOFENConnector", typeof(DRANOFENConnector)));
-            Scenes.Register("Main", () =>
-            {
-                var canvas = Ui();
-                Child(canvas, "Main Panels", typeof(RectTransform), typeof(IVMain));
-            });
+            Scenes.Register("Main", BuildMain);
             Scenes.Register("LoadingScene", () => { Ui(); Root("LoadingSystem", typeof(IVLoadingSystem)); });
             Scenes.Register("DrivingRange", () => { Ui(); Root("DrivingRangeSystem", typeof(IVDrivingRangesSystem)); });
             Scenes.Register("DrivingRangeDataMode", () => { Ui(); Root("DrivingRangeDataModeSystem", typeof(IVDrivingRangesDataModeSystem)); });
@@ -43,6 +41,16 @@ namespace StandIn.Player
             Scenes.Register("Game", () => { Ui(); Child(Root("GameSystem"), "System", typeof(IVGameSystem)); });
             Scenes.Register("Multi", () => { Ui(); Child(Root("GameSystem"), "System", typeof(IVGameSystem)); });
         }
+
+        // Each part of the player registers the prefabs and scene details that its jobs rely on (GameScenes.<Part>.cs).
+        static partial void RegisterAccounts();
+        static partial void RegisterCredits();
+        static partial void RegisterSensor();
+        static partial void RegisterModes();
+        static partial void RegisterModeTools();
+        static partial void RegisterGame();
+        static partial void RegisterMenu();
+        static partial void RegisterHud();
 
         /// <summary>The canvas with its modal-window root, and the EventSystem, as every scene of the game holds them.</summary>
         public static GameObject Ui()

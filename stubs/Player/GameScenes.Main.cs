@@ -1,0 +1,45 @@
+// Part of the player stand-in: scene "Main", the main menu, as the authored scene holds what its code relies on
+// (IVMain on "/Canvas/Main Panels", the credit label under the credit button, the weather setting rows of the home panel).
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace StandIn.Player
+{
+    public static partial class GameScenes
+    {
+        static void BuildMain()
+        {
+            var canvas = Ui();
+            var panels = Child(canvas, "Main Panels", typeof(RectTransform));
+            var main = panels.AddComponent<IVMain>();
+            var credit = Child(panels, "CreditButton", typeof(RectTransform), typeof(Image), typeof(Button));
+            Child(credit, "CreditText", typeof(RectTransform), typeof(TextMeshProUGUI));
+            main._creditButton = credit.GetComponent<Button>();
+
+            var home = Child(panels, "Home", typeof(RectTransform), typeof(IVHome)).GetComponent<IVHome>();
+            main._homePanel = home.gameObject;
+            home._windSpeedOption = Option(home.gameObject, IVGameSetting.GameSettingEnum.Wind_speed);
+            home._windDirectionOption = Option(home.gameObject, IVGameSetting.GameSettingEnum.Wind_direction);
+            home._airPressureOption = Option(home.gameObject, IVGameSetting.GameSettingEnum.Air_pressure);
+            home._humidityOption = Option(home.gameObject, IVGameSetting.GameSettingEnum.Humidity);
+            home._temperatureOption = Option(home.gameObject, IVGameSetting.GameSettingEnum.Temperature);
+        }
+
+        /// <summary>The login popup prefab: its input templates carry the titles that their localization keys are made from.</summary>
+        static void LoginPopupPrefab(GameObject prefab)
+        {
+            var popup = prefab.GetComponent<VELSALIO.IVLoginPopup>();
+            popup._idInputTPL._title.text = "ID";
+            popup._pwInputTPL._title.text = "Password";
+        }
+
+        /// <summary>A setting row bound to its key, as the authored panel holds it.</summary>
+        static IVSettingOption Option(GameObject parent, IVGameSetting.GameSettingEnum key)
+        {
+            var option = Child(parent, key + " Option", typeof(RectTransform), typeof(Image), typeof(IVSettingOption)).GetComponent<IVSettingOption>();
+            option._settingKey = key;
+            return option;
+        }
+    }
+}
