@@ -189,6 +189,7 @@ public sealed partial class IVUtil {
 
     public static void CloseWaitingPopup() {
         if (_waitingPopup != null) {
+            RemovePopup(_waitingPopup);
             GameObject.Destroy(_waitingPopup);
         }
         // Cleared even when the object was already destroyed elsewhere, so the next call starts

@@ -178,6 +178,7 @@ public class IVDatabase : SingletonMonoBehaviour<IVDatabase>
     /// </summary>
     protected override void OnAwake()
     {        
+        DontDestroyOnLoad(gameObject);
         IVUtil.GetDBFilePath();
 
         _SQLManager = GetComponentInChildren<SimpleSQLManager>();

@@ -17,6 +17,7 @@ public class IVAspectRatioSettingPopup : MonoBehaviour
     {
         // The slider covers steps 0 to 7, so IVUtil.aspectRatioTexts and IVUtil.ratioX need at
         // least 8 entries.
+        IVUtil.GetGameSettingStringDataList(IVGameSetting.GameSettingEnum.AspectRatio, out _);
         _aspectRatioSlider.maxValue = stepCount - 1;
         _aspectRatioSlider.onValueChanged.AddListener(UpdateAspectRatioContainer);
         _aspectRatioButton.onClick.AddListener(() =>

@@ -36,6 +36,7 @@ public class IVBluetoothUIGame : MonoBehaviour
     {
 
         // Starts hidden and assumes a connection until a state change says otherwise.
+        connectionStatus = DRANOFENConnector.ConnectionStatus.CONNECTED;
         OnConnected();
     }
 

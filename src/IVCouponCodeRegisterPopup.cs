@@ -144,6 +144,7 @@ public class IVCouponCodeRegisterPopup : IVBasePopup
         if (_notConnectedDevice)
         {
             Close();
+            return;
         }
         if (!SingletonMonoBehaviour<DRANOFENConnector>.Instance.IsBLEConnected)
         {

@@ -197,7 +197,7 @@ public class IVDrivingRangesSystem : IVSceneManager
             _coSoundPlayWhileBallFlight = StartCoroutine(CoSoundPlayWhileBallFlight());
         }
 
-        Vector3 teePosition = _teePosition[0];
+        Vector3 teePosition = _teePosition[(int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Floor)];
 
         _ball.GetComponent<MeshRenderer>().enabled = true;
         _ball.SetActive(true);
@@ -534,7 +534,7 @@ public class IVDrivingRangesSystem : IVSceneManager
 
     public void ChangeFloorButtonEvent()
     {
-        int floor = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Floor) == 1 ? 1 : 0;
+        int floor = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Floor) == 1 ? 0 : 1;
         IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Floor, floor);
     }
 

@@ -12,8 +12,8 @@ using UnityEngine;
 public static class IVGameSetting
 {
     static string course;
-    static string courselist1;
-    static string courselist2;
+    static string courselist1 = "-1";
+    static string courselist2 = "-1";
     static int courseLR;
     static int betPoint;
     static int distance;

@@ -40,6 +40,7 @@ public class IVGolfCourseItem : MonoBehaviour, IBeginDragHandler, IDragHandler, 
         _gcnum = _data.gcnum;
 
         string golfcourse = _data.golfcourse;
+        _courseName.text = golfcourse;
         if (_courseName.preferredWidth > 350)
         {
             while (_courseName.preferredWidth > 350)

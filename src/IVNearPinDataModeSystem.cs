@@ -176,10 +176,10 @@ public class IVNearPinDataModeSystem : IVDataModeSystem
             // A nonzero unit setting shows the first unit label, zero shows the second.
             if (unit != 0) {
                 this.GetText((int) IVDataModeModel.Part.BottomRunningResultYard).text =
-                    $"{distance.ToString()}{unit_list[0]}";
+                    $"{distance.ToString()}{unit_list[unit]}";
             } else {
                 this.GetText((int) IVDataModeModel.Part.BottomRunningResultYard).text =
-                    $"{distance.ToString()}{unit_list[1]}";
+                    $"{distance.ToString()}{unit_list[unit]}";
             }
             _targetDistance = distance;
             // Stored as shared game data so other parts can read the distance to the hole.

@@ -71,6 +71,7 @@ public class IVNotificationItemScrollController : UIBehaviour, IVInfiniteScrollS
         else
         {
             obj.SetActive(true);
+            item.UpdateItem(itemCount, SingletonMonoBehaviour<IVNoticeManager>.Instance.notice);
         }
 
         EventTrigger _trigger = item.GetComponent<EventTrigger>();

@@ -118,7 +118,7 @@ public class IVSettingPopup_ver2 : IVBasePopup
 
                     // Emoji buttons form a two-column grid: up and down jump two items, even
                     // indices link right and odd indices link left.
-                    if (i > 2)
+                    if (i >= 2)
                     {
                         var nav = buttons[i].navigation;
                         nav.selectOnUp = buttons[i - 2];

@@ -404,7 +404,7 @@ public sealed partial class IVUtil
         }
 
         // Writes the moved entry at index 0 and the rest after it in their previous order.
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < list.Count && i < 32; i++)
         {
             //최대 32명 저장
             GetSharedData().SetPlayerPrefsString("MeListID" + i, list[i][0]);

@@ -47,10 +47,10 @@ public sealed partial class IVUtil
             case GameSettingEnum.Wind_speed:
                 // (float) unboxes, so this only works when the boxed value is exactly a float. A
                 // boxed int from the parse above, or a double, throws here.
-                IVGameSetting._windSpeed = (float)value;
+                IVGameSetting._windSpeed = Convert.ToSingle(value);
                 break;
             case GameSettingEnum.Wind_direction:
-                IVGameSetting._windDirection = (float)value;
+                IVGameSetting._windDirection = Convert.ToSingle(value);
                 break;
             case GameSettingEnum.Air_pressure:
                 IVGameSetting._airPressure = (int)value;

@@ -150,7 +150,7 @@ namespace VELSALIO
       while (retry_flg < 3)
       {
         retry_attempt++;
-        VELSALIO.Web.Api.Login(_loginID, _loginPW, (res) =>
+        IVUtil.Login(_loginID, _loginPW, (res) =>
         {
           if (res != null)
           {

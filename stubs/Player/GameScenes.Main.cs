@@ -10,7 +10,9 @@ namespace StandIn.Player
     {
         static void BuildMain()
         {
+            IntroDatabase();
             var canvas = Ui();
+            SensorHeader(canvas);
             var panels = Child(canvas, "Main Panels", typeof(RectTransform));
             var main = panels.AddComponent<IVMain>();
             var credit = Child(panels, "CreditButton", typeof(RectTransform), typeof(Image), typeof(Button));
@@ -24,6 +26,9 @@ namespace StandIn.Player
             home._airPressureOption = Option(home.gameObject, IVGameSetting.GameSettingEnum.Air_pressure);
             home._humidityOption = Option(home.gameObject, IVGameSetting.GameSettingEnum.Humidity);
             home._temperatureOption = Option(home.gameObject, IVGameSetting.GameSettingEnum.Temperature);
+            MainMenu(main, home);
+            MainCredits(main);
+            BuildAccountPage(panels, main);
         }
 
         /// <summary>The login popup prefab: its input templates carry the titles that their localization keys are made from.</summary>

@@ -29,16 +29,16 @@ namespace StandIn.Player
                 Placeholders.MakePrefabChild(database, "SimpleSQL", typeof(SimpleSQL.SimpleSQLManager));
                 Set(intro.GetComponent<IVIntro>(), "Database", database);
             });
-            Scenes.Register("DRANOFENConnect", () => Root("DRANOFENConnector", typeof(DRANOFENConnector)));
+            Scenes.Register("DRANOFENConnect", BuildSensorConnect);
             Scenes.Register("Main", BuildMain);
-            Scenes.Register("LoadingScene", () => { Ui(); Root("LoadingSystem", typeof(IVLoadingSystem)); });
-            Scenes.Register("DrivingRange", () => { Ui(); Root("DrivingRangeSystem", typeof(IVDrivingRangesSystem)); });
-            Scenes.Register("DrivingRangeDataMode", () => { Ui(); Root("DrivingRangeDataModeSystem", typeof(IVDrivingRangesDataModeSystem)); });
-            Scenes.Register("Mode_Putting", () => { Ui(); Child(Root("PuttingSystem"), "System", typeof(IVPuttingSceneManager)); });
-            Scenes.Register("PuttingDataMode", () => { Ui(); Root("PuttingDataModeSystem", typeof(IVPuttingDataModeSystem)); });
-            Scenes.Register("Mode_NearPin", () => { Ui(); Root("NearpinSystem", typeof(IVNearPinSceneManager)); });
-            Scenes.Register("NearPinDataMode", () => { Ui(); Root("NearPinDataModeSystem", typeof(IVNearPinDataModeSystem)); });
-            Scenes.Register("Game", () => { Ui(); Child(Root("GameSystem"), "System", typeof(IVGameSystem)); });
+            Scenes.Register("LoadingScene", BuildLoading);
+            Scenes.Register("DrivingRange", BuildDrivingRange);
+            Scenes.Register("DrivingRangeDataMode", () => BuildDataMode("DrivingRangeDataModeSystem", typeof(IVDrivingRangesDataModeSystem)));
+            Scenes.Register("Mode_Putting", BuildPutting);
+            Scenes.Register("PuttingDataMode", () => BuildDataMode("PuttingDataModeSystem", typeof(IVPuttingDataModeSystem)));
+            Scenes.Register("Mode_NearPin", BuildNearPin);
+            Scenes.Register("NearPinDataMode", () => BuildDataMode("NearPinDataModeSystem", typeof(IVNearPinDataModeSystem)));
+            Scenes.Register("Game", BuildGame);
             Scenes.Register("Multi", () => { Ui(); Child(Root("GameSystem"), "System", typeof(IVGameSystem)); });
         }
 

@@ -23,13 +23,12 @@ namespace StandIn.Player
         public static void Start(string persistentDataPath)
         {
             Frames.PersistentDataPath = persistentDataPath;
-            if (Server == null)
-            {
-                Server = new WebServer();
-                Server.Start();
-                Server.MapHosts();
-                LoadData(Server);
-            }
+            // A new start of the player finds the server as it ships: accounts, wallets and files start anew.
+            Server?.Stop();
+            Server = new WebServer();
+            Server.Start();
+            Server.MapHosts();
+            LoadData(Server);
             string b = Server.BaseAddress;
             IVConfig.WWW_HOST = b;
             IVConfig.IV_LOCALIZATION_CSV_URL = b + "common/Localization.csv";
@@ -39,8 +38,9 @@ namespace StandIn.Player
             IVConfig.IV_ASSET_DATA_DOWNLOAD_LOCAL_ROOT = b + "Storage/live/";
             AddressableContent.Root = Path.Combine(DataFolder, "Addressables");
             VirtualSensor.Reset();
-            VirtualSensor.AddDevice("DRANOFEN-0001", "00:11:22:33:44:55", -55);
+            VirtualSensor.AddDevice("DRANOFEN_SN0001AB", "00:11:22:33:44:55", -55);
             VirtualSensor.SetSerial("SN0001");
+            VirtualSensor.SetFirmware("1.0.0", "1.0.0");
             GameScenes.Register();
         }
 

@@ -91,7 +91,8 @@ namespace StandIn.Sensor
         private static extern void vs_reset();
 
         /// <summary>Puts a sensor in range (or updates its signal); a running scan reports it at once. The game
-        /// connects by the name's part before '-', e.g. "IVSENSOR01-A1B2C3D4E5" (address defaults to the name).</summary>
+        /// connects by the name's part before '-', e.g. "DRANOFEN_SN0001AB-1", and shows that part as "DRANOFEN_SN-0001"
+        /// (it needs at least 15 characters; address defaults to the name).</summary>
         public static void AddDevice(string name, string address = null, int rssi = -60) => vs_add_device(name, address ?? "", rssi);
 
         /// <summary>Takes a sensor out of range; if it is connected, the link drops.</summary>

@@ -14,7 +14,6 @@ public class UnityMainThreadDispatcher : MonoBehaviour
     static readonly object s_Lock = new object();
     static UnityMainThreadDispatcher s_Instance;
     static UnityMainThreadDispatcher s_Handle;
-    static int s_ScheduledFrame = -1;
 
     public static bool Exists() => s_Instance != null;
 
@@ -23,12 +22,9 @@ public class UnityMainThreadDispatcher : MonoBehaviour
         lock (s_Lock)
         {
             if (s_Instance != null) return s_Instance;
-            // At most one creation is scheduled per frame (a Frames.Reset may drop a scheduled one).
-            if (s_ScheduledFrame != Time.frameCount)
-            {
-                s_ScheduledFrame = Time.frameCount;
-                Frames.RunOnMainThread(CreateInstance);
-            }
+            // Each call schedules the creation (CreateInstance makes one instance): a once-per-frame limit lost callbacks
+            // when a Frames.Reset dropped the one scheduled.
+            Frames.RunOnMainThread(CreateInstance);
             // A bare handle (no GameObject, no engine registration): Enqueue only touches the shared queue.
             return s_Handle ??= (UnityMainThreadDispatcher)RuntimeHelpers.GetUninitializedObject(typeof(UnityMainThreadDispatcher));
         }

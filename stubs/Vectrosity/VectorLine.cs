@@ -1,6 +1,7 @@
 // Stand-in for Vectrosity's VectorLine (a line-drawing library): the line keeps its name, points (the caller's own
 // List<Vector2> or List<Vector3>, shared as in the library), colour, segment colours, width, type, joins, texture and
-// state, and owns a GameObject with a RectTransform; Draw/Draw3D draw nothing. MakeArc fills the points with an arc.
+// state, and owns a GameObject with a RectTransform, a child of the library's own "VectorCanvas" (made with the first
+// line, as the library does); Draw/Draw3D draw nothing. MakeArc fills the points with an arc.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,6 +14,7 @@ namespace Vectrosity
 
     public class VectorLine
     {
+        static GameObject s_Canvas;
         readonly GameObject m_GameObject;
         readonly List<Color32> m_SegmentColors = new List<Color32>();
         bool m_Active = true;
@@ -55,6 +57,8 @@ namespace Vectrosity
         VectorLine(string name, float width, LineType lineType, Joins joins, Texture texture)
         {
             m_GameObject = new GameObject(name ?? "Line", typeof(RectTransform));
+            if (s_Canvas == null) s_Canvas = new GameObject("VectorCanvas", typeof(RectTransform), typeof(Canvas));
+            m_GameObject.transform.SetParent(s_Canvas.transform, false);
             lineWidth = width;
             this.lineType = lineType;
             this.joins = joins;

@@ -5,8 +5,9 @@
  * devices found by a scan, characteristic values answered to reads, the writes it received, and
  * the values (sensor messages) it notifies to the registered callback.
  *
- * Callbacks are called on the caller's thread, after the state lock is released. The game's side
- * (DRANOFENConnector) hands every callback on to the main thread itself.
+ * Callbacks are called on the caller's thread, after the state lock is released, except the state a
+ * link reaches (connected, disconnected), which comes a little later from a worker thread, as from a
+ * real link. The game's side (DRANOFENConnector) hands every callback on to the main thread itself.
  *
  * Built by stubs/Stubs.csproj (target BuildPlugin) with: cc -shared -fPIC -O2 -o libplugin.so plugin.c -lpthread
  */
@@ -15,6 +16,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
+#include <time.h>
 
 #define EXPORT __attribute__((visibility("default")))
 
@@ -202,6 +204,34 @@ static void report_state(int newState)
     if (cb) cb(newState);
 }
 
+/* A link takes time to come up or go down: the state is set at once, and its callback comes from a
+ * worker thread LINK_DELAY_MS later, so that the game hears the states in the order they happen
+ * (the game hands each callback on through its own tasks). */
+#define LINK_DELAY_MS 50
+
+static void *report_state_thread(void *arg)
+{
+    connection_state_cb cb;
+    int newState = (int)(intptr_t)arg;
+    struct timespec delay = { 0, LINK_DELAY_MS * 1000000L };
+    nanosleep(&delay, NULL);
+    pthread_mutex_lock(&lock);
+    cb = on_connection_state;
+    pthread_mutex_unlock(&lock);
+    if (cb) cb(newState);
+    return NULL;
+}
+
+static void report_state_later(int newState)
+{
+    pthread_t thread;
+    pthread_mutex_lock(&lock);
+    state = newState;
+    pthread_mutex_unlock(&lock);
+    if (pthread_create(&thread, NULL, report_state_thread, (void *)(intptr_t)newState) == 0)
+        pthread_detach(thread);
+}
+
 static void report_value(value_changed_cb cb, const char *uuid, const uint8_t *value, int length)
 {
     static const char HEX[] = "0123456789ABCDEF";
@@ -366,14 +396,14 @@ EXPORT int _connect(const wchar16 *addr, int addrLength)
 
     report_state(STATE_CONNECTING);
     if (fail) {
-        report_state(STATE_DISCONNECTED);
+        report_state_later(STATE_DISCONNECTED);
         return 0;
     }
     pthread_mutex_lock(&lock);
     connected_device = index;
     for (int i = 0; i < char_count; i++) chars[i].notifying = 0;
     pthread_mutex_unlock(&lock);
-    report_state(STATE_CONNECTED);
+    report_state_later(STATE_CONNECTED);
     return 0;
 }
 
@@ -389,7 +419,7 @@ EXPORT int _disconnect(void)
     connected_device = -1;
     for (int i = 0; i < char_count; i++) chars[i].notifying = 0;
     pthread_mutex_unlock(&lock);
-    report_state(STATE_DISCONNECTED);
+    report_state_later(STATE_DISCONNECTED);
     return 0;
 }
 

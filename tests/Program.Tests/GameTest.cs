@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using StandIn.Player;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -19,6 +21,7 @@ namespace Program.Tests
         {
             Frames.Reset();
             Frames.Paced = false;
+            ResetSession();
             DataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
             Host.Start(DataPath);
         }
@@ -26,7 +29,36 @@ namespace Program.Tests
         public virtual void Dispose()
         {
             Frames.Reset();
+            ResetSession();
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
+        }
+
+        /// <summary>A new start of the player is a new process: the game's static fields (settings, the session, flags, the popup
+        /// stack, event subscribers, cached objects) start from the values they had before the first test.</summary>
+        static readonly List<(FieldInfo field, object value)> s_Initial = Capture();
+
+        static List<(FieldInfo, object)> Capture()
+        {
+            var fields = new List<(FieldInfo, object)>();
+            var seen = new HashSet<Type>();
+            foreach (var type in typeof(IVConfig).Assembly.GetTypes())
+                for (var t = type; t != null && t.Assembly == typeof(IVConfig).Assembly; t = t.BaseType)
+                {
+                    if (t.ContainsGenericParameters || !seen.Add(t)) continue;
+                    foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsLiteral && !f.IsInitOnly) fields.Add((f, Copy(f.GetValue(null))));
+                }
+            return fields;
+        }
+
+        static object Copy(object value) =>
+            value is Array a ? a.Clone()
+            : value is System.Collections.ICollection && value.GetType().IsGenericType ? Activator.CreateInstance(value.GetType(), value)
+            : value;
+
+        protected static void ResetSession()
+        {
+            foreach (var (field, value) in s_Initial) field.SetValue(null, Copy(value));
         }
 
         protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();

@@ -113,6 +113,7 @@ namespace VELSALIO.Model
 			IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Graphic_quality, this.graphic_quality);
 			IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Background_sound, this.background_sound);
 			IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Sound_effect, this.sound_effect);
+			IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Ball_trajectory, this.ball_trajectory);
 			IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Floor, this.floor);
 			IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Camera, this.camera);
 			IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Swingstick_drir, this.swingstick_drir);
@@ -125,8 +126,6 @@ namespace VELSALIO.Model
 			// distance_by_club is the only string setting, stored as it arrived with no parsing.
 			IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Distance_by_Club, this.distance_by_club);
 			IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.AspectRatio, this.aspectRatio);
-			// ball_trajectory has no write in this method, although SetCurrentGameSetting reads it
-			// back.
 			IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.BallType, this.ballType);
 		}
 

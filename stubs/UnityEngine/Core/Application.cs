@@ -144,7 +144,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string deviceUniqueIdentifier => Environment.MachineName.GetHashCode().ToString("x8") + "standin";
+        public static string deviceUniqueIdentifier => Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
         public static string deviceModel => "Stand-in PC";
         public static string deviceName => Environment.MachineName;
         public static string operatingSystem => Environment.OSVersion.ToString();

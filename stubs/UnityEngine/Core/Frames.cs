@@ -20,6 +20,9 @@ namespace UnityEngine.StandIn
         public static float FrameTime = 1f / 60f;
         /// <summary>When true, frames are paced to the wall clock (the player); tests may turn it off to run faster.</summary>
         public static bool Paced = true;
+        /// <summary>Unpaced frames still take at least this many milliseconds, so that replies from other threads
+        /// (the web server, the sensor) arrive within the game's own timeouts.</summary>
+        public static int MinFrameMilliseconds = 1;
         public static bool QuitRequested { get; internal set; }
         public static IReadOnlyList<string> Errors => s_Errors;
         public static event Action<float> PhysicsStep;
@@ -100,6 +103,7 @@ namespace UnityEngine.StandIn
             Scheduler.Step(Scheduler.Phase.Update);
             Scheduler.StepInvokes();
             Send("LateUpdate");
+            World.ProcessDestroys(); // as in Unity, objects destroyed in the frame are gone before WaitForEndOfFrame resumes
             Scheduler.Step(Scheduler.Phase.EndOfFrame);
             try { FrameEnd?.Invoke(); } catch (Exception ex) { Messages.Report(ex, null); }
             World.ProcessDestroys();
@@ -107,11 +111,8 @@ namespace UnityEngine.StandIn
             World.ProcessDestroys();
             Input.EndFrame();
             Time.EndFrame();
-            if (Paced)
-            {
-                int left = (int)(FrameTime * 1000 - wall.ElapsedMilliseconds);
-                if (left > 0) System.Threading.Thread.Sleep(left);
-            }
+            int left = (int)((Paced ? FrameTime * 1000 : MinFrameMilliseconds) - wall.ElapsedMilliseconds);
+            if (left > 0) System.Threading.Thread.Sleep(left);
         }
 
         /// <summary>Runs frames for the given seconds of game time.</summary>
@@ -149,6 +150,10 @@ namespace UnityEngine.StandIn
             s_FixedAccumulator = 0f;
             QuitRequested = false;
             PlayerPrefs.Reload();
+            // The other stand-ins' process-wide state starts anew too, as at a new start of the player.
+            global::StandIn.AddressableContent.Reset();
+            global::StandIn.Billing.Reset();
+            global::TNet.TNManager.ResetStandIn();
         }
 
         /// <summary>Presses a key for the next frame (Input.GetKeyDown answers true in it).</summary>

@@ -54,6 +54,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)World.Create(type);
+            Placeholders.InitData(so, 0);
             Messages.Send(so, "Awake", null);
             Messages.Send(so, "OnEnable", null);
             return so;

@@ -68,12 +68,36 @@ namespace UnityEngine.StandIn
                 arr.SetValue(Make(ft.GetElementType(), f.Name + "[0]", depth, owner), 0);
                 f.SetValue(target, arr);
             }
-            else if (ft == typeof(string)) { if (value == null) f.SetValue(target, ""); }
-            else if (ft.IsArray) { if (value == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
-            else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (value == null) f.SetValue(target, Activator.CreateInstance(ft)); }
-            else if (value == null && ft.IsClass && !ft.IsAbstract && (ft.IsSerializable || IsUnityEvent(ft)) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth)
-                f.SetValue(target, Activator.CreateInstance(ft));
+            else InitDataField(target, f, value, depth);
         }
+
+        /// <summary>Unity's serializer leaves no serialized data field null: strings are empty, arrays and lists empty,
+        /// [Serializable] classes made. It does so for every script object it creates, authored or added at run time.</summary>
+        internal static void InitData(object target, int depth)
+        {
+            foreach (var f in SerializedFields(target.GetType()))
+                if (!typeof(Object).IsAssignableFrom(f.FieldType)) InitDataField(target, f, f.GetValue(target), depth);
+        }
+
+        static void InitDataField(object target, FieldInfo f, object value, int depth)
+        {
+            var ft = f.FieldType;
+            if (value != null || typeof(Object).IsAssignableFrom(ft)) return;
+            if (ft == typeof(string)) f.SetValue(target, "");
+            else if (ft.IsArray) { if (ElementSerialized(ft.GetElementType())) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
+            else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (ElementSerialized(ft.GetGenericArguments()[0])) f.SetValue(target, Activator.CreateInstance(ft)); }
+            else if (ft.IsClass && !ft.IsAbstract && (ft.IsSerializable || IsUnityEvent(ft)) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth)
+            {
+                var made = Activator.CreateInstance(ft);
+                if (!IsUnityEvent(ft)) InitData(made, depth + 1);
+                f.SetValue(target, made);
+            }
+        }
+
+        // Unity serializes an array or list only when its element type is serializable (a [Serializable] struct or class,
+        // a primitive, string, enum, an engine type); otherwise the field keeps its null.
+        static bool ElementSerialized(Type t) =>
+            t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsSerializable || typeof(Object).IsAssignableFrom(t) || t.Namespace == "UnityEngine";
 
         internal static bool IsUnityEvent(Type t)
         {

@@ -118,6 +118,7 @@ namespace UnityEngine.StandIn
 
         internal static void OnComponentAdded(Component c)
         {
+            if (c is MonoBehaviour) Placeholders.InitData(c, 0);
             if (c.gameObject.m_IsPrefab) return;
             if (c is MonoBehaviour mb)
             {
@@ -231,7 +232,8 @@ namespace UnityEngine.StandIn
 
         internal static void Clear()
         {
-            DestroyAll(_ => true);
+            // OnDestroy handlers may make new objects (a singleton's Instance read during teardown): destroy those too.
+            for (int i = 0; i < 5 && Objects.Any(g => !g.m_Destroyed); i++) DestroyAll(_ => true);
             Objects.Clear(); Behaviours.Clear(); s_PendingDestroy.Clear(); s_DelayedDestroy.Clear(); s_Deferred.Clear();
             DeferDepth = 0; BuildingPrefab = false;
         }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Physics and QueryTriggerInteraction: ray casts and sphere casts against every
 // enabled collider of an active object (layer masks from gameObject.layer, triggers per QueryTriggerInteraction),
-// and OnTriggerEnter/OnTriggerExit messages for colliders that overlap a rigidbody's colliders after each fixed step.
+// and OnTriggerEnter/OnTriggerExit messages for colliders that overlap a rigidbody's colliders after each fixed step;
+// contacts: a moving body's sphere collider stops at the surface of colliders that have no rigidbody.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -85,6 +86,47 @@ namespace UnityEngine
 
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => CastFirst(ray.origin, ray.direction, Mathf.Max(0f, radius), maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
+
+        // ---- contacts, run by Rigidbody as it moves ----
+
+        // The motion that keeps the sphere outside every solid collider without a rigidbody: it slides along the surface that
+        // it meets (swept, or resting within the radius above it), whose normal velocity is taken out of v (no bounce, no friction).
+        internal static Vector3 Contact(SphereCollider sphere, Vector3 motion, ref Vector3 v)
+        {
+            Vector3 c = sphere.WorldCenter;
+            float r = sphere.WorldRadius;
+            float dist = motion.magnitude;
+            if (dist > 1e-6f && CastSolid(c, motion / dist, r, dist, out RaycastHit hit))
+            {
+                Vector3 rest = motion - motion / dist * hit.distance;
+                motion = motion / dist * hit.distance + rest - hit.normal * Mathf.Min(0f, Vector3.Dot(rest, hit.normal));
+                v -= hit.normal * Mathf.Min(0f, Vector3.Dot(v, hit.normal));
+            }
+            Vector3 e = c + motion;
+            if (CastSolid(e + Vector3.up * r, Vector3.down, 0f, 2f * r, out RaycastHit ground))
+            {
+                motion.y += 2f * r - ground.distance;
+                v -= ground.normal * Mathf.Min(0f, Vector3.Dot(v, ground.normal));
+            }
+            return motion;
+        }
+
+        static bool CastSolid(Vector3 origin, Vector3 dir, float radius, float maxDistance, out RaycastHit hitInfo)
+        {
+            hitInfo = default;
+            bool found = false;
+            foreach (Collider c in Collider.Live())
+            {
+                if (c.isTrigger || c.attachedRigidbody != null) continue;
+                if (c.Cast(origin, dir, radius, maxDistance, out RaycastHit h) && (!found || h.distance < hitInfo.distance))
+                {
+                    h.m_Collider = c;
+                    hitInfo = h;
+                    found = true;
+                }
+            }
+            return found;
+        }
 
         // ---- trigger messages, run by Rigidbody after each fixed step ----
 

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Rigidbody, ForceMode, RigidbodyConstraints, RigidbodyInterpolation and
 // CollisionDetectionMode: the body keeps its settings and is integrated at each fixed step (gravity, forces in each
-// ForceMode, drag, constraints), writing its transform; bodies do not collide with each other or with colliders
-// (raycasts, sphere casts and trigger messages are in Physics.cs).
+// ForceMode, drag, constraints), writing its transform; a body with a sphere collider stops at colliders without a
+// rigidbody (Physics.Contact); bodies do not collide with each other (raycasts, sphere casts and triggers: Physics.cs).
 using System;
 using System.Collections.Generic;
 
@@ -188,7 +188,11 @@ namespace UnityEngine
             _angularVelocity = w;
             _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
 
-            if (v != Vector3.zero) transform.position = transform.position + v * dt;
+            Vector3 motion = v * dt;
+            SphereCollider sphere = detectCollisions ? GetComponent<SphereCollider>() : null;
+            if (sphere != null && sphere.enabled && !sphere.isTrigger) motion = Physics.Contact(sphere, motion, ref v);
+            _velocity = v;
+            if (motion != Vector3.zero) transform.position = transform.position + motion;
             float angle = w.magnitude * dt * Mathf.Rad2Deg;
             if (angle > 0f) transform.rotation = Quaternion.AngleAxis(angle, w.normalized) * transform.rotation;
         }

@@ -1,0 +1,260 @@
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using VELSALIO;
+using VELSALIO.Model;
+using Xunit;
+using static StandIn.Player.Host;
+
+namespace Program.Tests
+{
+    /// <summary>A test that signs in, buys or changes settings: the store and the settings (the process's statics) are put back after it.</summary>
+    public abstract class SessionTest : GameTest
+    {
+        readonly (FieldInfo field, object value)[] _settings = typeof(IVGameSetting).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+            .Where(f => !f.IsLiteral && !f.IsInitOnly && !typeof(System.Delegate).IsAssignableFrom(f.FieldType)).Select(f => (f, f.GetValue(null))).ToArray();
+
+        protected SessionTest() => CreditTests.ResetStore();
+
+        /// <summary>Runs frames until the condition holds, bounded in real time: the stand-in server answers in real time, not game time.</summary>
+        protected static void Wait(System.Func<bool> condition, string what)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed.TotalSeconds < 20)
+            {
+                Frames.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.True(condition(), "timed out waiting for " + what);
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            foreach (var (field, value) in _settings) field.SetValue(null, value);
+            CreditTests.ResetStore();
+        }
+    }
+
+    /// <summary>Wallet and credit display, coupons, the store through the billing stand-in, the game entrance gate.</summary>
+    public class CreditTests : SessionTest
+    {
+
+        /// <summary>The store connection and the device serial are the process's statics too; each test starts as a new process.</summary>
+        internal static void ResetStore()
+        {
+            typeof(IVIAPManager).GetField("_storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            IVConfig.IV_GET_IAP_DATA = false;
+            IVConfig.CONNECTED_DEVICE_SERIALNUMBER = "";
+            StandIn.Billing.Reset();
+        }
+
+        /// <summary>Opens the main menu (with the settings that the intro reads) and signs in through the login popup.</summary>
+        internal static void SignIn(int credit = 0)
+        {
+            // The stand-in server lives as long as the test process: each test signs in a new account.
+            string user = "g" + System.Guid.NewGuid().ToString("N").Substring(0, 12);
+            Server.AddUser(user, "password1", user + "@example.com");
+            Server.SetUserCredit(user, credit);
+            Scenes.Load("Main");
+            IVGameSetting.Init();
+            Wait(() => Find<IVLoginPopup>() != null, "the login popup");
+            var login = Find<IVLoginPopup>();
+            login._idInputTPL._inputField.text = user;
+            login._pwInputTPL._inputField.text = "password1";
+            login._loginButton.onClick.Invoke();
+            Wait(() => Me.Instance.IsLogin, "the sign-in");
+        }
+
+        /// <summary>Connects the virtual sensor through the connector, as the pairing popup does.</summary>
+        internal static void ConnectSensor()
+        {
+            var connector = SingletonMonoBehaviour<DRANOFENConnector>.Instance;
+            connector.ConnectBLE("00:11:22:33:44:55");
+            Wait(() => connector.IsBLEConnected && IVConfig.CONNECTED_DEVICE_SERIALNUMBER == "SN0001", "the sensor");
+        }
+
+        /// <summary>Types into an input field as a user does: select it, one character at a time, then leave it.</summary>
+        static void Type(TMP_InputField field, string text)
+        {
+            EventSystem.current.SetSelectedGameObject(field.gameObject);
+            foreach (char c in text) field.text += c;
+            EventSystem.current.SetSelectedGameObject(null);
+        }
+
+        static string Key(TMP_Text text) => text.GetComponent<IVLocalizedText>().LocalizationKey;
+
+        /// <summary>The activities the server received for the signed-in user, oldest first.</summary>
+        static string[] Activities() => Server.GetActivityPosts().Where(a => a.UserUuid == Me.Instance.Uuid).Select(a => a.Activity).ToArray();
+
+        static string CreditLabel => IVUtil.GetIVMain()._creditUI[0].text;
+
+        /// <summary>The credit button opens the credit page, which loads the product list and starts the store.</summary>
+        static IVChargeCreditUI OpenCreditPage()
+        {
+            IVUtil.GetIVMain()._creditButton.onClick.Invoke();
+            Wait(() => StandIn.Billing.Initialized && Find<IVWaitingPopup>() == null, "the store");
+            return Find<IVChargeCreditUI>();
+        }
+
+        static IVCouponCodeRegisterPopup OpenCouponPopup()
+        {
+            var page = OpenCreditPage();
+            ((Button)typeof(IVChargeCreditUI).GetField("RegisterButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).onClick.Invoke();
+            Frames.Step(2);
+            return Find<IVCouponCodeRegisterPopup>();
+        }
+
+        [Fact]
+        public void WalletAndDeviceCreditShowTheirSum()
+        {
+            Server.SetDeviceWallet("SN0001", 15);
+            SignIn(credit: 10);
+            Assert.Equal(10, Me.Instance.CreditBalance);
+            Assert.Equal("10", CreditLabel);
+            ConnectSensor();
+            Wait(() => Me.Instance.Device_CreditBalance == 15, "the device wallet");
+            Assert.Equal("25", CreditLabel);
+
+            // The sign-in and the sensor's connection reach the activity log and the crash reporter.
+            Wait(() => Activities().Contains("Device Connect"), "the device activity");
+            Assert.Contains("Login", Activities());
+            var crash = Find<Backtrace.Unity.BacktraceClient>().Attributes;
+            Assert.Equal(IVConfig.CONNECTED_DEVICE_MMI_VERSION, crash["MMI Version"]);
+            Assert.True(crash.ContainsKey("System Language"));
+        }
+
+        [Fact]
+        public void CouponAddsItsCreditToTheDeviceWalletOnce()
+        {
+            Server.AddCoupon("ABCD1234EFGH5678", 20);
+            Server.SetDeviceWallet("SN0001", 0);
+            SignIn(credit: 5);
+            ConnectSensor();
+            var popup = OpenCouponPopup();
+            Type(popup._input._inputField, "abcd1234efgh5678");
+            Assert.Equal("ABCD-1234-EFGH-5678", popup._input._inputField.text);
+            popup._ok.onClick.Invoke();
+            Wait(() => Me.Instance.Device_CreditBalance == 20, "the device credit");
+            Assert.True(popup == null, "the popup closes");
+            Assert.Equal("25", CreditLabel);
+            Wait(() => Activities().Contains("Credit Changed"), "the credit activity");
+
+            popup = OpenCouponPopup();
+            Type(popup._input._inputField, "ABCD1234EFGH5678");
+            popup._ok.onClick.Invoke();
+            Wait(() => popup._ok.gameObject.activeSelf, "the answer");
+            Assert.Equal("Credit.Coupon.Error.Registered.Number", Key(popup._input._description));
+            Assert.Equal(20, Server.GetDeviceWallet("SN0001"));
+        }
+
+        [Fact]
+        public void CouponRefusalsShowTheirMessages()
+        {
+            Server.AddCoupon("BOUND", 10, onlyForDevice: "SN0999");
+            Server.SetDeviceWallet("SN0001", 0);
+            SignIn();
+            int requests = Server.GetRequestLog().Count(r => r.Path.Contains("coupon"));
+            var popup = OpenCouponPopup();
+            Type(popup._input._inputField, "BOUND");
+            popup._ok.onClick.Invoke();
+            Assert.Equal("Credit.Coupon.Error.NotDevice", Key(popup._input._description));
+            Assert.Equal("Credit.Coupon.Error.Close", Key(popup._okText));
+            // The relabelled button only closes, even once a sensor is connected meanwhile.
+            ConnectSensor();
+            popup._ok.onClick.Invoke();
+            Frames.Step(30);
+            Assert.True(popup == null, "the popup closes");
+            Assert.Equal(requests, Server.GetRequestLog().Count(r => r.Path.Contains("coupon")));
+
+            foreach (var (code, key) in new[] { ("BOUND", "Credit.Coupon.Error.Registered.Device"), ("NOPE", "Credit.Coupon.Error.Invaild.Number") })
+            {
+                popup = OpenCouponPopup();
+                Type(popup._input._inputField, code);
+                popup._ok.onClick.Invoke();
+                Wait(() => popup._ok.gameObject.activeSelf, code);
+                Assert.Equal(key, Key(popup._input._description));
+                popup._close.onClick.Invoke();
+                Frames.Step(30);
+            }
+            Assert.Equal(0, Me.Instance.Device_CreditBalance);
+            Assert.Equal(2, Activities().Count(a => a == "Fail to Resister Coupon"));
+        }
+
+        [Fact]
+        public void TestModeSendsNoActivity()
+        {
+            IVConfig.TEST_MODE = true;
+            try
+            {
+                SignIn();
+                Frames.Step(30);
+                Assert.Empty(Activities());
+            }
+            finally { IVConfig.TEST_MODE = false; }
+        }
+
+        static IVPaymentConfirmPopup Buy(string productId)
+        {
+            // The PC credit page shows no product tiles; a tile's click calls this.
+            IVIAPManager.Instance.BuyProductID(productId);
+            Wait(() => Find<IVPaymentConfirmPopup>() != null && Key(Find<IVPaymentConfirmPopup>()._description) != null, "the payment popup");
+            return Find<IVPaymentConfirmPopup>();
+        }
+
+        [Fact]
+        public void UnpaidPurchaseAddsNoCredit()
+        {
+            SignIn(credit: 5);
+            OpenCreditPage();
+            var popup = Buy("credit_10");
+            Assert.Equal("Credit.Purchase.Fail", Key(popup._description));
+            Assert.DoesNotContain(Server.GetPurchases(), p => p.UserUuid == Me.Instance.Uuid);
+            Assert.Equal(5, Me.Instance.CreditBalance);
+        }
+
+        [Fact]
+        public void PaidPurchaseIsSentAndRefreshesTheBalance()
+        {
+            SignIn(credit: 5);
+            OpenCreditPage();
+            StandIn.Billing.NextPurchaseSucceeds = true;
+            var popup = Buy("credit_10");
+            Wait(() => Key(popup._description) == "Credit.Purchase.Success", "the refreshed profile");
+            Assert.True(Server.GetPurchases().Single(p => p.UserUuid == Me.Instance.Uuid).Accepted);
+            Assert.Single(StandIn.Billing.ConfirmedTransactions);
+            Assert.Equal(15, Me.Instance.CreditBalance);
+            Assert.Equal("15", CreditLabel);
+        }
+
+        static IVGameSceneEntrancePopup ShownEntrancePopup() =>
+            UnityEngine.GameObject.FindGameObjectWithTag(IVConfig.TAG_MODAL_WINDOWS).GetComponentInChildren<IVGameSceneEntrancePopup>();
+
+        [Fact]
+        public void PlayNeedsEighteenCreditsPerPlayer()
+        {
+            Server.SetDeviceWallet("SN0001", 8);
+            SignIn(credit: 10);
+            bool? play = null;
+            IVUtil.ShowGameSceneEntrancePopup(ok => play = ok);
+            var popup = ShownEntrancePopup();
+            Assert.False(popup._playButton.interactable);
+            Assert.True(popup._creditAlert.activeSelf);
+            popup._cancelButton.onClick.Invoke();
+            Assert.False(play);
+            Frames.Step(30);
+
+            ConnectSensor();
+            Wait(() => Me.Instance.Device_CreditBalance == 8, "the device wallet");
+            IVUtil.ShowGameSceneEntrancePopup(ok => play = ok);
+            popup = ShownEntrancePopup();
+            Assert.Equal("18", popup._yourCreditsText.text);
+            Assert.True(popup._playButton.interactable);
+            popup._playButton.onClick.Invoke();
+            Assert.True(play);
+        }
+    }
+}

@@ -1,0 +1,376 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using StandIn.Player;
+using StandIn.Sensor;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using VELSALIO;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>The launch sensor through the virtual sensor: pairing, on-connect reads, messages, commands, firmware, aiming stick.</summary>
+    public class SensorTests : GameTest
+    {
+        readonly List<(IVGameData.GameDataEnum key, object value)> _data = new List<(IVGameData.GameDataEnum, object)>();
+        readonly string _config;
+
+        public SensorTests()
+        {
+            // A new player process: the shot manager's status loop starts once per process, and no calibration was sent yet.
+            foreach (var (field, value) in new (string, object)[] { ("_mainCoroutine", null), ("_stick_ok_time", 0f) })
+                typeof(IVShotManager).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, value);
+            _config = Host.Server.GetConfig(); // the server outlives the test: its config is put back
+            // The intro adds the sensor scene before the main menu loads.
+            Scenes.Load("DRANOFENConnect");
+            Scenes.Load("Main");
+            IVGameData._gameDataDelegate += Record;
+        }
+
+        public override void Dispose()
+        {
+            IVGameData._gameDataDelegate -= Record;
+            Host.Server.SetConfig(_config);
+            Host.Server.RemoveFile("/live/Firmware/mmi.bin");
+            IVConfig.IV_BLUETOOTH_UPDATE = false;
+            base.Dispose();
+        }
+
+        void Record(IVGameData.GameDataEnum key, object value) => _data.Add((key, value));
+
+        T Last<T>(IVGameData.GameDataEnum key) => (T)_data.Last(d => d.key == key).value;
+
+        static string Text(Component c, string name) => c.GetComponentsInChildren<TMP_Text>(true).First(t => t.gameObject.name == name).text;
+
+        /// <summary>Connects as the game does after pairing, and waits until the sensor's messages reach the game.</summary>
+        static void Connect(string name = "DRANOFEN_SN0001AB")
+        {
+            DRANOFENConnector.Instance.ConnectBLE(name);
+            Wait(() => VirtualSensor.IsNotifying(), "notification on the message characteristic");
+        }
+
+        /// <summary>Waits in real time for what the sensor link and the server do on their own threads.</summary>
+        static void Wait(Func<bool> condition, string what)
+        {
+            Frames.Paced = true;
+            try { RunUntil(condition, 20f, what); }
+            finally { Frames.Paced = false; }
+        }
+
+        static void Inject(byte type, params byte[] payload) => Assert.Equal(VirtualSensor.Delivered, VirtualSensor.InjectMessage(type, payload));
+
+        /// <summary>An event message: event type, a sequence byte, then the values.</summary>
+        static void Event(byte evt, params byte[] values) => Inject(VirtualSensor.EventMessage, new byte[] { evt, 0 }.Concat(values).ToArray());
+
+        static byte[] I16(params int[] v) => v.SelectMany(x => BitConverter.GetBytes((short)x)).ToArray();
+        static byte[] I32(params int[] v) => v.SelectMany(x => BitConverter.GetBytes(x)).ToArray();
+
+        static List<byte[]> Commands(byte id) => VirtualSensor.GetCommands().Where(c => c[0] == id).ToList();
+
+        [Fact]
+        public void PairingListsEachSensorOnceConnectsTheTappedOneAndTheHeaderShowsIt()
+        {
+            VirtualSensor.AddDevice("DRANOFEN_SN0002CD-1", null, -80);
+            VirtualSensor.AddDevice("DRANOFEN_SN0002CD-2", null, -70);
+            bool? closed = null;
+            IVUtil.ShowBluetoothPopup(r => closed = r);
+            var popup = Find<IVBluetoothPopup>();
+            Wait(() => popup._devices.Count == 2, "two sensors listed");
+            Frames.Step(5);
+            var rows = popup._container.GetComponentsInChildren<IVBluetoothItem>();
+            Assert.Equal(new[] { "DRANOFEN_SN-0001", "DRANOFEN_SN-0002" }, rows.Select(r => r._nameText.text).OrderBy(s => s));
+            var second = rows.Single(r => r._nameText.text.EndsWith("0002"));
+            Assert.Same(popup._btIconSprite2, second._rssiicon.sprite);
+            Assert.Equal(IVBluetoothPopup.TabState.List, popup._state);
+
+            second.GetComponent<Button>().onClick.Invoke();
+            Wait(() => closed == true && !popup, "the popup closing on connection");
+            Assert.Equal("DRANOFEN_SN0002CD-1", VirtualSensor.ConnectedName);
+            Assert.Equal("DRANOFEN_SN0002CD", IVConfig.IV_BLUETOOTHNAME);
+            var header = Find<IVBluetoothUI>();
+            Wait(() => Text(header, "_bluetoothText") == "DRANOFEN_SN-0002", "the header naming the sensor");
+
+            // The header button asks before disconnecting; No keeps the link, Yes drops it and opens pairing again.
+            var button = header.GetComponentsInChildren<Button>(true).First();
+            button.onClick.Invoke();
+            Find<IVBluetoothDisconnectPopup>()._no.onClick.Invoke();
+            Frames.Step(3);
+            Assert.True(VirtualSensor.IsConnected);
+            button.onClick.Invoke();
+            Find<IVBluetoothDisconnectPopup>()._yes.onClick.Invoke();
+            Wait(() => Text(header, "_bluetoothText") == "No device" && Find<IVBluetoothPopup>() != null, "No device and the pairing popup");
+            Assert.False(VirtualSensor.IsConnected);
+
+            // Skip stops the scan and closes.
+            Frames.Step(2);
+            Find<IVBluetoothPopup>()._skipBtn.onClick.Invoke();
+            Wait(() => !VirtualSensor.IsScanning && Find<IVBluetoothPopup>() == null, "skip");
+        }
+
+        [Fact]
+        public void OnConnectTheSerialGivesTheDeviceWalletAndANewerFirmwareOpensTheUpdate()
+        {
+            VirtualSensor.SetSerial("SN0077");
+            Host.Server.SetDeviceWallet("SN0077", 7);
+            Host.Server.SetConfig(FirmwareConfig("1.2.0"));
+            VirtualSensor.SetFirmware("1.0.0 (build 5)", "2.0.0");
+            Connect();
+            Wait(() => Find<IVFirmwarePopup>() != null, "the firmware popup");
+            Assert.Equal("SN0077", IVConfig.CONNECTED_DEVICE_SERIALNUMBER);
+            Wait(() => VELSALIO.Model.Me.Instance.Device_CreditBalance == 7, "the device credit");
+            Assert.Equal("1.0.0", IVConfig.CONNECTED_DEVICE_MMI_VERSION);
+            Assert.Equal("2.0.0", IVConfig.CONNECTED_DEVICE_LM_VERSION);
+            Assert.EndsWith("(MMI 1.0.0  >>  1.2.0)", Find<IVFirmwarePopup>()._title.text);
+            Assert.True(IVConfig.IV_BLUETOOTH_UPDATE);
+        }
+
+        static string FirmwareConfig(string mmi) =>
+            "{\"application\":{\"windows\":{\"version\":\"1.0.0\",\"store_url\":\"\"}},\"firmware\":{" +
+            "\"mmi\":{\"version\":\"" + mmi + "\",\"url\":\"https://cdn.example/live/Firmware/mmi.bin\"}," +
+            "\"cam\":{\"version\":\"2.0.0\",\"url\":\"https://cdn.example/live/Firmware/cam.bin\"}}}";
+
+        [Fact]
+        public void FirmwareIsWrittenToTheSensorInChunksWithProgressOrFailsWithTheMessage()
+        {
+            var file = Enumerable.Range(0, 5000).Select(i => (byte)(i * 7)).ToArray();
+            Host.Server.PutFile("/live/Firmware/mmi.bin", file);
+            Host.Server.SetConfig(FirmwareConfig("1.2.0"));
+            VirtualSensor.SetFirmware("1.0.0", "2.0.0");
+            Connect();
+            Wait(() => Find<IVFirmwarePopup>() != null, "the firmware popup");
+            var popup = Find<IVFirmwarePopup>();
+            Frames.Step(2);
+            popup._updateBtn.onClick.Invoke();
+            Wait(() => popup._progressUI.activeSelf, "the upload finishing");
+            var chunk = VirtualSensor.GetWrites().Single(w => w.FileName != null);
+            Assert.Equal(VirtualSensor.FirmwareChunkUuid, chunk.Uuid);
+            Assert.Equal("mmi.bin", chunk.FileName);
+            Assert.Equal(file, chunk.Data);
+            Assert.Equal(100, popup._progress.value);
+            Assert.Equal("100%", popup._progressText.text);
+            Wait(() => !VirtualSensor.IsNotifying(), "the messages paused for the upload");
+
+            // The sensor comes back after its update: OK closes.
+            VirtualSensor.SetFirmware("1.2.0", "2.0.0");
+            VirtualSensor.DropLink();
+            Connect();
+            Wait(() => !popup._progressUI.activeSelf, "the success state");
+            Assert.Equal("Common.OK", popup._updateBtnText.GetComponent<IVLocalizedText>().LocalizationKey);
+            Wait(() => IVConfig.CONNECTED_DEVICE_MMI_VERSION == "1.2.0", "the new version read");
+            Frames.Paced = true;
+            Frames.RunFor(1);
+            Frames.Paced = false;
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<IVFirmwarePopup>()); // the same version asks for no update
+            popup._updateBtn.onClick.Invoke();
+            Wait(() => !popup, "the popup closing");
+
+            // A link lost before the upload fails it with the message, and the button turns to Cancel.
+            IVUtil.ShowFirmwarePopup(1, 0, new[] { "https://cdn.example/live/Firmware/mmi.bin", "" }, new[] { "1.0.0", "1.2.0" }, null);
+            popup = Find<IVFirmwarePopup>();
+            Frames.Step(2);
+            VirtualSensor.DropLink();
+            popup._updateBtn.onClick.Invoke();
+            Wait(() => popup._progressText.GetComponent<IVLocalizedText>().LocalizationKey == "Popup.FirmwareUpdate.Fail", "the failure message");
+            Assert.Equal("Common.Cancel", popup._updateBtnText.GetComponent<IVLocalizedText>().LocalizationKey);
+            Assert.True(popup._updateBtn.GetComponent<CanvasGroup>().interactable);
+        }
+
+        [Fact]
+        public void SensorEventsReachTheGameData()
+        {
+            Connect();
+            IVClubData.currentClub = IVClubData.ClubType.driver;
+            int shift = IVClubData._clubInfoList[0].GetClub_Sel_Num().Item1 <= 3 ? 1 : 0; // club selection 0..3 counts the zone from 1
+            _data.Clear();
+
+            Event(1, new byte[] { 2, 1 }.Concat(I32(1234, -250, 0)).ToArray());
+            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.Mqtt_ReadyZone), "the ready zone");
+            Assert.Equal(2, Last<int>(IVGameData.GameDataEnum.Mqtt_Ready));
+            var zone = Last<ReadyZoneData>(IVGameData.GameDataEnum.Mqtt_ReadyZone);
+            Assert.Equal((2 + shift, 1 + shift, 12.34f, -2.5f), (zone.status, zone.bfind, zone.bx, zone.by));
+
+            Event(2, I16(6543, 1250, -310, 3200, -1575, 3100, short.MinValue));
+            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.Shot), "the shot");
+            var shot = Last<IVGameData.ShotData>(IVGameData.GameDataEnum.Shot);
+            Assert.Equal((65.43f, 12.5f, -3.1f, 3200f, -15.75f, 3100f, -9999f), (shot.speed, shot.angle, shot.dir, shot.srate, shot.saxis, shot.backspin, shot.sidespin));
+            Wait(() => Commands(0x87).Count == 1, "the club data request after the shot");
+
+            Event(7, I16(-150, 220, -410, 1800));
+            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.SetClubData), "the club data");
+            var club = Last<IVGameData.ClubData>(IVGameData.GameDataEnum.SetClubData);
+            Assert.Equal((-1.5f, 2.2f, -4.1f, 18f), (club.club_path, club.club_face_angle, club.club_attack_angle, club.club_dynamic_loft));
+            Assert.Equal(-1.5f, IVGameData._club_path_write_only);
+
+            Event(3, (byte)IVShotManager.HG_STATUS.HG_STATUS_READY);
+            Wait(() => IVShotManager.Instance._hg_status == IVShotManager.HG_STATUS.HG_STATUS_READY, "the status");
+            Event(6, 1);
+            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.Mqtt_Charge), "the charge");
+            Assert.Equal(1, Last<int>(IVGameData.GameDataEnum.Mqtt_Charge));
+
+            // Stick readings within 10 s of sending a calibration are dropped; later ones reach the UI key.
+            Frames.RunFor(10.5f);
+            Event(4, new byte[] { 1, 0 }.Concat(I32(-327, 100, 200, 0)).ToArray());
+            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.AimingDataToUI), "the stick data");
+            var aim = Last<IVGameData.AimingData>(IVGameData.GameDataEnum.AimingDataToUI);
+            Assert.Equal((1, -3.27f, new Vector3(1, 2, 0)), (aim.Status, aim.Angle, aim.Position));
+            IVUtil.SendAimingDataToSensor(0, 0);
+            _data.Clear();
+            Event(4, new byte[] { 1, 0 }.Concat(I32(100, 0, 0, 0)).ToArray());
+            Frames.RunFor(1);
+            Assert.DoesNotContain(_data, d => d.key == IVGameData.GameDataEnum.AimingDataToUI);
+        }
+
+        [Fact]
+        public void BatteryMessagesDrawTheHeaderAndInGameIcons()
+        {
+            var battery = Find<IVBatteryUI>();
+            Connect();
+            // The in-game HUD's warning icons.
+            var hud = UnityEngine.Object.Instantiate(Placeholders.MakePrefab("GameHud", typeof(IVBatteryInGameUI), typeof(IVBluetoothUIGame)));
+            Frames.Step(2);
+            var low = hud.GetComponent<IVBatteryInGameUI>().GetComponentsInChildren<Image>(true).First(i => i.gameObject.name == "_batteryImage");
+            var noLink = hud.GetComponentsInChildren<Image>(true).First(i => i.gameObject.name == "_bluetoothImage");
+            Assert.Equal(0f, noLink.color.a);
+
+            Inject(VirtualSensor.BatteryMessage, 60, 1);
+            Wait(() => Text(battery, "_btrText") == "60%", "the battery level");
+            var images = battery.GetComponentsInChildren<Image>(true);
+            var cover = images.First(i => i.gameObject.name == "_coverIamge");
+            var icon = images.First(i => i.gameObject.name == "_batteryImage");
+            Assert.Equal(0.25f, cover.fillAmount);
+            Assert.Equal(60u, IVBatteryUI._currentLevel);
+            Assert.Equal(0f, low.color.a);
+            var discharging = icon.sprite;
+
+            Inject(VirtualSensor.BatteryMessage, 10, 1);
+            Wait(() => low.color.a == 1, "the in-game icon blinking at 10 %");
+            Wait(() => icon.color.a == 0, "the header icon blinking");
+            Assert.Equal(0.75f, cover.fillAmount);
+
+            Inject(VirtualSensor.BatteryMessage, 10, 2);
+            Wait(() => Text(battery, "_btrText") == "10%" && icon.sprite != discharging, "the charging icon");
+            Assert.Equal(0f, cover.fillAmount);
+
+            VirtualSensor.DropLink();
+            Wait(() => icon.color.a == 0 && low.color.a == 0 && noLink.color.a == 1, "the icons telling the link dropped");
+        }
+
+        [Fact]
+        public void CommandsCarryTheirBytes()
+        {
+            IVShotManager.Instance.SetHanded(1);
+            Connect();
+            VirtualSensor.ClearWrites();
+            IVUtil.SetGameData(IVGameData.GameDataEnum.Mqtt_Setup, 1);
+            IVClubData.currentClub = IVClubData.ClubType.iron7;
+            IVUtil.SendAimingDataToSensor(1, -1.234f);
+            Wait(() => VirtualSensor.GetCommands().Count >= 3, "three commands");
+            var sent = VirtualSensor.GetCommands();
+            Assert.Equal(1, sent.Single(c => c[0] == 0x81)[2]);
+            var (sel, num) = IVClubData._clubInfoList.Find(c => c.Exists(IVClubData.ClubType.iron7)).GetClub_Sel_Num();
+            Assert.Equal(new byte[] { (byte)num, (byte)sel, 1 }, sent.Single(c => c[0] == 0x82).Skip(2).Take(3));
+            Assert.Equal(new byte[] { 1 }.Concat(BitConverter.GetBytes(-123)), sent.Single(c => c[0] == 0x85).Skip(2).Take(5));
+            Assert.All(sent, c => Assert.Equal(8, c.Length));
+            var ids = sent.Select(c => (int)c[1]).OrderBy(x => x).ToList();
+            Assert.Equal(Enumerable.Range(ids[0], ids.Count), ids); // the sequence byte counts up
+
+            // The status poll runs every 4 s while connected, and stops when the link drops.
+            Wait(() => Commands(0x83).Count >= 2, "status polls");
+            VirtualSensor.DropLink();
+            Frames.RunFor(1);
+            int polls = Commands(0x83).Count;
+            Frames.RunFor(9);
+            Assert.Equal(polls, Commands(0x83).Count);
+        }
+
+        [Fact]
+        public void AimingStickCalibrationShowsTheAngleAndSavesOrCancels()
+        {
+            Connect();
+            Frames.RunFor(10.5f);
+            new GameObject("AimStickDetector").AddComponent<IVAimStickDetector>().IVAimingStickPopup = new GameObject("unused");
+            Frames.Step(2);
+            VirtualSensor.ClearWrites();
+            Event(4, new byte[] { 1, 0 }.Concat(I32(620, 0, 0, 0)).ToArray());
+            Wait(() => Find<IVAimingStickPopup>() != null, "the popup opening on a stable reading");
+            var popup = Find<IVAimingStickPopup>();
+            Wait(() => Commands(0x82).Count == 1 && Commands(0x81).Count == 1, "the club 8/8 and mode 2 commands");
+            Assert.Equal(2, Commands(0x81)[0][2]);
+
+            Event(4, new byte[] { 1, 0 }.Concat(I32(620, 0, 0, 0)).ToArray());
+            Wait(() => Text(popup, "AngleText") == "R6.2", "the angle");
+            Assert.Equal("AmingStick.Wrong", Child<IVLocalizedText>(popup, "MessageText").LocalizationKey);
+            Assert.False(Child<Transform>(popup, "Ok").gameObject.activeSelf);
+
+            Event(4, new byte[] { 1, 0 }.Concat(I32(-250, 0, 0, 0)).ToArray());
+            Wait(() => Text(popup, "AngleText") == "L2.5", "the angle in range");
+            Assert.Equal("", Child<IVLocalizedText>(popup, "MessageText").LocalizationKey);
+            var ok = Child<Button>(popup, "Ok");
+            Assert.True(ok.gameObject.activeSelf);
+            ok.onClick.Invoke();
+            Wait(() => Commands(0x85).Count == 1 && !popup, "the angle sent and the popup closed");
+            Assert.Equal(new byte[] { 1 }.Concat(BitConverter.GetBytes(-250)), Commands(0x85)[0].Skip(2).Take(5));
+            Assert.Equal(-2.5f, IVUtil.GetSharedData().GetPlayerPrefsFloat("aiming_stick_angle", 0));
+            Wait(() => Commands(0x81).Count == 2, "mode 0 on close");
+            Assert.Equal(0, Commands(0x81)[1][2]);
+
+            // Cancel sends confirm 0 and keeps the saved angle.
+            IVUtil.ShowAimingStickPopup();
+            popup = Find<IVAimingStickPopup>();
+            Child<Button>(popup, "Cancel").onClick.Invoke();
+            Wait(() => Commands(0x85).Count == 2, "cancel sent");
+            Assert.Equal(0, Commands(0x85)[1][2]);
+            Assert.Equal(-2.5f, IVUtil.GetSharedData().GetPlayerPrefsFloat("aiming_stick_angle", 0));
+        }
+
+        static void IR(uint code, byte action = 0) => Inject(VirtualSensor.IRMessage, BitConverter.GetBytes(code).Append(action).ToArray());
+
+        static GameObject Selected => EventSystem.current.currentSelectedGameObject;
+
+        [Fact]
+        public void RemoteKeysMoveTheSelectionCloseTheLastPopupAndToggleMute()
+        {
+            Connect();
+            Wait(() => Find<IVLoginPopup>() != null, "the login popup");
+            var canvas = GameObject.FindWithTag(IVConfig.TAG_CANVAS);
+            var first = GameScenes.Child(canvas, "First", typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+            var second = GameScenes.Child(canvas, "Second", typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+            first.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnDown = second };
+            Frames.Step(2);
+            IVUtil.SetSelectedGameObject(first.gameObject);
+            Frames.Step(2);
+            IR(0x6C); // down
+            Wait(() => Selected == second.gameObject, "the selection moving down");
+            Frames.RunFor(0.5f);
+
+            // Back closes the last popup on its first press (not on a repeat) and gives the selection back.
+            IVUtil.ShowBluetoothDisconnectPopup(_ => { });
+            var popup = Find<IVBluetoothDisconnectPopup>();
+            Wait(() => Selected == popup.m_firstSelectedObject, "the popup's selection");
+            IR(0x9E, 2);
+            Frames.RunFor(1);
+            Assert.True(popup);
+            IR(0x9E);
+            Wait(() => !popup && Selected == second.gameObject, "the popup closing and the selection coming back");
+            Assert.NotNull(Find<IVLoginPopup>());
+
+            // Mute sets both sounds to the opposite of the background sound, on the first press only.
+            Frames.RunFor(0.5f); // keys other than left and right are taken 0.2 s apart
+            int muted = (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Background_sound) != 0 ? 0 : 1;
+            IR(0x71);
+            Wait(() => (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Background_sound) == muted, "mute");
+            Assert.Equal(muted, (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Sound_effect));
+            IR(0x71, 2);
+            IR(0x12345);
+            Frames.RunFor(1);
+            Assert.Equal(muted, (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Background_sound));
+        }
+
+        static T Child<T>(Component c, string name) where T : Component =>
+            c.GetComponentsInChildren<Transform>(true).First(t => t.gameObject.name == name).GetComponent<T>();
+    }
+}
