@@ -23,12 +23,13 @@ namespace StandIn.Player
         public static void Start(string persistentDataPath)
         {
             Frames.PersistentDataPath = persistentDataPath;
-            // A new start of the player finds the server as it ships: accounts, wallets and files start anew.
-            Server?.Stop();
-            Server = new WebServer();
-            Server.Start();
-            Server.MapHosts();
-            LoadData(Server);
+            if (Server == null)
+            {
+                Server = new WebServer();
+                Server.Start();
+                Server.MapHosts();
+                LoadData(Server);
+            }
             string b = Server.BaseAddress;
             IVConfig.WWW_HOST = b;
             IVConfig.IV_LOCALIZATION_CSV_URL = b + "common/Localization.csv";
@@ -42,6 +43,13 @@ namespace StandIn.Player
             VirtualSensor.SetSerial("SN0001");
             VirtualSensor.SetFirmware("1.0.0", "1.0.0");
             GameScenes.Register();
+        }
+
+        /// <summary>Stops the server; the next start makes a new one as it ships (accounts, wallets and files anew).</summary>
+        public static void StopServer()
+        {
+            Server?.Stop();
+            Server = null;
         }
 
         static void LoadData(WebServer server)

@@ -30,6 +30,7 @@ namespace Program.Tests
         {
             Frames.Reset();
             ResetSession();
+            Host.StopServer();
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
         }
 

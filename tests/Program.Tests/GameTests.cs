@@ -27,6 +27,8 @@ namespace Program.Tests
         public override void Dispose()
         {
             IVGameData._gameDataDelegate -= Record;
+            IVHoleInNoticeUI._holeInNoticeDelegate -= Notice;
+            IVConfig._landingPage = IVConfig.LANDINGPAGE.HOME_PAGE;
             base.Dispose();
         }
 
@@ -36,6 +38,9 @@ namespace Program.Tests
             if (key == IVGameData.GameDataEnum.Shot_Done) _restField = Last<int>(IVGameData.GameDataEnum.Field_Layer);
             _data.Add((key, value));
         }
+
+        readonly List<int> _notices = new List<int>();
+        void Notice(int score, bool concede, bool doublePar, bool ace) => _notices.Add(score);
 
         T Last<T>(IVGameData.GameDataEnum key) => (T)_data.Last(d => d.key == key).value;
         float Value(IVGameData.GameDataEnum key) => Convert.ToSingle(_data.Last(d => d.key == key).value);
@@ -116,14 +121,13 @@ namespace Program.Tests
             IVConfig._landingPage = IVConfig.LANDINGPAGE.GAME_SCENE;
             Scenes.Load("Game");
             _system = Find<IVGameSystem>();
-            var notices = new List<int>();
-            IVHoleInNoticeUI._holeInNoticeDelegate += (score, concede, doublePar, ace) => notices.Add(score);
+            IVHoleInNoticeUI._holeInNoticeDelegate += Notice;
             RunUntil(() => _system._shotReady, 30f, "the first tee");
 
             // 1. The hole: the ball on its tee, the cup on the green, the lie published, the board.
             var board = Find<IVGameBoardUI>();
             Assert.Equal(("Test Hills GC", "HOLE 01", "PAR3", "60m"), (board._title.text, board._holeNum.text, board._parNum.text, board._totalDistance.text));
-            Assert.True(Current.ball.transform.position.z <= 0f);
+            Assert.True(Current.ball.transform.position.z < 8f && Value(IVGameData.GameDataEnum.Distance_To_Hole) > 40f);
             Assert.Equal((int)IVFieldChecker.MaskType.MT_GREEN, IVFieldChecker.GetFieldMask(_system._holecup_pos));
             Assert.Equal((int)IVFieldChecker.MaskType.MT_FAIRWAY, Last<int>(IVGameData.GameDataEnum.Field_Layer));
 
@@ -172,7 +176,7 @@ namespace Program.Tests
                 else Play(24f, 45f, 0f, 9000);
             }
             Assert.Equal(1, _system._holenum);
-            Assert.Equal(2, notices.Count);
+            Assert.Equal(2, _notices.Count);
             Assert.All(Object.FindObjectsOfType<IVPlayerInfoItem>(true).Take(2), c => Assert.NotEqual("", Text(c, "_holeOutScoreName")));
 
             // 5. The hole's credit, device credit first, then the user's; points earned.
@@ -182,7 +186,7 @@ namespace Program.Tests
             // The other holes: three OB tee shots each reach the double-par cap (score par).
             while (_system._holenum < 18)
                 Play(10f, 10f, 180f, 0);
-            Assert.Equal(3, notices.Last());
+            Assert.Equal(3, _notices.Last());
 
             // 6. The winners (ties share), then the score board with each player's scores; the game end logged.
             var winner = Find<IVWinnerUI>();

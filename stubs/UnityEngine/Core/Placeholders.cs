@@ -143,7 +143,9 @@ namespace UnityEngine.StandIn
         {
             bool prefab = World.BuildingPrefab;
             World.BuildingPrefab = owner.m_IsPrefab;
-            var go = new GameObject(name) { m_IsPlaceholder = true, m_PlaceholderDepth = depth };
+            // Under a UI object the authored child is a UI object too.
+            var go = owner.transform is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            go.m_IsPlaceholder = true; go.m_PlaceholderDepth = depth;
             World.BuildingPrefab = prefab;
             if (owner.m_IsPrefab) go.m_IsPrefab = true;
             go.layer = owner.layer;

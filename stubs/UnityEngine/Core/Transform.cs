@@ -10,6 +10,7 @@ namespace UnityEngine
     public class Transform : Component, IEnumerable
     {
         internal Transform m_Parent;
+        internal Transform m_SwappedTo;
         internal readonly List<Transform> m_Children = new List<Transform>();
         Vector3 m_LocalPosition = Vector3.zero;
         Quaternion m_LocalRotation = Quaternion.identity;
@@ -114,6 +115,8 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            // A reference kept to a Transform that a RectTransform has replaced still means that object.
+            while (!ReferenceEquals(p, null) && !ReferenceEquals(p.m_SwappedTo, null)) p = p.m_SwappedTo;
             if (p == this || m_Parent == p && !ReferenceEquals(p, null)) return;
             if (ReferenceEquals(p, null) && m_Parent == null) return;
             if (p != null && p.IsChildOf(this)) return;

@@ -150,6 +150,7 @@ namespace UnityEngine.StandIn
             go.m_Components[idx] = t;
             go.m_Transform = t;
             old.m_Destroyed = true;
+            old.m_SwappedTo = t;
             return t;
         }
 
