@@ -82,6 +82,16 @@ namespace UnityEngine.StandIn
         static void InitDataField(object target, FieldInfo f, object value, int depth)
         {
             var ft = f.FieldType;
+            if (ft.IsValueType)
+            {
+                // A [Serializable] struct's own fields get the same defaults (the struct is copied in and out).
+                if (value != null && !ft.IsPrimitive && !ft.IsEnum && ft.IsSerializable && ft.Namespace != "UnityEngine" && depth < MaxDepth)
+                {
+                    InitData(value, depth + 1);
+                    f.SetValue(target, value);
+                }
+                return;
+            }
             if (value != null || typeof(Object).IsAssignableFrom(ft)) return;
             if (ft == typeof(string)) f.SetValue(target, "");
             else if (ft.IsArray) { if (ElementSerialized(ft.GetElementType())) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
