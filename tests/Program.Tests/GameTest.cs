@@ -62,6 +62,17 @@ namespace Program.Tests
             foreach (var (field, value) in s_Initial) field.SetValue(null, Copy(value));
         }
 
+        /// <summary>The intro makes the database and loads the settings, then the main menu starts with its login popup.</summary>
+        protected static IVMain OpenMainMenu()
+        {
+            Scenes.Load("Intro");
+            Frames.Step(5);
+            Scenes.Load("Main");
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<VELSALIO.IVLoginPopup>() != null, 10f, "the login popup");
+            Frames.Step(2);
+            return IVUtil.GetIVMain();
+        }
+
         protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
         /// <summary>Runs frames until the condition holds, failing the test when the game time runs out.</summary>

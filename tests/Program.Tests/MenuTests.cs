@@ -15,28 +15,6 @@ namespace Program.Tests
     /// <summary>The main menu (IVMain, IVHome, IVMainMenuPanel) as the user drives it with clicks and the remote.</summary>
     public class MenuTests : GameTest
     {
-        public MenuTests() => SignOut();
-
-        /// <summary>The session is the process's own static: each test starts signed out and leaves no session behind.</summary>
-        public override void Dispose()
-        {
-            base.Dispose();
-            SignOut();
-        }
-
-        static void SignOut() => typeof(SingletonInstance<Me>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-
-        /// <summary>The intro makes the database and loads the settings, then the main menu starts.</summary>
-        static IVMain OpenMain()
-        {
-            Scenes.Load("Intro");
-            Frames.Step(5);
-            Scenes.Load("Main");
-            RunUntil(() => Find<IVLoginPopup>() != null, 10f, "the login popup");
-            Frames.Step(2);
-            return IVUtil.GetIVMain();
-        }
-
         static IVHome Home(IVMain main) => main._homePanel.GetComponent<IVHome>();
 
         static void Remote(IVInputManager.Event key)
@@ -48,7 +26,7 @@ namespace Program.Tests
         [Fact]
         public void TabsSwitchContainersAndModeButtonsOpenTheirPanelAndScene()
         {
-            var main = OpenMain();
+            var main = OpenMainMenu();
             Assert.True(main._homeContainer.activeSelf);
 
             main._settingsButton.onClick.Invoke();
@@ -100,7 +78,7 @@ namespace Program.Tests
 
         void GameButtonWaits(string name)
         {
-            var main = OpenMain();
+            var main = OpenMainMenu();
             var home = Home(main);
             Assert.False(home._gameButton.interactable);
             Assert.Null(home._drivingRangesButton.navigation.selectOnDown);
@@ -136,7 +114,7 @@ namespace Program.Tests
         [Fact]
         public void RemoteKeysMoveSubmitGoBackAndPowerAsksToQuit()
         {
-            var main = OpenMain();
+            var main = OpenMainMenu();
             var home = Home(main);
             EventSystem.current.SetSelectedGameObject(home._drivingRangesButton.gameObject);
 

@@ -18,31 +18,6 @@ namespace Program.Tests
     /// <summary>The settings store, the settings page and its editors, and localization, as the main menu opens them.</summary>
     public class SettingsTests : GameTest
     {
-        public SettingsTests() => SignOut();
-
-        /// <summary>The session is the process's own static: each test starts signed out and leaves no session behind.</summary>
-        public override void Dispose()
-        {
-            base.Dispose();
-            SignOut();
-            // The store is static: the values these tests change go back to Init's defaults for tests that load no intro.
-            foreach (var (field, value) in new (string, object)[] { ("speedUnit", 0), ("distanceUnit", 0), ("greenSpeed", 0), ("aspectRatio", 0), ("language", 0), ("driver", 200) })
-                typeof(IVGameSetting).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, value);
-        }
-
-        static void SignOut() => typeof(SingletonInstance<Me>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-
-        /// <summary>The intro makes the database and loads the settings, then the main menu starts with its login popup.</summary>
-        static IVMain OpenMain()
-        {
-            Scenes.Load("Intro");
-            Frames.Step(5);
-            Scenes.Load("Main");
-            RunUntil(() => Find<IVLoginPopup>() != null, 10f, "the login popup");
-            Frames.Step(2);
-            return IVUtil.GetIVMain();
-        }
-
         static IVSettingOption Row(Key key) => UnityEngine.Object.FindObjectsOfType<IVSettingOption>().First(o => o._settingKey == key);
 
         /// <summary>Clicks the settings page's row of the key and answers the editor it opens.</summary>
@@ -122,7 +97,7 @@ namespace Program.Tests
         [Fact]
         public void UpDownEditorStepsWithinItsListAndSavesToProfileAndDatabase()
         {
-            var main = OpenMain();
+            var main = OpenMainMenu();
             string name = SignIn();
             IVUtil.SetGameSetting(Key.Distance_unit, 0);
             var popup = Edit(main, Key.Green_speed);
@@ -151,7 +126,7 @@ namespace Program.Tests
         [Fact]
         public void LanguageOptionTranslatesTheMenuSavesAndRefetchesNotices()
         {
-            var main = OpenMain();
+            var main = OpenMainMenu();
             var popup = Edit(main, Key.Language);
             Assert.True(popup._selectContainer.activeSelf);
             var options = popup._toggleGroup.GetComponentsInChildren<IVSelectData>();
@@ -172,7 +147,7 @@ namespace Program.Tests
         [Fact]
         public void ClubDistancesChangeWithTheRemoteWithinTheirRangeAndSaveOnSelect()
         {
-            var main = OpenMain();
+            var main = OpenMainMenu();
             var popup = Edit(main, Key.Distance_by_Club);
             Frames.Step(10);
             var driver = popup._clubItems[0];
@@ -195,7 +170,7 @@ namespace Program.Tests
         [Fact]
         public void EmojiGridNavigatesInTwoColumnsAndStoresTheChosenIcon()
         {
-            var main = OpenMain();
+            var main = OpenMainMenu();
             var popup = Edit(main, Key.Emoji__p1);
             var buttons = popup._emojiContent.GetComponentsInChildren<UnityEngine.UI.Button>();
             Assert.Equal(buttons[0].gameObject, EventSystem.current.currentSelectedGameObject);
@@ -225,7 +200,7 @@ namespace Program.Tests
 
         static void CourseLists()
         {
-            OpenMain();
+            OpenMainMenu();
             RunUntil(() => IVUtil.CourseInfoDownloadSucess, 10f, "the course catalogue");
             var course = IVUtil._golfcourse_dic.First(c => c.Value.courselist.Contains('/'));
             IVUtil.SetGameSetting(Key.Course, course.Key);
@@ -249,7 +224,7 @@ namespace Program.Tests
         [Fact]
         public void SettingsPageShowsVersionsOpensTheAspectRatioEditorAndTakesTheTestCode()
         {
-            var main = OpenMain();
+            var main = OpenMainMenu();
             (IVConfig.CONNECTED_DEVICE_MMI_VERSION, IVConfig.CONNECTED_DEVICE_LM_VERSION) = ("2.1.0", "");
             main._settingsButton.onClick.Invoke();
             Frames.Step(2);
@@ -315,7 +290,7 @@ namespace Program.Tests
         [Fact]
         public void WeatherPanelRollsTheWindIntoTheSettingsAndFollowsTheSpeedUnit()
         {
-            OpenMain();
+            OpenMainMenu();
             var weather = Find<IVAdditionalSetting>();
             float speed = (float)IVUtil.GetGameSetting(Key.Wind_speed);
             float direction = (float)IVUtil.GetGameSetting(Key.Wind_direction);
