@@ -1,6 +1,8 @@
 namespace IVWebnAPI.Enums
 {
-    // values of the Distance_unit game setting: 0 = m, 1 = yd
+    /// <summary>
+    /// Values of the Distance_unit game setting: 0 = m, 1 = yd.
+    /// </summary>
     public enum Distance_Unit
     {
         METER = 0,

@@ -56,9 +56,9 @@ public class IVMainMenuPanel : MonoBehaviour
             IVConfig._landingPage = IVConfig.LANDINGPAGE.HOME_PAGE;
             // Going home shows the main container and hides the player and course containers of
             // the IVGamePlayerPanel on this object, which must be present.
-            this.GetComponent<IVGamePlayerPanel>()?._mainContainer.SetActive(true);
-            this.GetComponent<IVGamePlayerPanel>()?._playerContainer.SetActive(false);
-            this.GetComponent<IVGamePlayerPanel>()?._courseContainer.SetActive(false);
+            this.GetComponent<IVGamePlayerPanel>()._mainContainer.SetActive(true);
+            this.GetComponent<IVGamePlayerPanel>()._playerContainer.SetActive(false);
+            this.GetComponent<IVGamePlayerPanel>()._courseContainer.SetActive(false);
             IVUtil.IVMoveToLandingPageDelegate();
         });
 

@@ -45,8 +45,6 @@ public sealed partial class IVUtil
                 IVGameSetting._courselist2 = value.ToString();
                 break;
             case GameSettingEnum.Wind_speed:
-                // (float) unboxes, so this only works when the boxed value is exactly a float. A
-                // boxed int from the parse above, or a double, throws here.
                 IVGameSetting._windSpeed = Convert.ToSingle(value);
                 break;
             case GameSettingEnum.Wind_direction:

@@ -1,6 +1,8 @@
 namespace BLEClient
 {
-    // the "type" argument of the native service-discovered callback
+    /// <summary>
+    /// The "type" argument of the native service-discovered callback.
+    /// </summary>
     public enum ServiceDiscoveredType
     {
         Service = 0,

@@ -1,6 +1,8 @@
 namespace Velsalio
 {
-    // camera behaviour of putting practice (IVPuttingSettings.CameraMode)
+    /// <summary>
+    /// Camera behaviour of putting practice (IVPuttingSettings.CameraMode).
+    /// </summary>
     public enum CameraMode
     {
         FIXED

@@ -1,6 +1,8 @@
 namespace Velsalio
 {
-    // camera of putting practice (IVPuttingSettings.CameraType)
+    /// <summary>
+    /// Camera of putting practice (IVPuttingSettings.CameraType).
+    /// </summary>
     public enum CameraType
     {
         REGULAR

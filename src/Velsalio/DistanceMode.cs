@@ -1,6 +1,8 @@
 namespace Velsalio
 {
-    // putting distance mode; the setting Distance_Mode__pt stores 0 for RANDOM and 1 for FIXED
+    /// <summary>
+    /// Putting distance mode; the setting Distance_Mode__pt stores 0 for RANDOM and 1 for FIXED.
+    /// </summary>
     public enum DistanceMode
     {
         RANDOM = 0,

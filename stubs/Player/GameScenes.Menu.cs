@@ -1,7 +1,7 @@
 // Part of the player stand-in: the main menu's pieces as the authored scene "Main" and its setting popups hold them:
 // the header tabs (shared by IVMain and IVHome), the home, notice, settings, account and credit containers under the home
-// panel, the mode buttons with their highlight animators, the weather panel, the four mode panels (IVMainMenuPanel; the game panel also
-// carries the player setup of GameScenes.Hud.cs), the settings page (IVSettingPanel with its setting rows and the aspect-ratio popup prefab),
+// panel, the mode buttons with their highlight animators, the weather panel, the four mode panels (IVMainMenuPanel, each
+// with the player setup of GameScenes.Hud.cs that its home button resets), the settings page (IVSettingPanel with its setting rows and the aspect-ratio popup prefab),
 // and the setting editor prefab IVSettingPopup_ver2 (option template, emoji grid, club-distance rows). The in-game
 // setting popups (IVSettingIn...Popup and the three settings-page popups) carry IVEditSettingPopup.
 using TMPro;
@@ -71,7 +71,7 @@ namespace StandIn.Player
             main._drivingRangesPanel = ModePanel(homeGo, "DrivingRanges Panel", IVConfig.LANDINGPAGE.DRIVINGRANGES_SCENE, IVConfig.LANDINGPAGE.DRIVINGRANGES_DATAMODE_SCENE);
             main._puttingPracticePanel = ModePanel(homeGo, "PuttingPractice Panel", IVConfig.LANDINGPAGE.PUTTINGPRACTICE_SCENE, IVConfig.LANDINGPAGE.PUTTINGPRACTICE_DATAMODE_SCENE);
             main._nearPinPanel = ModePanel(homeGo, "NearPin Panel", IVConfig.LANDINGPAGE.NEARPIN_SCENE, IVConfig.LANDINGPAGE.NEARPIN_DATAMODE_SCENE);
-            main._gamePanel = ModePanel(homeGo, "Game Panel", IVConfig.LANDINGPAGE.GAME_SCENE, IVConfig.LANDINGPAGE.MULTI_SCENE, true);
+            main._gamePanel = ModePanel(homeGo, "Game Panel", IVConfig.LANDINGPAGE.GAME_SCENE, IVConfig.LANDINGPAGE.MULTI_SCENE);
             home._firstSelect_dr = main._drivingRangesPanel.GetComponent<IVMainMenuPanel>()._graphicModeButton;
             home._firstSelect_pt = main._puttingPracticePanel.GetComponent<IVMainMenuPanel>()._graphicModeButton;
             home._firstSelect_np = main._nearPinPanel.GetComponent<IVMainMenuPanel>()._graphicModeButton;
@@ -122,10 +122,10 @@ namespace StandIn.Player
         }
 
         /// <summary>A mode panel (hidden until its home button opens it) with its home, graphic-mode and data-mode buttons.</summary>
-        static GameObject ModePanel(GameObject parent, string name, IVConfig.LANDINGPAGE page, IVConfig.LANDINGPAGE dataPage, bool players = false)
+        static GameObject ModePanel(GameObject parent, string name, IVConfig.LANDINGPAGE page, IVConfig.LANDINGPAGE dataPage)
         {
             var go = Child(parent, name, typeof(RectTransform), typeof(IVMainMenuPanel));
-            if (players) GamePlayerPanel(go);
+            GamePlayerPanel(go);
             var menu = go.GetComponent<IVMainMenuPanel>();
             menu._landingpage = page;
             menu._datamodepage = dataPage;

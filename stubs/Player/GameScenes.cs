@@ -74,6 +74,14 @@ namespace StandIn.Player
             return go;
         }
 
+        /// <summary>Missing art is a blank placeholder: a black JPEG of the given size, made at run time.</summary>
+        public static byte[] BlankJpeg(int width, int height)
+        {
+            using var stream = new System.IO.MemoryStream();
+            new StbImageWriteSharp.ImageWriter().WriteJpg(new byte[width * height * 3], width, height, StbImageWriteSharp.ColorComponents.RedGreenBlue, stream, 90);
+            return stream.ToArray();
+        }
+
         /// <summary>Sets a serialized field, as the authored scene would have held it.</summary>
         public static void Set(object target, string field, object value)
         {

@@ -118,7 +118,7 @@ namespace Program.Tests
             Frames.Step(3);
             Assert.Equal(4, IVUtil.GetGameSetting(Key.Green_speed));
             Assert.Equal(4, Me.Instance.Settings.greenSpeed);
-            Assert.Equal("4", SingletonMonoBehaviour<IVDatabase>.Instance.DBReturnVar($"SELECT GreenSpeed FROM DorvoRixDB WHERE ID = \"{name}\""));
+            Assert.Equal("4", SingletonMonoBehaviour<IVDatabase>.Instance._SQLManager.QueryGeneric("SELECT GreenSpeed FROM DorvoRixDB WHERE ID = ?", name).rows[0][0].ToString());
             Assert.Equal("3.6", Row(Key.Green_speed)._valueText.text);
             Assert.Null(Find<IVSettingPopup_ver2>());
         }

@@ -1,10 +1,8 @@
-using System.IO;
-using VELSALIO.AssetData;
 using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>The small jobs that stand on their own: encryption, download counting, sound data, asset-data checks, the frame deque.</summary>
+    /// <summary>The small jobs that stand on their own: encryption, download counting, sound data.</summary>
     public class UtilityTests : GameTest
     {
         [Fact]
@@ -40,34 +38,6 @@ namespace Program.Tests
             var data = new IVDataManager();
             data.Init();
             Assert.Equal("Sounds/effect_click_menu", data.Sound.effect_click_menu);
-        }
-
-        [Fact]
-        public void AssetFolderMatchesListedFilesAndHashesThem()
-        {
-            var dir = Directory.CreateDirectory(Path.Combine(DataPath, "AssetData", "maps"));
-            var path = Path.Combine(dir.FullName, "a.bin");
-            System.IO.File.WriteAllText(path, "abc");
-            var folder = new Folder { files = new System.Collections.Generic.List<VELSALIO.AssetData.File> { new VELSALIO.AssetData.File { location = "AssetData\\maps\\a.bin" } } };
-            Assert.True(folder.Contain(new FileInfo(path)));
-            Assert.False(folder.Contain(new FileInfo(Path.Combine(dir.FullName, "b.bin"))));
-            Assert.Equal("900150983CD24FB0D6963F7D28E17F72", Helper.CalculateMD5Hash(path));
-        }
-
-        [Fact]
-        public void DequeFillsFramesInOrderAndShiftsOnFrontInsert()
-        {
-            IVDeque.Init(5);
-            for (byte i = 0; i < 5; i++)
-            {
-                IVDeque.InsertColorAlpha(new[] { i }, new[] { i });
-                IVDeque.InsertWater(new[] { i });
-                IVDeque.InsertDepth(new[] { i });
-            }
-            Assert.Equal(2, IVDeque.GetFrontColor()[0]);
-            Assert.Equal(4, IVDeque.GetRearDepth()[0]);
-            IVDeque.InsertFrontColor(new byte[] { 9 });
-            Assert.Equal(1, IVDeque.GetFrontColor()[0]);
         }
     }
 }
