@@ -59,6 +59,7 @@ public class IVNearPinDataModeSystem : IVDataModeSystem
        
         linePoints.Add(new Vector2((this._canvasSizeDelta.x * Offset.x) / 2, 
                           (this._canvasSizeDelta.y * Offset.y) / 2 + 192 * Offset.y) + new Vector2(endPos.x, endPos.y));
+        _vectorLine.Draw();
     }
 
     public override void Start()

@@ -42,6 +42,9 @@ namespace VELSALIO
         GameObject.Find("Test Mode UI")?.GetComponent<IVTestMode>()?.ActiveButton();
       });
 
+      _exportDataButton.onClick.AddListener(() => FindObjectOfType<IVShotLogger>().SaveSession("Session.csv", message => IVUtil.ShowSessionPopup(true, message)));
+      _editDataButton.onClick.AddListener(() => FindObjectOfType<IVShotLogger>().LoadSession("", message => IVUtil.ShowSessionPopup(false, message)));
+
     }
   }
 }

@@ -1,9 +1,13 @@
 // Part of the player stand-in: what the mode tools rely on as the authored project holds them: the loading scene, the one
-// "loading error" channel asset that every scene's error publishers and the loading screen reference, and the test-mode
-// panel of the practice scenes.
+// "loading error" channel asset that every scene's error publishers and the loading screen reference, the session popup's
+// two logos, and what each practice scene holds besides its mode (the menu button, the shot logger, the test-mode panel and
+// the in-game sensor icons).
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace StandIn.Player
 {
@@ -17,6 +21,20 @@ namespace StandIn.Player
             LoadingErrorChannel = ScriptableObject.CreateInstance<IVErrorEventChannelSO>();
             LoadingErrorChannel.name = "LoadingErrorChannel";
             SceneManager.sceneLoaded += (scene, mode) => ShareLoadingErrorChannel(scene);
+            // The session popup shows the save logo (0) or the load logo (1).
+            Placeholders.PrefabBuilders["Popup2/IVSessionPopup"] = p => Set(p.GetComponent<IVSessionPopup>(), "_logos",
+                new[] { "Save", "Load" }.Select(n => { var s = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero); s.name = n; return s; }).ToArray());
+        }
+
+        /// <summary>What a practice scene holds besides its mode: the menu button that opens the game menu (IVPuttingMainPanel),
+        /// the shot logger of the session report, the test-mode panel, and the in-game icons of the sensor's battery and link.</summary>
+        static void PracticeTools(GameObject canvas)
+        {
+            Child(canvas, "MenuButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(IVPuttingMainPanel));
+            Root("ShotLogger", typeof(IVShotLogger));
+            TestModePanel(canvas);
+            Child(canvas, "BatteryInGame", typeof(RectTransform), typeof(IVBatteryInGameUI));
+            Child(canvas, "BluetoothInGame", typeof(RectTransform), typeof(IVBluetoothUIGame));
         }
 
         static void BuildLoading()
@@ -39,7 +57,7 @@ namespace StandIn.Player
         }
 
         /// <summary>The test-mode panel ("Test Mode UI") of a practice scene: IVTestMode with its five input fields, hidden.</summary>
-        public static IVTestMode TestModePanel(GameObject canvas)
+        static void TestModePanel(GameObject canvas)
         {
             var panel = Child(canvas, "Test Mode UI", typeof(RectTransform), typeof(CanvasGroup), typeof(IVTestMode));
             panel.GetComponent<CanvasGroup>().alpha = 0;
@@ -49,7 +67,6 @@ namespace StandIn.Player
             mode._spinAxisInput = Child(panel, "SpinAxis", typeof(RectTransform), typeof(TMP_InputField)).GetComponent<TMP_InputField>();
             mode._directionInput = Child(panel, "Direction", typeof(RectTransform), typeof(TMP_InputField)).GetComponent<TMP_InputField>();
             mode._angleInput = Child(panel, "Angle", typeof(RectTransform), typeof(TMP_InputField)).GetComponent<TMP_InputField>();
-            return mode;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace StandIn.Player
 
         public static void BuildDrivingRange()
         {
-            Ui();
+            PracticeTools(Ui());
             MapImages("dr", "dr_4608_3072_0_436.1171_11.0335_347_m", "dr_4608_3072_0_436.1171_17.5435_347_m");
             Ground("DrivingRange_onemesh", "Onemesh", "fairway", new Vector3(250f, 9.42f - 0.02135f, 347f), 800f);
             var ball = Ball();
@@ -36,7 +36,7 @@ namespace StandIn.Player
 
         public static void BuildPutting()
         {
-            Ui();
+            PracticeTools(Ui());
             MapImages("pt", "pt_4608_3072_0_91.39481_11.02637_80.8083_m", "pt_4608_3072_0_93.51752_12.72638_82.92823_m",
                 "pt_4608_3072_0_95.64022_12.72638_85.04816_m", "pt_4608_3072_0_97.76292_12.72638_87.1681_m",
                 "pt_4608_3072_0_99.88563_12.72638_89.28803_m", "pt_4608_3072_0_102.0083_12.72638_91.40797_m");
@@ -60,12 +60,14 @@ namespace StandIn.Player
 
         public static void BuildNearPin()
         {
-            Ui();
+            var canvas = Ui();
+            PracticeTools(canvas);
             var pin = new Vector3(184f, 0f, 186f);
-            // Shot cameras straight down the range from the pin every 20 m, one green camera and one bound camera;
+            // Shot cameras straight down the range from the pin every 15 m, so that each target distance of the settings
+            // (10 to 200 in metres or yards) lands in the hole-cup area from one of them; one green camera and one bound camera;
             // the list as the scene's text asset holds it (header, shot images, separator, green images, separator, bound images).
             var shots = new System.Collections.Generic.List<string>();
-            for (int d = 20; d <= 180; d += 20) shots.Add($"np_4608_3072_0_184_1.5_{186 - d - 4}_m");
+            for (int d = 10; d <= 205; d += 15) shots.Add($"np_4608_3072_0_184_1.5_{186 - d - 4}_m");
             string green = "np_4608_3072_0_184_1.5_176_m", bound = "bd_4608_3072_0_190_1.5_170_m";
             MapImages("np", shots.ToArray());
             MapImages("np", green, bound);
@@ -100,6 +102,34 @@ namespace StandIn.Player
             var trees = Root("TreeManager", typeof(IVTreeManager));
             Child(trees, "WindZone", typeof(WindZone));
             Set(manager, "_treeManager", trees.GetComponent<IVTreeManager>());
+            MinimapNearPin(canvas, ball, root, pin);
+        }
+
+        /// <summary>The near-pin minimap ("MinimapUI"): the green's zoom layer and its height layer (2048 px JPEGs, blank, covering
+        /// 100 m round the pin as their names say), the map image under its mask, the hole and ball markers, the wind and
+        /// distance texts and the line's texture.</summary>
+        static void MinimapNearPin(GameObject canvas, GameObject ball, GameObject hole, Vector3 pin)
+        {
+            var ui = Child(canvas, "MinimapUI", typeof(RectTransform));
+            var mask = Child(ui, "Mask", typeof(RectTransform), typeof(Image));
+            mask.GetComponent<RectTransform>().sizeDelta = new Vector2(256f, 512f);
+            var map = Child(mask, "Map", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            var distance = Child(mask, "Distance", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            var minimap = ui.AddComponent<IVMinimapNearPin>();
+            string at = $"{pin.x}_{pin.z}_50";
+            Set(minimap, "_minimapZoom", new TextAsset(BlankJpeg(2048, 2048)) { name = "minimap_np_c_" + at });
+            Set(minimap, "_minimapHeight", new TextAsset(BlankJpeg(2048, 2048)) { name = "minimap_np_height_" + at });
+            Set(minimap, "_minimapImage", map);
+            Set(minimap, "_maskObj", mask);
+            Set(minimap, "_holeRect", Child(mask, "HoleMarker", typeof(RectTransform), typeof(Image)).GetComponent<RectTransform>());
+            Set(minimap, "_ballRect", Child(mask, "BallMarker", typeof(RectTransform), typeof(Image)).GetComponent<RectTransform>());
+            Set(minimap, "_ball", ball);
+            Set(minimap, "_holecup", hole);
+            Set(minimap, "_lineTexture", new Texture2D(8, 8) { name = "MinimapLine" });
+            Set(minimap, "_windSpeed", Child(ui, "WindSpeed", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            Set(minimap, "_windDirection", Child(ui, "WindDirection", typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            Set(minimap, "_distanceText", distance);
+            Set(minimap, "_distanceRect", distance.rectTransform);
         }
 
         /// <summary>A course's surface mesh (layer "Onemesh"): a fairway square and, a millimetre above it, a square of green
@@ -286,6 +316,7 @@ namespace StandIn.Player
             ball.tag = "Ball";
             ball.layer = LayerMask.NameToLayer("Ball");
             ball.GetComponent<SphereCollider>().radius = 0.02135f;
+            ball.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Ball" };
             var rb = ball.GetComponent<Rigidbody>();
             rb.mass = 0.04593f;
             rb.useGravity = false;

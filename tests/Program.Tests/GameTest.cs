@@ -22,7 +22,8 @@ namespace Program.Tests
             Frames.Reset();
             Frames.Paced = false;
             ResetSession();
-            DataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+            // A user's folder as on Windows (…\AppData\LocalLow\Company\Product): the session report goes to Downloads four levels up.
+            DataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"), "AppData", "LocalLow", "Company", "Product");
             Host.Start(DataPath);
         }
 
@@ -31,7 +32,7 @@ namespace Program.Tests
             Frames.Reset();
             ResetSession();
             Host.StopServer();
-            try { Directory.Delete(DataPath, true); } catch (IOException) { }
+            try { Directory.Delete(Path.GetFullPath(Path.Combine(DataPath, "../../../..")), true); } catch (IOException) { }
         }
 
         /// <summary>A new start of the player is a new process: the game's static fields (settings, the session, flags, the popup

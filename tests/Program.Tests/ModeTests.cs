@@ -1,14 +1,21 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using StandIn.Player;
 using StandIn.Sensor;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Vectrosity;
+using VELSALIO;
 using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>The practice modes, each from its scene as the player builds it, with shots arriving from the sensor.</summary>
+    /// <summary>The practice modes as the player reaches them (signed in, the sensor paired, a mode button, Graphic or Data mode,
+    /// the loading screen), with shots arriving from the sensor.</summary>
     public class ModeTests : GameTest
     {
         readonly List<(IVGameData.GameDataEnum key, object value)> _events = new List<(IVGameData.GameDataEnum, object)>();
@@ -33,27 +40,62 @@ namespace Program.Tests
         /// <summary>The last value published on the data bus under a key (those that IVGameData keeps no field for).</summary>
         object Published(IVGameData.GameDataEnum key) => _events.FindLast(e => e.key == key).value;
 
-        /// <summary>Runs frames at the real pace until the condition holds: image loading and pairing run on worker threads.</summary>
-        static void Wait(Func<bool> condition, string what)
+        /// <summary>Runs frames at the real pace until the condition holds: the server, image loading and pairing run on other threads.</summary>
+        internal static void Wait(Func<bool> condition, string what)
         {
             Frames.Paced = true;
             try { RunUntil(condition, 20f, what); }
             finally { Frames.Paced = false; }
         }
 
-        /// <summary>Pairs the virtual sensor as the connector does, so the modes take its shots.</summary>
-        static void ConnectSensor()
+        /// <summary>The player's start up to the home menu: the sensor scene that the intro adds, the main menu, signing in as a
+        /// new user who skips the tutorial, which leaves the Bluetooth popup open.</summary>
+        internal static IVMain SignIn()
         {
+            Host.Server.AddUser("golfer", "password1", "golfer@example.com");
             Scenes.Load("DRANOFENConnect");
-            StandIn.Player.GameScenes.Ui(); // where a popup at pairing (a firmware notice) opens
+            var main = OpenMainMenu();
+            var login = Find<IVLoginPopup>();
+            login._idInputTPL._inputField.text = "golfer";
+            login._pwInputTPL._inputField.text = "password1";
+            login._loginButton.onClick.Invoke();
+            Wait(() => Find<IVTutorialPopup>() != null, "the tutorial offer");
             Frames.Step(2);
-            DRANOFENConnector.Instance.ConnectBLE("00:11:22:33:44:55");
-            Wait(() => VirtualSensor.IsNotifying() && DRANOFENConnector.Instance.IsBLEConnected, "the sensor to connect");
-            Frames.RunFor(4f); // the connector sends the club again 2 and 3 s after pairing outside the main menu
+            Part<Button>(Find<IVTutorialPopup>(), "_skipButton").onClick.Invoke();
+            Wait(() => Find<IVBluetoothPopup>() != null, "the Bluetooth popup");
+            return main;
         }
 
+        /// <summary>Signs in and pairs the player's sensor, the one listed in the Bluetooth popup.</summary>
+        internal static IVMain SignInAndPair()
+        {
+            var main = SignIn();
+            var popup = Find<IVBluetoothPopup>();
+            Wait(() => popup._devices.Count == 1, "the sensor listed");
+            Frames.Step(5);
+            popup._container.GetComponentInChildren<IVBluetoothItem>().GetComponent<Button>().onClick.Invoke();
+            Wait(() => !popup && DRANOFENConnector.Instance.IsBLEConnected && VirtualSensor.IsNotifying(), "the sensor paired");
+            return main;
+        }
+
+        /// <summary>A mode button of the home menu, then its panel's Graphic or Data mode button; the loading screen asks the
+        /// sensor for its charge and closes once the sensor answers and the mode's scene is ready.</summary>
+        internal static void EnterMode(IVMain main, Func<IVHome, Button> mode, bool dataMode = false)
+        {
+            mode(main._homePanel.GetComponent<IVHome>()).onClick.Invoke();
+            Frames.Step(2);
+            var panel = Find<IVMainMenuPanel>();
+            (dataMode ? panel._dataModeButton : panel._graphicModeButton).onClick.Invoke();
+            Wait(() => VirtualSensor.GetCommands().Any(c => c[0] == 0x86), "the loading screen's charge request");
+            Assert.Equal(VirtualSensor.Delivered, VirtualSensor.InjectMessage(VirtualSensor.EventMessage, 6, 0, 1));
+            Wait(() => !SceneManager.GetSceneByName("LoadingScene").isLoaded, "the loading screen to close");
+        }
+
+        internal static T Part<T>(Component c, string name) where T : Component =>
+            c.GetComponentsInChildren<Transform>(true).First(t => t.gameObject.name == name).GetComponent<T>();
+
         /// <summary>The sensor's shot event: speed m/s, angle and direction degrees, spin rpm, axis degrees (hundredths on the wire).</summary>
-        static void SensorShot(float speed, float angle, float dir, float spin, float axis)
+        internal static void SensorShot(float speed, float angle, float dir, float spin, float axis)
         {
             var m = new byte[16];
             m[0] = 2;
@@ -66,6 +108,11 @@ namespace Program.Tests
             BitConverter.GetBytes((short)(spin * 0.05f)).CopyTo(m, 14);
             Assert.Equal(VirtualSensor.Delivered, VirtualSensor.InjectMessage(VirtualSensor.EventMessage, m));
         }
+
+        /// <summary>The sensor's ready event: its status (0: no ball in the zone) and the ball found at x, y (hundredths).</summary>
+        static void SensorReady(byte status, int x, int y) =>
+            Assert.Equal(VirtualSensor.Delivered, VirtualSensor.InjectMessage(VirtualSensor.EventMessage,
+                new byte[] { 1, 0, status, 1 }.Concat(BitConverter.GetBytes(x)).Concat(BitConverter.GetBytes(y)).Concat(BitConverter.GetBytes(0)).ToArray()));
 
         /// <summary>The sensor's club event: path, face, attack angle and dynamic loft in hundredths of a degree.</summary>
         static void SensorClub(float path, float face, float attack, float loft)
@@ -81,12 +128,27 @@ namespace Program.Tests
 
         static TMP_Text Text(string name) => GameObject.Find(name).GetComponent<TMP_Text>();
 
+        static void Setting(IVGameSetting.GameSettingEnum key, int value) => IVUtil.SetGameSetting(key, value);
+
+        /// <summary>The ready event as the sensor sends it: no ball in the zone draws the ball faint, a ball found draws it
+        /// whole, and the zone is published each time.</summary>
+        void ReadyBallShowsTheZone(GameObject ball)
+        {
+            int zones = Count(IVGameData.GameDataEnum.Mqtt_ReadyZone);
+            SensorReady(0, 0, 0);
+            Wait(() => Count(IVGameData.GameDataEnum.Mqtt_ReadyZone) == zones + 1, "the empty ready zone");
+            Assert.Equal(0.3f, ball.GetComponent<Renderer>().material.color.a, 3);
+            SensorReady(2, 1234, -250);
+            Wait(() => Count(IVGameData.GameDataEnum.Mqtt_ReadyZone) == zones + 2, "the ready zone with the ball");
+            Assert.Equal(1f, ball.GetComponent<Renderer>().material.color.a);
+            Assert.Equal(12.34f, ((ReadyZoneData)Published(IVGameData.GameDataEnum.Mqtt_ReadyZone)).bx);
+        }
+
         [Fact]
         public void DrivingRangeDataModeReplaysTheShotAndShowsTheClubData()
         {
-            ConnectSensor();
-            IVUtil._loadingProgressValue = 0.6f; // the loading screen's share
-            Scenes.Load("DrivingRangeDataMode");
+            var main = SignInAndPair();
+            EnterMode(main, h => h._drivingRangesButton, true);
             Wait(() => Count(IVGameData.GameDataEnum.Mqtt_Setup) > 0, "the data mode to be ready");
 
             SensorShot(60f, 12f, -3f, 3000f, -5f);
@@ -96,7 +158,7 @@ namespace Program.Tests
             Assert.InRange(carry, 160f, 200f);
             Assert.Equal(distance - carry, Data(IVGameData.GameDataEnum.Run), 2);
             RunUntil(() => Text("Total").text.Contains(distance.ToString("F1")), 5f, "the total");
-            Assert.Contains("2.5", Text("InToOutValue").text);
+            Wait(() => Text("InToOutValue").text.Contains("2.5"), "the club data");
             Assert.Contains("1.5", Text("FaceOpenedValue").text);
             Assert.Contains("14.0", Text("DynamicLoftValue").text);
             RunUntil(() => Count(IVGameData.GameDataEnum.Shot_Done) == 1, 30f, "Shot_Done");
@@ -111,26 +173,23 @@ namespace Program.Tests
             Assert.True(Data(IVGameData.GameDataEnum.Carry) < carry);
         }
 
-        static void Setting(IVGameSetting.GameSettingEnum key, int value) => IVUtil.SetGameSetting(key, value);
-
         [Fact]
         public void PuttingPracticePlacesTheHoleAndHolesOut()
         {
-            PhysicsTests.Database();
+            var main = SignInAndPair();
             Setting(IVGameSetting.GameSettingEnum.Green_speed, 0); // 8 m on the stimpmeter
             Setting(IVGameSetting.GameSettingEnum.Sound_effect, 0); // on
-            IVSoundHelper.Init(); // as the home menu does
             Setting(IVGameSetting.GameSettingEnum.Distance_unit, 0);
             Setting(IVGameSetting.GameSettingEnum.Distance_Mode__pt, 1); // consecutive, from 2 + min metres
             Setting(IVGameSetting.GameSettingEnum.Distance_Min__pt, 2);
             Setting(IVGameSetting.GameSettingEnum.Distance_Max__pt, 3);
-            ConnectSensor();
-            Scenes.Load("Mode_Putting");
+            EnterMode(main, h => h._puttingPracticeButton);
             var putting = Find<IVPuttingSceneManager>();
             Wait(() => Count(IVGameData.GameDataEnum.Mqtt_Setup) > 0, "the green to be ready");
             var start = putting._ball.transform.position;
             Assert.Equal(4f, Data(IVGameData.GameDataEnum.Distance_To_Hole), 3);
             Assert.Equal(4f, Vector3.Distance(start, putting._holecupRoot.transform.position), 1);
+            ReadyBallShowsTheZone(putting._ball);
 
             // A putt straight at the hole that stops short.
             SensorShot(1.5f, 0f, 0f, 0f, 0f);
@@ -155,53 +214,61 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void NearPinShotEndsNearThePinInsideTheConcedeRing()
+        public void NearPinInYardsShowsTheMinimapAndTheShotEndsInsideTheConcedeRing()
         {
-            PhysicsTests.Database();
-            IVGameSetting.Init(); // as the intro does: the club distances among them
-            IVManagers.Init();
-            Setting(IVGameSetting.GameSettingEnum.Distance_unit, 0);
-            Setting(IVGameSetting.GameSettingEnum.Distance_Mode__np, 0); // fixed: 10 + 10 * n metres
-            Setting(IVGameSetting.GameSettingEnum.Distance_Fixed__np, 4);
-            ConnectSensor();
-            Scenes.Load("Mode_NearPin");
+            var main = SignInAndPair();
+            Setting(IVGameSetting.GameSettingEnum.Distance_unit, 1); // yards
+            Setting(IVGameSetting.GameSettingEnum.Distance_Mode__np, 0); // fixed: 10 + 10 * n
+            Setting(IVGameSetting.GameSettingEnum.Distance_Fixed__np, 0);
+            EnterMode(main, h => h._nearPinButton);
             Wait(() => Count(IVGameData.GameDataEnum.Mqtt_Setup) > 0, "the tee to be ready");
             var ball = GameObject.FindWithTag("Ball");
             var pin = GameObject.Find("HoleCupRoot").transform.position;
             var start = ball.transform.position;
-            Assert.Equal(50f, Data(IVGameData.GameDataEnum.Distance_To_Hole), 3);
-            Assert.Equal(50f, Vector2.Distance(new Vector2(start.x, start.z), new Vector2(pin.x, pin.z)), 1);
+            float target = 10f * 0.9144f;
+            Assert.Equal(target, Data(IVGameData.GameDataEnum.Distance_To_Hole), 3);
+            Assert.Equal(target, Vector2.Distance(new Vector2(start.x, start.z), new Vector2(pin.x, pin.z)), 1);
             Assert.Equal(IVClubData.ClubType.S_Wedge, IVClubData.currentClub);
+
+            // The minimap: the green round the hole, the hole straight up from the ball, 60 m over its 512 pixels.
+            var minimap = Find<IVMinimapNearPin>();
+            var map = Part<Image>(minimap, "Map");
+            Wait(() => map.sprite != null, "the minimap image");
+            Assert.Equal((256, 512), (map.sprite.texture.width, map.sprite.texture.height));
+            var hole = Part<RectTransform>(minimap, "HoleMarker").anchoredPosition;
+            var marker = Part<RectTransform>(minimap, "BallMarker").anchoredPosition;
+            Assert.Equal(new Vector2(0.5f, -0.5f), hole);
+            Assert.Equal(0f, marker.x - hole.x, 1);
+            Assert.Equal(-target * 512f / 60f, marker.y - hole.y, 1);
+            RunUntil(() => Part<TMP_Text>(minimap, "Distance").text == "10.0 yd", 2f, "the distance on the minimap");
 
             // The speed that the flight model itself says stops the ball half a metre short of the pin.
             var phy = ball.GetComponent<IVShot>()._phy;
-            float speed = 15f;
-            for (; speed < 40f; speed += 0.1f)
+            float speed = 5f;
+            for (; speed < 40f; speed += 0.05f)
             {
                 phy.sim_flight(start, pin, Time.fixedDeltaTime, speed, 30f, 0f, 6000f, 0f, 0, 0, 0, 0, true);
-                if (Vector3.Distance(start, phy._sim_total) > 49.5f) break;
+                if (Vector3.Distance(start, phy._sim_total) > target - 0.5f) break;
             }
             var concedeText = (TMP_Text)typeof(IVNearPinSceneManager).GetField("_concedeText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Find<IVNearPinSceneManager>());
             float alpha = 0f;
             SensorShot(speed, 30f, 0f, 6000f, 0f);
             RunUntil(() => { alpha = Mathf.Max(alpha, concedeText.alpha); return Count(IVGameData.GameDataEnum.Shot_Done) == 1; }, 30f, "Shot_Done");
             Assert.InRange(Data(IVGameData.GameDataEnum.Distance_To_Hole), 0f, 1.5f);
-            Assert.InRange(Data(IVGameData.GameDataEnum.Carry), 35f, 49f);
-            Assert.InRange((float)Published(IVGameData.GameDataEnum.Apex), 3f, 20f);
+            Assert.InRange(Data(IVGameData.GameDataEnum.Carry), target - 6f, target - 0.5f);
+            Assert.InRange((float)Published(IVGameData.GameDataEnum.Apex), 0.5f, 5f);
             Assert.True(alpha > 0.5f, "the concede text shows");
             Assert.Empty(Frames.Errors);
         }
 
         [Fact]
-        public void NearPinDataModeTargetFollowsTheSettings()
+        public void NearPinDataModeDrawsTheLineToTheBallAndTheTargetFollowsTheSettings()
         {
-            PhysicsTests.Database();
+            var main = SignInAndPair();
             Setting(IVGameSetting.GameSettingEnum.Distance_unit, 0);
             Setting(IVGameSetting.GameSettingEnum.Distance_Mode__np, 0);
             Setting(IVGameSetting.GameSettingEnum.Distance_Fixed__np, 2);
-            ConnectSensor();
-            IVUtil._loadingProgressValue = 0.6f; // the loading screen's share
-            Scenes.Load("NearPinDataMode");
+            EnterMode(main, h => h._nearPinButton, true);
             Wait(() => Count(IVGameData.GameDataEnum.Mqtt_Setup) > 0, "the data mode to be ready");
             Assert.Equal("30 m", Text("TargetDistanceValue").text);
             Assert.Equal(30f, Data(IVGameData.GameDataEnum.Distance_To_Hole));
@@ -209,10 +276,19 @@ namespace Program.Tests
             SensorShot(30f, 25f, 0f, 6000f, 0f);
             RunUntil(() => Count(IVGameData.GameDataEnum.Shot_Done) == 1, 30f, "Shot_Done");
             Assert.InRange(Data(IVGameData.GameDataEnum.Distance), 40f, 80f);
+            // The line from the target to where the ball stopped, drawn in the top view.
+            var system = Find<IVNearPinDataModeSystem>();
+            var line = (VectorLine)typeof(IVNearPinDataModeSystem).GetField("_vectorLine", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(system);
+            Assert.Equal(1, line.drawCount);
+            Assert.Equal(2, line.points2.Count);
+            Assert.Equal("TopViewDistanceFrame", line.mask.name);
 
-            // Yards chosen in the in-game settings: the target shows in yards when the menu closes.
+            // Yards chosen in the in-game settings (the Setting button): the target shows in yards when the popup closes.
+            GameObject.Find("Setting").GetComponent<Button>().onClick.Invoke();
+            RunUntil(() => Find<IVEditSettingPopup>() != null, 2f, "the in-game settings");
+            Frames.Step(2);
             Setting(IVGameSetting.GameSettingEnum.Distance_unit, 1);
-            IVGameData._gameDataDelegate(IVGameData.GameDataEnum.GameMenu, 0);
+            Find<IVEditSettingPopup>()._backbutton.onClick.Invoke();
             RunUntil(() => Text("TargetDistanceValue").text == "30 yd", 5f, "the target in yards");
             Assert.Empty(Frames.Errors);
         }
@@ -220,15 +296,12 @@ namespace Program.Tests
         [Fact]
         public void PuttingDataModeMeasuresThePuttToTheTarget()
         {
-            PhysicsTests.Database();
+            var main = SignInAndPair();
             Setting(IVGameSetting.GameSettingEnum.Green_speed, 0);
             Setting(IVGameSetting.GameSettingEnum.Distance_unit, 0);
             Setting(IVGameSetting.GameSettingEnum.Distance_Mode__pt, 0);
             Setting(IVGameSetting.GameSettingEnum.Distance_Fixed__pt, 3);
-            ConnectSensor();
-            var landing = IVConfig._landingPage;
-            IVConfig._landingPage = IVConfig.LANDINGPAGE.PUTTINGPRACTICE_DATAMODE_SCENE; // as the home menu sets it
-            Scenes.Load("PuttingDataMode");
+            EnterMode(main, h => h._puttingPracticeButton, true);
             Wait(() => Count(IVGameData.GameDataEnum.Mqtt_Setup) > 0, "the data mode to be ready");
             string target = Text("TargetDistanceValue").text;
             Assert.EndsWith("m", target);
@@ -242,18 +315,17 @@ namespace Program.Tests
             Assert.Equal(Math.Abs(targetMetres - distance), Data(IVGameData.GameDataEnum.Distance_To_Hole), 1);
             Assert.True(Count(IVGameData.GameDataEnum.RealtimeBallPos) > 20, "the putt streams to the green view");
             Assert.Empty(Frames.Errors);
-            IVConfig._landingPage = landing;
         }
 
         [Fact]
-        public void DrivingRangeShotPublishesItsResultsAndResets()
+        public void DrivingRangeShowsTheReadyBallPublishesTheShotAndResets()
         {
-            PhysicsTests.Database();
-            ConnectSensor();
-            Scenes.Load("DrivingRange");
+            var main = SignInAndPair();
+            EnterMode(main, h => h._drivingRangesButton);
             var range = Find<IVDrivingRangesSystem>();
             Wait(() => Count(IVGameData.GameDataEnum.Mqtt_Setup) > 0, "the range to be ready");
             var tee = range._ball.transform.position;
+            ReadyBallShowsTheZone(range._ball);
 
             SensorShot(60f, 12f, 0f, 3000f, 0f);
             RunUntil(() => Count(IVGameData.GameDataEnum.Shot_Done) == 1, 30f, "Shot_Done");
@@ -264,8 +336,8 @@ namespace Program.Tests
             Assert.Equal(distance - carry, Data(IVGameData.GameDataEnum.Run), 2);
             Assert.True(distance > carry);
             Assert.InRange(Data(IVGameData.GameDataEnum.SideError), 0f, 1f);
+            Wait(() => range._shotReady, "the next shot");
             Assert.Equal(tee, range._ball.transform.position);
-            Assert.True(range._shotReady);
 
             // The floor button moves the tee to the upper deck, and distances are measured from there.
             range.ChangeFloorButtonEvent();
