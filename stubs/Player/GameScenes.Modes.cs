@@ -30,6 +30,7 @@ namespace StandIn.Player
             ball.AddComponent<IVBallTrailer2D>();
             var system = Root("DrivingRangeSystem", typeof(IVDrivingRangesSystem)).GetComponent<IVDrivingRangesSystem>();
             system._ball = ball;
+            system._ivShot = ball.GetComponent<IVShot>();
             system._teeCube = Cube("TeeCube", out system._teeCubeRender);
             system._boundCube = Cube("BoundCube", out system._boundCubeRender);
         }

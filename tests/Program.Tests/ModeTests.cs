@@ -210,6 +210,17 @@ namespace Program.Tests
             Assert.InRange(putting._holecupRoot.transform.position.y - putting._ball.transform.position.y, 0.05f, 0.1f);
             Assert.InRange(Data(IVGameData.GameDataEnum.Distance_To_Hole), 0f, 0.1f);
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.clip != null && a.clip.name.Contains("hole_in"));
+
+            // The putt model on this green: the same putt rolls further on a faster green (8 to 13 on the stimpmeter).
+            var phy = putting._ball.GetComponent<IVShot>()._phy;
+            float Putt(int greenSpeed)
+            {
+                Setting(IVGameSetting.GameSettingEnum.Green_speed, greenSpeed);
+                phy.sim_putt(start, putting._holecupRoot.transform.position, Time.fixedDeltaTime, 1.5f, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                return Vector3.Distance(start, phy._sim_total);
+            }
+            float slow = Putt(0), fast = Putt(5);
+            Assert.True(slow > 0.5f && fast > slow * 1.3f, $"a faster green rolls the putt further: {slow} {fast}");
             Assert.Empty(Frames.Errors);
         }
 

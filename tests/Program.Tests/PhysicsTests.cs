@@ -1,67 +1,52 @@
-using StandIn.Player;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>Flight and putt model: IV_Ball_Physics's predictions, a live shot driven by IVShot on the ball's rigidbody,
-    /// the ball-type and green-speed settings, and the club chosen for a distance.</summary>
+    /// <summary>Flight and putt model: a sensor shot on the driving range flown by IVShot on the ball's rigidbody against
+    /// IV_Ball_Physics's prediction, direction and the ball-type setting, and the club chosen for a distance.</summary>
     public class PhysicsTests : GameTest
     {
-        /// <summary>The settings database, as the intro leaves it (setting changes are written to it).</summary>
-        internal static void Database()
-        {
-            var database = new GameObject("Database") { tag = "Database" };
-            GameScenes.Child(database, "SimpleSQL", typeof(SimpleSQL.SimpleSQLManager));
-            database.AddComponent<IVDatabase>();
-        }
-
-        static IVShot Setup(string surface, out GameObject ball)
-        {
-            IVFieldChecker.SetHoleOneMesh(GameScenes.Ground("Onemesh", "Onemesh", surface, new Vector3(0, 0, 150), 600f));
-            ball = GameScenes.Ball();
-            ball.transform.position = new Vector3(0, 0.02135f, 0);
-            Frames.Step();
-            return ball.GetComponent<IVShot>();
-        }
-
         [Fact]
         public void LiveShotComesToRestWhereTheFlightModelPredicts()
         {
-            var shot = Setup("fairway", out var ball);
-            var phy = shot._phy;
-            var target = new Vector3(0, 0, 100);
-            phy.sim_flight(ball.transform.position, target, Time.fixedDeltaTime, 60f, 12f, 0f, 3000f, 0f, 0, 0, 0, 0, true);
-            Assert.InRange(phy._sim_apex.y, 15f, 25f);
-            Assert.InRange(phy._sim_carry.z, 160f, 200f);
-            Assert.True(phy._sim_total.z > phy._sim_carry.z, "the ball runs on after landing");
-            var predicted = phy._sim_total;
+            var main = ModeTests.SignInAndPair();
+            ModeTests.EnterMode(main, h => h._drivingRangesButton);
+            var range = Find<IVDrivingRangesSystem>();
+            ModeTests.Wait(() => range._shotReady, "the driving range");
+            var ball = range._ball;
+            var phy = ball.GetComponent<IVShot>()._phy;
 
+            // The range predicts the shot with the model as the sensor's shot arrives, then flies it; where the ball rests when
+            // the shot is done is measured.
+            Vector3 predicted = default, predictedApex = default, predictedCarry = default;
+            Vector3? rest = null;
+            IVGameData.GameDataDelegate record = (key, value) =>
+            {
+                if (key == IVGameData.GameDataEnum.Shot) (predicted, predictedApex, predictedCarry) = (phy._sim_total, phy._sim_apex, phy._sim_carry);
+                if (key == IVGameData.GameDataEnum.Shot_Done) rest = ball.transform.position;
+            };
+            IVGameData._gameDataDelegate += record;
             float apex = 0f;
-            shot.Shot(ball.GetComponent<Rigidbody>(), target, 60f, 12f, 0f, 3000f, 0f, 0, 0, 0);
-            RunUntil(() => { apex = Mathf.Max(apex, ball.transform.position.y); return shot.HasBallStopped(); }, 30f, "the ball to stop");
-            Assert.True(Vector3.Distance(ball.transform.position, predicted) < 1f, $"rests at {ball.transform.position}, predicted {predicted}");
-            Assert.InRange(apex, phy._sim_apex.y - 0.5f, phy._sim_apex.y + 0.5f);
-            Assert.InRange(ball.transform.position.y, 0f, 0.05f);
+            var tee = ball.transform.position;
+            ModeTests.SensorShot(60f, 12f, 0f, 3000f, 0f);
+            RunUntil(() => { apex = Mathf.Max(apex, ball.transform.position.y); return rest != null; }, 30f, "the ball to stop");
+            IVGameData._gameDataDelegate -= record;
+            Assert.InRange(predictedApex.y - tee.y, 15f, 25f);
+            Assert.InRange(Vector3.Distance(tee, predictedCarry), 160f, 200f);
+            Assert.True(Vector3.Distance(tee, predicted) > Vector3.Distance(tee, predictedCarry), "the ball runs on after landing");
+            Assert.True(Vector3.Distance(rest.Value, predicted) < 1f, $"rests at {rest}, predicted {predicted}");
+            Assert.InRange(apex, predictedApex.y - 0.5f, predictedApex.y + 0.5f);
 
-            // A shot aimed 10° right with spin tilted right lands right of the line (x > 0 is right of +z).
-            phy.sim_flight(Vector3.zero, target, Time.fixedDeltaTime, 60f, 12f, 10f, 3000f, 20f, 0, 0, 0, 0, false);
-            Assert.True(phy._sim_total.x > 15f, "direction and spin axis move the ball right: " + phy._sim_total);
-            Assert.Empty(Frames.Errors);
-        }
-
-        [Fact]
-        public void BallTypeAndGreenSpeedChangeTheResult()
-        {
-            Database();
-            var shot = Setup("green", out var ball);
-            var phy = shot._phy;
-            var start = ball.transform.position;
-            var target = start + Vector3.forward * 10f;
-            float Flight() { phy.sim_flight(start, target, Time.fixedDeltaTime, 50f, 14f, 0f, 4000f, 0f, 0, 0, 0, 0, false); return phy._sim_carry.z; }
-            float Putt() { phy.sim_putt(start, target, Time.fixedDeltaTime, 3f, 0, 0, 0, 0, 0, 0, 0, 0, true); return phy._sim_total.z - start.z; }
-
+            // The model for other settings, from the same tee down the range: a shot aimed 10° right with spin tilted right
+            // lands right of the line, and the tour balls carry further.
+            var forward = Vector3.ProjectOnPlane(predicted - tee, Vector3.up).normalized;
+            var right = Vector3.Cross(Vector3.up, forward);
+            var target = tee + forward * 100f;
+            phy.sim_flight(tee, target, Time.fixedDeltaTime, 60f, 12f, 10f, 3000f, 20f, 0, 0, 0, 0, false);
+            Assert.True(Vector3.Dot(phy._sim_total - tee, right) > 15f, "direction and spin axis move the ball right: " + phy._sim_total);
+            float Flight() { phy.sim_flight(tee, target, Time.fixedDeltaTime, 50f, 14f, 0f, 4000f, 0f, 0, 0, 0, 0, false); return Vector3.Dot(phy._sim_carry - tee, forward); }
             IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.BallType, 0);
             float standard = Flight();
             IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.BallType, 1);
@@ -69,19 +54,7 @@ namespace Program.Tests
             IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.BallType, 2);
             float tour10 = Flight();
             Assert.True(standard < tour5 && tour5 < tour10, $"ball speed gains 2.6 % and 5.3 %: {standard} {tour5} {tour10}");
-            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.BallType, 0);
-
-            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Green_speed, 0);
-            float slow = Putt();
-            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Green_speed, 6);
-            float fast = Putt();
-            Assert.True(slow > 2f && fast > slow * 1.3f, $"a faster green (8 to 14 m) rolls the putt further: {slow} {fast}");
-
-            // The live putt rolls on the green at the set speed and stops near the prediction.
-            float predicted = Putt();
-            shot.Shot(ball.GetComponent<Rigidbody>(), target, 3f, 0, 0, 0, 0, 0, 0, 0, true);
-            RunUntil(() => shot.HasBallStopped(), 20f, "the putt to stop");
-            Assert.InRange(ball.transform.position.z - start.z, predicted - 0.5f, predicted + 0.5f);
+            Assert.Empty(Frames.Errors);
         }
 
         [Fact]

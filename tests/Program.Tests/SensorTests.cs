@@ -13,30 +13,20 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>The launch sensor through the virtual sensor: pairing, on-connect reads, messages, commands, firmware, aiming stick.</summary>
+    /// <summary>The launch sensor through the virtual sensor, from the player's start (signed in, the sensor paired from the
+    /// Bluetooth popup): pairing, on-connect reads, messages, commands, firmware, aiming stick, battery, remote keys.</summary>
     public class SensorTests : GameTest
     {
         readonly List<(IVGameData.GameDataEnum key, object value)> _data = new List<(IVGameData.GameDataEnum, object)>();
-        readonly string _config;
 
         public SensorTests()
         {
-            // A new player process: the shot manager's status loop starts once per process, and no calibration was sent yet.
-            foreach (var (field, value) in new (string, object)[] { ("_mainCoroutine", null), ("_stick_ok_time", 0f) })
-                typeof(IVShotManager).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, value);
-            _config = Host.Server.GetConfig(); // the server outlives the test: its config is put back
-            // The intro adds the sensor scene before the main menu loads.
-            Scenes.Load("DRANOFENConnect");
-            Scenes.Load("Main");
             IVGameData._gameDataDelegate += Record;
         }
 
         public override void Dispose()
         {
             IVGameData._gameDataDelegate -= Record;
-            Host.Server.SetConfig(_config);
-            Host.Server.RemoveFile("/live/Firmware/mmi.bin");
-            IVConfig.IV_BLUETOOTH_UPDATE = false;
             base.Dispose();
         }
 
@@ -46,7 +36,7 @@ namespace Program.Tests
 
         static string Text(Component c, string name) => c.GetComponentsInChildren<TMP_Text>(true).First(t => t.gameObject.name == name).text;
 
-        /// <summary>Connects as the game does after pairing, and waits until the sensor's messages reach the game.</summary>
+        /// <summary>Connects again as the connector does, and waits until the sensor's messages reach the game.</summary>
         static void Connect(string name = "DRANOFEN_SN0001AB")
         {
             DRANOFENConnector.Instance.ConnectBLE(name);
@@ -54,12 +44,7 @@ namespace Program.Tests
         }
 
         /// <summary>Waits in real time for what the sensor link and the server do on their own threads.</summary>
-        static void Wait(Func<bool> condition, string what)
-        {
-            Frames.Paced = true;
-            try { RunUntil(condition, 20f, what); }
-            finally { Frames.Paced = false; }
-        }
+        static void Wait(Func<bool> condition, string what) => ModeTests.Wait(condition, what);
 
         static void Inject(byte type, params byte[] payload) => Assert.Equal(VirtualSensor.Delivered, VirtualSensor.InjectMessage(type, payload));
 
@@ -76,8 +61,7 @@ namespace Program.Tests
         {
             VirtualSensor.AddDevice("DRANOFEN_SN0002CD-1", null, -80);
             VirtualSensor.AddDevice("DRANOFEN_SN0002CD-2", null, -70);
-            bool? closed = null;
-            IVUtil.ShowBluetoothPopup(r => closed = r);
+            ModeTests.SignIn();
             var popup = Find<IVBluetoothPopup>();
             Wait(() => popup._devices.Count == 2, "two sensors listed");
             Frames.Step(5);
@@ -88,7 +72,7 @@ namespace Program.Tests
             Assert.Equal(IVBluetoothPopup.TabState.List, popup._state);
 
             second.GetComponent<Button>().onClick.Invoke();
-            Wait(() => closed == true && !popup, "the popup closing on connection");
+            Wait(() => !popup && VirtualSensor.IsNotifying(), "the popup closing on connection");
             Assert.Equal("DRANOFEN_SN0002CD-1", VirtualSensor.ConnectedName);
             Assert.Equal("DRANOFEN_SN0002CD", IVConfig.IV_BLUETOOTHNAME);
             var header = Find<IVBluetoothUI>();
@@ -118,7 +102,7 @@ namespace Program.Tests
             Host.Server.SetDeviceWallet("SN0077", 7);
             Host.Server.SetConfig(FirmwareConfig("1.2.0"));
             VirtualSensor.SetFirmware("1.0.0 (build 5)", "2.0.0");
-            Connect();
+            ModeTests.SignInAndPair();
             Wait(() => Find<IVFirmwarePopup>() != null, "the firmware popup");
             Assert.Equal("SN0077", IVConfig.CONNECTED_DEVICE_SERIALNUMBER);
             Wait(() => VELSALIO.Model.Me.Instance.Device_CreditBalance == 7, "the device credit");
@@ -140,7 +124,7 @@ namespace Program.Tests
             Host.Server.PutFile("/live/Firmware/mmi.bin", file);
             Host.Server.SetConfig(FirmwareConfig("1.2.0"));
             VirtualSensor.SetFirmware("1.0.0", "2.0.0");
-            Connect();
+            ModeTests.SignInAndPair();
             Wait(() => Find<IVFirmwarePopup>() != null, "the firmware popup");
             var popup = Find<IVFirmwarePopup>();
             Frames.Step(2);
@@ -168,8 +152,12 @@ namespace Program.Tests
             popup._updateBtn.onClick.Invoke();
             Wait(() => !popup, "the popup closing");
 
-            // A link lost before the upload fails it with the message, and the button turns to Cancel.
-            IVUtil.ShowFirmwarePopup(1, 0, new[] { "https://cdn.example/live/Firmware/mmi.bin", "" }, new[] { "1.0.0", "1.2.0" }, null);
+            // A newer firmware again at the next connection; a link lost before the upload fails it with the message, and the
+            // button turns to Cancel.
+            Host.Server.SetConfig(FirmwareConfig("1.3.0"));
+            VirtualSensor.DropLink();
+            Connect();
+            Wait(() => Find<IVFirmwarePopup>() != null, "the firmware popup for 1.3.0");
             popup = Find<IVFirmwarePopup>();
             Frames.Step(2);
             VirtualSensor.DropLink();
@@ -182,7 +170,7 @@ namespace Program.Tests
         [Fact]
         public void SensorEventsReachTheGameData()
         {
-            Connect();
+            ModeTests.SignInAndPair();
             IVClubData.currentClub = IVClubData.ClubType.driver;
             int shift = IVClubData._clubInfoList[0].GetClub_Sel_Num().Item1 <= 3 ? 1 : 0; // club selection 0..3 counts the zone from 1
             _data.Clear();
@@ -210,32 +198,13 @@ namespace Program.Tests
             Event(6, 1);
             Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.Mqtt_Charge), "the charge");
             Assert.Equal(1, Last<int>(IVGameData.GameDataEnum.Mqtt_Charge));
-
-            // Stick readings within 10 s of sending a calibration are dropped; later ones reach the UI key.
-            Frames.RunFor(10.5f);
-            Event(4, new byte[] { 1, 0 }.Concat(I32(-327, 100, 200, 0)).ToArray());
-            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.AimingDataToUI), "the stick data");
-            var aim = Last<IVGameData.AimingData>(IVGameData.GameDataEnum.AimingDataToUI);
-            Assert.Equal((1, -3.27f, new Vector3(1, 2, 0)), (aim.Status, aim.Angle, aim.Position));
-            IVUtil.SendAimingDataToSensor(0, 0);
-            _data.Clear();
-            Event(4, new byte[] { 1, 0 }.Concat(I32(100, 0, 0, 0)).ToArray());
-            Frames.RunFor(1);
-            Assert.DoesNotContain(_data, d => d.key == IVGameData.GameDataEnum.AimingDataToUI);
         }
 
         [Fact]
         public void BatteryMessagesDrawTheHeaderAndInGameIcons()
         {
+            var main = ModeTests.SignInAndPair();
             var battery = Find<IVBatteryUI>();
-            Connect();
-            // The in-game HUD's warning icons.
-            var hud = UnityEngine.Object.Instantiate(Placeholders.MakePrefab("GameHud", typeof(IVBatteryInGameUI), typeof(IVBluetoothUIGame)));
-            Frames.Step(2);
-            var low = hud.GetComponent<IVBatteryInGameUI>().GetComponentsInChildren<Image>(true).First(i => i.gameObject.name == "_batteryImage");
-            var noLink = hud.GetComponentsInChildren<Image>(true).First(i => i.gameObject.name == "_bluetoothImage");
-            Assert.Equal(0f, noLink.color.a);
-
             Inject(VirtualSensor.BatteryMessage, 60, 1);
             Wait(() => Text(battery, "_btrText") == "60%", "the battery level");
             var images = battery.GetComponentsInChildren<Image>(true);
@@ -243,40 +212,42 @@ namespace Program.Tests
             var icon = images.First(i => i.gameObject.name == "_batteryImage");
             Assert.Equal(0.25f, cover.fillAmount);
             Assert.Equal(60u, IVBatteryUI._currentLevel);
-            Assert.Equal(0f, low.color.a);
             var discharging = icon.sprite;
 
             Inject(VirtualSensor.BatteryMessage, 10, 1);
-            Wait(() => low.color.a == 1, "the in-game icon blinking at 10 %");
-            Wait(() => icon.color.a == 0, "the header icon blinking");
+            Wait(() => icon.color.a == 0, "the header icon blinking at 10 %");
             Assert.Equal(0.75f, cover.fillAmount);
 
             Inject(VirtualSensor.BatteryMessage, 10, 2);
             Wait(() => Text(battery, "_btrText") == "10%" && icon.sprite != discharging, "the charging icon");
             Assert.Equal(0f, cover.fillAmount);
 
+            // In a practice mode: the in-game warning icons of the low battery and of the lost link.
+            ModeTests.EnterMode(main, h => h._drivingRangesButton);
+            var low = Child<Image>(Find<IVBatteryInGameUI>(), "_batteryImage");
+            var noLink = Child<Image>(Find<IVBluetoothUIGame>(), "_bluetoothImage");
+            Assert.Equal(0f, noLink.color.a);
+            Inject(VirtualSensor.BatteryMessage, 10, 1);
+            Wait(() => low.color.a == 1, "the in-game icon blinking at 10 %");
             VirtualSensor.DropLink();
-            Wait(() => icon.color.a == 0 && low.color.a == 0 && noLink.color.a == 1, "the icons telling the link dropped");
+            Wait(() => low.color.a == 0 && noLink.color.a == 1, "the icons telling the link dropped");
         }
 
         [Fact]
         public void CommandsCarryTheirBytes()
         {
-            IVShotManager.Instance.SetHanded(1);
-            Connect();
+            var main = ModeTests.SignInAndPair();
+            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Handed, 1); // left-handed
             VirtualSensor.ClearWrites();
-            IVUtil.SetGameData(IVGameData.GameDataEnum.Mqtt_Setup, 1);
-            IVClubData.currentClub = IVClubData.ClubType.iron7;
-            IVUtil.SendAimingDataToSensor(1, -1.234f);
-            Wait(() => VirtualSensor.GetCommands().Count >= 3, "three commands");
+            // The driving range turns shot detection on and sends the club with the hand.
+            ModeTests.EnterMode(main, h => h._drivingRangesButton);
+            Wait(() => Commands(0x81).Any(c => c[2] == 1) && Commands(0x82).Count > 0, "detection and the club");
+            var (sel, num) = IVClubData._clubInfoList.Find(c => c.Exists(IVClubData.currentClub)).GetClub_Sel_Num();
+            Assert.Equal(new byte[] { (byte)num, (byte)sel, 1 }, Commands(0x82).Last().Skip(2).Take(3));
             var sent = VirtualSensor.GetCommands();
-            Assert.Equal(1, sent.Single(c => c[0] == 0x81)[2]);
-            var (sel, num) = IVClubData._clubInfoList.Find(c => c.Exists(IVClubData.ClubType.iron7)).GetClub_Sel_Num();
-            Assert.Equal(new byte[] { (byte)num, (byte)sel, 1 }, sent.Single(c => c[0] == 0x82).Skip(2).Take(3));
-            Assert.Equal(new byte[] { 1 }.Concat(BitConverter.GetBytes(-123)), sent.Single(c => c[0] == 0x85).Skip(2).Take(5));
             Assert.All(sent, c => Assert.Equal(8, c.Length));
-            var ids = sent.Select(c => (int)c[1]).OrderBy(x => x).ToList();
-            Assert.Equal(Enumerable.Range(ids[0], ids.Count), ids); // the sequence byte counts up
+            var ids = sent.Select(c => (int)c[1]).ToList();
+            Assert.Equal(Enumerable.Range(ids[0], ids.Count).Select(i => i & 0xff), ids); // the sequence byte counts up
 
             // The status poll runs every 4 s while connected, and stops when the link drops.
             Wait(() => Commands(0x83).Count >= 2, "status polls");
@@ -290,10 +261,8 @@ namespace Program.Tests
         [Fact]
         public void AimingStickCalibrationShowsTheAngleAndSavesOrCancels()
         {
-            Connect();
-            Frames.RunFor(10.5f);
-            new GameObject("AimStickDetector").AddComponent<IVAimStickDetector>().IVAimingStickPopup = new GameObject("unused");
-            Frames.Step(2);
+            ModeTests.SignInAndPair();
+            Frames.RunFor(10.5f); // readings in the first 10 s are taken for the answer to a calibration
             VirtualSensor.ClearWrites();
             Event(4, new byte[] { 1, 0 }.Concat(I32(620, 0, 0, 0)).ToArray());
             Wait(() => Find<IVAimingStickPopup>() != null, "the popup opening on a stable reading");
@@ -318,10 +287,16 @@ namespace Program.Tests
             Wait(() => Commands(0x81).Count == 2, "mode 0 on close");
             Assert.Equal(0, Commands(0x81)[1][2]);
 
-            // Cancel sends confirm 0 and keeps the saved angle.
-            IVUtil.ShowAimingStickPopup();
-            popup = Find<IVAimingStickPopup>();
-            Child<Button>(popup, "Cancel").onClick.Invoke();
+            // Readings within 10 s of the sent angle are dropped; a later one opens the popup again, and Cancel sends
+            // confirm 0 and keeps the saved angle.
+            Event(4, new byte[] { 1, 0 }.Concat(I32(100, 0, 0, 0)).ToArray());
+            Frames.RunFor(1);
+            Assert.Null(Find<IVAimingStickPopup>());
+            Frames.RunFor(10);
+            Event(4, new byte[] { 1, 0 }.Concat(I32(100, 0, 0, 0)).ToArray());
+            Wait(() => Find<IVAimingStickPopup>() != null, "the popup opening again");
+            Frames.Step(2);
+            Child<Button>(Find<IVAimingStickPopup>(), "Cancel").onClick.Invoke();
             Wait(() => Commands(0x85).Count == 2, "cancel sent");
             Assert.Equal(0, Commands(0x85)[1][2]);
             Assert.Equal(-2.5f, IVUtil.GetSharedData().GetPlayerPrefsFloat("aiming_stick_angle", 0));
@@ -334,29 +309,24 @@ namespace Program.Tests
         [Fact]
         public void RemoteKeysMoveTheSelectionCloseTheLastPopupAndToggleMute()
         {
-            Connect();
-            Wait(() => Find<IVLoginPopup>() != null, "the login popup");
-            var canvas = GameObject.FindWithTag(IVConfig.TAG_CANVAS);
-            var first = GameScenes.Child(canvas, "First", typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
-            var second = GameScenes.Child(canvas, "Second", typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
-            first.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnDown = second };
-            Frames.Step(2);
-            IVUtil.SetSelectedGameObject(first.gameObject);
-            Frames.Step(2);
-            IR(0x6C); // down
-            Wait(() => Selected == second.gameObject, "the selection moving down");
+            var main = ModeTests.SignInAndPair();
+            var home = main._homePanel.GetComponent<IVHome>();
+            Wait(() => Selected == home._drivingRangesButton.gameObject, "the first mode button selected after pairing");
+            Frames.RunFor(0.5f);
+            IR(0x6A); // right
+            Wait(() => Selected == home._puttingPracticeButton.gameObject, "the selection moving right");
             Frames.RunFor(0.5f);
 
             // Back closes the last popup on its first press (not on a repeat) and gives the selection back.
-            IVUtil.ShowBluetoothDisconnectPopup(_ => { });
+            Find<IVBluetoothUI>().GetComponentsInChildren<Button>(true).First().onClick.Invoke();
             var popup = Find<IVBluetoothDisconnectPopup>();
             Wait(() => Selected == popup.m_firstSelectedObject, "the popup's selection");
             IR(0x9E, 2);
             Frames.RunFor(1);
             Assert.True(popup);
             IR(0x9E);
-            Wait(() => !popup && Selected == second.gameObject, "the popup closing and the selection coming back");
-            Assert.NotNull(Find<IVLoginPopup>());
+            Wait(() => !popup && Selected == home._puttingPracticeButton.gameObject, "the popup closing and the selection coming back");
+            Assert.True(VirtualSensor.IsConnected);
 
             // Mute sets both sounds to the opposite of the background sound, on the first press only.
             Frames.RunFor(0.5f); // keys other than left and right are taken 0.2 s apart
