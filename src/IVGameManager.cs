@@ -19,7 +19,8 @@ public class IVGameManager : SingletonMonoBehaviour<IVGameManager>
 
     void Start()
     {
-
+        Init();
+        StartCoroutine(GameTimer());
     }
 
     IEnumerator GameTimer()

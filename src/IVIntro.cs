@@ -182,6 +182,7 @@ public class IVIntro : MonoBehaviour
         });
         yield return new WaitUntil(() => { return !waitflag; });
 
+        yield return new WaitUntil(() => SingletonMonoBehaviour<IVNoticeManager>.Instance.requestFinished);
         waitflag = true;
         int notice_index = SingletonMonoBehaviour<IVNoticeManager>.Instance.ExistUrgent();
         // -9999 is the value for "no urgent notice".

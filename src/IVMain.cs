@@ -274,8 +274,9 @@ public class IVMain : MonoBehaviour
                                 if (res.statuscode.ToString().Contains("20"))
                                 {
                                     Debug.Log(" @[Logout] Success");
-                                    SingletonInstance<VELSALIO.Model.Me>.Instance.LogOut();
                                     SingletonMonoBehaviour<IVUserActivityManager>.Instance.LogLogInOut(false);
+                                    IVUtil.Logout(false);
+                                    SingletonInstance<VELSALIO.Model.Me>.Instance.LogOut();
                                 }
                                 else
                                 {
@@ -468,13 +469,14 @@ public class IVMain : MonoBehaviour
                     _gamePanel.SetActive(true);
                 }
                 break;
-            // The multi page hides all four mode panels and shows none.
+            // The multi page hides all four mode panels and opens the create-a-game popup.
             case IVConfig.LANDINGPAGE.MULTI_PAGE:
                 {
                     _drivingRangesPanel.SetActive(false);
                     _puttingPracticePanel.SetActive(false);
                     _nearPinPanel.SetActive(false);
                     _gamePanel.SetActive(false);
+                    IVUtil.ShowMultiCreatePopup(ok => { if (ok) IVUtil.MultiGameRealStart(); });
                 }
                 break;
 

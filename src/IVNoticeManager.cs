@@ -64,8 +64,16 @@ public class IVNoticeManager : SingletonMonoBehaviour<IVNoticeManager>
         return -9999;
     }
 
+    /// <summary>Shows the last notice of the list, once per run (the manager lives through every scene).</summary>
     public void ShowNoticePopup()
     {
+        if (_importantPopup)
+            return;
+        _importantPopup = true;
+        data = notice.notices[notice.notices.Length - 1];
+        IVNoticePopup popup = IVUtil.CreatePopup(Resources.Load<GameObject>("Popup2/IVNoticePopup")).GetComponent<IVNoticePopup>();
+        popup.Setup(data);
+        popup.Open(0f);
     }
 
     public void GetNotice()

@@ -25,6 +25,9 @@ public class IVSettingOption : MonoBehaviour
             var go = EventSystem.current.currentSelectedGameObject;
             IVUtil.ShowSettingPopup(_settingKey, (res) =>
             {
+                // The club distances are part of the profile, as the account page keeps them.
+                if (_settingKey == IVGameSetting.GameSettingEnum.Distance_by_Club && VELSALIO.Model.Me.Instance.IsLogin)
+                    VELSALIO.Model.Me.Instance.Distance_By_Club = IVUtil.GetGameSetting(_settingKey).ToString();
                 UpdateUI();
                 EventSystem.current.SetSelectedGameObject(go);
             });

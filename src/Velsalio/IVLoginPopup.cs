@@ -175,6 +175,11 @@ namespace VELSALIO
                     if (r.statuscode.ToString().Contains("20") || r.statuscode.ToString().Contains("30"))
                     {
                       Me.Instance.Login(r.data.ToString());
+                      // The login history: a new account goes first, a known one moves to the front.
+                      IVUtil.AddMeList(Me.Instance.UserName, Me.Instance.Nickname, Me.Instance.Emoji, _rememberMe.isOn.ToString(), added =>
+                      {
+                        if (!added) IVUtil.UpdateMeList(Me.Instance.UserName, Me.Instance.Nickname, Me.Instance.Emoji, _rememberMe.isOn.ToString());
+                      });
                       SingletonMonoBehaviour<IVUserActivityManager>.Instance.LogLogInOut(true);
                       IVUtil.GetIVMain()._creditButton.gameObject.SetActive(true);
                       IVUtil.GetIVMain().SetMainmenuButton(true);

@@ -2,6 +2,7 @@
 // (IVMain on "/Canvas/Main Panels", the credit label under the credit button, the weather setting rows of the home panel).
 using TMPro;
 using UnityEngine;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 namespace StandIn.Player
@@ -11,13 +12,17 @@ namespace StandIn.Player
         static void BuildMain()
         {
             IntroDatabase();
+            // What the intro leaves when the player starts here: the persistent scene it adds and the notice manager it makes.
+            BuildSensorConnect();
+            if (Object.FindObjectOfType<IVNoticeManager>() == null) Root("IVNoticeManager", typeof(IVNoticeManager));
             var canvas = Ui();
             SensorHeader(canvas);
             var panels = Child(canvas, "Main Panels", typeof(RectTransform));
             var main = panels.AddComponent<IVMain>();
             var credit = Child(panels, "CreditButton", typeof(RectTransform), typeof(Image), typeof(Button));
-            Child(credit, "CreditText", typeof(RectTransform), typeof(TextMeshProUGUI));
+            var creditText = Child(credit, "CreditText", typeof(RectTransform), typeof(TextMeshProUGUI));
             main._creditButton = credit.GetComponent<Button>();
+            main._creditUI = new[] { creditText.GetComponent<TMP_Text>() };
 
             var home = Child(panels, "Home", typeof(RectTransform), typeof(IVHome)).GetComponent<IVHome>();
             main._homePanel = home.gameObject;
@@ -39,10 +44,12 @@ namespace StandIn.Player
             popup._pwInputTPL._title.text = "Password";
         }
 
-        /// <summary>A setting row bound to its key, as the authored panel holds it.</summary>
-        static IVSettingOption Option(GameObject parent, IVGameSetting.GameSettingEnum key)
+        /// <summary>A setting row bound to its key, as the authored panel (or, under a prefab, the popup) holds it.</summary>
+        static IVSettingOption Option(GameObject parent, IVGameSetting.GameSettingEnum key, bool inPrefab = false)
         {
-            var option = Child(parent, key + " Option", typeof(RectTransform), typeof(Image), typeof(IVSettingOption)).GetComponent<IVSettingOption>();
+            var types = new[] { typeof(RectTransform), typeof(Image), typeof(Button), typeof(IVSettingOption) };
+            var go = inPrefab ? Placeholders.MakePrefabChild(parent, key + " Option", types) : Child(parent, key + " Option", types);
+            var option = go.GetComponent<IVSettingOption>();
             option._settingKey = key;
             return option;
         }

@@ -8,16 +8,27 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using K = IVGameSetting.GameSettingEnum;
 
 namespace StandIn.Player
 {
     public static partial class GameScenes
     {
-        static readonly string[] s_EditSettingPopups =
+        /// <summary>The setting popups and the rows each holds: an in-game popup the settings that its mode's code reads, a
+        /// settings sub-page those of its name.</summary>
+        static readonly (string popup, K[] keys)[] s_EditSettingPopups =
         {
-            "IVSettingInDrivingRangesPopup", "IVSettingInDrivingRangesDataModePopup", "IVSettingInPuttingPopup", "IVSettingInPuttingDataModePopup",
-            "IVSettingInNearpinPopup", "IVSettingInNearpinDataModePopup", "IVSettingInGamePopup", "IVSettingInMultiPopup",
-            "IVClubDistanceSettingPopup", "IVEnvironmentSettingPopup", "IVConfigurationsSettingPopup"
+            ("IVSettingInDrivingRangesPopup", new[] { K.Handed, K.Camera, K.Floor, K.BallType }),
+            ("IVSettingInDrivingRangesDataModePopup", new[] { K.Handed, K.Distance_unit, K.Floor }),
+            ("IVSettingInPuttingPopup", new[] { K.Distance_Mode__pt, K.Distance_Min__pt, K.Distance_Max__pt, K.Distance_Fixed__pt, K.Camera, K.Handed }),
+            ("IVSettingInPuttingDataModePopup", new[] { K.Distance_Mode__pt, K.Distance_Min__pt, K.Distance_Max__pt, K.Distance_Fixed__pt, K.Handed }),
+            ("IVSettingInNearpinPopup", new[] { K.Distance_Mode__np, K.Distance_Min__np, K.Distance_Max__np, K.Distance_Fixed__np, K.Concede_Distance__pt, K.Camera, K.Handed }),
+            ("IVSettingInNearpinDataModePopup", new[] { K.Distance_Mode__np, K.Distance_Min__np, K.Distance_Max__np, K.Distance_Fixed__np, K.Distance_unit }),
+            ("IVSettingInGamePopup", new[] { K.Green_speed, K.Concede_Distance__pt, K.Distance_unit }),
+            ("IVSettingInMultiPopup", new[] { K.Green_speed, K.Concede_Distance__pt, K.Distance_unit }),
+            ("IVClubDistanceSettingPopup", new[] { K.Distance_by_Club }),
+            ("IVEnvironmentSettingPopup", new[] { K.Green_speed, K.Floor }),
+            ("IVConfigurationsSettingPopup", new[] { K.Language, K.Distance_unit, K.Speed_unit, K.Handed, K.Camera, K.Graphic_quality, K.Sound_effect, K.Background_sound, K.Swingstick_drir })
         };
 
         /// <summary>The club-distance rows of the setting editor, in the order of its list.</summary>
@@ -32,8 +43,8 @@ namespace StandIn.Player
         static partial void RegisterMenu()
         {
             Placeholders.PrefabBuilders["Popup2/IVSettingPopup_ver2"] = SettingPopupPrefab;
-            foreach (var name in s_EditSettingPopups)
-                Placeholders.PrefabBuilders["Popup2/" + name] = p => p.AddComponent<IVEditSettingPopup>();
+            foreach (var (name, keys) in s_EditSettingPopups)
+                Placeholders.PrefabBuilders["Popup2/" + name] = p => EditSettingPopupPrefab(p, keys);
         }
 
         /// <summary>Tabs, containers, mode buttons and panels, and the settings page of the main menu.</summary>
@@ -64,6 +75,10 @@ namespace StandIn.Player
             main._multiButton = home._multiButton = Tab(homeContainer, "MultiButton");
             Row(main._ctas);
             Row(main._drivingRangesButton, main._puttingButton, main._nearpinButton);
+            // Game and Multi sit under the three practice buttons (their down targets follow the sign-in, IVMain.SetMainmenuButton).
+            Row(main._gameButton, main._multiButton);
+            Up(main._gameButton, main._drivingRangesButton);
+            Up(main._multiButton, main._nearpinButton);
             home._gameButtonProgress = Child(homeContainer, "GameButtonProgress", typeof(RectTransform));
             home._gameButtonProgress.SetActive(false);
             Child(homeContainer, "Weather", typeof(RectTransform), typeof(IVAdditionalSetting));
@@ -80,14 +95,65 @@ namespace StandIn.Player
             // The settings page: IVSettingPanel sits under the home panel (it reads IVHome from its parent).
             var settings = Child(homeGo, "Settings Container", typeof(RectTransform), typeof(IVSettingPanel));
             main._settingsContainer = home._settingsContainer = settings;
+            // Its buttons stand in a column: the three sub-pages, the aspect ratio, the tutorial, then the ball-type row.
             var panel = settings.GetComponent<IVSettingPanel>();
             panel._clubDistanceButton = Tab(settings, "ClubDistanceButton");
+            panel._environmentButton = Tab(settings, "EnvironmentButton");
+            panel._configurationsButton = Tab(settings, "ConfigurationsButton");
             main._firstSelect_Setting = panel._clubDistanceButton;
             panel._aspecRatioButton = Tab(settings, "AspectRatioButton");
+            panel._tutorialButton = Tab(settings, "TutorialButton");
             panel._aspectRatioSettingPopupPrefab = Placeholders.MakePrefab("IVAspectRatioSettingPopup", typeof(IVAspectRatioSettingPopup));
-            foreach (var key in new[] { IVGameSetting.GameSettingEnum.Language, IVGameSetting.GameSettingEnum.Distance_unit, IVGameSetting.GameSettingEnum.Speed_unit,
-                         IVGameSetting.GameSettingEnum.Green_speed, IVGameSetting.GameSettingEnum.Distance_by_Club, IVGameSetting.GameSettingEnum.Emoji__p1 })
-                Option(settings, key);
+            var ballType = Option(settings, IVGameSetting.GameSettingEnum.BallType).GetComponent<Button>();
+            ballType.navigation = new Navigation { mode = Navigation.Mode.Explicit };
+            panel._ballTypeSetting = ballType.gameObject;
+            Column(panel._clubDistanceButton, panel._environmentButton, panel._configurationsButton, panel._aspecRatioButton, panel._tutorialButton, ballType);
+        }
+
+        static void Up(Button button, Button up)
+        {
+            var nav = button.navigation;
+            nav.selectOnUp = up;
+            button.navigation = nav;
+        }
+
+        /// <summary>Buttons one under another: up and down lead to the neighbours.</summary>
+        static void Column(params Button[] buttons)
+        {
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                var nav = buttons[i].navigation;
+                nav.selectOnUp = i > 0 ? buttons[i - 1] : null;
+                nav.selectOnDown = i < buttons.Length - 1 ? buttons[i + 1] : null;
+                buttons[i].navigation = nav;
+            }
+        }
+
+        /// <summary>A setting popup (IVEditSettingPopup) with its rows in a scroll view, one layer per row; the first row is selected at opening.</summary>
+        static void EditSettingPopupPrefab(GameObject prefab, IVGameSetting.GameSettingEnum[] keys)
+        {
+            var popup = prefab.AddComponent<IVEditSettingPopup>();
+            var view = Placeholders.MakePrefabChild(prefab, "Scroll View", typeof(RectTransform), typeof(ScrollRect));
+            var content = Placeholders.MakePrefabChild(view, "Content", typeof(RectTransform));
+            content.GetComponent<RectTransform>().sizeDelta = new Vector2(800f, 100f * keys.Length);
+            popup._scrollRect = view.GetComponent<ScrollRect>();
+            popup._itemContainerRect = content.GetComponent<RectTransform>();
+            popup._stepCount = 1;
+            var rows = new Button[keys.Length];
+            for (int i = 0; i < keys.Length; i++)
+            {
+                var layer = Placeholders.MakePrefabChild(content, "Layer " + i, typeof(RectTransform));
+                layer.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -100f * i);
+                rows[i] = Option(layer, keys[i], inPrefab: true).GetComponent<Button>();
+                rows[i].navigation = new Navigation { mode = Navigation.Mode.Explicit };
+                popup._settingOptionsLayers.Add(new IVEditSettingPopup.SettingOptionsLayer
+                {
+                    parentRect = layer.GetComponent<RectTransform>(),
+                    settingOptionList = new System.Collections.Generic.List<GameObject> { rows[i].gameObject }
+                });
+            }
+            Column(rows);
+            popup.m_firstSelectedObject = rows[0].gameObject;
         }
 
         /// <summary>A header tab or menu button: a button with the canvas group that the menu dims.</summary>

@@ -1,7 +1,8 @@
 // Part of the player stand-in: the launch sensor's part of the authored scenes and prefabs. Scene "DRANOFENConnect" (loaded
-// additively by the intro) holds the sensor link, the shot manager and the remote-input manager, kept across scene loads; the
-// main menu's header holds the Bluetooth button and the battery icon; the sensor list's rows go into a UI container in a
-// scroll view; the firmware popup's slider runs 0-100 and its progress bar and done message start hidden.
+// additively by the intro) holds the sensor link, the shot manager, the remote-input manager and the game manager (its sleep
+// timer), kept across scene loads; the main menu's header holds the Bluetooth button and the battery icon; the sensor list's
+// rows go into a UI container in a scroll view; the firmware popup's slider runs 0-100 and its progress bar and done message
+// start hidden.
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -28,7 +29,7 @@ namespace StandIn.Player
         static void BuildSensorConnect()
         {
             // One of each for the process: a singleton that the game already made (its Instance) is not made twice.
-            foreach (var type in new[] { typeof(DRANOFENConnector), typeof(IVShotManager), typeof(IVInputManager) })
+            foreach (var type in new[] { typeof(DRANOFENConnector), typeof(IVShotManager), typeof(IVInputManager), typeof(IVGameManager) })
                 if (Object.FindObjectOfType(type) == null) Object.DontDestroyOnLoad(Root(type.Name, type));
         }
 

@@ -28,6 +28,13 @@ namespace StandIn.Player
                 database.tag = "Database";
                 Placeholders.MakePrefabChild(database, "SimpleSQL", typeof(SimpleSQL.SimpleSQLManager));
                 Set(intro.GetComponent<IVIntro>(), "Database", database);
+                // The validator and the intro share one error channel asset; the validator's progress text is localized.
+                var channel = ScriptableObject.CreateInstance<IVErrorEventChannelSO>();
+                var validator = Child(intro, "Validator", typeof(IVAssetDataValidator)).GetComponent<IVAssetDataValidator>();
+                Set(validator, "_validatorErrorChannel", channel);
+                Set(validator, "_progressMessage", Child(intro, "Progress", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI), typeof(IVLocalizedText)).GetComponent<TMPro.TMP_Text>());
+                Set(intro.GetComponent<IVIntro>(), "_validator", validator);
+                Set(intro.GetComponent<IVIntro>(), "_validatorErrorChannel", channel);
             });
             Scenes.Register("DRANOFENConnect", BuildSensorConnect);
             Scenes.Register("Main", BuildMain);

@@ -23,6 +23,7 @@ namespace StandIn.Player
         public static void Start(string persistentDataPath)
         {
             Frames.PersistentDataPath = persistentDataPath;
+            Application.version = "1.1.0"; // the Windows player's version, the latest that IVIntro names for it
             if (Server == null)
             {
                 Server = new WebServer();

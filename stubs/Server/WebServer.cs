@@ -1,6 +1,7 @@
 // Stand-in only: the game's web API and CDN on 127.0.0.1 (System.Net.HttpListener on a free port).
 // The game's web API lives under /v1/ (see WebServer.Api.cs); the notice list under /v1/notice;
-// every other GET is a file from what the player or a test put in (PutFile, ServeDirectory).
+// /ping answers a region's ping and / the caller's own address (the public-address lookup); every other GET is a file
+// from what the player or a test put in (PutFile, ServeDirectory).
 // MapHosts() points the stand-in host map at this server for the hosts written in the game's code,
 // so their requests arrive here with path and query unchanged.
 using System;
@@ -22,7 +23,10 @@ namespace StandIn.Server
         public static readonly string[] GameHosts =
         {
             "api.example", "notice.example", "cdn.example", "config.example", "assets.example",
-            "assets.cdn.example", "cdn-assets.example", "203.0.113.10"
+            "assets.cdn.example", "cdn-assets.example", "203.0.113.10",
+            // The server choice pings one host per region; the public-address lookups ask two services.
+            "dynamodb.us-west-1.amazonaws.com", "dynamodb.eu-central-1.amazonaws.com", "dynamodb.ap-northeast-2.amazonaws.com",
+            "api.ipify.org", "checkip.dyndns.org"
         };
 
         readonly object _lock = new object();
@@ -206,7 +210,7 @@ namespace StandIn.Server
                     if (type.StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase))
                         AddFields(fields, System.Web.HttpUtility.ParseQueryString(body));
                 }
-                reply = Route(method, path, fields);
+                reply = Route(method, path, fields, req.RemoteEndPoint.Address.ToString());
             }
             catch (Exception e)
             {
@@ -249,8 +253,18 @@ namespace StandIn.Server
             }
         }
 
-        Reply Route(string method, string path, Dictionary<string, string> f)
+        Reply Route(string method, string path, Dictionary<string, string> f, string caller)
         {
+            // A region's ping answers after a round trip's time, as a distant host does (the caller times it by its frame
+            // clock, so an answer within the same frame would read as none); the public-address lookup answers the caller's
+            // own address.
+            if (method == "GET" && path == "/ping")
+            {
+                Thread.Sleep(40);
+                return Reply.Text(200, "healthy");
+            }
+            if (method == "GET" && path == "/") return Reply.Text(200, caller);
+
             if (path.StartsWith("/v1/", StringComparison.Ordinal))
             {
                 string endpoint = path.Substring(4).TrimEnd('/');

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using StandIn;
 using StandIn.Player;
 using UnityEngine;
@@ -16,12 +17,6 @@ namespace Program.Tests
     public class MenuTests : GameTest
     {
         static IVHome Home(IVMain main) => main._homePanel.GetComponent<IVHome>();
-
-        static void Remote(IVInputManager.Event key)
-        {
-            SingletonMonoBehaviour<IVInputManager>.Instance.QueueIR(key);
-            Frames.RunFor(0.3f); // the input manager pauses 0.2 s after each key but Left and Right
-        }
 
         [Fact]
         public void TabsSwitchContainersAndModeButtonsOpenTheirPanelAndScene()
@@ -62,81 +57,46 @@ namespace Program.Tests
             Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
         }
 
+        static GameObject Selected => EventSystem.current.currentSelectedGameObject;
+
         [Fact]
-        public void GameButtonIsLockedSignedOutAndWaitsForTheCourseCatalogue()
-        {
-            // The catalogue is not there yet: its loads fail (and are retried) until it is provided.
-            AddressableContent.Reset();
-            AddressableContent.Root = null;
-            AddressableContent.Register("GolfCourseThumbnailAtlas", () => (SpriteAtlas)Activator.CreateInstance(typeof(SpriteAtlas), true));
-            string name = "m" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            Host.Server.AddUser(name, "password1", name + "@mail.test");
-
-            try { GameButtonWaits(name); }
-            finally { AddressableContent.Reset(); } // leaves no catalogue of this test to later ones
-        }
-
-        void GameButtonWaits(string name)
+        public void RemoteKeysMoveThroughTheModesSubmitGoBackAndPowerAsksToQuit()
         {
             var main = OpenMainMenu();
             var home = Home(main);
+            // Signed out, the game button is locked and nothing leads down to it.
             Assert.False(home._gameButton.interactable);
             Assert.Null(home._drivingRangesButton.navigation.selectOnDown);
+            User.SignIn(User.NewAccount());
+            User.SkipTutorialAndPair();
+            Assert.Equal(home._drivingRangesButton.gameObject, Selected);
 
-            var login = Find<IVLoginPopup>();
-            login._idInputTPL._inputField.text = name;
-            login._idInputTPL._inputField.onEndEdit.Invoke(name);
-            login._pwInputTPL._inputField.text = "password1";
-            login._pwInputTPL._inputField.onEndEdit.Invoke("password1");
-            login._loginButton.onClick.Invoke();
-            Frames.Paced = true; // the server answers in wall-clock time
-            RunUntil(() => Me.Instance.IsLogin && home._gameButton.interactable, 10f, "the sign-in");
-            Frames.Paced = false;
-            Assert.Equal(home._gameButton, home._drivingRangesButton.navigation.selectOnDown);
-
-            home._gameButton.onClick.Invoke();
-            Frames.Step(5);
-            Assert.True(home._gameButtonProgress.activeSelf);
-            Assert.False(home._gameButton.enabled);
-            Assert.False(main._gamePanel.activeSelf);
-
-            AddressableContent.Register("golf_course", () => new TextAsset(
-                "cnum,anum,gcnum,country,area,golfcourse,holes,length,level_c,level_g,par,distance,thumbnail,valid,rating,key,folder,light,courselist\n" +
-                "0,0,1,Testland,North,Test Hills,18,1080,1,1,3/3/54,60/60/1080,tst_thumb,T,4.5,TST,test/,50_-30_0,OUT/IN\n"));
-            RunUntil(() => home._gameButton.enabled, 10f, "the catalogue");
-            Assert.False(home._gameButtonProgress.activeSelf);
-            home._gameButton.onClick.Invoke();
-            Frames.Step(2);
-            Assert.Equal(IVConfig.LANDINGPAGE.GAME_PAGE, IVConfig._landingPage);
-            Assert.True(main._gamePanel.activeSelf);
-        }
-
-        [Fact]
-        public void RemoteKeysMoveSubmitGoBackAndPowerAsksToQuit()
-        {
-            var main = OpenMainMenu();
-            var home = Home(main);
-            EventSystem.current.SetSelectedGameObject(home._drivingRangesButton.gameObject);
-
-            Remote(IVInputManager.Event.Right);
-            Assert.Equal(home._puttingPracticeButton.gameObject, EventSystem.current.currentSelectedGameObject);
-            Remote(IVInputManager.Event.Select);
+            User.Remote(IVInputManager.Event.Down);
+            Assert.Equal(home._gameButton.gameObject, Selected);
+            User.Remote(IVInputManager.Event.Right);
+            Assert.Equal(home._multiButton.gameObject, Selected);
+            User.Remote(IVInputManager.Event.Left);
+            User.Remote(IVInputManager.Event.Up);
+            Assert.Equal(home._drivingRangesButton.gameObject, Selected);
+            User.Remote(IVInputManager.Event.Right);
+            Assert.Equal(home._puttingPracticeButton.gameObject, Selected);
+            User.Remote(IVInputManager.Event.Select);
             Assert.True(main._puttingPracticePanel.activeSelf);
 
-            // Back closes the open popups (the login popup and those it chains) first, then returns home.
-            for (int i = 0; i < 6 && main._puttingPracticePanel.activeSelf; i++)
-                Remote(IVInputManager.Event.Back);
+            // Back with no popup open returns home (the first press drops the gate alert that the intro left on the popup stack).
+            User.Remote(IVInputManager.Event.Back);
+            User.Remote(IVInputManager.Event.Back);
             Assert.Equal(0, IVUtil.PopupCount);
             Assert.False(main._puttingPracticePanel.activeSelf);
-            Assert.Equal(home._drivingRangesButton.gameObject, EventSystem.current.currentSelectedGameObject);
+            Assert.Equal(home._drivingRangesButton.gameObject, Selected);
 
-            Remote(IVInputManager.Event.Power);
+            User.Remote(IVInputManager.Event.Power);
             var confirm = Find<IVConfirmPopup>();
-            Assert.Equal("Common.Application.Quit.Question", confirm._titleText.GetComponent<IVLocalizedText>().LocalizationKey);
+            Assert.Equal("Quit the application?", confirm._titleText.text);
             confirm._leftButton.onClick.Invoke();
             Frames.Step(2);
             Assert.False(Frames.QuitRequested);
-            Remote(IVInputManager.Event.Power);
+            User.Remote(IVInputManager.Event.Power);
             try
             {
                 Find<IVConfirmPopup>()._rightButton.onClick.Invoke();
@@ -148,6 +108,33 @@ namespace Program.Tests
                 // The game's singletons stop making instances once the application quits; later tests start anew.
                 typeof(SingletonMonoBehaviour).GetProperty("Quitting").SetValue(null, false);
             }
+        }
+
+        [Fact]
+        public void MultiOpensTheCreateAGamePopupWhoseContinueCreatesTheChannel()
+        {
+            var main = OpenMainMenu();
+            User.SignIn(User.NewAccount());
+            Home(main)._multiButton.onClick.Invoke();
+            Frames.Step(2);
+            var popup = Find<IVCreateAGamePopup>();
+            Assert.Equal(IVConfig.LANDINGPAGE.MULTI_PAGE, IVConfig._landingPage);
+            Assert.Equal("Players", popup._numOfPlayers_setting._nameText.text);
+
+            // One player makes no game.
+            popup._continue_button.onClick.Invoke();
+            Frames.Step(2);
+            Assert.Null(TNet.TNManager.lastCreatedChannel);
+            Assert.True(popup);
+
+            // No editor offers the number of players (its row opens an empty one): the setting stands for it.
+            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Number_of_players__mt, 3);
+            popup._continue_button.onClick.Invoke();
+            var channel = TNet.TNManager.lastCreatedChannel;
+            Assert.Equal(3, channel.playerLimit);
+            Assert.Equal(IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Number_of_holes).ToString(), IVUtil.ParseLevelStr("holes", channel.level));
+            RunUntil(() => SceneManager.GetActiveScene().name == "Multi", 10f, "the multiplayer scene");
+            Assert.Equal(channel.id, TNet.TNManager.lastChannelID);
         }
     }
 }

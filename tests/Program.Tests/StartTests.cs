@@ -1,5 +1,11 @@
+using System;
+using System.Linq;
+using StandIn.Player;
+using StandIn.Sensor;
+using UnityEngine;
 using UnityEngine.StandIn;
 using VELSALIO;
+using VELSALIO.Model;
 using Xunit;
 
 namespace Program.Tests
@@ -7,11 +13,105 @@ namespace Program.Tests
     public class StartTests : GameTest
     {
         [Fact]
-        public void MainSceneStartsAndOpensTheLoginPopup()
+        public void IntroStopsAtTheWindowsGate()
         {
-            Scenes.Load("Main");
-            RunUntil(() => Find<IVLoginPopup>() != null, 10f, "the login popup");
-            Assert.NotNull(IVUtil.GetIVMain());
+            Scenes.Load("Intro");
+            RunUntil(() => Find<IVMiniAlertPopup>() != null, 5f, "the alert");
+            Frames.Step(2);
+            var alert = Find<IVMiniAlertPopup>();
+            Assert.Equal("Unsupported Windows", alert._title.text);
+            Assert.Equal("This program needs Windows 10 version 2004 (build 19041) or later.", alert._description.text);
+            try
+            {
+                alert._rightButton.onClick.Invoke();
+                Frames.Step(2);
+                Assert.True(Frames.QuitRequested);
+            }
+            finally { typeof(SingletonMonoBehaviour).GetProperty("Quitting").SetValue(null, false); }
+            // The steps after the gate never ran: no sensor scene, no config request.
+            Assert.Null(Find<DRANOFENConnector>());
+            Assert.DoesNotContain(Host.Server.GetRequestLog(), r => r.Path.StartsWith("/v1/config"));
+        }
+    }
+
+    /// <summary>What a user does from the start: signs in through the login popup, pairs the sensor through the pairing
+    /// popup, presses the remote's keys (they reach the game through the virtual sensor).</summary>
+    internal static class User
+    {
+        internal const string Password = "password1";
+
+        /// <summary>A new account on the stand-in server (nickname "N" + name) with its wallet.</summary>
+        internal static string NewAccount(int credit = 0, bool verified = true)
+        {
+            string name = "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Host.Server.AddUser(name, Password, name + "@mail.test", verified, "N" + name);
+            Host.Server.SetUserCredit(name, credit);
+            return name;
+        }
+
+        /// <summary>Runs frames until the condition holds, bounded in real time (the server and the sensor answer in real time).</summary>
+        internal static void Wait(Func<bool> condition, string what)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed.TotalSeconds < 20)
+            {
+                Frames.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.True(condition(), "timed out waiting for " + what);
+        }
+
+        /// <summary>Types into an input template's field and leaves it.</summary>
+        internal static void Type(IVInputfieldTemplate field, string text)
+        {
+            field._inputField.text = text;
+            field._inputField.onEndEdit.Invoke(text);
+            Frames.Step();
+        }
+
+        /// <summary>Closes the notice that the main menu shows at start (over the login popup), then signs in through the login popup.</summary>
+        internal static void SignIn(string name, string password = Password)
+        {
+            Wait(() => UnityEngine.Object.FindObjectOfType<IVNoticePopup>() != null, "the start-up notice");
+            Private<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<IVNoticePopup>(), "_OKButton").onClick.Invoke();
+            var popup = UnityEngine.Object.FindObjectOfType<IVLoginPopup>();
+            Type(popup._idInputTPL, name);
+            Type(popup._pwInputTPL, password);
+            popup._loginButton.onClick.Invoke();
+            Wait(() => Me.Instance.IsLogin && !popup, "the sign-in");
+        }
+
+        /// <summary>After the sign-in: skips the tutorial offer, then taps the sensor in the pairing popup that follows.</summary>
+        internal static void SkipTutorialAndPair()
+        {
+           
+            Wait(() => UnityEngine.Object.FindObjectOfType<IVTutorialPopup>() != null, "the tutorial offer");
+            Frames.Step(2);
+            Private<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<IVTutorialPopup>(), "_skipButton").onClick.Invoke();
+            Wait(() => UnityEngine.Object.FindObjectOfType<IVBluetoothPopup>()?._devices.Count > 0, "the sensor in the pairing list");
+            var pairing = UnityEngine.Object.FindObjectOfType<IVBluetoothPopup>();
+            Frames.Step(2);
+            pairing._container.GetComponentsInChildren<IVBluetoothItem>().First().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Wait(() => !pairing && VirtualSensor.IsNotifying(), "the pairing");
+            Frames.Step(5);
+        }
+
+        /// <summary>A serialized private field of a component, as its prefab wired it.</summary>
+        internal static T Private<T>(object o, string field) =>
+            (T)o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+
+        static readonly (IVInputManager.Event key, uint code)[] s_Codes =
+        {
+            (IVInputManager.Event.Up, 0x67), (IVInputManager.Event.Down, 0x6C), (IVInputManager.Event.Left, 0x69), (IVInputManager.Event.Right, 0x6A),
+            (IVInputManager.Event.Select, 0x160), (IVInputManager.Event.Back, 0x9E), (IVInputManager.Event.Menu, 0x8B), (IVInputManager.Event.Power, 0xffffffff)
+        };
+
+        /// <summary>Presses a remote key: the sensor sends its IR code; then the game's pause between keys (0.2 s) passes.</summary>
+        internal static void Remote(IVInputManager.Event key)
+        {
+            uint code = s_Codes.First(c => c.key == key).code;
+            Assert.Equal(VirtualSensor.Delivered, VirtualSensor.InjectMessage(VirtualSensor.IRMessage, BitConverter.GetBytes(code).Append((byte)0).ToArray()));
+            Frames.RunFor(0.3f);
         }
     }
 }
