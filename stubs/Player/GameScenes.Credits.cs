@@ -15,8 +15,13 @@ namespace StandIn.Player
         {
             Placeholders.PrefabBuilders["Popup2/IVCouponCodeRegisterPopup"] = p => p.GetComponent<IVCouponCodeRegisterPopup>()._input._title.text = "Coupon";
             // The start-up notice popup selects its OK button.
-            Placeholders.PrefabBuilders["Popup2/IVNoticePopup"] = p => p.GetComponent<IVNoticePopup>().m_firstSelectedObject =
-                ((Button)typeof(IVNoticePopup).GetField("_OKButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(p.GetComponent<IVNoticePopup>())).gameObject;
+            Placeholders.PrefabBuilders["Popup2/IVNoticePopup"] = p =>
+            {
+                var ok = ((Button)typeof(IVNoticePopup).GetField("_OKButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .GetValue(p.GetComponent<IVNoticePopup>())).gameObject;
+                Placeholders.Complete(ok);
+                p.GetComponent<IVNoticePopup>().m_firstSelectedObject = ok;
+            };
             Placeholders.PrefabBuilders["Popup2/IVGameSceneEntrancePopup"] = p => p.GetComponent<IVGameSceneEntrancePopup>()._creditAlert.SetActive(false);
         }
 

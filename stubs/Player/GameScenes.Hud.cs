@@ -52,9 +52,6 @@ namespace StandIn.Player
             var list = CourseList(panel._courseContainer, panel._courseSelectOK);
             list.GetComponent<IVCourseItemScrollController>()._ivGamePlayerPanel = panel;
             panel._firstSelect_courseContainer = list._categorybtn[0].gameObject;
-            // The course halves (front and back nine) of the chosen course.
-            Option(panel._courseContainer, IVGameSetting.GameSettingEnum.CourseList1);
-            Option(panel._courseContainer, IVGameSetting.GameSettingEnum.CourseList2);
             return panel;
         }
 

@@ -87,6 +87,10 @@ namespace StandIn.Player
             main._puttingPracticePanel = ModePanel(homeGo, "PuttingPractice Panel", IVConfig.LANDINGPAGE.PUTTINGPRACTICE_SCENE, IVConfig.LANDINGPAGE.PUTTINGPRACTICE_DATAMODE_SCENE);
             main._nearPinPanel = ModePanel(homeGo, "NearPin Panel", IVConfig.LANDINGPAGE.NEARPIN_SCENE, IVConfig.LANDINGPAGE.NEARPIN_DATAMODE_SCENE);
             main._gamePanel = ModePanel(homeGo, "Game Panel", IVConfig.LANDINGPAGE.GAME_SCENE, IVConfig.LANDINGPAGE.MULTI_SCENE);
+            // The game panel's course container holds the rows of the course halves (front and back nine).
+            var courses = main._gamePanel.GetComponent<IVGamePlayerPanel>()._courseContainer;
+            Option(courses, IVGameSetting.GameSettingEnum.CourseList1);
+            Option(courses, IVGameSetting.GameSettingEnum.CourseList2);
             home._firstSelect_dr = main._drivingRangesPanel.GetComponent<IVMainMenuPanel>()._graphicModeButton;
             home._firstSelect_pt = main._puttingPracticePanel.GetComponent<IVMainMenuPanel>()._graphicModeButton;
             home._firstSelect_np = main._nearPinPanel.GetComponent<IVMainMenuPanel>()._graphicModeButton;
@@ -129,26 +133,25 @@ namespace StandIn.Player
             }
         }
 
-        /// <summary>A setting popup (IVEditSettingPopup) with its rows in a scroll view, one layer per row; the first row is selected at opening.</summary>
+        /// <summary>A setting popup (IVEditSettingPopup) with its rows in the content of its scroll view, one layer per row; the
+        /// first row is selected at opening.</summary>
         static void EditSettingPopupPrefab(GameObject prefab, IVGameSetting.GameSettingEnum[] keys)
         {
             var popup = prefab.AddComponent<IVEditSettingPopup>();
-            var view = Placeholders.MakePrefabChild(prefab, "Scroll View", typeof(RectTransform), typeof(ScrollRect));
-            var content = Placeholders.MakePrefabChild(view, "Content", typeof(RectTransform));
+            var content = Placeholders.MakePrefabChild(prefab, "Content", typeof(RectTransform));
             content.GetComponent<RectTransform>().sizeDelta = new Vector2(800f, 100f * keys.Length);
-            popup._scrollRect = view.GetComponent<ScrollRect>();
             popup._itemContainerRect = content.GetComponent<RectTransform>();
             popup._stepCount = 1;
             var rows = new Button[keys.Length];
             for (int i = 0; i < keys.Length; i++)
             {
-                var layer = Placeholders.MakePrefabChild(content, "Layer " + i, typeof(RectTransform));
-                layer.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -100f * i);
-                rows[i] = Option(layer, keys[i], inPrefab: true).GetComponent<Button>();
+                rows[i] = Option(content, keys[i], inPrefab: true).GetComponent<Button>();
                 rows[i].navigation = new Navigation { mode = Navigation.Mode.Explicit };
+                var rect = rows[i].GetComponent<RectTransform>();
+                rect.anchoredPosition = new Vector2(0f, -100f * i);
                 popup._settingOptionsLayers.Add(new IVEditSettingPopup.SettingOptionsLayer
                 {
-                    parentRect = layer.GetComponent<RectTransform>(),
+                    parentRect = rect,
                     settingOptionList = new System.Collections.Generic.List<GameObject> { rows[i].gameObject }
                 });
             }
@@ -210,9 +213,16 @@ namespace StandIn.Player
             var popup = prefab.GetComponent<IVSettingPopup_ver2>();
             // Left empty in the prefab: Set selects the first item of the container that it shows.
             popup.m_firstSelectedObject = None();
+            // The selectable controls hold only their own components (the up and down buttons are buttons).
+            foreach (var hold in new[] { popup._upButton, popup._downButton })
+            {
+                hold.gameObject.AddComponent<Button>();
+                Placeholders.Complete(hold.gameObject);
+            }
 
             var radio = Placeholders.MakePrefabChild(prefab, "RadioButton", typeof(RectTransform), typeof(Toggle), typeof(IVSelectData));
             var label = Placeholders.MakePrefabChild(radio, "Item Label", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(IVLocalizedText));
+            Placeholders.Complete(radio);
             var select = radio.GetComponent<IVSelectData>();
             select._toggle = radio.GetComponent<Toggle>();
             select._title = label.GetComponent<TMP_Text>();
@@ -224,6 +234,7 @@ namespace StandIn.Player
             for (int i = 1; i <= 6; i++)
             {
                 var button = Placeholders.MakePrefabChild(emoji, "Emoji " + i, typeof(RectTransform), typeof(Image), typeof(Button));
+                Placeholders.Complete(button);
                 button.GetComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.Explicit };
                 var frame = Placeholders.MakePrefabChild(button, "Frame", typeof(RectTransform));
                 var icon = Placeholders.MakePrefabChild(frame, "Icon", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
@@ -238,6 +249,7 @@ namespace StandIn.Player
             for (int i = 0; i < ClubRows.Length; i++)
             {
                 var row = Placeholders.MakePrefabChild(content, ClubRows[i].ToString(), typeof(RectTransform), typeof(Button), typeof(IVClubSettingButtonAnim));
+                Placeholders.Complete(row);
                 var item = row.GetComponent<IVClubSettingButtonAnim>();
                 item._club = ClubRows[i];
                 item._valueText = Placeholders.MakePrefabChild(row, "Value", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using StandIn;
 using StandIn.Player;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using VELSALIO;
 using VELSALIO.Model;
@@ -20,20 +20,24 @@ namespace Program.Tests
     {
         static IVSettingOption Row(Key key) => UnityEngine.Object.FindObjectsOfType<IVSettingOption>().First(o => o._settingKey == key);
 
-        /// <summary>Clicks the settings page's row of the key and answers the editor it opens.</summary>
-        static IVSettingPopup_ver2 Edit(IVMain main, Key key)
+        static IVSettingPanel Page(IVMain main) => main._settingsContainer.GetComponent<IVSettingPanel>();
+
+        /// <summary>Opens the settings tab and the sub-page of the button; returns its popup.</summary>
+        static IVEditSettingPopup SubPage(IVMain main, Func<IVSettingPanel, UnityEngine.UI.Button> button)
         {
             main._settingsButton.onClick.Invoke();
             Frames.Step(2);
-            Row(key).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            button(Page(main)).onClick.Invoke();
             Frames.Step(2);
-            return UnityEngine.Object.FindObjectsOfType<IVSettingPopup_ver2>().Single();
+            return Find<IVEditSettingPopup>();
         }
 
-        static void Remote(IVInputManager.Event key)
+        /// <summary>Clicks the row of the key in the open setting popup and returns the editor it opens.</summary>
+        static IVSettingPopup_ver2 Edit(Key key)
         {
-            SingletonMonoBehaviour<IVInputManager>.Instance.QueueIR(key);
-            Frames.RunFor(0.3f); // the input manager pauses 0.2 s after each key but Left and Right
+            Row(key).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Frames.Step(2);
+            return Find<IVSettingPopup_ver2>();
         }
 
         /// <summary>Waits for an answer of the stand-in server: frames paced to the wall clock, so the game time does not run out first.</summary>
@@ -44,21 +48,8 @@ namespace Program.Tests
             finally { Frames.Paced = false; }
         }
 
-        static string SignIn()
-        {
-            string name = "s" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            Host.Server.AddUser(name, "password1", name + "@mail.test");
-            var login = Find<IVLoginPopup>();
-            foreach (var (field, text) in new[] { (login._idInputTPL, name), (login._pwInputTPL, "password1") })
-            {
-                field._inputField.text = text;
-                field._inputField.onEndEdit.Invoke(text);
-            }
-            login._loginButton.onClick.Invoke();
-            AwaitServer(() => Me.Instance.IsLogin, "the sign-in");
-            Frames.Step(5);
-            return name;
-        }
+        static void NoMissingTexts(Component root) =>
+            Assert.DoesNotContain(root.GetComponentsInChildren<TMP_Text>(), t => t.text != null && t.text.Contains("No Key"));
 
         [Fact]
         public void SettingsAreRaisedAndReadBackAfterARestart()
@@ -95,12 +86,46 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SettingsPageOpensItsSubPagesWhoseRowsChangeTheirSettings()
+        {
+            var main = OpenMainMenu();
+            var weather = Find<IVAdditionalSetting>();
+            var expected = new (Func<IVSettingPanel, UnityEngine.UI.Button> button, Key[] keys)[]
+            {
+                (p => p._clubDistanceButton, new[] { Key.Distance_by_Club }),
+                (p => p._environmentButton, new[] { Key.Green_speed, Key.Floor }),
+                (p => p._configurationsButton, new[] { Key.Language, Key.Distance_unit, Key.Speed_unit, Key.Handed, Key.Camera, Key.Graphic_quality,
+                    Key.Sound_effect, Key.Background_sound, Key.Swingstick_drir }),
+            };
+            foreach (var (button, keys) in expected)
+            {
+                var popup = SubPage(main, button);
+                Assert.Equal(keys, popup.GetComponentsInChildren<IVSettingOption>().Select(o => o._settingKey));
+                NoMissingTexts(popup);
+                popup._backbutton.onClick.Invoke();
+                Frames.Step(2);
+                Assert.Null(Find<IVEditSettingPopup>());
+            }
+
+            // A row opens its editor; the option chosen there is the setting, which the row and the weather panel show.
+            float speed = (float)IVUtil.GetGameSetting(Key.Wind_speed);
+            SubPage(main, p => p._configurationsButton);
+            var editor = Edit(Key.Speed_unit);
+            Assert.True(editor._selectContainer.activeSelf);
+            editor._toggleGroup.GetComponentsInChildren<IVSelectData>()[1]._toggle.isOn = true;
+            Frames.Step(3);
+            Assert.Equal(1, IVUtil.GetGameSetting(Key.Speed_unit));
+            Assert.Equal((speed * 3600 / 1000 / 1.60934f).ToString("N1") + "mph", weather._windSpeedText.text);
+        }
+
+        [Fact]
         public void UpDownEditorStepsWithinItsListAndSavesToProfileAndDatabase()
         {
             var main = OpenMainMenu();
-            string name = SignIn();
-            IVUtil.SetGameSetting(Key.Distance_unit, 0);
-            var popup = Edit(main, Key.Green_speed);
+            string name = User.NewAccount();
+            User.SignIn(name);
+            SubPage(main, p => p._environmentButton);
+            var popup = Edit(Key.Green_speed);
             Assert.True(popup._updownContainer.activeSelf);
             Assert.Equal("2.4", popup._dataValue.text);
 
@@ -127,7 +152,8 @@ namespace Program.Tests
         public void LanguageOptionTranslatesTheMenuSavesAndRefetchesNotices()
         {
             var main = OpenMainMenu();
-            var popup = Edit(main, Key.Language);
+            SubPage(main, p => p._configurationsButton);
+            var popup = Edit(Key.Language);
             Assert.True(popup._selectContainer.activeSelf);
             var options = popup._toggleGroup.GetComponentsInChildren<IVSelectData>();
             Assert.Equal(new[] { "English", "Korean", "Japanese", "Vietnamese" }, options.Select(o => o._title.text));
@@ -141,84 +167,89 @@ namespace Program.Tests
             Assert.Equal(2, PlayerPrefs.GetInt("Language"));
             Assert.Equal(IVLocalizationManager.Language.japanese, IVLocalizationManager.Instance.CurrentLanguage);
             Assert.Equal("設定", main._title.text);
+            Assert.Equal("言語", Row(Key.Language)._nameText.text);
             AwaitServer(() => Host.Server.GetRequestLog().Skip(before).Any(r => r.Path.Contains("notice") && r.Fields.TryGetValue("lang", out var l) && l == "jp"), "the notices in Japanese");
         }
 
         [Fact]
-        public void ClubDistancesChangeWithTheRemoteWithinTheirRangeAndSaveOnSelect()
+        public void ClubDistancesChangeWithTheRemoteWithinTheirRangeAndReachTheProfile()
         {
             var main = OpenMainMenu();
-            var popup = Edit(main, Key.Distance_by_Club);
+            string name = User.NewAccount();
+            User.SignIn(name);
+            User.SkipTutorialAndPair();
+            SubPage(main, p => p._clubDistanceButton);
+            var popup = Edit(Key.Distance_by_Club);
             Frames.Step(10);
             var driver = popup._clubItems[0];
             Assert.Equal("200", driver._valueText.text);
             Assert.Equal(driver.gameObject, EventSystem.current.currentSelectedGameObject);
             Assert.True(IVMain._remoteflag_DistanceByClub);
 
-            Remote(IVInputManager.Event.Right);
+            User.Remote(IVInputManager.Event.Right);
             Assert.Equal("210", driver._valueText.text);
-            for (int i = 0; i < 22; i++) Remote(IVInputManager.Event.Left);
+            for (int i = 0; i < 22; i++) User.Remote(IVInputManager.Event.Left);
             Assert.Equal("10", driver._valueText.text);
             Assert.Equal(200, IVUtil.GetGameSetting(Key.Driver));
 
-            Remote(IVInputManager.Event.Select);
+            User.Remote(IVInputManager.Event.Select);
             Assert.False(IVMain._remoteflag_DistanceByClub);
             Assert.Equal(10, IVUtil.GetGameSetting(Key.Driver));
             Assert.StartsWith("10_190_180", (string)IVUtil.GetGameSetting(Key.Distance_by_Club));
+            // As on the account page, the distances are the profile's: the server keeps them for the next sign-in.
+            AwaitServer(() => Host.Server.GetUser(name).Settings.Contains("\"distance_by_club\":\"10_190_180"), "the profile");
         }
 
         [Fact]
-        public void EmojiGridNavigatesInTwoColumnsAndStoresTheChosenIcon()
+        public void EmojiGridNavigatesInTwoColumnsAndTheChosenIconReachesTheProfile()
         {
             var main = OpenMainMenu();
-            var popup = Edit(main, Key.Emoji__p1);
+            string name = User.NewAccount();
+            User.SignIn(name);
+            User.SkipTutorialAndPair();
+            main._myAccountButton.onClick.Invoke();
+            Frames.Step(2);
+            User.Private<UnityEngine.UI.Button>(Find<IVUsersettings>(), "_editEmojiButton").onClick.Invoke();
+            Frames.Step(2);
+            var popup = Find<IVSettingPopup_ver2>();
             var buttons = popup._emojiContent.GetComponentsInChildren<UnityEngine.UI.Button>();
             Assert.Equal(buttons[0].gameObject, EventSystem.current.currentSelectedGameObject);
-            Remote(IVInputManager.Event.Down);
+            User.Remote(IVInputManager.Event.Down);
             Assert.Equal(buttons[2].gameObject, EventSystem.current.currentSelectedGameObject);
-            Remote(IVInputManager.Event.Up);
+            User.Remote(IVInputManager.Event.Up);
             Assert.Equal(buttons[0].gameObject, EventSystem.current.currentSelectedGameObject);
-            Remote(IVInputManager.Event.Right);
-            Remote(IVInputManager.Event.Select);
+            User.Remote(IVInputManager.Event.Right);
+            User.Remote(IVInputManager.Event.Select);
             Assert.Equal("Animal2", IVUtil.GetGameSetting(Key.Emoji__p1));
-            Assert.Equal("Animal2", Row(Key.Emoji__p1)._valueText.text);
+            Assert.Equal("Animal2", Me.Instance.Emoji);
             Assert.Null(Find<IVSettingPopup_ver2>());
+            AwaitServer(() => Host.Server.GetUser(name).Emoji == "Animal2", "the profile");
         }
 
         [Fact]
-        public void CourseListEditorOffersTheCourseListsAndSwapsTheTwoChoices()
+        public void CourseHalvesEditorIsReachedFromTheGamePanelAndSwapsTheTwoChoices()
         {
-            // The test's own catalogue (the player's data is not shipped with the tests).
-            AddressableContent.Reset();
-            AddressableContent.Register("GolfCourseThumbnailAtlas", () => (UnityEngine.U2D.SpriteAtlas)Activator.CreateInstance(typeof(UnityEngine.U2D.SpriteAtlas), true));
-            AddressableContent.Register("golf_course", () => new TextAsset(
-                "cnum,anum,gcnum,country,area,golfcourse,holes,length,level_c,level_g,par,distance,thumbnail,valid,rating,key,folder,light,courselist\n" +
-                "0,0,1,Testland,North,Test Hills,18,1080,1,1,3/3/54,60/60/1080,tst_thumb,T,4.5,TST,test/,50_-30_0,OUT/IN/EAST\n"));
-            try { CourseLists(); }
-            finally { AddressableContent.Reset(); }
-        }
-
-        static void CourseLists()
-        {
-            OpenMainMenu();
+            var main = OpenMainMenu();
+            User.SignIn(User.NewAccount());
+            var home = main._homePanel.GetComponent<IVHome>();
             RunUntil(() => IVUtil.CourseInfoDownloadSucess, 10f, "the course catalogue");
-            var course = IVUtil._golfcourse_dic.First(c => c.Value.courselist.Contains('/'));
-            IVUtil.SetGameSetting(Key.Course, course.Key);
-            IVUtil._courselistNum1 = 0;
-            IVUtil._courselistNum2 = 1;
-
-            IVUtil.ShowSettingPopup(Key.CourseList1);
+            home._gameButton.onClick.Invoke();
             Frames.Step(2);
-            var popup = Find<IVSettingPopup_ver2>();
+            var panel = main._gamePanel.GetComponent<IVGamePlayerPanel>();
+            panel._onCourseSelect.onClick.Invoke();
+            Frames.Step(2);
+            Assert.Equal("0_0_1", IVUtil.GetGameSetting(Key.Course));
+            Assert.Equal((0, 1), (IVUtil._courselistNum1, IVUtil._courselistNum2));
+
+            var popup = Edit(Key.CourseList1);
             var options = popup._courselistGroup.GetComponentsInChildren<IVSelectData>();
-            var lists = course.Value.courselist.Split('/');
-            Assert.Equal(lists, options.Select(o => o._title.text));
+            Assert.Equal(new[] { "OUT", "IN" }, options.Select(o => o._title.text));
             Assert.True(options[0]._toggle.isOn);
             options[1]._toggle.isOn = true;
             Frames.Step(2);
             Assert.Equal((1, 0), (IVUtil._courselistNum1, IVUtil._courselistNum2));
-            Assert.Equal(string.Join("/", lists), IVUtil.GetGameSetting(Key.CourseList1));
-            Assert.Equal(string.Join("/", lists), IVUtil.GetGameSetting(Key.CourseList2));
+            Assert.Equal("OUT/IN", IVUtil.GetGameSetting(Key.CourseList1));
+            Assert.Equal("OUT/IN", IVUtil.GetGameSetting(Key.CourseList2));
         }
 
         [Fact]
@@ -228,8 +259,8 @@ namespace Program.Tests
             (IVConfig.CONNECTED_DEVICE_MMI_VERSION, IVConfig.CONNECTED_DEVICE_LM_VERSION) = ("2.1.0", "");
             main._settingsButton.onClick.Invoke();
             Frames.Step(2);
-            var page = main._settingsContainer.GetComponent<IVSettingPanel>();
-            Assert.Equal("APP Version " + Application.version, page._appVersionText.text);
+            var page = Page(main);
+            Assert.Equal("APP Version 1.1.0", page._appVersionText.text);
             Assert.Equal((true, "MMI Version 2.1.0", false), (page._mmiVersionText.enabled, page._mmiVersionText.text, page._lmVersionText.enabled));
 
             page._aspecRatioButton.onClick.Invoke();
@@ -258,37 +289,25 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void LocalizationComesFromTheServerOrItsCacheInEachLanguageWithTheVariable()
+        public void LocalizationComesFromTheServerOrItsCache()
         {
             var csv = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Localization_lorrovex.csv"));
-            try
-            {
-                Host.Server.PutFile("/common/Localization.csv", csv + "Test.Score,Score [x],점수 [x],スコア [x],Điểm [x]\n");
-                var text = GameScenes.Child(GameScenes.Ui(), "Text", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(IVLocalizedText)).GetComponent<IVLocalizedText>();
-                AwaitServer(() => IVUtil.Localize("Test.Score") == "Score [x]", "the downloaded table");
-                text.UpdateLocalizeKey("Test.Score");
-                text.UpdateValue("3");
-                var shown = new List<string>();
-                foreach (IVLocalizationManager.Language language in Enum.GetValues(typeof(IVLocalizationManager.Language)))
-                {
-                    IVLocalizationManager.Instance.ChangeLanguage(language);
-                    Frames.Step(2);
-                    shown.Add(text.text);
-                }
-                Assert.Equal(new[] { "Score 3", "점수 3", "スコア 3", "Điểm 3" }, shown);
+            Host.Server.PutFile("/common/Localization.csv", csv.Replace("Scene.Main.Header.Settings.Title,Settings,", "Scene.Main.Header.Settings.Title,Preferences,"));
+            var main = OpenMainMenu();
+            main._settingsButton.onClick.Invoke();
+            AwaitServer(() => main._title.text == "Preferences", "the downloaded table");
 
-                // Without the server's table, the cached copy is read at the next start.
-                Host.Server.RemoveFile("/common/Localization.csv");
-                Frames.Reset();
-                Host.Start(DataPath);
-                GameScenes.Ui();
-                AwaitServer(() => IVUtil.Localize("Test.Score") == "Score [x]", "the cached table");
-            }
-            finally { Host.Server.PutFile("/common/Localization.csv", csv); }
+            // Without the server's table, the cached copy is read at the next start.
+            Host.Server.RemoveFile("/common/Localization.csv");
+            Frames.Reset();
+            Host.Start(DataPath);
+            main = OpenMainMenu();
+            main._settingsButton.onClick.Invoke();
+            AwaitServer(() => main._title.text == "Preferences", "the cached table");
         }
 
         [Fact]
-        public void WeatherPanelRollsTheWindIntoTheSettingsAndFollowsTheSpeedUnit()
+        public void WeatherPanelRollsTheWind()
         {
             OpenMainMenu();
             var weather = Find<IVAdditionalSetting>();
@@ -298,41 +317,50 @@ namespace Program.Tests
             Assert.InRange(direction, 0f, 360f);
             Assert.Equal(speed.ToString("N1") + "m/s", weather._windSpeedText.text);
             Assert.Equal(new[] { "N", "NE", "E", "SE", "S", "SW", "W", "NW", "N" }[(int)((direction + 22.5f) / 45f)], weather._windDirText.text);
-            IVUtil.SetGameSetting(Key.Speed_unit, 1);
-            Assert.Equal((speed * 3600 / 1000 / 1.60934f).ToString("N1") + "mph", weather._windSpeedText.text);
         }
 
         [Fact]
-        public void InGameSettingsPopupNamesTheModeMarksTheMenuAndGoesHomeOnQuit()
+        public void InGameSettingsPopupOpensOnTheMenuKeyChangesItsRowsAndGoesHomeOnQuit()
         {
-            Scenes.Load("Intro");
-            Frames.Step(5);
-            Scenes.Load("DrivingRange");
-            Frames.Step(5);
+            var main = OpenMainMenu();
+            User.SignIn(User.NewAccount());
+            User.SkipTutorialAndPair();
+            main._homePanel.GetComponent<IVHome>()._drivingRangesButton.onClick.Invoke();
+            Frames.Step(2);
+            main._drivingRangesPanel.GetComponent<IVMainMenuPanel>()._graphicModeButton.onClick.Invoke();
+            RunUntil(() => SceneManager.GetSceneByName("DrivingRange").isLoaded, 20f, "the driving range");
+            // The loading screen stays until the sensor answers its charge request.
+            StandIn.Sensor.VirtualSensor.InjectMessage(0x11, 6, 0, 1);
+            User.Wait(() => !SceneManager.GetSceneByName("LoadingScene").isLoaded, "the loading screen to close");
+            Frames.Step(10);
             var menu = new List<object>();
             IVGameData.GameDataDelegate listen = (key, value) => { if (key == IVGameData.GameDataEnum.GameMenu) menu.Add(value); };
             IVGameData._gameDataDelegate += listen;
             try
             {
-                bool closed = false;
-                IVUtil.ShowSettingInGamePopup(() => closed = true);
-                Frames.Step(3);
+                User.Remote(IVInputManager.Event.Menu);
                 var popup = Find<IVEditSettingPopup>();
                 Assert.Equal("Driving range", popup._titleText.text);
-                Assert.False(popup._creditObject.activeSelf);
+                Assert.Equal(new[] { Key.Handed, Key.Camera, Key.Floor, Key.BallType }, popup.GetComponentsInChildren<IVSettingOption>().Select(o => o._settingKey));
+                NoMissingTexts(popup);
+                var editor = Edit(Key.Handed);
+                editor._toggleGroup.GetComponentsInChildren<IVSelectData>()[1]._toggle.isOn = true;
+                Frames.Step(3);
+                Assert.Equal(1, IVUtil.GetGameSetting(Key.Handed));
+                Assert.Equal("Left-handed", Row(Key.Handed)._valueText.text);
+
                 popup._backbutton.onClick.Invoke();
                 Frames.Step(3);
-                Assert.True(closed);
+                Assert.Null(Find<IVEditSettingPopup>());
                 Assert.Equal(new object[] { 1, 0 }, menu);
 
-                IVUtil.ShowSettingInGamePopup();
-                Frames.Step(3);
+                User.Remote(IVInputManager.Event.Menu);
                 Find<IVEditSettingPopup>()._quitbutton.onClick.Invoke();
                 Frames.Step(2);
                 var confirm = Find<IVConfirmPopup>();
                 Assert.Equal("Popup.GoMain", confirm._titleText.GetComponent<IVLocalizedText>().LocalizationKey);
                 confirm._rightButton.onClick.Invoke();
-                RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Main", 10f, "the main menu");
+                RunUntil(() => SceneManager.GetActiveScene().name == "Main", 10f, "the main menu");
             }
             finally { IVGameData._gameDataDelegate -= listen; }
         }

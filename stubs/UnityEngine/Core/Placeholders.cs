@@ -211,6 +211,10 @@ namespace UnityEngine.StandIn
             finally { World.BuildingPrefab = false; }
         }
 
+        /// <summary>Marks a built object as holding all its components, as authored: asked for another, it answers none
+        /// (a check whether a selected control is a setting row, say, must not make it one).</summary>
+        public static void Complete(GameObject go) => go.m_IsPlaceholder = false;
+
         /// <summary>A child of a prefab made by MakePrefab, with the given components.</summary>
         public static GameObject MakePrefabChild(GameObject prefab, string name, params Type[] components)
         {
