@@ -34,6 +34,7 @@ namespace StandIn.Server
         Task _loop;
 
         readonly Dictionary<string, byte[]> _files = new Dictionary<string, byte[]>(StringComparer.Ordinal);
+        readonly HashSet<string> _removed = new HashSet<string>(StringComparer.Ordinal);
         readonly List<KeyValuePair<string, string>> _directories = new List<KeyValuePair<string, string>>();
         readonly List<ServerRequest> _requests = new List<ServerRequest>();
 
@@ -120,14 +121,19 @@ namespace StandIn.Server
         /// <summary>Serves <paramref name="data"/> at <paramref name="path"/> (e.g. "/live/AssetData/assets_meta_v1.5.json").</summary>
         public void PutFile(string path, byte[] data)
         {
-            lock (_lock) _files[NormalizePath(path)] = data ?? new byte[0];
+            lock (_lock)
+            {
+                _files[NormalizePath(path)] = data ?? new byte[0];
+                _removed.Remove(NormalizePath(path));
+            }
         }
 
         public void PutFile(string path, string text) => PutFile(path, Encoding.UTF8.GetBytes(text ?? ""));
 
+        /// <summary>Takes a file off the server, one put in or one of a served directory.</summary>
         public bool RemoveFile(string path)
         {
-            lock (_lock) return _files.Remove(NormalizePath(path));
+            lock (_lock) return _files.Remove(NormalizePath(path)) | _removed.Add(NormalizePath(path));
         }
 
         /// <summary>Serves the files under <paramref name="directory"/> at <paramref name="urlPrefix"/> (e.g. "/live/").</summary>
@@ -152,6 +158,7 @@ namespace StandIn.Server
                 if (_files.TryGetValue(path, out data)) return true;
                 // The file-share root of the local network (\\203.0.113.10\Storage\live\...) holds the CDN's "/live/" tree.
                 if (path.StartsWith("/Storage/", StringComparison.Ordinal) && _files.TryGetValue(path.Substring("/Storage".Length), out data)) return true;
+                if (_removed.Contains(path)) return false;
                 foreach (var d in _directories)
                 {
                     if (!path.StartsWith(d.Key, StringComparison.Ordinal)) continue;

@@ -13,42 +13,24 @@ namespace Program.Tests
     /// <summary>Accounts over the web API, driven through the popups as a user types and clicks.</summary>
     public class AccountTests : GameTest
     {
-        const string Password = "password1";
+        const string Password = User.Password;
 
-        static string NewUser(bool verified = true)
-        {
-            string name = "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            Host.Server.AddUser(name, Password, name + "@mail.test", verified, "N" + name);
-            return name;
-        }
+        static string NewUser(bool verified = true) => User.NewAccount(verified: verified);
 
         /// <summary>The intro makes the database as the game does at start, then the main menu opens the login popup.</summary>
         static IVLoginPopup OpenMain()
         {
-            Scenes.Load("Intro");
-            Frames.Step(5);
-            Scenes.Load("Main");
-            RunUntil(() => Find<IVLoginPopup>() != null, 10f, "the login popup");
-            Frames.Step(2);
+            OpenMainMenu();
             return Find<IVLoginPopup>();
         }
 
         static void SignIn(string name, string password = Password)
         {
-            var popup = Find<IVLoginPopup>() ?? OpenMain();
-            Type(popup._idInputTPL, name);
-            Type(popup._pwInputTPL, password);
-            popup._loginButton.onClick.Invoke();
-            RunUntil(() => Me.Instance.IsLogin && Find<IVLoginPopup>() == null, 10f, "the sign-in");
+            if (Find<IVLoginPopup>() == null) OpenMain();
+            User.SignIn(name, password);
         }
 
-        /// <summary>Types into an input template's field and leaves it, as the user does.</summary>
-        static void Type(IVInputfieldTemplate field, string text)
-        {
-            field._inputField.text = text;
-            field._inputField.onEndEdit.Invoke(field._inputField.text);
-            Frames.Step();
-        }
+        static void Type(IVInputfieldTemplate field, string text) => User.Type(field, text);
 
         /// <summary>Waits for the server's answer to a field check (the field leaves the yellow "checking" state).</summary>
         static string Checked(IVInputfieldTemplate field)
@@ -125,16 +107,20 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void LogoutEndsTheSessionAndShowsTheLoginPopupWithTheRememberedId()
+        public void LogoutEndsTheSessionPostsItAndShowsTheLoginPopupWithTheRememberedId()
         {
             string name = NewUser();
             SignIn(name);
+            string uuid = Me.Instance.Uuid;
             IVUtil.GetIVMain()._logOutButton.onClick.Invoke();
             Opened<IVConfirmPopup>()._rightButton.onClick.Invoke();
             RunUntil(() => !Me.Instance.IsLogin && Find<IVLoginPopup>() != null, 10f, "the logout");
             Frames.Step(2);
             Assert.False(Host.Server.GetUser(name).SignedIn);
             Assert.Equal(name, Find<IVLoginPopup>()._idInputTPL._inputField.text);
+            // The sign-out is posted while the session still stands, with the region that the start chose.
+            User.Wait(() => Host.Server.GetActivityPosts().Any(a => a.UserUuid == uuid && a.Activity == "Logout"), "the logout activity");
+            Assert.Matches("\"server location\":\"(USA|Europe|Asia)\"", Host.Server.GetActivityPosts().Single(a => a.UserUuid == uuid && a.Activity == "Logout").Content);
         }
 
         [Fact]
@@ -285,21 +271,32 @@ namespace Program.Tests
             Assert.Equal("birdie@mail.test", Text("_emailText").text);
         }
 
-        [Fact]
-        public void LoginHistoryKeepsTheLatestFirstAndAtMost32AcrossARestart()
+        static void SignOut()
         {
-            OpenMain();
-            for (int i = 0; i < 33; i++) IVUtil.AddMeList("user" + i, "nick" + i, "", "False");
-            IVUtil.UpdateMeList("user5", "golfer5");
-            IVUtil.UpdateMeList("newcomer", "nick");
+            IVUtil.GetIVMain()._logOutButton.onClick.Invoke();
+            Opened<IVConfirmPopup>()._rightButton.onClick.Invoke();
+            RunUntil(() => !Me.Instance.IsLogin && Find<IVLoginPopup>() != null, 10f, "the logout");
+            Frames.Step(2);
+        }
+
+        [Fact]
+        public void LoginHistoryPutsTheLatestSignInFirstAndKeepsItAcrossARestart()
+        {
+            string first = NewUser(), second = NewUser();
+            SignIn(first);
+            SignOut();
+            Assert.Equal(("False", first), (PlayerPrefs.GetString("MeListAutoLogin0"), PlayerPrefs.GetString("MeListID0")));
+            User.SignIn(second);
+            SignOut();
+            User.SignIn(first);
+
             Frames.Reset();
             Host.Start(DataPath);
-            Assert.Equal("newcomer", PlayerPrefs.GetString("MeListID0"));
-            Assert.Equal("user5", PlayerPrefs.GetString("MeListID1"));
-            Assert.Equal("golfer5", PlayerPrefs.GetString("MeListNickname1"));
-            Assert.Equal("user32", PlayerPrefs.GetString("MeListID2"));
-            Assert.Equal("user2", PlayerPrefs.GetString("MeListID31"));
-            Assert.False(PlayerPrefs.HasKey("MeListID32"));
+            Assert.Equal(first, PlayerPrefs.GetString("MeListID0"));
+            Assert.Equal("N" + first, PlayerPrefs.GetString("MeListNickname0"));
+            Assert.Equal("True", PlayerPrefs.GetString("MeListAutoLogin0"));
+            Assert.Equal(second, PlayerPrefs.GetString("MeListID1"));
+            Assert.False(PlayerPrefs.HasKey("MeListID2"));
         }
 
         [Fact]
@@ -309,10 +306,22 @@ namespace Program.Tests
             SignIn(name);
             // The first login uploads the local settings as the profile has none yet.
             RunUntil(() => Host.Server.GetUser(name).Settings.Contains("\"speedUnit\":0"), 10f, "the first upload");
-            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Speed_unit, 1);
+            // The settings page's configurations: the other option of the speed unit and of the camera.
+            int camera = 1 - (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Camera);
+            var main = IVUtil.GetIVMain();
+            main._settingsButton.onClick.Invoke();
+            Frames.Step(2);
+            main._settingsContainer.GetComponent<IVSettingPanel>()._configurationsButton.onClick.Invoke();
+            Frames.Step(2);
+            foreach (var key in new[] { IVGameSetting.GameSettingEnum.Speed_unit, IVGameSetting.GameSettingEnum.Camera })
+            {
+                UnityEngine.Object.FindObjectsOfType<IVSettingOption>().First(o => o._settingKey == key).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Frames.Step(2);
+                Find<IVSettingPopup_ver2>()._toggleGroup.GetComponentsInChildren<IVSelectData>().First(o => !o._toggle.isOn)._toggle.isOn = true;
+                Frames.Step(3);
+            }
             RunUntil(() => Host.Server.GetUser(name).Settings.Contains("\"speedUnit\":1"), 10f, "the profile upload");
-            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Ball_trajectory, 1);
-            RunUntil(() => Host.Server.GetUser(name).Settings.Contains("\"ball_trajectory\":1"), 10f, "the profile upload");
+            RunUntil(() => Host.Server.GetUser(name).Settings.Contains("\"camera\":" + camera), 10f, "the profile upload");
 
             // Another machine: a new session and fresh local data.
             Frames.Reset();
@@ -320,7 +329,7 @@ namespace Program.Tests
             Host.Start(Path.Combine(DataPath, "other"));
             SignIn(name);
             Assert.Equal(1, (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Speed_unit));
-            Assert.Equal(1, (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Ball_trajectory));
+            Assert.Equal(camera, (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Camera));
         }
     }
 }

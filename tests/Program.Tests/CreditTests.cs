@@ -52,29 +52,18 @@ namespace Program.Tests
             StandIn.Billing.Reset();
         }
 
-        /// <summary>Opens the main menu (with the settings that the intro reads) and signs in through the login popup.</summary>
+        /// <summary>Opens the main menu from the start and signs in a new account with the given wallet.</summary>
         internal static void SignIn(int credit = 0)
         {
-            // The stand-in server lives as long as the test process: each test signs in a new account.
-            string user = "g" + System.Guid.NewGuid().ToString("N").Substring(0, 12);
-            Server.AddUser(user, "password1", user + "@example.com");
-            Server.SetUserCredit(user, credit);
-            Scenes.Load("Main");
-            IVGameSetting.Init();
-            Wait(() => Find<IVLoginPopup>() != null, "the login popup");
-            var login = Find<IVLoginPopup>();
-            login._idInputTPL._inputField.text = user;
-            login._pwInputTPL._inputField.text = "password1";
-            login._loginButton.onClick.Invoke();
-            Wait(() => Me.Instance.IsLogin, "the sign-in");
+            OpenMainMenu();
+            User.SignIn(User.NewAccount(credit));
         }
 
-        /// <summary>Connects the virtual sensor through the connector, as the pairing popup does.</summary>
+        /// <summary>Pairs the sensor through the pairing popup that follows the sign-in.</summary>
         internal static void ConnectSensor()
         {
-            var connector = SingletonMonoBehaviour<DRANOFENConnector>.Instance;
-            connector.ConnectBLE("00:11:22:33:44:55");
-            Wait(() => connector.IsBLEConnected && IVConfig.CONNECTED_DEVICE_SERIALNUMBER == "SN0001", "the sensor");
+            User.SkipTutorialAndPair();
+            Wait(() => IVConfig.CONNECTED_DEVICE_SERIALNUMBER == "SN0001", "the sensor's serial");
         }
 
         /// <summary>Types into an input field as a user does: select it, one character at a time, then leave it.</summary>
@@ -90,7 +79,8 @@ namespace Program.Tests
         /// <summary>The activities the server received for the signed-in user, oldest first.</summary>
         static string[] Activities() => Server.GetActivityPosts().Where(a => a.UserUuid == Me.Instance.Uuid).Select(a => a.Activity).ToArray();
 
-        static string CreditLabel => IVUtil.GetIVMain()._creditUI[0].text;
+        /// <summary>The label on the credit button, as the user sees it.</summary>
+        static string CreditLabel => IVUtil.GetIVMain()._creditButton.GetComponentInChildren<TMP_Text>().text;
 
         /// <summary>The credit button opens the credit page, which loads the product list and starts the store.</summary>
         static IVChargeCreditUI OpenCreditPage()
@@ -230,31 +220,37 @@ namespace Program.Tests
             Assert.Equal("15", CreditLabel);
         }
 
-        static IVGameSceneEntrancePopup ShownEntrancePopup() =>
-            UnityEngine.GameObject.FindGameObjectWithTag(IVConfig.TAG_MODAL_WINDOWS).GetComponentInChildren<IVGameSceneEntrancePopup>();
+        /// <summary>The game panel's play button asks the entrance popup (the game button opens the panel once the catalogue is in).</summary>
+        static IVGameSceneEntrancePopup OpenEntrancePopup()
+        {
+            var main = IVUtil.GetIVMain();
+            Wait(() => IVUtil.CourseInfoDownloadSucess, "the course catalogue");
+            main._homePanel.GetComponent<IVHome>()._gameButton.onClick.Invoke();
+            Frames.Step(2);
+            main._gamePanel.GetComponent<IVMainMenuPanel>()._graphicModeButton.onClick.Invoke();
+            Frames.Step(2);
+            return Find<IVGameSceneEntrancePopup>();
+        }
 
         [Fact]
         public void PlayNeedsEighteenCreditsPerPlayer()
         {
             Server.SetDeviceWallet("SN0001", 8);
             SignIn(credit: 10);
-            bool? play = null;
-            IVUtil.ShowGameSceneEntrancePopup(ok => play = ok);
-            var popup = ShownEntrancePopup();
+            var popup = OpenEntrancePopup();
             Assert.False(popup._playButton.interactable);
             Assert.True(popup._creditAlert.activeSelf);
             popup._cancelButton.onClick.Invoke();
-            Assert.False(play);
             Frames.Step(30);
+            Assert.Equal(IVConfig.LANDINGPAGE.GAME_PAGE, IVConfig._landingPage);
 
             ConnectSensor();
             Wait(() => Me.Instance.Device_CreditBalance == 8, "the device wallet");
-            IVUtil.ShowGameSceneEntrancePopup(ok => play = ok);
-            popup = ShownEntrancePopup();
+            popup = OpenEntrancePopup();
             Assert.Equal("18", popup._yourCreditsText.text);
             Assert.True(popup._playButton.interactable);
             popup._playButton.onClick.Invoke();
-            Assert.True(play);
+            Assert.Equal(IVConfig.LANDINGPAGE.GAME_SCENE, IVConfig._landingPage);
         }
     }
 }

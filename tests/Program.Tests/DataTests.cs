@@ -1,11 +1,8 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using UnityEngine;
 using UnityEngine.StandIn;
-using VELSALIO.Model;
+using VELSALIO;
 using Xunit;
 using static StandIn.Player.Host;
 
@@ -15,36 +12,46 @@ namespace Program.Tests
     public class DataTests : SessionTest
     {
         [Fact]
-        public void DatabaseKeepsTheGuestsSettings()
+        public void DatabaseKeepsTheGuestsSettingsAcrossARestart()
         {
-            // The intro instantiates the Database prefab, then reads the settings.
-            var prefab = Placeholders.MakePrefab("Database", typeof(IVDatabase));
-            prefab.tag = "Database";
-            Placeholders.MakePrefabChild(prefab, "SimpleSQL", typeof(SimpleSQL.SimpleSQLManager));
-            Object.Instantiate(prefab).name = "Database";
-            Frames.Step();
-            IVGameSetting.Init();
+            var main = OpenMainMenu();
             Assert.True(File.Exists(Path.Combine(DataPath, "DorvoRixDB.bytes")));
-
-            Me.Instance.GuestLogin();
+            Find<IVLoginPopup>()._guestButton.onClick.Invoke();
+            Frames.Step(2);
             var db = SingletonMonoBehaviour<IVDatabase>.Instance;
-            Assert.Equal("1", db.DBReturnVar("SELECT Camera FROM DorvoRixDB WHERE ID = 'Guest'"));
-            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Distance_unit, 1);
+            Assert.Equal("0", db.DBReturnVar("SELECT Distance_unit FROM DorvoRixDB WHERE ID = 'Guest'"));
+
+            // The guest picks yards on the settings page; the database row follows.
+            main._settingsButton.onClick.Invoke();
+            Frames.Step(2);
+            main._settingsContainer.GetComponent<IVSettingPanel>()._configurationsButton.onClick.Invoke();
+            Frames.Step(2);
+            Object.FindObjectsOfType<IVSettingOption>().First(o => o._settingKey == IVGameSetting.GameSettingEnum.Distance_unit).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Frames.Step(2);
+            Find<IVSettingPopup_ver2>()._toggleGroup.GetComponentsInChildren<IVSelectData>()[1]._toggle.isOn = true;
+            Frames.Step(2);
             Assert.Equal("1", db.DBReturnVar("SELECT Distance_unit FROM DorvoRixDB WHERE ID = 'Guest'"));
 
-            db.DBCommand("UPDATE DorvoRixDB SET Speed_unit = 1 WHERE ID = 'Guest'");
-            IVUtil.DbSettingDataSetup();
-            Assert.Equal(1, (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Speed_unit));
-            Assert.Single(db._SQLManager.Query<DorvoRixDB>("SELECT * FROM DorvoRixDB WHERE ID = 'Guest'"));
+            Frames.Reset();
+            ResetSession();
+            Start(DataPath);
+            OpenMainMenu();
+            Find<IVLoginPopup>()._guestButton.onClick.Invoke();
+            Frames.Step(2);
+            Assert.Equal(1, (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Distance_unit));
+            Assert.Single(SingletonMonoBehaviour<IVDatabase>.Instance._SQLManager.Query<DorvoRixDB>("SELECT * FROM DorvoRixDB WHERE ID = 'Guest'"));
         }
 
-        static string Md5(string text) => string.Concat(MD5.HashData(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("X2")));
-
-        /// <summary>Runs the validator as IVIntro does: its error channel subscribed while ValidateAssetData runs.</summary>
+        /// <summary>Runs the intro's validator (the intro reaches it after the Windows gate): the error channel it shares
+        /// with the intro is subscribed while it runs.</summary>
         static (bool? ok, IVErrorCode? error, IVAssetDataValidator validator) Validate()
         {
-            var validator = Object.Instantiate(Placeholders.MakePrefab("Validator", typeof(IVAssetDataValidator))).GetComponent<IVAssetDataValidator>();
-            var channel = (IVErrorEventChannelSO)typeof(IVAssetDataValidator).GetField("_validatorErrorChannel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(validator);
+            Scenes.Load("Intro");
+            Frames.Step(2);
+            var validator = Find<IVAssetDataValidator>();
+            var channel = User.Private<IVErrorEventChannelSO>(validator, "_validatorErrorChannel");
+            Assert.Same(User.Private<IVErrorEventChannelSO>(Find<IVIntro>(), "_validatorErrorChannel"), channel);
+            Assert.Same(validator, User.Private<IVAssetDataValidator>(Find<IVIntro>(), "_validator"));
             bool? ok = null;
             IVErrorCode? error = null;
             UnityEngine.Events.UnityAction<IVErrorCode> onError = code => error = code;
@@ -58,39 +65,35 @@ namespace Program.Tests
         [Fact]
         public void AssetValidationDeletesUnlistedFilesAndDownloadsChangedOnes()
         {
-            IVManagers.Init();
-            Server.PutFile("/live/AssetData/assets_meta_v1.5.json", "{\"folder\":{\"location\":\"AssetData\",\"files\":[" +
-                "{\"location\":\"AssetData\\\\a.txt\",\"hash\":\"" + Md5("new a") + "\"},{\"location\":\"AssetData\\\\b.txt\",\"hash\":\"" + Md5("b") + "\"}]," +
-                "\"folders\":[{\"location\":\"AssetData\\\\sub\",\"files\":[{\"location\":\"AssetData\\\\sub\\\\c.txt\",\"hash\":\"" + Md5("c") + "\"}],\"folders\":[]}]}}");
-            Server.PutFile("/live/AssetData/a.txt", "new a");
-            Server.PutFile("/live/AssetData/b.txt", "b");
-            Server.PutFile("/live/AssetData/sub/c.txt", "c");
+            // The player ships a meta file that lists AssetData/version.txt.
             string root = Path.Combine(DataPath, "AssetData");
-            Directory.CreateDirectory(Path.Combine(root, "sub"));
-            File.WriteAllText(Path.Combine(root, "a.txt"), "old a");
+            Directory.CreateDirectory(root);
+            File.WriteAllText(Path.Combine(root, "version.txt"), "1.4\n");
             File.WriteAllText(Path.Combine(root, "stale.txt"), "unlisted");
-            File.WriteAllText(Path.Combine(root, "sub", "c.txt"), "c");
-            int before = Server.GetRequestLog().Count(r => r.Path == "/live/AssetData/sub/c.txt");
 
             var (ok, error, validator) = Validate();
             Assert.True(ok);
             Assert.Null(error);
-            Assert.Equal("new a", File.ReadAllText(Path.Combine(root, "a.txt")));
-            Assert.Equal("b", File.ReadAllText(Path.Combine(root, "b.txt")));
+            Assert.Equal("1.5\n", File.ReadAllText(Path.Combine(root, "version.txt")));
             Assert.False(File.Exists(Path.Combine(root, "stale.txt")));
-            Assert.Equal(before, Server.GetRequestLog().Count(r => r.Path == "/live/AssetData/sub/c.txt"));
-            var progress = (TMPro.TMP_Text)typeof(IVAssetDataValidator).GetField("_progressMessage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(validator);
-            Assert.Equal("Downloading AssetData 2/2", progress.text);
+            Assert.Equal("Downloading AssetData 1/1", User.Private<TMPro.TMP_Text>(validator, "_progressMessage").text);
+
+            // Once the files match, nothing is downloaded.
+            int downloads = Server.GetRequestLog().Count(r => r.Path == "/live/AssetData/version.txt");
+            Frames.Reset();
+            Start(DataPath);
+            Assert.True(Validate().ok);
+            Assert.Equal(downloads, Server.GetRequestLog().Count(r => r.Path == "/live/AssetData/version.txt"));
         }
 
         [Fact]
         public void AssetValidationWithoutAMetaFileRaisesE101()
         {
-            IVManagers.Init();
             Server.RemoveFile("/live/AssetData/assets_meta_v1.5.json");
-            var (ok, error, _) = Validate();
+            var (ok, error, validator) = Validate();
             Assert.False(ok);
             Assert.Equal(IVErrorCode.E101, error);
+            Assert.Equal("Network.AssetData.Validating.Failed", User.Private<TMPro.TMP_Text>(validator, "_progressMessage").GetComponent<IVLocalizedText>().LocalizationKey);
         }
     }
 }

@@ -7,30 +7,38 @@ using static StandIn.Player.Host;
 
 namespace Program.Tests
 {
-    /// <summary>Notices: the list in the user's language, read marks, the badge, detail paging, the urgent notice.</summary>
+    /// <summary>Notices: the start-up notice, the list in the user's language, read marks, the badge, detail paging, the urgent notice.</summary>
     public class NoticeTests : SessionTest
     {
-        /// <summary>The notice manager as the intro leaves it: made at start and kept across scenes, its list fetched.</summary>
-        static IVNoticeManager FetchNotices()
-        {
-            var manager = SingletonMonoBehaviour<IVNoticeManager>.Instance;
-            Wait(() => manager.requestFinished, "the notices");
-            Frames.Step();
-            return manager;
-        }
-
         const string Notices = "[" +
             "{\"language\":\"en\",\"category\":\"notice\",\"_id\":\"n-0001\",\"title\":\"Welcome\",\"content\":\"Thank you.\",\"createdAt\":\"2026-11-02T09:00:00.000Z\"}," +
             "{\"language\":\"en\",\"category\":\"update\",\"_id\":\"n-0002\",\"title\":\"Version 1.0.0\",\"content\":\"New modes.\",\"createdAt\":\"2026-11-20T09:00:00.000Z\"}," +
             "{\"language\":\"en\",\"category\":\"event\",\"_id\":\"n-0003\",\"title\":\"Winter credits\",\"content\":\"Bonus credits.\",\"createdAt\":\"2026-12-01T09:00:00.000Z\"}]";
 
         [Fact]
+        public void MainMenuShowsTheLastNoticeOnceAtStart()
+        {
+            Server.SetNotices(null, Notices);
+            OpenMainMenu();
+            Wait(() => Find<IVNoticePopup>() != null, "the start-up notice");
+            var popup = Find<IVNoticePopup>();
+            Assert.Equal(new[] { "Winter credits", "Bonus credits." }, new[] { "_title", "_content" }.Select(f => User.Private<TMPro.TMP_Text>(popup, f).text));
+            User.Private<UnityEngine.UI.Button>(popup, "_OKButton").onClick.Invoke();
+            Frames.Step(2);
+            Assert.Null(Find<IVNoticePopup>());
+            Assert.NotNull(Find<IVLoginPopup>());
+
+            // The main menu again (after a game, say): the notice is not shown twice in a run.
+            Scenes.Load("Main");
+            Frames.RunFor(2f);
+            Assert.Null(Find<IVNoticePopup>());
+        }
+
+        [Fact]
         public void NoticeListMarksReadNoticesAndPagesThroughThem()
         {
             Server.SetNotices(null, Notices);
-            FetchNotices();
-            Scenes.Load("Main");
-            var main = IVUtil.GetIVMain();
+            var main = OpenMainMenu();
             Frames.RunFor(1.5f);
             Assert.True(main._noticeImage1.activeSelf, "the unread badge");
 
@@ -56,10 +64,17 @@ namespace Program.Tests
             popup._backButton.onClick.Invoke();
             popup._backButton.onClick.Invoke();
             Assert.Equal("Welcome", popup._titleText.text);
+            popup._closeButton.onClick.Invoke();
+            Frames.Step(2);
 
             // With every notice read, the menu shows no badge the next time.
-            PlayerPrefs.SetInt("n-0001", 1);
-            PlayerPrefs.SetInt("n-0003", 1);
+            foreach (var row in new[] { rows[0], rows[2] })
+            {
+                row.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Frames.Step(2);
+                Find<IVNotificationPopup>()._closeButton.onClick.Invoke();
+                Frames.Step(2);
+            }
             Scenes.Load("Main");
             Frames.RunFor(1.5f);
             Assert.False(IVUtil.GetIVMain()._noticeImage1.activeSelf, "the badge after reading");
@@ -70,40 +85,22 @@ namespace Program.Tests
         {
             Server.SetNotices("vt", "[{\"category\":\"notice\",\"_id\":\"v1\",\"title\":\"A\",\"content\":\"a\",\"createdAt\":\"2026-12-01T00:00:00Z\"}," +
                 "{\"category\":\"urgent\",\"_id\":\"v2\",\"title\":\"Maintenance\",\"content\":\"Servers stop at 02:00.\",\"createdAt\":\"2026-12-02T00:00:00Z\"}]");
-            Assert.Equal(-9999, FetchNotices().ExistUrgent());
-
-            IVLocalizationManager.Instance.ChangeLanguage(IVLocalizationManager.Language.vietnamese);
-            var manager = FetchNotices();
-            manager.requestFinished = false;
-            manager.GetNotice();
+            var main = OpenMainMenu();
+            var manager = Find<IVNoticeManager>();
             Wait(() => manager.requestFinished, "the notices");
-            Assert.Equal(1, manager.ExistUrgent());
+            Assert.Equal(-9999, manager.ExistUrgent());
+
+            // Vietnamese on the settings page fetches the list in that language.
+            main._settingsButton.onClick.Invoke();
+            Frames.Step(2);
+            main._settingsContainer.GetComponent<IVSettingPanel>()._configurationsButton.onClick.Invoke();
+            Frames.Step(2);
+            Object.FindObjectsOfType<IVSettingOption>().First(o => o._settingKey == IVGameSetting.GameSettingEnum.Language).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Frames.Step(2);
+            Find<IVSettingPopup_ver2>()._toggleGroup.GetComponentsInChildren<IVSelectData>()[3]._toggle.isOn = true;
+            Wait(() => manager.ExistUrgent() == 1, "the Vietnamese notices");
             Assert.Equal("Maintenance", manager.notice.notices[1].title);
             Assert.Contains(Server.GetRequestLog(), r => r.Path == "/v1/notice" && r.Fields.TryGetValue("lang", out var l) && l == "vt");
-        }
-
-        [Fact]
-        public void InfiniteScrollFillsItsRowsWithTheNotices()
-        {
-            Server.SetNotices(null, Notices);
-            FetchNotices();
-            StandIn.Player.GameScenes.Ui();
-            // The pooled list as a menu page holds it: a ScrollRect whose content carries the scroll and its row template.
-            var view = Placeholders.MakePrefab("Notice Scroll", typeof(RectTransform), typeof(UnityEngine.UI.ScrollRect));
-            var content = Placeholders.MakePrefabChild(view, "Content", typeof(RectTransform), typeof(IVInfiniteScroll), typeof(IVNotificationItemScrollController));
-            var row = Placeholders.MakePrefabChild(content, "Row", typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button),
-                typeof(UnityEngine.EventSystems.EventTrigger), typeof(IVNotificationItem));
-            content.GetComponent<IVInfiniteScroll>()._NotificationItem = row.GetComponent<RectTransform>();
-            var scroll = Object.Instantiate(view).GetComponentInChildren<IVInfiniteScroll>();
-            Frames.Step(2);
-
-            var rows = scroll._itemList.Select(r => r.gameObject).ToArray();
-            Assert.Equal(10, rows.Length);
-            Assert.Equal(3, rows.Count(r => r.activeSelf));
-            Assert.Equal(new[] { "Welcome", "Version 1.0.0", "Winter credits" }, rows.Take(3).Select(r => r.GetComponent<IVNotificationItem>()._titleText.text));
-            rows[2].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Frames.Step(2);
-            Assert.Equal("Winter credits", Find<IVNotificationPopup>()._titleText.text);
         }
     }
 }

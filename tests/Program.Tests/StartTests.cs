@@ -69,11 +69,13 @@ namespace Program.Tests
             Frames.Step();
         }
 
-        /// <summary>Closes the notice that the main menu shows at start (over the login popup), then signs in through the login popup.</summary>
+        /// <summary>Closes the notice that the main menu shows once at start (over the login popup), then signs in through the login popup.</summary>
         internal static void SignIn(string name, string password = Password)
         {
-            Wait(() => UnityEngine.Object.FindObjectOfType<IVNoticePopup>() != null, "the start-up notice");
-            Private<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<IVNoticePopup>(), "_OKButton").onClick.Invoke();
+            Wait(() => UnityEngine.Object.FindObjectOfType<IVNoticeManager>()?.requestFinished == true, "the notices");
+            Frames.Step(2);
+            if (UnityEngine.Object.FindObjectOfType<IVNoticePopup>() != null)
+                Private<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<IVNoticePopup>(), "_OKButton").onClick.Invoke();
             var popup = UnityEngine.Object.FindObjectOfType<IVLoginPopup>();
             Type(popup._idInputTPL, name);
             Type(popup._pwInputTPL, password);
