@@ -262,14 +262,8 @@ namespace StandIn.Server
 
         Reply Route(string method, string path, Dictionary<string, string> f, string caller)
         {
-            // A region's ping answers after a round trip's time, as a distant host does (the caller times it by its frame
-            // clock, so an answer within the same frame would read as none); the public-address lookup answers the caller's
-            // own address.
-            if (method == "GET" && path == "/ping")
-            {
-                Thread.Sleep(40);
-                return Reply.Text(200, "healthy");
-            }
+            // A region's ping, and the public-address lookup, which answers the caller's own address.
+            if (method == "GET" && path == "/ping") return Reply.Text(200, "healthy");
             if (method == "GET" && path == "/") return Reply.Text(200, caller);
 
             if (path.StartsWith("/v1/", StringComparison.Ordinal))

@@ -32,6 +32,28 @@ namespace Program.Tests
             Assert.Null(Find<DRANOFENConnector>());
             Assert.DoesNotContain(Host.Server.GetRequestLog(), r => r.Path.StartsWith("/v1/config"));
         }
+
+        [Fact]
+        public void MainMenuPingsEachRegionAndTakesTheFastestCdn()
+        {
+            OpenMainMenu();
+            Frames.Paced = true; // the frames of the player, which time the pings
+            try { RunUntil(() => IVConfig.IV_GET_MAP_CDN_ROOT, 10f, "the server choice"); }
+            finally { Frames.Paced = false; }
+            var pings = Host.Server.GetRequestLog().Where(r => r.Path == "/ping").Select(r => r.Host).ToArray();
+            Assert.Equal(new[] { "dynamodb.ap-northeast-2.amazonaws.com", "dynamodb.eu-central-1.amazonaws.com", "dynamodb.us-west-1.amazonaws.com" },
+                pings.Distinct().OrderBy(h => h));
+            Assert.Equal(6, pings.Length); // a first request to open each connection, then the timed one
+            Assert.Contains(IVConfig.IV_GET_MAP_CDN_TEXT, new[] { "USA", "Europe", "Asia" });
+            Assert.Equal("https://cdn.example/live/AssetData/maps/games/", IVConfig.IV_MAP_CDN_ROOT);
+
+            // The public-address lookup that the intro makes after its Windows gate answers this machine's address.
+            string address = null;
+            IVUtil.GetPublicIPAddress(a => address = a);
+            User.Wait(() => address != null, "the public address");
+            Assert.Equal("127.0.0.1", address);
+            Assert.Contains(Host.Server.GetRequestLog(), r => r.Host == "api.ipify.org");
+        }
     }
 
     /// <summary>What a user does from the start: signs in through the login popup, pairs the sensor through the pairing
