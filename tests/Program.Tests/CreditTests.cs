@@ -4,7 +4,6 @@ using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
-using VELSALIO;
 using VELSALIO.Model;
 using Xunit;
 using static StandIn.Player.Host;

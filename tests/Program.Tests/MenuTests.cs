@@ -1,14 +1,8 @@
-using System;
-using System.Linq;
-using StandIn;
-using StandIn.Player;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
-using UnityEngine.U2D;
 using VELSALIO;
-using VELSALIO.Model;
 using Xunit;
 
 namespace Program.Tests

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using StandIn.Player;
 using StandIn.Sensor;
-using UnityEngine;
 using UnityEngine.StandIn;
 using VELSALIO;
 using VELSALIO.Model;
