@@ -8,16 +8,27 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using K = IVGameSetting.GameSettingEnum;
 
 namespace StandIn.Player
 {
     public static partial class GameScenes
     {
-        static readonly string[] s_EditSettingPopups =
+        /// <summary>The setting popups and the rows each holds: an in-game popup the settings that its mode's code reads, a
+        /// settings sub-page those of its name.</summary>
+        static readonly (string popup, K[] keys)[] s_EditSettingPopups =
         {
-            "IVSettingInDrivingRangesPopup", "IVSettingInDrivingRangesDataModePopup", "IVSettingInPuttingPopup", "IVSettingInPuttingDataModePopup",
-            "IVSettingInNearpinPopup", "IVSettingInNearpinDataModePopup", "IVSettingInGamePopup", "IVSettingInMultiPopup",
-            "IVClubDistanceSettingPopup", "IVEnvironmentSettingPopup", "IVConfigurationsSettingPopup"
+            ("IVSettingInDrivingRangesPopup", new[] { K.Handed, K.Camera, K.Floor, K.BallType }),
+            ("IVSettingInDrivingRangesDataModePopup", new[] { K.Handed, K.Distance_unit, K.Floor }),
+            ("IVSettingInPuttingPopup", new[] { K.Distance_Mode__pt, K.Distance_Min__pt, K.Distance_Max__pt, K.Distance_Fixed__pt, K.Camera, K.Handed }),
+            ("IVSettingInPuttingDataModePopup", new[] { K.Distance_Mode__pt, K.Distance_Min__pt, K.Distance_Max__pt, K.Distance_Fixed__pt, K.Handed }),
+            ("IVSettingInNearpinPopup", new[] { K.Distance_Mode__np, K.Distance_Min__np, K.Distance_Max__np, K.Distance_Fixed__np, K.Concede_Distance__pt, K.Camera, K.Handed }),
+            ("IVSettingInNearpinDataModePopup", new[] { K.Distance_Mode__np, K.Distance_Min__np, K.Distance_Max__np, K.Distance_Fixed__np, K.Distance_unit }),
+            ("IVSettingInGamePopup", new[] { K.Green_speed, K.Concede_Distance__pt, K.Distance_unit }),
+            ("IVSettingInMultiPopup", new[] { K.Green_speed, K.Concede_Distance__pt, K.Distance_unit }),
+            ("IVClubDistanceSettingPopup", new[] { K.Distance_by_Club }),
+            ("IVEnvironmentSettingPopup", new[] { K.Green_speed, K.Floor }),
+            ("IVConfigurationsSettingPopup", new[] { K.Language, K.Distance_unit, K.Speed_unit, K.Handed, K.Camera, K.Graphic_quality, K.Sound_effect, K.Background_sound, K.Swingstick_drir })
         };
 
         /// <summary>The club-distance rows of the setting editor, in the order of its list.</summary>
@@ -32,8 +43,8 @@ namespace StandIn.Player
         static partial void RegisterMenu()
         {
             Placeholders.PrefabBuilders["Popup2/IVSettingPopup_ver2"] = SettingPopupPrefab;
-            foreach (var name in s_EditSettingPopups)
-                Placeholders.PrefabBuilders["Popup2/" + name] = p => p.AddComponent<IVEditSettingPopup>();
+            foreach (var (name, keys) in s_EditSettingPopups)
+                Placeholders.PrefabBuilders["Popup2/" + name] = p => EditSettingPopupPrefab(p, keys);
         }
 
         /// <summary>Tabs, containers, mode buttons and panels, and the settings page of the main menu.</summary>
@@ -64,6 +75,10 @@ namespace StandIn.Player
             main._multiButton = home._multiButton = Tab(homeContainer, "MultiButton");
             Row(main._ctas);
             Row(main._drivingRangesButton, main._puttingButton, main._nearpinButton);
+            // Game and Multi sit under the three practice buttons (their down targets follow the sign-in, IVMain.SetMainmenuButton).
+            Row(main._gameButton, main._multiButton);
+            Up(main._gameButton, main._drivingRangesButton);
+            Up(main._multiButton, main._nearpinButton);
             home._gameButtonProgress = Child(homeContainer, "GameButtonProgress", typeof(RectTransform));
             home._gameButtonProgress.SetActive(false);
             Child(homeContainer, "Weather", typeof(RectTransform), typeof(IVAdditionalSetting));
@@ -72,6 +87,10 @@ namespace StandIn.Player
             main._puttingPracticePanel = ModePanel(homeGo, "PuttingPractice Panel", IVConfig.LANDINGPAGE.PUTTINGPRACTICE_SCENE, IVConfig.LANDINGPAGE.PUTTINGPRACTICE_DATAMODE_SCENE);
             main._nearPinPanel = ModePanel(homeGo, "NearPin Panel", IVConfig.LANDINGPAGE.NEARPIN_SCENE, IVConfig.LANDINGPAGE.NEARPIN_DATAMODE_SCENE);
             main._gamePanel = ModePanel(homeGo, "Game Panel", IVConfig.LANDINGPAGE.GAME_SCENE, IVConfig.LANDINGPAGE.MULTI_SCENE);
+            // The game panel's course container holds the rows of the course halves (front and back nine).
+            var courses = main._gamePanel.GetComponent<IVGamePlayerPanel>()._courseContainer;
+            Option(courses, IVGameSetting.GameSettingEnum.CourseList1);
+            Option(courses, IVGameSetting.GameSettingEnum.CourseList2);
             home._firstSelect_dr = main._drivingRangesPanel.GetComponent<IVMainMenuPanel>()._graphicModeButton;
             home._firstSelect_pt = main._puttingPracticePanel.GetComponent<IVMainMenuPanel>()._graphicModeButton;
             home._firstSelect_np = main._nearPinPanel.GetComponent<IVMainMenuPanel>()._graphicModeButton;
@@ -80,14 +99,64 @@ namespace StandIn.Player
             // The settings page: IVSettingPanel sits under the home panel (it reads IVHome from its parent).
             var settings = Child(homeGo, "Settings Container", typeof(RectTransform), typeof(IVSettingPanel));
             main._settingsContainer = home._settingsContainer = settings;
+            // Its buttons stand in a column: the three sub-pages, the aspect ratio, the tutorial, then the ball-type row.
             var panel = settings.GetComponent<IVSettingPanel>();
             panel._clubDistanceButton = Tab(settings, "ClubDistanceButton");
+            panel._environmentButton = Tab(settings, "EnvironmentButton");
+            panel._configurationsButton = Tab(settings, "ConfigurationsButton");
             main._firstSelect_Setting = panel._clubDistanceButton;
             panel._aspecRatioButton = Tab(settings, "AspectRatioButton");
+            panel._tutorialButton = Tab(settings, "TutorialButton");
             panel._aspectRatioSettingPopupPrefab = Placeholders.MakePrefab("IVAspectRatioSettingPopup", typeof(IVAspectRatioSettingPopup));
-            foreach (var key in new[] { IVGameSetting.GameSettingEnum.Language, IVGameSetting.GameSettingEnum.Distance_unit, IVGameSetting.GameSettingEnum.Speed_unit,
-                         IVGameSetting.GameSettingEnum.Green_speed, IVGameSetting.GameSettingEnum.Distance_by_Club, IVGameSetting.GameSettingEnum.Emoji__p1 })
-                Option(settings, key);
+            var ballType = Option(settings, IVGameSetting.GameSettingEnum.BallType).GetComponent<Button>();
+            ballType.navigation = new Navigation { mode = Navigation.Mode.Explicit };
+            panel._ballTypeSetting = ballType.gameObject;
+            Column(panel._clubDistanceButton, panel._environmentButton, panel._configurationsButton, panel._aspecRatioButton, panel._tutorialButton, ballType);
+        }
+
+        static void Up(Button button, Button up)
+        {
+            var nav = button.navigation;
+            nav.selectOnUp = up;
+            button.navigation = nav;
+        }
+
+        /// <summary>Buttons one under another: up and down lead to the neighbours.</summary>
+        static void Column(params Button[] buttons)
+        {
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                var nav = buttons[i].navigation;
+                nav.selectOnUp = i > 0 ? buttons[i - 1] : null;
+                nav.selectOnDown = i < buttons.Length - 1 ? buttons[i + 1] : null;
+                buttons[i].navigation = nav;
+            }
+        }
+
+        /// <summary>A setting popup (IVEditSettingPopup) with its rows in the content of its scroll view, one layer per row; the
+        /// first row is selected at opening.</summary>
+        static void EditSettingPopupPrefab(GameObject prefab, IVGameSetting.GameSettingEnum[] keys)
+        {
+            var popup = prefab.AddComponent<IVEditSettingPopup>();
+            var content = Placeholders.MakePrefabChild(prefab, "Content", typeof(RectTransform));
+            content.GetComponent<RectTransform>().sizeDelta = new Vector2(800f, 100f * keys.Length);
+            popup._itemContainerRect = content.GetComponent<RectTransform>();
+            popup._stepCount = 1;
+            var rows = new Button[keys.Length];
+            for (int i = 0; i < keys.Length; i++)
+            {
+                rows[i] = Option(content, keys[i], inPrefab: true).GetComponent<Button>();
+                rows[i].navigation = new Navigation { mode = Navigation.Mode.Explicit };
+                var rect = rows[i].GetComponent<RectTransform>();
+                rect.anchoredPosition = new Vector2(0f, -100f * i);
+                popup._settingOptionsLayers.Add(new IVEditSettingPopup.SettingOptionsLayer
+                {
+                    parentRect = rect,
+                    settingOptionList = new System.Collections.Generic.List<GameObject> { rows[i].gameObject }
+                });
+            }
+            Column(rows);
+            popup.m_firstSelectedObject = rows[0].gameObject;
         }
 
         /// <summary>A header tab or menu button: a button with the canvas group that the menu dims.</summary>
@@ -144,9 +213,16 @@ namespace StandIn.Player
             var popup = prefab.GetComponent<IVSettingPopup_ver2>();
             // Left empty in the prefab: Set selects the first item of the container that it shows.
             popup.m_firstSelectedObject = None();
+            // The selectable controls hold only their own components (the up and down buttons are buttons).
+            foreach (var hold in new[] { popup._upButton, popup._downButton })
+            {
+                hold.gameObject.AddComponent<Button>();
+                Placeholders.Complete(hold.gameObject);
+            }
 
             var radio = Placeholders.MakePrefabChild(prefab, "RadioButton", typeof(RectTransform), typeof(Toggle), typeof(IVSelectData));
             var label = Placeholders.MakePrefabChild(radio, "Item Label", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(IVLocalizedText));
+            Placeholders.Complete(radio);
             var select = radio.GetComponent<IVSelectData>();
             select._toggle = radio.GetComponent<Toggle>();
             select._title = label.GetComponent<TMP_Text>();
@@ -158,6 +234,7 @@ namespace StandIn.Player
             for (int i = 1; i <= 6; i++)
             {
                 var button = Placeholders.MakePrefabChild(emoji, "Emoji " + i, typeof(RectTransform), typeof(Image), typeof(Button));
+                Placeholders.Complete(button);
                 button.GetComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.Explicit };
                 var frame = Placeholders.MakePrefabChild(button, "Frame", typeof(RectTransform));
                 var icon = Placeholders.MakePrefabChild(frame, "Icon", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
@@ -172,6 +249,7 @@ namespace StandIn.Player
             for (int i = 0; i < ClubRows.Length; i++)
             {
                 var row = Placeholders.MakePrefabChild(content, ClubRows[i].ToString(), typeof(RectTransform), typeof(Button), typeof(IVClubSettingButtonAnim));
+                Placeholders.Complete(row);
                 var item = row.GetComponent<IVClubSettingButtonAnim>();
                 item._club = ClubRows[i];
                 item._valueText = Placeholders.MakePrefabChild(row, "Value", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();

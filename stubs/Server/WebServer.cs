@@ -1,6 +1,7 @@
 // Stand-in only: the game's web API and CDN on 127.0.0.1 (System.Net.HttpListener on a free port).
 // The game's web API lives under /v1/ (see WebServer.Api.cs); the notice list under /v1/notice;
-// every other GET is a file from what the player or a test put in (PutFile, ServeDirectory).
+// /ping answers a region's ping and / the caller's own address (the public-address lookup); every other GET is a file
+// from what the player or a test put in (PutFile, ServeDirectory).
 // MapHosts() points the stand-in host map at this server for the hosts written in the game's code,
 // so their requests arrive here with path and query unchanged.
 using System;
@@ -22,7 +23,10 @@ namespace StandIn.Server
         public static readonly string[] GameHosts =
         {
             "api.example", "notice.example", "cdn.example", "config.example", "assets.example",
-            "assets.cdn.example", "cdn-assets.example", "203.0.113.10"
+            "assets.cdn.example", "cdn-assets.example", "203.0.113.10",
+            // The server choice pings one host per region; the public-address lookups ask two services.
+            "dynamodb.us-west-1.amazonaws.com", "dynamodb.eu-central-1.amazonaws.com", "dynamodb.ap-northeast-2.amazonaws.com",
+            "api.ipify.org", "checkip.dyndns.org"
         };
 
         readonly object _lock = new object();
@@ -30,6 +34,7 @@ namespace StandIn.Server
         Task _loop;
 
         readonly Dictionary<string, byte[]> _files = new Dictionary<string, byte[]>(StringComparer.Ordinal);
+        readonly HashSet<string> _removed = new HashSet<string>(StringComparer.Ordinal);
         readonly List<KeyValuePair<string, string>> _directories = new List<KeyValuePair<string, string>>();
         readonly List<ServerRequest> _requests = new List<ServerRequest>();
 
@@ -116,14 +121,19 @@ namespace StandIn.Server
         /// <summary>Serves <paramref name="data"/> at <paramref name="path"/> (e.g. "/live/AssetData/assets_meta_v1.5.json").</summary>
         public void PutFile(string path, byte[] data)
         {
-            lock (_lock) _files[NormalizePath(path)] = data ?? new byte[0];
+            lock (_lock)
+            {
+                _files[NormalizePath(path)] = data ?? new byte[0];
+                _removed.Remove(NormalizePath(path));
+            }
         }
 
         public void PutFile(string path, string text) => PutFile(path, Encoding.UTF8.GetBytes(text ?? ""));
 
+        /// <summary>Takes a file off the server, one put in or one of a served directory.</summary>
         public bool RemoveFile(string path)
         {
-            lock (_lock) return _files.Remove(NormalizePath(path));
+            lock (_lock) return _files.Remove(NormalizePath(path)) | _removed.Add(NormalizePath(path));
         }
 
         /// <summary>Serves the files under <paramref name="directory"/> at <paramref name="urlPrefix"/> (e.g. "/live/").</summary>
@@ -148,6 +158,7 @@ namespace StandIn.Server
                 if (_files.TryGetValue(path, out data)) return true;
                 // The file-share root of the local network (\\203.0.113.10\Storage\live\...) holds the CDN's "/live/" tree.
                 if (path.StartsWith("/Storage/", StringComparison.Ordinal) && _files.TryGetValue(path.Substring("/Storage".Length), out data)) return true;
+                if (_removed.Contains(path)) return false;
                 foreach (var d in _directories)
                 {
                     if (!path.StartsWith(d.Key, StringComparison.Ordinal)) continue;
@@ -206,7 +217,7 @@ namespace StandIn.Server
                     if (type.StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase))
                         AddFields(fields, System.Web.HttpUtility.ParseQueryString(body));
                 }
-                reply = Route(method, path, fields);
+                reply = Route(method, path, fields, req.RemoteEndPoint.Address.ToString());
             }
             catch (Exception e)
             {
@@ -249,8 +260,12 @@ namespace StandIn.Server
             }
         }
 
-        Reply Route(string method, string path, Dictionary<string, string> f)
+        Reply Route(string method, string path, Dictionary<string, string> f, string caller)
         {
+            // A region's ping, and the public-address lookup, which answers the caller's own address.
+            if (method == "GET" && path == "/ping") return Reply.Text(200, "healthy");
+            if (method == "GET" && path == "/") return Reply.Text(200, caller);
+
             if (path.StartsWith("/v1/", StringComparison.Ordinal))
             {
                 string endpoint = path.Substring(4).TrimEnd('/');
