@@ -74,7 +74,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal int References = 1;
         internal Exception OperationException;
         internal object Key;
-        internal Action OnRelease;
 
         internal bool IsValid => References > 0;
     }
@@ -167,11 +166,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             m_Operation = operation;
         }
 
-        internal AsyncOperationBase Operation => m_Operation;
-
         public bool IsValid() => m_Operation != null && m_Operation.IsValid;
-
-        public AsyncOperationStatus Status => IsValid() ? m_Operation.Status : throw new Exception("Attempting to use an invalid operation handle");
 
         public bool IsDone => !IsValid() || m_Operation.IsDone;
 
