@@ -8,7 +8,6 @@ namespace StandIn
     public static class Billing
     {
         private static readonly object s_Lock = new object();
-        private static readonly Dictionary<string, ProductMetadata> s_Metadata = new Dictionary<string, ProductMetadata>();
         private static readonly List<(string productId, string transactionId)> s_Paid = new List<(string, string)>();
         private static readonly List<string> s_Confirmed = new List<string>();
 
@@ -19,13 +18,6 @@ namespace StandIn
         internal static IStoreController Controller { get; set; }
 
         public static bool Initialized => Controller != null;
-
-        /// <summary>Price and texts the store reports for a product id (empty until set); set before the store initialises.</summary>
-        public static void SetMetadata(string productId, string localizedPriceString, decimal localizedPrice, string isoCurrencyCode,
-            string title = "", string description = "")
-        {
-            lock (s_Lock) s_Metadata[productId] = new ProductMetadata(localizedPriceString, title, description, isoCurrencyCode, localizedPrice);
-        }
 
         /// <summary>Paid purchases as (product id, transaction id), oldest first.</summary>
         public static List<(string productId, string transactionId)> PaidPurchases
@@ -45,16 +37,9 @@ namespace StandIn
             {
                 NextPurchaseSucceeds = false;
                 Controller = null;
-                s_Metadata.Clear();
                 s_Paid.Clear();
                 s_Confirmed.Clear();
             }
-        }
-
-        internal static ProductMetadata MetadataFor(string productId)
-        {
-            lock (s_Lock)
-                return s_Metadata.TryGetValue(productId, out var m) ? m : new ProductMetadata("", "", "", "", 0m);
         }
 
         internal static bool TakePayment(string productId)

@@ -13,9 +13,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public enum PurchaseProcessingResult
@@ -31,16 +29,13 @@ namespace UnityEngine.Purchasing
         ProductUnavailable,
         SignatureInvalid,
         UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public enum InitializationFailureReason
     {
         PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        NoProductsAvailable
     }
 
     /// <summary>Store-specific ids of a product: store name to the id in that store.</summary>
@@ -52,8 +47,6 @@ namespace UnityEngine.Purchasing
         {
             foreach (string store in stores) m_Ids[store] = id;
         }
-
-        internal bool TryGet(string store, out string id) => m_Ids.TryGetValue(store, out id);
 
         public IEnumerator<KeyValuePair<string, string>> GetEnumerator() => m_Ids.GetEnumerator();
 
@@ -86,20 +79,8 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
-        {
-            localizedPriceString = priceString;
-            localizedTitle = title;
-            localizedDescription = description;
-            isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
-        }
-
-        public string localizedPriceString { get; }
-        public string localizedTitle { get; }
-        public string localizedDescription { get; }
-        public string isoCurrencyCode { get; }
-        public decimal localizedPrice { get; }
+        public string localizedPriceString { get; } = "";
+        public string isoCurrencyCode { get; } = "";
     }
 
     public class Product
@@ -116,7 +97,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; }
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public class ProductCollection
@@ -208,7 +188,7 @@ namespace UnityEngine.Purchasing
             {
                 // The Windows player has no app store of its own: the product's own id is the store id.
                 string storeId = p.id;
-                return new Product(new ProductDefinition(p.id, storeId, p.type), global::StandIn.Billing.MetadataFor(p.id));
+                return new Product(new ProductDefinition(p.id, storeId, p.type), new ProductMetadata());
             }).ToArray();
             Frames.RunOnMainThread(() =>
             {
@@ -244,12 +224,12 @@ namespace UnityEngine.Purchasing
         {
             if (product == null || !product.availableToPurchase || products.WithID(product.definition.id) == null)
             {
-                Fail(product, PurchaseFailureReason.ProductUnavailable, "The product is not available for purchase.");
+                Fail(product, PurchaseFailureReason.ProductUnavailable);
                 return;
             }
             if (m_InFlight != null || Pending.Contains(product))
             {
-                Fail(product, PurchaseFailureReason.ExistingPurchasePending, "A purchase of this product is already pending.");
+                Fail(product, PurchaseFailureReason.ExistingPurchasePending);
                 return;
             }
             bool paid = global::StandIn.Billing.TakePayment(product.definition.id);
@@ -259,7 +239,7 @@ namespace UnityEngine.Purchasing
                 m_InFlight = null;
                 if (!paid)
                 {
-                    Fail(product, PurchaseFailureReason.PaymentDeclined, "The purchase was not paid.");
+                    Fail(product, PurchaseFailureReason.PaymentDeclined);
                     return;
                 }
                 product.transactionID = "standin-" + Guid.NewGuid().ToString("N");
@@ -278,12 +258,12 @@ namespace UnityEngine.Purchasing
                 global::StandIn.Billing.Confirm(product.transactionID);
         }
 
-        private void Fail(Product product, PurchaseFailureReason reason, string message)
+        private void Fail(Product product, PurchaseFailureReason reason)
         {
             Frames.RunOnMainThread(() =>
             {
                 if (m_Listener is IDetailedStoreListener detailed)
-                    detailed.OnPurchaseFailed(product, new PurchaseFailureDescription(product?.definition.id, reason, message));
+                    detailed.OnPurchaseFailed(product, new PurchaseFailureDescription());
                 else
                     m_Listener.OnPurchaseFailed(product, reason);
             });
@@ -299,15 +279,5 @@ namespace UnityEngine.Purchasing.Extension
 
     public class PurchaseFailureDescription
     {
-        public PurchaseFailureDescription(string productId, PurchaseFailureReason reason, string message)
-        {
-            this.productId = productId;
-            this.reason = reason;
-            this.message = message;
-        }
-
-        public string productId { get; }
-        public PurchaseFailureReason reason { get; }
-        public string message { get; }
     }
 }

@@ -31,37 +31,28 @@ namespace StandIn.Sensor
         /// <summary>Firmware chunks from the game (chunk write).</summary>
         public const string FirmwareChunkUuid = "86602201-6b7e-439a-bdd1-489a3213e9bb";
 
-        /// <summary>Connection states, as the plugin reports them to the game.</summary>
-        public const int Disconnected = 0, Connecting = 1, Connected = 2, Disconnecting = 3;
+        /// <summary>The connection state of a link up, as the plugin reports it to the game.</summary>
+        public const int Connected = 2;
 
         /// <summary>Message types (byte 0 of a value on the message characteristic), as DRANOFENConnector.MessageProtocol
         /// numbers them: event (payload: the event message), IR (uint32 little-endian code + optional repeat byte),
-        /// heartbeat (no payload), battery (level 0-100, charging status; 2 = charging).</summary>
-        public const byte EventMessage = 0x11, IRMessage = 0x12, HeartBeatMessage = 0x13, BatteryMessage = 0x14;
+        /// battery (level 0-100, charging status; 2 = charging).</summary>
+        public const byte EventMessage = 0x11, IRMessage = 0x12, BatteryMessage = 0x14;
 
-        /// <summary>Results of Inject and Notify.</summary>
-        public const int Delivered = 0, NotConnected = -1, NotNotifying = -2, NoCallback = -3;
+        /// <summary>The result of Inject when the value reached the game.</summary>
+        public const int Delivered = 0;
 
         [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
         private static extern void vs_add_device([MarshalAs(UnmanagedType.LPUTF8Str)] string name, [MarshalAs(UnmanagedType.LPUTF8Str)] string address, int rssi);
 
         [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
-        private static extern void vs_remove_device([MarshalAs(UnmanagedType.LPUTF8Str)] string name);
-
-        [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
         private static extern void vs_drop_link();
-
-        [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
-        private static extern void vs_fail_connects(int count);
 
         [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
         private static extern void vs_set_characteristic([MarshalAs(UnmanagedType.LPUTF8Str)] string uuid, byte[] value, int length);
 
         [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
         private static extern int vs_inject([MarshalAs(UnmanagedType.LPUTF8Str)] string uuid, byte[] value, int length);
-
-        [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
-        private static extern int vs_notify([MarshalAs(UnmanagedType.LPUTF8Str)] string uuid, byte[] value, int length);
 
         [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
         private static extern int vs_is_notifying([MarshalAs(UnmanagedType.LPUTF8Str)] string uuid);
@@ -71,9 +62,6 @@ namespace StandIn.Sensor
 
         [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
         private static extern int vs_is_scanning();
-
-        [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
-        private static extern int vs_is_open();
 
         [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
         private static extern int vs_get_connected(byte[] name, int cap);
@@ -95,14 +83,8 @@ namespace StandIn.Sensor
         /// (it needs at least 15 characters; address defaults to the name).</summary>
         public static void AddDevice(string name, string address = null, int rssi = -60) => vs_add_device(name, address ?? "", rssi);
 
-        /// <summary>Takes a sensor out of range; if it is connected, the link drops.</summary>
-        public static void RemoveDevice(string name) => vs_remove_device(name);
-
         /// <summary>The sensor ends the link from its side (the game is told DISCONNECTED).</summary>
         public static void DropLink() => vs_drop_link();
-
-        /// <summary>The next count connection attempts fail (CONNECTING, then DISCONNECTED).</summary>
-        public static void FailConnects(int count) => vs_fail_connects(count);
 
         /// <summary>Sets the value that the game's reads of a characteristic get.</summary>
         public static void SetCharacteristic(string uuid, byte[] value) => vs_set_characteristic(uuid, value ?? Array.Empty<byte>(), value?.Length ?? 0);
@@ -117,8 +99,8 @@ namespace StandIn.Sensor
             SetCharacteristic(FirmwareUuid, "{\"mmi\":\"" + mmi + "\",\"lm\":\"" + lm + "\"}");
 
         /// <summary>The sensor sends a value on a characteristic (default: the message characteristic); it
-        /// reaches the game's value-changed callback. Returns Delivered, NotConnected, NotNotifying (the game
-        /// has not enabled notification on it yet) or NoCallback.</summary>
+        /// reaches the game's value-changed callback. Returns Delivered, -1 when no sensor is connected, -2 when the
+        /// game has not enabled notification on it yet, -3 when no callback is registered.</summary>
         public static int Inject(byte[] value, string uuid = MessageUuid) => vs_inject(uuid, value ?? Array.Empty<byte>(), value?.Length ?? 0);
 
         /// <summary>A sensor message: the type byte, then the payload.</summary>
@@ -130,21 +112,12 @@ namespace StandIn.Sensor
             return Inject(value);
         }
 
-        /// <summary>Raw bytes through the plugin's notification callback (the game only logs these).</summary>
-        public static int Notify(byte[] value, string uuid = CommandUuid) => vs_notify(uuid, value ?? Array.Empty<byte>(), value?.Length ?? 0);
-
         /// <summary>True when the game has enabled notification on the characteristic (on the link up now).</summary>
         public static bool IsNotifying(string uuid = MessageUuid) => vs_is_notifying(uuid) != 0;
-
-        /// <summary>Disconnected, Connecting, Connected or Disconnecting.</summary>
-        public static int State => vs_get_state();
 
         public static bool IsConnected => vs_get_state() == Connected;
 
         public static bool IsScanning => vs_is_scanning() != 0;
-
-        /// <summary>True between the game's Open and Close of the plugin.</summary>
-        public static bool IsOpen => vs_is_open() != 0;
 
         /// <summary>The name of the connected sensor, or null.</summary>
         public static string ConnectedName

@@ -46,16 +46,6 @@ namespace StandIn.Server
         public string RegisteredDevice;
         public string RegisteredUserUuid;
         public DateTime? RegisteredAt;
-
-        public ServerCoupon Clone() => (ServerCoupon)MemberwiseClone();
-    }
-
-    public sealed class ServerProduct
-    {
-        public string Uuid;
-        public string DefinitionId;
-        public int Credits;
-        public string Store;
     }
 
     public sealed class PurchaseRecord

@@ -183,9 +183,6 @@ namespace StandIn.Server
 
             public static Reply Error(int status, string code, string message) =>
                 Json(status, new JObject { ["code"] = code, ["message"] = message });
-
-            public static Reply Text(int status, string text, string contentType = "text/plain; charset=utf-8") =>
-                new Reply { Status = status, Body = Encoding.UTF8.GetBytes(text), ContentType = contentType };
         }
 
         void Handle(HttpListenerContext ctx)

@@ -59,8 +59,6 @@ namespace SimpleSQL
 
         /// <summary>The field's value as SQLite gives it (long, double, string, byte[]), DBNull.Value for NULL.</summary>
         public object this[int index] => m_Fields[index];
-
-        public object this[string column] => m_Fields[m_Columns.FindIndex(c => string.Equals(c.name, column, StringComparison.OrdinalIgnoreCase))];
     }
 
     /// <summary>The rows and columns of a query whose result has no class of its own.</summary>

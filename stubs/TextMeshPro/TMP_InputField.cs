@@ -31,10 +31,7 @@ namespace TMPro
         public SelectionEvent onSelect { get => m_OnSelect ??= new SelectionEvent(); set => m_OnSelect = value; }
         public SelectionEvent onDeselect { get => m_OnDeselect ??= new SelectionEvent(); set => m_OnDeselect = value; }
 
-        public TMP_Text textComponent { get => m_TextComponent; set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; UpdateLabel(); } }
-
-        public bool isFocused => m_Focused;
 
         public string text
         {
@@ -55,12 +52,6 @@ namespace TMPro
         {
             if (m_TextComponent != null) m_TextComponent.text = m_Text;
             if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
-        }
-
-        public int caretPosition
-        {
-            get => m_CaretPosition;
-            set => m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length);
         }
 
         public void MoveTextEnd(bool shift) => m_CaretPosition = m_Text.Length;

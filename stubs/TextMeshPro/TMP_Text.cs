@@ -9,12 +9,8 @@ namespace TMPro
 {
     public enum TextAlignmentOptions
     {
-        TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264,
-        Left = 513, Center = 514, Right = 516, Justified = 520,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, BottomJustified = 1032,
-        BaselineLeft = 2049, Baseline = 2050, BaselineRight = 2052,
-        MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100,
-        CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196
+        TopLeft = 257,
+        Left = 513, Center = 514, Right = 516
     }
 
     public abstract class TMP_Text : MaskableGraphic
@@ -68,8 +64,6 @@ namespace TMPro
                 return longest * m_FontSize * 0.5f;
             }
         }
-
-        public float preferredHeight => m_Text.Length == 0 ? 0f : VisibleLines().Length * m_FontSize;
     }
 
     public class TextMeshProUGUI : TMP_Text { }

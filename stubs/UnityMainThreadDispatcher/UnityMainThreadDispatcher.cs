@@ -15,8 +15,6 @@ public class UnityMainThreadDispatcher : MonoBehaviour
     static UnityMainThreadDispatcher s_Instance;
     static UnityMainThreadDispatcher s_Handle;
 
-    public static bool Exists() => s_Instance != null;
-
     public static UnityMainThreadDispatcher Instance()
     {
         lock (s_Lock)

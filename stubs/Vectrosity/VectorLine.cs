@@ -19,7 +19,6 @@ namespace Vectrosity
         readonly List<Color32> m_SegmentColors = new List<Color32>();
         bool m_Active = true;
 
-        public string name { get => m_GameObject.name; set => m_GameObject.name = value; }
         public List<Vector2> points2 { get; private set; }
         public List<Vector3> points3 { get; private set; }
         public Color32 color { get; set; } = new Color32(255, 255, 255, 255);
@@ -34,8 +33,6 @@ namespace Vectrosity
         public RectTransform rectTransform => m_GameObject.transform as RectTransform;
         /// <summary>Stand-in hook: the object set by SetMask (the line's GameObject is parented under it).</summary>
         public GameObject mask { get; private set; }
-        /// <summary>Stand-in hook: the per-segment colours set by SetColors (cleared by SetColor).</summary>
-        public IReadOnlyList<Color32> segmentColors => m_SegmentColors;
         /// <summary>Stand-in hook: how many times Draw or Draw3D was called (nothing is drawn).</summary>
         public int drawCount { get; private set; }
 

@@ -76,7 +76,6 @@ static int scanning;
 static int filter;
 static int state = STATE_DISCONNECTED;
 static int connected_device = -1;
-static int connect_fails;
 
 static device_t *devices;
 static int device_count;
@@ -307,7 +306,6 @@ EXPORT int _open(void)
 }
 
 EXPORT int _disconnect(void);
-EXPORT void vs_drop_link(void);
 EXPORT int _stopScan(void);
 
 EXPORT int _close(void)
@@ -364,22 +362,12 @@ EXPORT int _stopScan(void)
     return 0;
 }
 
-EXPORT int _isConnected(void)
-{
-    int result;
-    pthread_mutex_lock(&lock);
-    result = state == STATE_CONNECTED;
-    pthread_mutex_unlock(&lock);
-    return result;
-}
-
 /* Connects to the device named (by address, whole name or name before '-'): CONNECTING, then CONNECTED.
- * Returns 0, or -1 (no state change) when the plugin is not open, a link is up, or no such device is near.
- * A failure set with vs_fail_connects reports CONNECTING then DISCONNECTED and returns 0. */
+ * Returns 0, or -1 (no state change) when the plugin is not open, a link is up, or no such device is near. */
 EXPORT int _connect(const wchar16 *addr, int addrLength)
 {
     char key[MAX_TEXT];
-    int index, fail = 0;
+    int index;
     from_utf16(addr, addrLength, key, sizeof(key));
 
     pthread_mutex_lock(&lock);
@@ -388,17 +376,9 @@ EXPORT int _connect(const wchar16 *addr, int addrLength)
         pthread_mutex_unlock(&lock);
         return -1;
     }
-    if (connect_fails > 0) {
-        connect_fails--;
-        fail = 1;
-    }
     pthread_mutex_unlock(&lock);
 
     report_state(STATE_CONNECTING);
-    if (fail) {
-        report_state_later(STATE_DISCONNECTED);
-        return 0;
-    }
     pthread_mutex_lock(&lock);
     connected_device = index;
     for (int i = 0; i < char_count; i++) chars[i].notifying = 0;
@@ -584,24 +564,6 @@ EXPORT void vs_add_device(const char *name, const char *address, int rssi)
     if (cb) report_device(cb, &d);
 }
 
-/* Takes a sensor out of range; if it is the connected one, the link drops (DISCONNECTED). */
-EXPORT void vs_remove_device(const char *name)
-{
-    int index, drop = 0;
-    pthread_mutex_lock(&lock);
-    index = -1;
-    for (int i = 0; i < device_count; i++)
-        if (strcmp(devices[i].name, name) == 0) index = i;
-    if (index >= 0) {
-        drop = index == connected_device;
-        if (connected_device > index) connected_device--;
-        memmove(&devices[index], &devices[index + 1], sizeof(device_t) * (device_count - index - 1));
-        device_count--;
-    }
-    pthread_mutex_unlock(&lock);
-    if (drop) vs_drop_link();
-}
-
 /* The sensor ends the link on its own side: DISCONNECTED is reported. */
 EXPORT void vs_drop_link(void)
 {
@@ -614,14 +576,6 @@ EXPORT void vs_drop_link(void)
     for (int i = 0; i < char_count; i++) chars[i].notifying = 0;
     pthread_mutex_unlock(&lock);
     report_state(STATE_DISCONNECTED);
-}
-
-/* The next count connection attempts fail (CONNECTING, then DISCONNECTED). */
-EXPORT void vs_fail_connects(int count)
-{
-    pthread_mutex_lock(&lock);
-    connect_fails = count;
-    pthread_mutex_unlock(&lock);
 }
 
 /* Sets the value that reads of a characteristic return (serial number, firmware JSON, ...). */
@@ -659,41 +613,6 @@ EXPORT int vs_inject(const char *uuid, const uint8_t *value, int length)
     return 0;
 }
 
-/* The sensor notifies raw bytes through the notification callback (which the game only logs; its byte[] comes
- * out as long as the uuid, 36 bytes, as ClientWrapper declares it). Same results as vs_inject. */
-EXPORT int vs_notify(const char *uuid, const uint8_t *value, int length)
-{
-    notification_cb cb;
-    characteristic_t *c;
-    char key[MAX_TEXT];
-    int uuidLength;
-    copy_text(key, uuid);
-    pthread_mutex_lock(&lock);
-    if (state != STATE_CONNECTED) {
-        pthread_mutex_unlock(&lock);
-        return -1;
-    }
-    c = find_char(key, 1);
-    set_value(c, value, length);
-    if (!c->notifying) {
-        pthread_mutex_unlock(&lock);
-        return -2;
-    }
-    cb = on_notification;
-    pthread_mutex_unlock(&lock);
-    if (!cb) return -3;
-    wchar16 *w = to_utf16(key, &uuidLength);
-    /* ClientWrapper's NotificationHandler sizes its byte[] by the uuid length (SizeParamIndex = 1), so the
-     * buffer handed over holds at least that many bytes (zero-padded). */
-    if (length < 0) length = 0;
-    uint8_t *buffer = calloc(length > uuidLength ? length : uuidLength, 1);
-    if (length > 0) memcpy(buffer, value, length);
-    cb(w, uuidLength, buffer, length);
-    free(buffer);
-    free(w);
-    return 0;
-}
-
 EXPORT int vs_is_notifying(const char *uuid)
 {
     characteristic_t *c;
@@ -720,15 +639,6 @@ EXPORT int vs_is_scanning(void)
     int result;
     pthread_mutex_lock(&lock);
     result = scanning;
-    pthread_mutex_unlock(&lock);
-    return result;
-}
-
-EXPORT int vs_is_open(void)
-{
-    int result;
-    pthread_mutex_lock(&lock);
-    result = opened;
     pthread_mutex_unlock(&lock);
     return result;
 }
@@ -792,7 +702,7 @@ EXPORT void vs_clear_writes(void)
     pthread_mutex_unlock(&lock);
 }
 
-/* Back to no devices, no values, no writes, no link, no scan, no pending failures. The registered
+/* Back to no devices, no values, no writes, no link, no scan. The registered
  * callbacks and the open state stay (they belong to the game's side); no callback is called. */
 EXPORT void vs_reset(void)
 {
@@ -808,6 +718,5 @@ EXPORT void vs_reset(void)
     connected_device = -1;
     state = STATE_DISCONNECTED;
     scanning = 0;
-    connect_fails = 0;
     pthread_mutex_unlock(&lock);
 }
