@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         private Color m_Color = Color.white;
-        private Material m_Material;
         private bool m_RaycastTarget = true;
 
         public virtual Color color
@@ -17,21 +16,7 @@ namespace UnityEngine.UI
             set => m_Color = value;
         }
 
-        public virtual Material material
-        {
-            get => m_Material;
-            set => m_Material = value;
-        }
-
-        public virtual bool raycastTarget
-        {
-            get => m_RaycastTarget;
-            set => m_RaycastTarget = value;
-        }
-
         public RectTransform rectTransform => transform as RectTransform;
-
-        public virtual void SetAllDirty() { }
 
         public virtual void SetNativeSize() { }
     }

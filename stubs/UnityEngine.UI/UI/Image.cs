@@ -4,7 +4,7 @@ namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+        public enum Type { Simple = 0 }
 
         private Sprite m_Sprite;
         private float m_FillAmount = 1f;
@@ -15,15 +15,11 @@ namespace UnityEngine.UI
             set => m_Sprite = value;
         }
 
-        public Type type { get; set; } = Type.Simple;
-
         public float fillAmount
         {
             get => m_FillAmount;
             set => m_FillAmount = Mathf.Clamp01(value);
         }
-
-        public bool preserveAspect { get; set; }
 
         public override void SetNativeSize()
         {

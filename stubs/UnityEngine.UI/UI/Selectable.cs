@@ -71,13 +71,6 @@ namespace UnityEngine.UI
             return true;
         }
 
-        public virtual void Select()
-        {
-            var es = EventSystem.current;
-            if (es == null || es.alreadySelecting) return;
-            es.SetSelectedGameObject(gameObject);
-        }
-
         public virtual void OnMove(AxisEventData eventData)
         {
             switch (eventData.moveDir)
