@@ -35,12 +35,6 @@ namespace UnityEngine
 
         int m_Mask;
 
-        public int value
-        {
-            get => m_Mask;
-            set => m_Mask = value;
-        }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
 
         public static implicit operator LayerMask(int intVal)
@@ -48,12 +42,6 @@ namespace UnityEngine
             LayerMask mask;
             mask.m_Mask = intVal;
             return mask;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= s_Layers.Length) return "";
-            return s_Layers[layer] ?? "";
         }
 
         public static int NameToLayer(string layerName)

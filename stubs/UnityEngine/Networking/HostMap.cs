@@ -24,17 +24,6 @@ namespace UnityEngine.StandIn
             lock (_lock) _map[host] = baseAddress;
         }
 
-        public static void Clear()
-        {
-            lock (_lock) _map.Clear();
-        }
-
-        /// <summary>The address a request to <paramref name="u"/> goes to: the mapped base address plus u's path and query, or u itself.</summary>
-        public static Uri Resolve(Uri u)
-        {
-            return TryResolve(u, out Uri target) ? target : u;
-        }
-
         internal static bool TryResolve(Uri u, out Uri target)
         {
             target = u;

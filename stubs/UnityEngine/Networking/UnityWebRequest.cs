@@ -18,8 +18,7 @@ namespace UnityEngine.Networking
             InProgress,
             Success,
             ConnectionError,
-            ProtocolError,
-            DataProcessingError
+            ProtocolError
         }
 
         readonly CancellationTokenSource _abort = new CancellationTokenSource();
