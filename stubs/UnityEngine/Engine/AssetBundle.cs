@@ -21,7 +21,6 @@ namespace UnityEngine
         }
 
         public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0, 0);
-        public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0);
 
         public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
         {
@@ -46,7 +45,6 @@ namespace UnityEngine
         }
 
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
 
         public Object LoadAsset(string name, Type type)
         {

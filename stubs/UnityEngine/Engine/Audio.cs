@@ -7,21 +7,6 @@ namespace UnityEngine
         AudioClip() { }
 
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; } = 1;
-        public int frequency { get; private set; } = 44100;
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip
-            {
-                name = name,
-                samples = lengthSamples,
-                channels = channels,
-                frequency = frequency,
-                length = frequency > 0 ? (float)lengthSamples / frequency : 0f
-            };
-        }
     }
 
     public sealed class AudioSource : Behaviour
@@ -35,7 +20,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public bool mute { get; set; }
         public bool loop { get; set; }
 
         float ClipSeconds => clip != null ? clip.length / (Mathf.Abs(pitch) > 0.0001f ? Mathf.Abs(pitch) : 1f) : 0f;
@@ -50,17 +34,6 @@ namespace UnityEngine
                 bool shot = _oneShotEnd >= 0f && Time.time < _oneShotEnd;
                 return main || shot;
             }
-        }
-
-        public float time
-        {
-            get
-            {
-                if (!_playing || clip == null || clip.length <= 0f) return 0f;
-                float t = ((_paused ? _pausedAt : Time.time) - _startTime) * Mathf.Abs(pitch);
-                return loop ? t % clip.length : Mathf.Min(t, clip.length);
-            }
-            set { _startTime = (_paused ? _pausedAt : Time.time) - value / (Mathf.Abs(pitch) > 0.0001f ? Mathf.Abs(pitch) : 1f); }
         }
 
         public void Play()
@@ -101,11 +74,5 @@ namespace UnityEngine
             float end = Time.time + clip.length / (Mathf.Abs(pitch) > 0.0001f ? Mathf.Abs(pitch) : 1f);
             if (end > _oneShotEnd) _oneShotEnd = end;
         }
-    }
-
-    public sealed class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

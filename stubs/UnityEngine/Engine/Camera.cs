@@ -7,10 +7,7 @@ namespace UnityEngine
     public enum CameraClearFlags
     {
         Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
+        SolidColor = 2
     }
 
     public sealed class Camera : Behaviour
@@ -26,7 +23,6 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
@@ -42,18 +38,6 @@ namespace UnityEngine
                 foreach (Camera c in s_all)
                     if (c.isActiveAndEnabled && c.gameObject.CompareTag("MainCamera")) return c;
                 return null;
-            }
-        }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                Prune();
-                List<Camera> list = new List<Camera>();
-                foreach (Camera c in s_all)
-                    if (c.isActiveAndEnabled) list.Add(c);
-                return list.ToArray();
             }
         }
 
@@ -81,9 +65,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
-
         public float aspect
         {
             get
@@ -94,8 +75,6 @@ namespace UnityEngine
             }
             set => _aspect = value;
         }
-
-        public void ResetAspect() { _aspect = null; }
 
         public Matrix4x4 projectionMatrix
         {
@@ -141,20 +120,9 @@ namespace UnityEngine
             return ToWorld(l);
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            return ViewportToScreenPoint(WorldToViewportPoint(position));
-        }
-
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             return ViewportToWorldPoint(ScreenToViewportPoint(position));
-        }
-
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            Rect p = pixelRect;
-            return new Vector3(p.x + position.x * p.width, p.y + position.y * p.height, position.z);
         }
 
         public Vector3 ScreenToViewportPoint(Vector3 position)
@@ -163,28 +131,5 @@ namespace UnityEngine
             return new Vector3(p.width != 0f ? (position.x - p.x) / p.width : 0f,
                                p.height != 0f ? (position.y - p.y) / p.height : 0f, position.z);
         }
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            if (orthographic)
-            {
-                Vector3 o = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-                return new Ray(o, transform.rotation * Vector3.forward);
-            }
-            Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-            return new Ray(near, near - transform.position);
-        }
-
-        public Ray ScreenPointToRay(Vector3 position)
-        {
-            return ViewportPointToRay(ScreenToViewportPoint(position));
-        }
-
-        public Ray ScreenPointToRay(Vector2 position)
-        {
-            return ScreenPointToRay(new Vector3(position.x, position.y, 0f));
-        }
-
-        public void Render() { }
     }
 }

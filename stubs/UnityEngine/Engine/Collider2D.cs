@@ -21,8 +21,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2[] GetPath(int index) => (Vector2[])_paths[index].Clone();
-
         public void SetPath(int index, Vector2[] points)
         {
             if (index >= _paths.Count) pathCount = index + 1;

@@ -8,30 +8,15 @@ namespace UnityEngine
     {
         bool _playing;
 
-        public bool isPlaying => _playing;
-
         // Play and Stop act on the children's systems too, as in Unity.
         public void Play() { Play(true); }
         public void Play(bool withChildren) { ForEach(withChildren, p => p._playing = true); }
-        public void Stop() { Stop(true); }
-        public void Stop(bool withChildren) { ForEach(withChildren, p => p._playing = false); }
-        public void Clear() { }
-        public void Clear(bool withChildren) { }
 
         void ForEach(bool withChildren, System.Action<ParticleSystem> a)
         {
             if (!withChildren || gameObject == null) { a(this); return; }
             foreach (ParticleSystem p in gameObject.GetComponentsInChildren<ParticleSystem>(true)) a(p);
         }
-    }
-
-    public struct AnimatorStateInfo
-    {
-        internal int m_Hash;
-
-        public int shortNameHash => m_Hash;
-        public float normalizedTime => 1f;
-        public bool IsName(string name) => Animator.StringToHash(name) == m_Hash;
     }
 
     // Keeps its parameters and the state last played in each layer; there is no controller to run, so a played
@@ -41,28 +26,12 @@ namespace UnityEngine
         readonly Dictionary<int, object> _params = new Dictionary<int, object>();
         readonly Dictionary<int, int> _layerStates = new Dictionary<int, int>();
 
-        public float speed { get; set; } = 1f;
-
         public static int StringToHash(string name) => name == null ? 0 : name.GetHashCode();
 
         public void Play(string stateName) => Play(StringToHash(stateName), -1, float.NegativeInfinity);
-        public void Play(string stateName, int layer) => Play(StringToHash(stateName), layer, float.NegativeInfinity);
-        public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             _layerStates[layer < 0 ? 0 : layer] = stateNameHash;
-        }
-
-        public void SetTrigger(string name) => _params[StringToHash(name)] = true;
-        public void SetBool(string name, bool value) => _params[StringToHash(name)] = value;
-        public void SetFloat(string name, float value) => _params[StringToHash(name)] = value;
-        public void SetInteger(string name, int value) => _params[StringToHash(name)] = value;
-        public float GetFloat(string name) => _params.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f;
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            _layerStates.TryGetValue(layerIndex, out int hash);
-            return new AnimatorStateInfo { m_Hash = hash };
         }
     }
 

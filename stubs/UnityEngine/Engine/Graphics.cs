@@ -10,8 +10,6 @@ namespace UnityEngine
     public static class Graphics
     {
         public static void Blit(Texture source, RenderTexture dest) { Copy(source, dest); }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { Copy(source, dest); }
-        public static void DrawTexture(Rect screenRect, Texture texture) { }
 
         static void Copy(Texture source, RenderTexture dest)
         {

@@ -74,14 +74,6 @@ namespace UnityEngine
             MissingMemberHandling = MissingMemberHandling.Ignore
         };
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_settings);
-        }
-
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 
         public static object FromJson(string json, Type type)
@@ -93,20 +85,6 @@ namespace UnityEngine
             try
             {
                 return JsonConvert.DeserializeObject(json, type, s_settings) ?? Activator.CreateInstance(type, true);
-            }
-            catch (JsonException e)
-            {
-                throw new ArgumentException("JSON parse error: " + e.Message, e);
-            }
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json)) return;
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            try
-            {
-                JsonConvert.PopulateObject(json, objectToOverwrite, s_settings);
             }
             catch (JsonException e)
             {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+    public enum MeshTopology { Triangles = 0 }
 
     public sealed class Mesh : Object
     {
@@ -22,17 +22,13 @@ namespace UnityEngine
 
         public Bounds bounds { get; set; }
 
-        public int vertexCount => _vertices.Length;
-
         public Vector3[] vertices
         {
             get => (Vector3[])_vertices.Clone();
             set { _vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; version++; }
         }
 
-        public Vector3[] normals { get => (Vector3[])_normals.Clone(); set => _normals = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
         public Vector2[] uv { get => (Vector2[])_uv.Clone(); set => _uv = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
-        public Color[] colors { get => (Color[])_colors.Clone(); set => _colors = value != null ? (Color[])value.Clone() : new Color[0]; }
 
         // All sub-meshes' indices, one after another.
         public int[] triangles
@@ -65,7 +61,6 @@ namespace UnityEngine
             }
         }
 
-        public int[] GetTriangles(int submesh) => (int[])_subMeshes[submesh].Clone();
         internal MeshTopology GetTopology(int submesh) => _topologies[submesh];
 
         uint GetIndexStart(int submesh)
@@ -133,18 +128,6 @@ namespace UnityEngine
         }
 
         public void UploadMeshData(bool markNoLongerReadable) { }
-
-        public void Clear() { Clear(true); }
-
-        public void Clear(bool keepVertexLayout)
-        {
-            _vertices = new Vector3[0]; _normals = new Vector3[0];
-            _uv = new Vector2[0]; _colors = new Color[0];
-            _subMeshes.Clear(); _topologies.Clear();
-            _subMeshes.Add(new int[0]); _topologies.Add(MeshTopology.Triangles);
-            bounds = new Bounds(Vector3.zero, Vector3.zero);
-            version++;
-        }
 
         internal void CopyFrom(Mesh other)
         {

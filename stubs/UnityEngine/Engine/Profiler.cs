@@ -10,7 +10,5 @@ namespace UnityEngine.Profiling
 
         // Bytes the runtime has committed for its heap (at least what is in use).
         public static long GetTotalReservedMemoryLong() => Math.Max(GC.GetGCMemoryInfo().TotalCommittedBytes, GC.GetTotalMemory(false));
-
-        public static long GetMonoUsedSizeLong() => GC.GetTotalMemory(false);
     }
 }

@@ -38,12 +38,6 @@ namespace UnityEngine
             set { sharedMaterial = value; Own(value); }
         }
 
-        public Material[] materials
-        {
-            get { Instantiate(); return sharedMaterials; }
-            set { sharedMaterials = value; if (value != null) foreach (Material m in value) Own(m); }
-        }
-
         void Own(Material m)
         {
             if (m is null) return;
@@ -93,7 +87,6 @@ namespace UnityEngine
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
 
         // The drawn size: the sprite's own size (in units) unless a size has been set.
         Vector2? _size;
@@ -115,11 +108,7 @@ namespace UnityEngine
     // The width and colour settings shared by LineRenderer and TrailRenderer.
     public abstract class LineLikeRenderer : Renderer
     {
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
     }
 
     public sealed class LineRenderer : LineLikeRenderer
@@ -143,8 +132,6 @@ namespace UnityEngine
         {
             if (index >= 0 && index < _points.Count) _points[index] = position;
         }
-
-        public Vector3 GetPosition(int index) => index >= 0 && index < _points.Count ? _points[index] : Vector3.zero;
 
         // Like Unity, sets the first positionCount points from the array.
         public void SetPositions(Vector3[] positions)
@@ -176,8 +163,6 @@ namespace UnityEngine
         public float minVertexDistance { get; set; } = 0.1f;
         public bool emitting { get; set; } = true;
 
-        public int positionCount => _points.Count;
-        public Vector3 GetPosition(int index) => index >= 0 && index < _points.Count ? _points[index] : Vector3.zero;
         public void AddPosition(Vector3 position) { _points.Add(position); }
         public void Clear() { _points.Clear(); }
     }

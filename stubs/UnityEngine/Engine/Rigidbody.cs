@@ -25,14 +25,8 @@ namespace UnityEngine
         FreezeRotationX = 16,
         FreezeRotationY = 32,
         FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
         FreezeAll = 126
     }
-
-    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-
-    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
 
     public class Rigidbody : Component
     {
@@ -65,8 +59,6 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public bool detectCollisions { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
-        public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
         public float maxAngularVelocity { get; set; } = 7f;
 
         public Vector3 velocity
@@ -87,12 +79,6 @@ namespace UnityEngine
             set => transform.position = value;
         }
 
-        public Quaternion rotation
-        {
-            get => transform.rotation;
-            set => transform.rotation = value;
-        }
-
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 
         public void AddForce(Vector3 force, ForceMode mode)
@@ -108,24 +94,6 @@ namespace UnityEngine
             _sleeping = false;
         }
 
-        // Torque acts through a unit inertia tensor (the stand-in has no shapes to derive one from).
-        public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-
-        public void AddTorque(Vector3 torque, ForceMode mode)
-        {
-            if (isKinematic) return;
-            float m = mode == ForceMode.Force || mode == ForceMode.Impulse ? (mass > 0f ? mass : 1f) : 1f;
-            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) _torque += torque / m;
-            else _deltaW += torque / m;
-            _sleeping = false;
-        }
-
-        public void MovePosition(Vector3 position)
-        {
-            _movePosition = position;
-            if (!isKinematic) this.position = position;
-        }
-
         public void Sleep()
         {
             _sleeping = true;
@@ -134,7 +102,6 @@ namespace UnityEngine
             _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
         }
 
-        public void WakeUp() { _sleeping = false; }
         public bool IsSleeping() => _sleeping;
 
         internal bool Simulated => this != null && gameObject != null && gameObject.activeInHierarchy;

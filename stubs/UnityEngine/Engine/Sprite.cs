@@ -81,8 +81,6 @@ namespace UnityEngine.U2D
 
         SpriteAtlas() { }
 
-        public int spriteCount => _sprites.Count;
-
         // Like Unity, each call returns a clone named "<name>(Clone)"; the atlas keeps the sprites it has handed out.
         public Sprite GetSprite(string name)
         {
@@ -91,17 +89,6 @@ namespace UnityEngine.U2D
             Sprite clone = Sprite.Create(s.texture, s.rect, new Vector2(0.5f, 0.5f), s.pixelsPerUnit);
             clone.name = name + "(Clone)";
             return clone;
-        }
-
-        public int GetSprites(Sprite[] sprites)
-        {
-            int i = 0;
-            foreach (Sprite s in _sprites.Values)
-            {
-                if (sprites == null || i >= sprites.Length) break;
-                sprites[i++] = s;
-            }
-            return i;
         }
     }
 }

@@ -6,7 +6,7 @@ using System;
 namespace UnityEngine
 {
     public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
     public enum TextureFormat
     {
@@ -18,9 +18,8 @@ namespace UnityEngine
 
     public enum RenderTextureFormat
     {
-        ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7,
-        ARGB2101010 = 8, DefaultHDR = 9, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16,
-        ARGBInt = 17, RGInt = 18, RInt = 19, BGRA32 = 20, RGB111110Float = 22, RG32 = 23, RGBAUShort = 24, RG16 = 25, R16 = 28
+        ARGB32 = 0, Default = 7,
+        RG16 = 25
     }
 
     public class Texture : Object
@@ -193,8 +192,6 @@ namespace UnityEngine
             WritePixel(y * m_Width + x, color);
         }
 
-        public Color[] GetPixels() => GetPixels(0, 0, m_Width, m_Height);
-
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             Color[] r = new Color[blockWidth * blockHeight];
@@ -215,21 +212,6 @@ namespace UnityEngine
                     SetPixel(x + i, y + j, colors[j * blockWidth + i]);
         }
 
-        public Color32[] GetPixels32()
-        {
-            Color[] c = GetPixels();
-            Color32[] r = new Color32[c.Length];
-            for (int i = 0; i < c.Length; i++) r[i] = c[i];
-            return r;
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length < m_Width * m_Height)
-                throw new ArgumentException("Array size must be at least width*height");
-            for (int i = 0; i < m_Width * m_Height; i++) WritePixel(i, colors[i]);
-        }
-
         // The bytes are kept as given, in the texture's format (mip level 0).
         public void LoadRawTextureData(byte[] data)
         {
@@ -244,21 +226,6 @@ namespace UnityEngine
 
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-
-        public bool Reinitialize(int width, int height) => Reinitialize(width, height, format, _mipChain);
-
-        public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            m_Width = Math.Max(1, width);
-            m_Height = Math.Max(1, height);
-            this.format = format;
-            _data = new byte[DataSize(format, m_Width, m_Height)];
-            return true;
-        }
-
-        public bool Resize(int width, int height) => Reinitialize(width, height);
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) => Reinitialize(width, height, format, hasMipMap);
 
         // Copies from the active render texture (what Graphics.Blit put there); with none active the screen is read,
         // and nothing is ever drawn on the screen, so that reads as black.
@@ -287,29 +254,6 @@ namespace UnityEngine
             Color a = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
             Color b = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
             return Color.Lerp(a, b, fy);
-        }
-
-        // PNG and JPEG decoding through StbImageSharp; rows are flipped to Unity's bottom-up order.
-        public bool LoadImage(byte[] data) => LoadImage(data, false);
-
-        public bool LoadImage(byte[] data, bool markNonReadable)
-        {
-            if (data == null || data.Length == 0) return false;
-            StbImageSharp.ImageResult img;
-            try { img = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
-            catch { return false; }
-            if (img == null) return false;
-            bool jpeg = data.Length > 2 && data[0] == 0xFF && data[1] == 0xD8;
-            Reinitialize(img.Width, img.Height, jpeg ? TextureFormat.RGB24 : TextureFormat.RGBA32, _mipChain);
-            Color32[] px = new Color32[img.Width * img.Height];
-            for (int y = 0; y < img.Height; y++)
-            {
-                int src = (img.Height - 1 - y) * img.Width * 4;
-                for (int x = 0; x < img.Width; x++, src += 4)
-                    px[y * img.Width + x] = new Color32(img.Data[src], img.Data[src + 1], img.Data[src + 2], img.Data[src + 3]);
-            }
-            SetPixels32(px);
-            return true;
         }
     }
 
@@ -356,10 +300,8 @@ namespace UnityEngine
 
         public bool Create() { _created = true; return true; }
         public void Release() { _created = false; }
-        public bool IsCreated() => _created;
 
         public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default);
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
         {
