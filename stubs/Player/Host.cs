@@ -97,7 +97,6 @@ namespace StandIn.Player
             Host.Start(persistent);
             if (!Scenes.Has(scene)) { Console.Error.WriteLine("No scene named " + scene); return 2; }
             Debug.Log($"[Player] server {Host.Server.BaseAddress}, data {persistent}, scene {scene}");
-            Frames.RunInitializeOnLoadMethods(typeof(IVConfig).Assembly);
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += (sc, mode) => Debug.Log($"[Player] scene {sc.name} loaded ({mode})");
             Frames.FrameEnd += LogNewPopups;
             Scenes.Load(scene);

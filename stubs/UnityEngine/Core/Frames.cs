@@ -27,7 +27,6 @@ namespace UnityEngine.StandIn
         public static IReadOnlyList<string> Errors => s_Errors;
         public static event Action<float> PhysicsStep;
         public static event Action FrameEnd;
-        public static event Action<string, string, LogType> LogReceived;
 
         public static string PersistentDataPath
         {
@@ -37,10 +36,9 @@ namespace UnityEngine.StandIn
 
         public static void RunOnMainThread(Action a) { if (a != null) s_MainThread.Enqueue(a); }
 
-        internal static void OnLog(string message, string stack, LogType type)
+        internal static void OnLog(string message, LogType type)
         {
             if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) lock (s_Errors) s_Errors.Add(message);
-            LogReceived?.Invoke(message, stack, type);
         }
 
         static IEnumerable<MonoBehaviour> Ordered() =>
@@ -158,15 +156,6 @@ namespace UnityEngine.StandIn
 
         /// <summary>Presses a key for the next frame (Input.GetKeyDown answers true in it).</summary>
         public static void PressKey(KeyCode key) => Input.Press(key);
-
-        /// <summary>Calls each static method marked [RuntimeInitializeOnLoadMethod] in the given assembly, as the player does at start.</summary>
-        public static void RunInitializeOnLoadMethods(Assembly assembly)
-        {
-            foreach (var t in assembly.GetTypes())
-                foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() != null && m.GetParameters().Length == 0)
-                        try { m.Invoke(null, null); } catch (TargetInvocationException ex) { Messages.Report(ex.InnerException, null); }
-        }
     }
 }
 
@@ -181,17 +170,8 @@ namespace UnityEngine
         public static float maximumDeltaTime = 0.3333333f;
         public static float time => StandIn.Frames.InFixedStep ? s_FixedTime : s_Time;
         public static float deltaTime => StandIn.Frames.InFixedStep ? fixedDeltaTime : s_Delta;
-        public static float fixedTime => s_FixedTime;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float unscaledTime => s_Unscaled;
         public static float unscaledDeltaTime => s_UnscaledDelta;
-        public static float smoothDeltaTime => s_Delta;
         public static float realtimeSinceStartup => s_Unscaled;
-        public static double realtimeSinceStartupAsDouble => s_Unscaled;
-        public static double timeAsDouble => s_Time;
-        public static float timeSinceLevelLoad => s_Time - s_LevelLoad;
-        public static int frameCount => s_Frame;
-        public static bool inFixedTimeStep => StandIn.Frames.InFixedStep;
 
         internal static void Advance(float dt)
         {

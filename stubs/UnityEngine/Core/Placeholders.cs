@@ -23,7 +23,7 @@ namespace UnityEngine.StandIn
 
         internal static bool IsSerialized(FieldInfo f) =>
             !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized &&
-            (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null || f.GetCustomAttribute<SerializeReference>() != null);
+            (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null);
 
         internal static IEnumerable<FieldInfo> SerializedFields(Type t)
         {

@@ -6,8 +6,6 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : System.Exception { public PlayerPrefsException(string m) : base(m) { } }
-
     public static class PlayerPrefs
     {
         static Dictionary<string, object> s_Values;

@@ -17,7 +17,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
         public string text => Encoding.UTF8.GetString(m_Bytes);
         public byte[] bytes => m_Bytes;
-        public long dataSize => m_Bytes.Length;
         public override string ToString() => text;
     }
 
@@ -64,14 +63,6 @@ namespace UnityEngine
         {
             var one = Load<T>(path);
             return one == null ? new T[0] : new[] { one };
-        }
-        public static Object[] LoadAll(string path) => LoadAll<Object>(path);
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var r = new ResourceRequest { m_Asset = Load(path, type) };
-            r.SetDone();
-            return r;
         }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.SetDone(); return op; }
         public static void UnloadAsset(Object assetToUnload) { }

@@ -8,7 +8,6 @@ using UnityEngine.StandIn;
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
-    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -16,11 +15,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name, int buildIndex) { m_Data = new SceneData { name = name, buildIndex = buildIndex, loaded = true }; }
         internal Scene(SceneData d) { m_Data = d; }
         public string name => m_Data?.name;
-        public string path => m_Data == null ? null : "Assets/Scenes/" + m_Data.name + ".unity";
-        public int buildIndex => m_Data?.buildIndex ?? -1;
         public bool isLoaded => m_Data != null && m_Data.loaded;
         public int handle => m_Data?.GetHashCode() ?? 0;
-        public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => m_Data != null;
         public GameObject[] GetRootGameObjects()
         {
@@ -30,8 +26,6 @@ namespace UnityEngine.SceneManagement
         public bool Equals(Scene other) => m_Data == other.m_Data;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
         public override int GetHashCode() => handle;
-        public static bool operator ==(Scene a, Scene b) => a.m_Data == b.m_Data;
-        public static bool operator !=(Scene a, Scene b) => a.m_Data != b.m_Data;
     }
 
     internal sealed class SceneData { public string name; public int buildIndex; public bool loaded; }
@@ -45,11 +39,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<Pending> s_Pending = new List<Pending>();
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
-
-        public static int sceneCount => s_Loaded.Count;
-        public static int sceneCountInBuildSettings => Scenes.Names.Count;
 
         static SceneData Untitled()
         {
@@ -61,24 +50,18 @@ namespace UnityEngine.SceneManagement
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.IsValid() || !scene.isLoaded) return false;
-            var old = GetActiveScene();
             s_Active = scene.m_Data;
-            activeSceneChanged?.Invoke(old, scene);
             return true;
         }
         public static Scene GetSceneByName(string name) => new Scene(s_Loaded.FirstOrDefault(s => s.name == name));
-        public static Scene GetSceneAt(int index) => new Scene(s_Loaded[index]);
-        public static Scene GetSceneByBuildIndex(int index) => new Scene(s_Loaded.FirstOrDefault(s => s.buildIndex == index));
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(Scenes.NameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             if (!Scenes.Has(sceneName)) { Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings"); return; }
             s_Pending.Add(new Pending { name = sceneName, mode = mode, op = new AsyncOperation(), framesLeft = 0 });
         }
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(Scenes.NameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (!Scenes.Has(sceneName)) { Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings"); return null; }
@@ -87,8 +70,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
         public static AsyncOperation UnloadSceneAsync(string sceneName) => Unload(s_Loaded.FirstOrDefault(s => s.name == sceneName));
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => Unload(scene.m_Data);
-        public static AsyncOperation UnloadSceneAsync(int buildIndex) => Unload(s_Loaded.FirstOrDefault(s => s.buildIndex == buildIndex));
         static AsyncOperation Unload(SceneData d)
         {
             if (d == null || s_Loaded.Count <= 1) return null;
@@ -124,7 +105,6 @@ namespace UnityEngine.SceneManagement
             d.loaded = false;
             s_Loaded.Remove(d);
             if (s_Active == d) s_Active = s_Loaded.FirstOrDefault();
-            sceneUnloaded?.Invoke(new Scene(d));
         }
 
         internal static Scene LoadNow(string name, LoadSceneMode mode)
@@ -150,7 +130,7 @@ namespace UnityEngine.SceneManagement
         internal static void ResetAll()
         {
             s_Loaded.Clear(); s_Active = null; s_Pending.Clear(); s_BuildingScene = null;
-            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
+            sceneLoaded = null;
         }
     }
 }
@@ -170,7 +150,6 @@ namespace UnityEngine.StandIn
         }
         public static bool Has(string name) => name != null && s_Builders.ContainsKey(name);
         internal static int IndexOf(string name) => Names.IndexOf(name);
-        internal static string NameOf(int index) => index >= 0 && index < Names.Count ? Names[index] : null;
         internal static void Build(string name) => s_Builders[name]();
 
         /// <summary>Loads a scene now (as the player does for its first scene), running Awake and OnEnable of its objects.</summary>

@@ -28,10 +28,6 @@ namespace UnityEngine.StandIn
         {
             foreach (var c in s_Running.ToArray()) if (c.m_Owner == owner && c.m_Routine == routine) Finish(c);
         }
-        internal static void Stop(MonoBehaviour owner, string method)
-        {
-            foreach (var c in s_Running.ToArray()) if (c.m_Owner == owner && c.m_MethodName == method) Finish(c);
-        }
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (var c in s_Running.ToArray()) if (c.m_Owner == owner) Finish(c);
@@ -89,7 +85,6 @@ namespace UnityEngine.StandIn
             s_Invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + Mathf.Max(0f, time), repeat = repeat });
         }
         internal static void CancelInvoke(MonoBehaviour owner, string method) => s_Invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => s_Invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
 
         internal static void StepInvokes()
         {

@@ -29,8 +29,6 @@ namespace UnityEngine.StandIn
 
         internal static IEnumerable<GameObject> LiveObjects() => Objects.Where(g => !g.m_Destroyed).ToArray();
 
-        internal static int RootIndex(Transform t) => Objects.Where(g => !g.m_Destroyed && g.transform.m_Parent == null && g.scene == t.gameObject.scene).ToList().IndexOf(t.gameObject);
-
         internal static IEnumerable<GameObject> SelfAndDescendants(GameObject go)
         {
             yield return go;
