@@ -25,12 +25,6 @@ namespace UnityEngine.UI
             onClick.Invoke();
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
-            Press();
-        }
-
         public virtual void OnSubmit(BaseEventData eventData)
         {
             Press();

@@ -4,8 +4,6 @@ namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0 }
-
         private Sprite m_Sprite;
         private float m_FillAmount = 1f;
 

@@ -164,8 +164,6 @@ namespace UnityEngine.UI
             isPointerDown = false;
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
-        public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
         public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
         public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
     }

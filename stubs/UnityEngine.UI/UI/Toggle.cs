@@ -82,12 +82,6 @@ namespace UnityEngine.UI
             isOn = !isOn;
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
-            InternalToggle();
-        }
-
         public virtual void OnSubmit(BaseEventData eventData)
         {
             InternalToggle();

@@ -13,7 +13,6 @@ namespace UnityEngine
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
     public enum OperatingSystemFamily { Other = 0, MacOSX = 1, Windows = 2, Linux = 3 }
     public enum DeviceType { Unknown = 0, Desktop = 3 }
-    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1 }
 
     public static class Application
     {
