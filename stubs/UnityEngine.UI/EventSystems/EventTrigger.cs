@@ -9,19 +9,13 @@ namespace UnityEngine.EventSystems
     public enum EventTriggerType
     {
         PointerEnter = 0,
-        PointerExit = 1,
         PointerDown = 2,
         PointerUp = 3,
         PointerClick = 4,
-        Drag = 5,
-        Scroll = 7,
         Select = 9,
         Deselect = 10,
         Move = 11,
-        BeginDrag = 13,
-        EndDrag = 14,
-        Submit = 15,
-        Cancel = 16
+        Submit = 15
     }
 
     public class EventTrigger : MonoBehaviour,
