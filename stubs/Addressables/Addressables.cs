@@ -23,35 +23,36 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle InitializeAsync()
         {
             var operation = new AsyncOperation<bool>();
-            NextFrame.Post(() => operation.Complete(true, true, null));
+            NextFrame.Post(() => operation.Complete(true, true));
             return new AsyncOperationHandle(operation);
         }
 
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
         {
-            var operation = new AsyncOperation<TObject> { Key = key };
+            var operation = new AsyncOperation<TObject>();
             NextFrame.Post(() =>
             {
                 var assets = Find<TObject>(key, single: true);
-                if (assets.Count > 0) operation.Complete(assets[0], true, null);
-                else operation.Complete(default, false, NotFound<TObject>(key));
+                if (assets.Count > 0) operation.Complete(assets[0], true);
+                else { WarnNotFound<TObject>(key); operation.Complete(default, false); }
             });
             return new AsyncOperationHandle<TObject>(operation);
         }
 
         public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
         {
-            var operation = new AsyncOperation<IList<TObject>> { Key = key };
+            var operation = new AsyncOperation<IList<TObject>>();
             NextFrame.Post(() =>
             {
                 var assets = Find<TObject>(key, single: false);
                 if (assets.Count == 0)
                 {
-                    operation.Complete(null, false, NotFound<TObject>(key));
+                    WarnNotFound<TObject>(key);
+                    operation.Complete(null, false);
                     return;
                 }
                 foreach (var asset in assets) callback?.Invoke(asset);
-                operation.Complete(assets, true, null);
+                operation.Complete(assets, true);
             });
             return new AsyncOperationHandle<IList<TObject>>(operation);
         }
@@ -59,8 +60,8 @@ namespace UnityEngine.AddressableAssets
         /// <summary>Bytes still to download for the key: always 0, everything is local.</summary>
         public static AsyncOperationHandle<long> GetDownloadSizeAsync(object key)
         {
-            var operation = new AsyncOperation<long> { Key = key };
-            NextFrame.Post(() => operation.Complete(0L, true, null));
+            var operation = new AsyncOperation<long>();
+            NextFrame.Post(() => operation.Complete(0L, true));
             return new AsyncOperationHandle<long>(operation);
         }
 
@@ -81,15 +82,13 @@ namespace UnityEngine.AddressableAssets
             return assets.OfType<TObject>().ToList();
         }
 
-        private static Exception NotFound<TObject>(object key)
+        private static void WarnNotFound<TObject>(object key)
         {
-            var exception = new Exception($"InvalidKeyException: No Location found for Key={key}, Type={typeof(TObject)}");
             lock (s_Warned)
             {
                 if (s_Warned.Add(key + "|" + typeof(TObject)))
-                    Debug.LogWarning("Addressables: " + exception.Message);
+                    Debug.LogWarning($"Addressables: InvalidKeyException: No Location found for Key={key}, Type={typeof(TObject)}");
             }
-            return exception;
         }
     }
 }

@@ -72,8 +72,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal AsyncOperationStatus Status;
         internal bool IsDone;
         internal int References = 1;
-        internal Exception OperationException;
-        internal object Key;
 
         internal bool IsValid => References > 0;
     }
@@ -83,11 +81,10 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal TObject Result;
         private readonly List<Action<AsyncOperationHandle<TObject>>> m_Completed = new List<Action<AsyncOperationHandle<TObject>>>();
 
-        internal void Complete(TObject result, bool succeeded, Exception exception)
+        internal void Complete(TObject result, bool succeeded)
         {
             Result = result;
             Status = succeeded ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
-            OperationException = exception;
             IsDone = true;
             var handlers = m_Completed.ToArray();
             m_Completed.Clear();

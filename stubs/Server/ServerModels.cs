@@ -44,45 +44,32 @@ namespace StandIn.Server
         /// <summary>When set, the coupon can only be registered on this device serial number (else 408).</summary>
         public string OnlyForDevice;
         public string RegisteredDevice;
-        public string RegisteredUserUuid;
-        public DateTime? RegisteredAt;
     }
 
     public sealed class PurchaseRecord
     {
         public string UserUuid;
-        public string ProductUuid;
         public string ReceiptId;
-        public string Detail;
         public int Credits;
         public bool Accepted;
-        public int StatusCode;
-        public DateTime At;
     }
 
     public sealed class ActivityPost
     {
         public string UserUuid;
-        /// <summary>The JSON text of the activity record as posted.</summary>
-        public string Content;
         /// <summary>The "activity" member of the content (e.g. "Login"), or null.</summary>
         public string Activity;
-        public DateTime ReceivedAt;
     }
 
     public sealed class SentMail
     {
-        public string To;
         public string Subject;
         public string Body;
     }
 
     public sealed class ServerRequest
     {
-        public string Method;
-        public string Host;
         public string Path;
         public Dictionary<string, string> Fields;
-        public int StatusCode;
     }
 }

@@ -214,11 +214,8 @@ namespace StandIn.Server
             {
                 _requests.Add(new ServerRequest
                 {
-                    Method = method,
-                    Host = req.Headers["X-StandIn-Host"] ?? req.Url.Host,
                     Path = path,
-                    Fields = fields,
-                    StatusCode = reply.Status
+                    Fields = fields
                 });
             }
 

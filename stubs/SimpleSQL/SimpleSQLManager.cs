@@ -48,12 +48,10 @@ namespace SimpleSQL
 
     public class SimpleDataRow
     {
-        private readonly List<SimpleDataColumn> m_Columns;
         private readonly object[] m_Fields;
 
-        internal SimpleDataRow(List<SimpleDataColumn> columns, object[] fields)
+        internal SimpleDataRow(object[] fields)
         {
-            m_Columns = columns;
             m_Fields = fields;
         }
 
@@ -175,7 +173,7 @@ namespace SimpleSQL
                     {
                         var fields = new object[reader.FieldCount];
                         reader.GetValues(fields);
-                        table.rows.Add(new SimpleDataRow(table.columns, fields));
+                        table.rows.Add(new SimpleDataRow(fields));
                     }
                 }
             }

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         private Color m_Color = Color.white;
-        private bool m_RaycastTarget = true;
 
         public virtual Color color
         {

@@ -19,9 +19,6 @@ namespace UnityEngine
         internal static string s_PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "standin-persistent");
         public static string persistentDataPath => s_PersistentDataPath;
         public static string version = "1.0.0";
-        public static string productName = "Program";
-        public static string companyName = "";
-        public static string identifier = "";
         public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
         public static bool isPlaying => true;
         public static bool runInBackground { get; set; }

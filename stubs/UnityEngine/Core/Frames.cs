@@ -107,8 +107,6 @@ namespace UnityEngine.StandIn
             World.ProcessDestroys();
             SceneManager.ProcessPending();
             World.ProcessDestroys();
-            Input.EndFrame();
-            Time.EndFrame();
             int left = (int)((Paced ? FrameTime * 1000 : MinFrameMilliseconds) - wall.ElapsedMilliseconds);
             if (left > 0) System.Threading.Thread.Sleep(left);
         }
@@ -163,11 +161,9 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float s_Time, s_Delta, s_FixedTime, s_Unscaled, s_UnscaledDelta, s_LevelLoad;
-        static int s_Frame;
+        static float s_Time, s_Delta, s_FixedTime, s_Unscaled, s_UnscaledDelta;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static float maximumDeltaTime = 0.3333333f;
         public static float time => StandIn.Frames.InFixedStep ? s_FixedTime : s_Time;
         public static float deltaTime => StandIn.Frames.InFixedStep ? fixedDeltaTime : s_Delta;
         public static float unscaledDeltaTime => s_UnscaledDelta;
@@ -179,8 +175,6 @@ namespace UnityEngine
             s_Delta = dt * timeScale; s_Time += s_Delta;
         }
         internal static void AdvanceFixed() { s_FixedTime += fixedDeltaTime; }
-        internal static void EndFrame() { s_Frame++; }
-        internal static void SceneLoaded() { s_LevelLoad = s_Time; }
-        internal static void ResetAll() { s_Time = s_Delta = s_FixedTime = s_Unscaled = s_UnscaledDelta = s_LevelLoad = 0; s_Frame = 0; timeScale = 1f; fixedDeltaTime = 0.02f; }
+        internal static void ResetAll() { s_Time = s_Delta = s_FixedTime = s_Unscaled = s_UnscaledDelta = 0; timeScale = 1f; fixedDeltaTime = 0.02f; }
     }
 }

@@ -19,20 +19,16 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Pressed = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
 
         internal static void Press(KeyCode k) { lock (s_Pressed) s_Pressed.Add(k); }
         internal static void BeginFrame()
         {
-            s_Down.Clear(); s_Up.Clear();
-            foreach (var k in s_Held) s_Up.Add(k);
-            s_Held.Clear();
-            lock (s_Pressed) { foreach (var k in s_Pressed) { s_Down.Add(k); s_Held.Add(k); s_Up.Remove(k); } s_Pressed.Clear(); }
+            s_Down.Clear(); s_Held.Clear();
+            lock (s_Pressed) { foreach (var k in s_Pressed) { s_Down.Add(k); s_Held.Add(k); } s_Pressed.Clear(); }
             inputString = "";
             foreach (var k in s_Down) if (k >= KeyCode.A && k <= KeyCode.Z || k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9) inputString += (char)(int)k;
         }
-        internal static void EndFrame() { }
-        internal static void ResetAll() { lock (s_Pressed) s_Pressed.Clear(); s_Down.Clear(); s_Held.Clear(); s_Up.Clear(); inputString = ""; }
+        internal static void ResetAll() { lock (s_Pressed) s_Pressed.Clear(); s_Down.Clear(); s_Held.Clear(); inputString = ""; }
 
         public static string inputString { get; private set; } = "";
         public static bool anyKey => s_Held.Count > 0;

@@ -12,7 +12,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene : IEquatable<Scene>
     {
         internal readonly SceneData m_Data;
-        internal Scene(string name, int buildIndex) { m_Data = new SceneData { name = name, buildIndex = buildIndex, loaded = true }; }
+        internal Scene(string name) { m_Data = new SceneData { name = name, loaded = true }; }
         internal Scene(SceneData d) { m_Data = d; }
         public string name => m_Data?.name;
         public bool isLoaded => m_Data != null && m_Data.loaded;
@@ -28,7 +28,7 @@ namespace UnityEngine.SceneManagement
         public override int GetHashCode() => handle;
     }
 
-    internal sealed class SceneData { public string name; public int buildIndex; public bool loaded; }
+    internal sealed class SceneData { public string name; public bool loaded; }
 
     public static class SceneManager
     {
@@ -42,7 +42,7 @@ namespace UnityEngine.SceneManagement
 
         static SceneData Untitled()
         {
-            if (s_Active == null) { s_Active = new SceneData { name = "", buildIndex = -1, loaded = true }; s_Loaded.Add(s_Active); }
+            if (s_Active == null) { s_Active = new SceneData { name = "", loaded = true }; s_Loaded.Add(s_Active); }
             return s_Active;
         }
 
@@ -111,7 +111,7 @@ namespace UnityEngine.SceneManagement
         {
             if (mode == LoadSceneMode.Single)
                 foreach (var d in s_Loaded.ToArray()) UnloadNow(d);
-            var data = new SceneData { name = name, buildIndex = Scenes.IndexOf(name), loaded = true };
+            var data = new SceneData { name = name, loaded = true };
             s_Loaded.Add(data);
             var scene = new Scene(data);
             if (mode == LoadSceneMode.Single || s_Active == null) s_Active = data;
@@ -122,7 +122,6 @@ namespace UnityEngine.SceneManagement
             catch (Exception ex) { Messages.Report(ex, null); }
             finally { s_BuildingScene = prev; }
             World.EndDefer();
-            if (mode == LoadSceneMode.Single) Time.SceneLoaded();
             sceneLoaded?.Invoke(scene, mode);
             return scene;
         }
@@ -149,7 +148,6 @@ namespace UnityEngine.StandIn
             s_Builders[name] = builder;
         }
         public static bool Has(string name) => name != null && s_Builders.ContainsKey(name);
-        internal static int IndexOf(string name) => Names.IndexOf(name);
         internal static void Build(string name) => s_Builders[name]();
 
         /// <summary>Loads a scene now (as the player does for its first scene), running Awake and OnEnable of its objects.</summary>

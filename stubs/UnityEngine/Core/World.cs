@@ -18,7 +18,7 @@ namespace UnityEngine.StandIn
         static readonly List<Component> s_Deferred = new List<Component>();
         internal static bool BuildingPrefab;
         internal static Scene CreationScene => SceneManager.s_BuildingScene ?? SceneManager.GetActiveScene();
-        internal static readonly Scene DontDestroyScene = new Scene("DontDestroyOnLoad", -1);
+        internal static readonly Scene DontDestroyScene = new Scene("DontDestroyOnLoad");
 
         internal static object Create(Type type)
         {

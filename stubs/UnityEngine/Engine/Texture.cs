@@ -48,11 +48,9 @@ namespace UnityEngine
             m_Width = Math.Max(1, width);
             m_Height = Math.Max(1, height);
             format = textureFormat;
-            _mipChain = mipChain;
             _data = new byte[DataSize(format, m_Width, m_Height)];
         }
 
-        bool _mipChain;
 
         public TextureFormat format { get; private set; }
 
@@ -277,7 +275,6 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        bool _created;
 
         Color[] _pixels;
 
@@ -298,8 +295,8 @@ namespace UnityEngine
             return Pixels[y * m_Width + x];
         }
 
-        public bool Create() { _created = true; return true; }
-        public void Release() { _created = false; }
+        public bool Create() => true;
+        public void Release() { }
 
         public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default);
 
