@@ -18,10 +18,8 @@ namespace BestHTTP
     public enum HTTPMethods
     {
         Get,
-        Head,
         Post,
-        Put,
-        Delete
+        Put
     }
 
     public enum HTTPRequestStates
@@ -123,7 +121,7 @@ namespace BestHTTP
             string encoded = _fields.Count > 0 ? EncodeFields() : null;
             if (encoded != null)
             {
-                if (MethodType == HTTPMethods.Get || MethodType == HTTPMethods.Head || MethodType == HTTPMethods.Delete)
+                if (MethodType == HTTPMethods.Get)
                 {
                     var b = new UriBuilder(Uri);
                     string q = b.Query.TrimStart('?');
@@ -135,7 +133,7 @@ namespace BestHTTP
             Func<Uri, HttpRequestMessage> build = target =>
             {
                 var msg = new HttpRequestMessage(ToHttpMethod(MethodType), target);
-                if (encoded != null && msg.Method != HttpMethod.Get && msg.Method != HttpMethod.Head && msg.Method != HttpMethod.Delete)
+                if (encoded != null && msg.Method != HttpMethod.Get)
                 {
                     msg.Content = new FormUrlEncodedContent(_fields);
                 }
@@ -217,10 +215,8 @@ namespace BestHTTP
         {
             switch (m)
             {
-                case HTTPMethods.Head: return HttpMethod.Head;
                 case HTTPMethods.Post: return HttpMethod.Post;
                 case HTTPMethods.Put: return HttpMethod.Put;
-                case HTTPMethods.Delete: return HttpMethod.Delete;
                 default: return HttpMethod.Get;
             }
         }

@@ -224,8 +224,8 @@ namespace StandIn.Server
                 HttpListenerResponse resp = ctx.Response;
                 resp.StatusCode = reply.Status;
                 resp.ContentType = reply.ContentType;
-                resp.ContentLength64 = method == "HEAD" ? 0 : reply.Body.Length;
-                if (method != "HEAD") resp.OutputStream.Write(reply.Body, 0, reply.Body.Length);
+                resp.ContentLength64 = reply.Body.Length;
+                resp.OutputStream.Write(reply.Body, 0, reply.Body.Length);
                 resp.Close();
             }
             catch (Exception)
@@ -252,7 +252,7 @@ namespace StandIn.Server
                 if (r != null) return r;
             }
 
-            if (method == "GET" || method == "HEAD")
+            if (method == "GET")
             {
                 byte[] data;
                 if (TryGetFile(path, out data))

@@ -9,7 +9,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum PrimitiveType { Sphere = 0, Cube = 3, Plane = 4, Quad = 5 }
+    public enum PrimitiveType { Plane = 4 }
     public enum Space { World = 0, Self = 1 }
 
     public sealed class GameObject : Object
@@ -133,8 +133,7 @@ namespace UnityEngine
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var go = new GameObject(type.ToString());
-            foreach (var n in new[] { "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer",
-                type == PrimitiveType.Sphere ? "UnityEngine.SphereCollider" : type == PrimitiveType.Plane || type == PrimitiveType.Quad ? "UnityEngine.MeshCollider" : "UnityEngine.BoxCollider" })
+            foreach (var n in new[] { "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer", "UnityEngine.MeshCollider" })
             {
                 var t = typeof(GameObject).Assembly.GetType(n);
                 if (t != null) go.AddComponent(t);

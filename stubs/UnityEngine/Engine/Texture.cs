@@ -10,10 +10,7 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12,
-        RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20,
-        RG16 = 62, R8 = 63,
-        ASTC_4x4 = 48, ASTC_5x5 = 49, ASTC_6x6 = 50, ASTC_8x8 = 51, ASTC_10x10 = 52, ASTC_12x12 = 53
+        RGB24 = 3, RGBA32 = 4, R16 = 9, RHalf = 15, RGHalf = 16, RG16 = 62, R8 = 63, ASTC_6x6 = 50, ASTC_10x10 = 52
     }
 
     public enum RenderTextureFormat
@@ -59,29 +56,10 @@ namespace UnityEngine
         {
             switch (f)
             {
-                case TextureFormat.Alpha8: case TextureFormat.R8: return 1;
-                case TextureFormat.ARGB4444: case TextureFormat.RGBA4444: case TextureFormat.RGB565:
+                case TextureFormat.R8: return 1;
                 case TextureFormat.R16: case TextureFormat.RHalf: case TextureFormat.RG16: return 2;
                 case TextureFormat.RGB24: return 3;
-                case TextureFormat.RGBA32: case TextureFormat.ARGB32: case TextureFormat.BGRA32:
-                case TextureFormat.RGHalf: case TextureFormat.RFloat: return 4;
-                case TextureFormat.RGBAHalf: case TextureFormat.RGFloat: return 8;
-                case TextureFormat.RGBAFloat: return 16;
-                default: return 0;
-            }
-        }
-
-        static int BlockSize(TextureFormat f)
-        {
-            switch (f)
-            {
-                case TextureFormat.ASTC_4x4: return 4;
-                case TextureFormat.ASTC_5x5: return 5;
-                case TextureFormat.ASTC_6x6: return 6;
-                case TextureFormat.ASTC_8x8: return 8;
-                case TextureFormat.ASTC_10x10: return 10;
-                case TextureFormat.ASTC_12x12: return 12;
-                case TextureFormat.DXT1: case TextureFormat.DXT5: return 4;
+                case TextureFormat.RGBA32: case TextureFormat.RGHalf: return 4;
                 default: return 0;
             }
         }
@@ -90,9 +68,8 @@ namespace UnityEngine
         {
             int bpp = BytesPerPixel(f);
             if (bpp > 0) return w * h * bpp;
-            int b = BlockSize(f);
-            int blockBytes = f == TextureFormat.DXT1 ? 8 : 16;
-            return ((w + b - 1) / b) * ((h + b - 1) / b) * blockBytes;
+            int b = f == TextureFormat.ASTC_6x6 ? 6 : 10; // ASTC blocks of 16 bytes
+            return ((w + b - 1) / b) * ((h + b - 1) / b) * 16;
         }
 
         static float Half(byte[] d, int o) => (float)BitConverter.ToHalf(d, o);
@@ -106,35 +83,13 @@ namespace UnityEngine
             byte[] d = _data;
             switch (format)
             {
-                case TextureFormat.Alpha8: return new Color(1f, 1f, 1f, d[o] / 255f);
                 case TextureFormat.R8: return new Color(d[o] / 255f, 0f, 0f, 1f);
                 case TextureFormat.R16: return new Color(BitConverter.ToUInt16(d, o) / 65535f, 0f, 0f, 1f);
                 case TextureFormat.RG16: return new Color(d[o] / 255f, d[o + 1] / 255f, 0f, 1f);
                 case TextureFormat.RHalf: return new Color(Half(d, o), 0f, 0f, 1f);
                 case TextureFormat.RGHalf: return new Color(Half(d, o), Half(d, o + 2), 0f, 1f);
-                case TextureFormat.RGBAHalf: return new Color(Half(d, o), Half(d, o + 2), Half(d, o + 4), Half(d, o + 6));
-                case TextureFormat.RFloat: return new Color(BitConverter.ToSingle(d, o), 0f, 0f, 1f);
-                case TextureFormat.RGFloat: return new Color(BitConverter.ToSingle(d, o), BitConverter.ToSingle(d, o + 4), 0f, 1f);
-                case TextureFormat.RGBAFloat: return new Color(BitConverter.ToSingle(d, o), BitConverter.ToSingle(d, o + 4), BitConverter.ToSingle(d, o + 8), BitConverter.ToSingle(d, o + 12));
                 case TextureFormat.RGB24: return new Color32(d[o], d[o + 1], d[o + 2], 255);
                 case TextureFormat.RGBA32: return new Color32(d[o], d[o + 1], d[o + 2], d[o + 3]);
-                case TextureFormat.ARGB32: return new Color32(d[o + 1], d[o + 2], d[o + 3], d[o]);
-                case TextureFormat.BGRA32: return new Color32(d[o + 2], d[o + 1], d[o], d[o + 3]);
-                case TextureFormat.RGB565:
-                {
-                    int v = BitConverter.ToUInt16(d, o);
-                    return new Color(((v >> 11) & 31) / 31f, ((v >> 5) & 63) / 63f, (v & 31) / 31f, 1f);
-                }
-                case TextureFormat.RGBA4444:
-                {
-                    int v = BitConverter.ToUInt16(d, o);
-                    return new Color(((v >> 12) & 15) / 15f, ((v >> 8) & 15) / 15f, ((v >> 4) & 15) / 15f, (v & 15) / 15f);
-                }
-                case TextureFormat.ARGB4444:
-                {
-                    int v = BitConverter.ToUInt16(d, o);
-                    return new Color(((v >> 8) & 15) / 15f, ((v >> 4) & 15) / 15f, (v & 15) / 15f, ((v >> 12) & 15) / 15f);
-                }
                 default: return new Color(0f, 0f, 0f, 1f);
             }
         }
@@ -150,25 +105,13 @@ namespace UnityEngine
             byte[] d = _data;
             switch (format)
             {
-                case TextureFormat.Alpha8: d[o] = B(c.a); break;
                 case TextureFormat.R8: d[o] = B(c.r); break;
                 case TextureFormat.R16: { ushort v = (ushort)N(c.r, 65535); d[o] = (byte)v; d[o + 1] = (byte)(v >> 8); break; }
                 case TextureFormat.RG16: d[o] = B(c.r); d[o + 1] = B(c.g); break;
                 case TextureFormat.RHalf: PutHalf(d, o, c.r); break;
                 case TextureFormat.RGHalf: PutHalf(d, o, c.r); PutHalf(d, o + 2, c.g); break;
-                case TextureFormat.RGBAHalf: PutHalf(d, o, c.r); PutHalf(d, o + 2, c.g); PutHalf(d, o + 4, c.b); PutHalf(d, o + 6, c.a); break;
-                case TextureFormat.RFloat: BitConverter.GetBytes(c.r).CopyTo(d, o); break;
-                case TextureFormat.RGFloat: BitConverter.GetBytes(c.r).CopyTo(d, o); BitConverter.GetBytes(c.g).CopyTo(d, o + 4); break;
-                case TextureFormat.RGBAFloat:
-                    BitConverter.GetBytes(c.r).CopyTo(d, o); BitConverter.GetBytes(c.g).CopyTo(d, o + 4);
-                    BitConverter.GetBytes(c.b).CopyTo(d, o + 8); BitConverter.GetBytes(c.a).CopyTo(d, o + 12); break;
                 case TextureFormat.RGB24: d[o] = B(c.r); d[o + 1] = B(c.g); d[o + 2] = B(c.b); break;
                 case TextureFormat.RGBA32: d[o] = B(c.r); d[o + 1] = B(c.g); d[o + 2] = B(c.b); d[o + 3] = B(c.a); break;
-                case TextureFormat.ARGB32: d[o] = B(c.a); d[o + 1] = B(c.r); d[o + 2] = B(c.g); d[o + 3] = B(c.b); break;
-                case TextureFormat.BGRA32: d[o] = B(c.b); d[o + 1] = B(c.g); d[o + 2] = B(c.r); d[o + 3] = B(c.a); break;
-                case TextureFormat.RGB565: { int v = (N(c.r, 31) << 11) | (N(c.g, 63) << 5) | N(c.b, 31); d[o] = (byte)v; d[o + 1] = (byte)(v >> 8); break; }
-                case TextureFormat.RGBA4444: { int v = (N(c.r, 15) << 12) | (N(c.g, 15) << 8) | (N(c.b, 15) << 4) | N(c.a, 15); d[o] = (byte)v; d[o + 1] = (byte)(v >> 8); break; }
-                case TextureFormat.ARGB4444: { int v = (N(c.a, 15) << 12) | (N(c.r, 15) << 8) | (N(c.g, 15) << 4) | N(c.b, 15); d[o] = (byte)v; d[o + 1] = (byte)(v >> 8); break; }
             }
         }
 
