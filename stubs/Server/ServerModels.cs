@@ -1,7 +1,6 @@
 // Stand-in only: the records held in memory by the stand-in of the game's web API
 // (StandIn.Server.WebServer): accounts with profile and wallets, coupons, purchases, activity
 // posts, mails the server would have sent, and the log of requests it answered.
-using System;
 using System.Collections.Generic;
 
 namespace StandIn.Server

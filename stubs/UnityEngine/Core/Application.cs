@@ -1,7 +1,6 @@
 // Stand-in for Unity's Application, Debug, Screen, SystemInfo and QualitySettings. Debug writes to the console.
 // SystemInfo reports this machine (its operating system as it is) and that ASTC textures are supported.
 using System;
-using System.Linq;
 using System.Reflection;
 using UnityEngine.StandIn;
 

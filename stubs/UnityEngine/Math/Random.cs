@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Random: a shared pseudo-random source backed by System.Random.
 // Range(int, int) excludes the maximum; Range(float, float) and value span min..max; InitState reseeds.
-using System;
 
 namespace UnityEngine
 {
