@@ -1,6 +1,6 @@
 // Stand-in for TextMeshPro's TMPro.TMP_Text and TextMeshProUGUI: text with its font, size, colour and alignment.
-// Nothing is drawn; preferredWidth/preferredHeight are estimated: each character half the font size wide
-// (the longest line counts), each line as tall as the font size. Rich-text tags are not counted when richText is on.
+// Nothing is drawn; preferredWidth is estimated: each character half the font size wide (the longest line counts).
+// Rich-text tags are not counted when richText is on.
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;

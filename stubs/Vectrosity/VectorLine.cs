@@ -1,4 +1,4 @@
-// Stand-in for Vectrosity's VectorLine (a line-drawing library): the line keeps its name, points (the caller's own
+// Stand-in for Vectrosity's VectorLine (a line-drawing library): the line keeps its points (the caller's own
 // List<Vector2> or List<Vector3>, shared as in the library), colour, segment colours, width, type, joins, texture and
 // state, and owns a GameObject with a RectTransform, a child of the library's own "VectorCanvas" (made with the first
 // line, as the library does); Draw/Draw3D draw nothing. MakeArc fills the points with an arc.

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.EventSystems.EventTrigger: receives the pointer, drag, selection, move, submit and
-// cancel events of its GameObject and invokes the callback of each entry whose eventID matches.
+// Stand-in for Unity's UnityEngine.EventSystems.EventTrigger: receives the pointer down/up, selection, move and submit
+// events of its GameObject and invokes the callback of each entry whose eventID matches.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -19,9 +19,7 @@ namespace UnityEngine.EventSystems
     }
 
     public class EventTrigger : MonoBehaviour,
-        IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
-        IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler,
-        ISelectHandler, IDeselectHandler, IMoveHandler, ISubmitHandler, ICancelHandler
+        IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler, IMoveHandler, ISubmitHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }

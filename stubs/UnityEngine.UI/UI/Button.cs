@@ -1,12 +1,11 @@
-// Stand-in for Unity's UnityEngine.UI.Button: a click (pointer click with the left button) or a submit invokes
-// onClick when the button is active and interactable.
+// Stand-in for Unity's UnityEngine.UI.Button: a submit invokes onClick when the button is active and interactable.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, ISubmitHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI.Graphic and MaskableGraphic: the base of every drawable UI element.
-// Keeps colour, material and raycast target; nothing is drawn.
+// Keeps its colour; nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI

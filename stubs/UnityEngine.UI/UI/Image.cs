@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI.Image: keeps its sprite, fill and type; SetNativeSize sizes the
+// Stand-in for Unity's UnityEngine.UI.Image: keeps its sprite and fill; SetNativeSize sizes the
 // RectTransform to the sprite's rectangle.
 namespace UnityEngine.UI
 {

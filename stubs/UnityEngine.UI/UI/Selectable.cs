@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI.Selectable: the base of every control that can be selected and navigated.
-// interactable (and any parent CanvasGroup's interactable) gates the control; Select hands it the EventSystem's
-// selection; OnMove follows the Navigation: the explicit neighbour, or in Automatic/Horizontal/Vertical mode the
+// interactable (and any parent CanvasGroup's interactable) gates the control; OnMove follows the Navigation: the explicit neighbour, or in Automatic/Horizontal/Vertical mode the
 // nearest interactable Selectable lying in the move's direction. Visual transitions are not drawn.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -8,8 +7,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour,
-        IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
-        ISelectHandler, IDeselectHandler
+        IMoveHandler, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
     {
         private static readonly List<Selectable> s_Selectables = new List<Selectable>();
 

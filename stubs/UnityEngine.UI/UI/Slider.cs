@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.UI.Slider: value kept within minValue..maxValue (rounded when wholeNumbers),
-// onValueChanged on each change; a left/right move steps the value (a tenth of the range, or 1 for whole numbers).
+// Stand-in for Unity's UnityEngine.UI.Slider: value kept within minValue..maxValue, onValueChanged on each change;
+// a left/right move steps the value by a tenth of the range.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -13,7 +13,6 @@ namespace UnityEngine.UI
 
         private float m_MinValue;
         private float m_MaxValue = 1f;
-        private bool m_WholeNumbers;
         private float m_Value;
         private SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -37,25 +36,19 @@ namespace UnityEngine.UI
 
         public virtual float value
         {
-            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
+            get => m_Value;
             set => Set(value, true);
-        }
-
-        private float ClampValue(float input)
-        {
-            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            return m_WholeNumbers ? Mathf.Round(v) : v;
         }
 
         protected virtual void Set(float input, bool sendCallback)
         {
-            float v = ClampValue(input);
+            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) onValueChanged.Invoke(v);
         }
 
-        private float StepSize => m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
+        private float StepSize => (m_MaxValue - m_MinValue) * 0.1f;
 
         public override void OnMove(AxisEventData eventData)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI.Toggle: isOn with onValueChanged, flipped by a click or a submit when active
+// Stand-in for Unity's UnityEngine.UI.Toggle: isOn with onValueChanged, flipped by a submit when active
 // and interactable; a member of a ToggleGroup turns the group's other toggles off when it comes on, and the group
 // keeps one on unless it allows switching all off.
 using System;
@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, ISubmitHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }

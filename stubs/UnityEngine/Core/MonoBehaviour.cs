@@ -1,4 +1,4 @@
-// Stand-in for Unity's MonoBehaviour, ScriptableObject, coroutines and yield instructions, Invoke/InvokeRepeating.
+// Stand-in for Unity's MonoBehaviour, ScriptableObject, coroutines and yield instructions, Invoke.
 // Messages (Awake, OnEnable, Start, Update, ...) are found by reflection and called by the frame loop in Unity's order.
 using System;
 using System.Collections;
@@ -25,7 +25,7 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Scheduler.Stop(this, routine);
         public void StopAllCoroutines() => Scheduler.StopAll(this);
 
-        public void Invoke(string methodName, float time) => Scheduler.Invoke(this, methodName, time, -1f);
+        public void Invoke(string methodName, float time) => Scheduler.Invoke(this, methodName, time);
     }
 
     public class ScriptableObject : Object

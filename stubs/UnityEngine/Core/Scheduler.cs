@@ -1,4 +1,4 @@
-// Part of the engine stand-in: coroutines (every yield the game uses) and Invoke/InvokeRepeating, stepped by the frame loop.
+// Part of the engine stand-in: coroutines (every yield the game uses) and Invoke, stepped by the frame loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ namespace UnityEngine.StandIn
     internal static class Scheduler
     {
         static readonly List<Coroutine> s_Running = new List<Coroutine>();
-        class Invocation { public MonoBehaviour owner; public string method; public float at; public float repeat; }
+        class Invocation { public MonoBehaviour owner; public string method; public float at; }
         static readonly List<Invocation> s_Invokes = new List<Invocation>();
 
         internal enum Phase { Update, Fixed, EndOfFrame }
@@ -79,11 +79,11 @@ namespace UnityEngine.StandIn
             }
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void Invoke(MonoBehaviour owner, string method, float time)
         {
-            s_Invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + Mathf.Max(0f, time), repeat = repeat });
+            s_Invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + Mathf.Max(0f, time) });
         }
-        internal static void CancelInvoke(MonoBehaviour owner, string method) => s_Invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
+        internal static void CancelInvoke(MonoBehaviour owner) => s_Invokes.RemoveAll(i => i.owner == (object)owner);
 
         internal static void StepInvokes()
         {
@@ -91,8 +91,8 @@ namespace UnityEngine.StandIn
             {
                 if (i.at > Time.time || !s_Invokes.Contains(i)) continue;
                 if (i.owner == null) { s_Invokes.Remove(i); continue; }
-                if (i.repeat > 0f) i.at += i.repeat; else s_Invokes.Remove(i);
-                if (!i.owner.isActiveAndEnabled && i.repeat <= 0f && !i.owner.gameObject.activeInHierarchy) continue;
+                s_Invokes.Remove(i);
+                if (!i.owner.isActiveAndEnabled && !i.owner.gameObject.activeInHierarchy) continue;
                 Messages.Send(i.owner, i.method, null);
             }
         }

@@ -216,7 +216,7 @@ namespace UnityEngine.StandIn
                 Deactivate(mb);
                 if (mb.m_Awoken) Messages.Send(mb, "OnDestroy", null);
                 Scheduler.StopAll(mb);
-                Scheduler.CancelInvoke(mb, null);
+                Scheduler.CancelInvoke(mb);
                 Behaviours.Remove(mb);
             }
             else Messages.Send(c, "OnDestroy", null);

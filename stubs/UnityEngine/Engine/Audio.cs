@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.AudioSource, AudioClip and AudioListener: play state and settings are kept and a
+// Stand-in for Unity's UnityEngine.AudioSource and AudioClip: play state and settings are kept and a
 // playing source stops by itself when its clip's length has run out on the frame clock; no sound is made.
 namespace UnityEngine
 {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Camera and CameraClearFlags: keeps its settings and does Unity's
-// world/viewport/screen point maths against Screen.width/height; Render draws nothing.
+// world/viewport/screen point maths against Screen.width/height; nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Renderer family (Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer,
-// LineRenderer, TrailRenderer, ParticleSystemRenderer): components that keep their materials, colours, widths and
-// points; nothing is drawn.
+// LineRenderer, TrailRenderer, ParticleSystemRenderer): components that keep their materials, colours and points;
+// nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -105,7 +105,7 @@ namespace UnityEngine
         public override Bounds bounds => sprite != null && transform != null ? MeshBounds.ToWorld(sprite.bounds, transform) : base.bounds;
     }
 
-    // The width and colour settings shared by LineRenderer and TrailRenderer.
+    // The colour setting shared by LineRenderer and TrailRenderer.
     public abstract class LineLikeRenderer : Renderer
     {
         public Color startColor { get; set; } = Color.white;

@@ -1,5 +1,4 @@
-// Stand-in for Unity's UnityEngine.Rigidbody, ForceMode, RigidbodyConstraints, RigidbodyInterpolation and
-// CollisionDetectionMode: the body keeps its settings and is integrated at each fixed step (gravity, forces in each
+// Stand-in for Unity's UnityEngine.Rigidbody, ForceMode and RigidbodyConstraints: the body keeps its settings and is integrated at each fixed step (gravity, forces in each
 // ForceMode, drag, constraints), writing its transform; a body with a sphere collider stops at colliders without a
 // rigidbody (Physics.Contact); bodies do not collide with each other (raycasts, sphere casts and triggers: Physics.cs).
 using System;

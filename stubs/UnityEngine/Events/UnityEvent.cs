@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Events: the UnityAction delegates and UnityEvent with 0 to 4 arguments.
-// Runtime listeners only (no persistent, inspector-set calls): AddListener, RemoveListener, RemoveAllListeners, Invoke.
+// Stand-in for Unity's UnityEngine.Events: the UnityAction delegates and UnityEvent with 0 to 2 arguments.
+// Runtime listeners only (no persistent, inspector-set calls): AddListener, RemoveListener, Invoke.
 // Invoke calls the listeners registered when it starts, in the order they were added.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Bounds: an axis-aligned box (center, extents) with size/min/max, Contains,
-// Encapsulate, Expand, Intersects and IntersectRay (slab test), and "Center: (..), Extents: (..)" text.
+// Stand-in for Unity's UnityEngine.Bounds: an axis-aligned box (center, extents) with size/min/max, SetMinMax,
+// Encapsulate and "Center: (..), Extents: (..)" text.
 using System;
 
 namespace UnityEngine

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Color: an RGBA colour of floats (0..1) with Unity's named colours, Lerp,
-// operators, implicit conversions to and from Vector4 and "RGBA(r, g, b, a)" F3 text.
+// ==, an implicit conversion to Vector4 and "RGBA(r, g, b, a)" F3 text.
 using System;
 using System.Globalization;
 

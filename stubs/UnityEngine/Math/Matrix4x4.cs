@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Matrix4x4: a column-major 4x4 matrix (fields mRowColumn, [row, column] and
-// column-major [index]), TRS, inverse, point/vector transforms and OpenGL-style Perspective/Ortho as Unity builds them.
+// column-major [index]), TRS, inverse, products and OpenGL-style Perspective/Ortho as Unity builds them.
 using System;
 using System.Globalization;
 

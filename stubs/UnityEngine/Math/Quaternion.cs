@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Quaternion: unit quaternion rotations with Unity's conventions (left-handed,
-// Euler angles applied Z then X then Y, eulerAngles in 0..360, == by dot product, "(x, y, z, w)" F5 text).
+// Euler angles applied Z then X then Y, eulerAngles in 0..360, "(x, y, z, w)" F5 text).
 using System;
 using System.Globalization;
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Random: a shared pseudo-random source backed by System.Random.
-// Range(int, int) excludes the maximum; Range(float, float) and value span min..max; InitState reseeds.
+// Range(int, int) excludes the maximum; Range(float, float) and value span min..max.
 
 namespace UnityEngine
 {

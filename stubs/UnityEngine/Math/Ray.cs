@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Ray: an origin and a direction that is normalised when set; GetPoint and
+// Stand-in for Unity's UnityEngine.Ray: an origin and a direction that is normalised when set, and
 // "Origin: (..), Dir: (..)" text.
 using System;
 

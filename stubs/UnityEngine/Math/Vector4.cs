@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Vector4: a 4D vector (shader parameters, matrix columns) with implicit
-// conversions to and from Vector3 and Vector2, operators and "(x, y, z, w)" F2 text.
+// Stand-in for Unity's UnityEngine.Vector4: a 4D vector (shader parameters, matrix columns) with Dot, - and ==
+// operators and "(x, y, z, w)" F2 text.
 using System;
 using System.Globalization;
 
