@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.UI.Selectable: the base of every control that can be selected and navigated.
-// interactable (and any parent CanvasGroup's interactable) gates the control; OnMove follows the Navigation: the explicit neighbour, or in Automatic/Horizontal/Vertical mode the
-// nearest interactable Selectable lying in the move's direction. Visual transitions are not drawn.
+// interactable (and any parent CanvasGroup's interactable) gates the control; OnMove follows the Navigation: the
+// explicit neighbour, or in Automatic/Horizontal/Vertical mode the nearest interactable Selectable lying in the move's
+// direction. Visual transitions are not drawn.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 

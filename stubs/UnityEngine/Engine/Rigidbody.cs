@@ -1,6 +1,7 @@
-// Stand-in for Unity's UnityEngine.Rigidbody, ForceMode and RigidbodyConstraints: the body keeps its settings and is integrated at each fixed step (gravity, forces in each
-// ForceMode, drag, constraints), writing its transform; a body with a sphere collider stops at colliders without a
-// rigidbody (Physics.Contact); bodies do not collide with each other (raycasts, sphere casts and triggers: Physics.cs).
+// Stand-in for Unity's UnityEngine.Rigidbody, ForceMode and RigidbodyConstraints: the body keeps its settings and is
+// integrated at each fixed step (gravity, forces in each ForceMode, drag, constraints), writing its transform; a body
+// with a sphere collider stops at colliders without a rigidbody (Physics.Contact); bodies do not collide with each
+// other (raycasts, sphere casts and triggers: Physics.cs).
 using System;
 using System.Collections.Generic;
 
@@ -46,10 +47,7 @@ namespace UnityEngine
         Vector3 _force;          // accumulated Force-mode forces, applied at the next step
         Vector3 _acceleration;   // accumulated Acceleration-mode accelerations
         Vector3 _deltaV;         // accumulated Impulse/VelocityChange, applied at the next step
-        Vector3 _torque;
-        Vector3 _deltaW;
         bool _sleeping;
-        Vector3? _movePosition;
 
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
@@ -98,7 +96,7 @@ namespace UnityEngine
             _sleeping = true;
             _velocity = Vector3.zero;
             _angularVelocity = Vector3.zero;
-            _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
+            _force = _acceleration = _deltaV = Vector3.zero;
         }
 
         public bool IsSleeping() => _sleeping;
@@ -130,12 +128,9 @@ namespace UnityEngine
         {
             if (isKinematic)
             {
-                if (_movePosition.HasValue) position = _movePosition.Value;
-                _movePosition = null;
-                _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
+                _force = _acceleration = _deltaV = Vector3.zero;
                 return;
             }
-            _movePosition = null;
             if (_sleeping) return;
 
             float invMass = mass > 0f ? 1f / mass : 1f;
@@ -145,14 +140,14 @@ namespace UnityEngine
             v *= 1f / (1f + drag * dt);
             v = Freeze(v, constraints, RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
 
-            Vector3 w = _angularVelocity + _deltaW + _torque * dt;
+            Vector3 w = _angularVelocity;
             w *= 1f / (1f + angularDrag * dt);
             w = Freeze(w, constraints, RigidbodyConstraints.FreezeRotationX, RigidbodyConstraints.FreezeRotationY, RigidbodyConstraints.FreezeRotationZ);
             if (w.magnitude > maxAngularVelocity) w = w.normalized * maxAngularVelocity;
 
             _velocity = v;
             _angularVelocity = w;
-            _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
+            _force = _acceleration = _deltaV = Vector3.zero;
 
             Vector3 motion = v * dt;
             SphereCollider sphere = detectCollisions ? GetComponent<SphereCollider>() : null;
