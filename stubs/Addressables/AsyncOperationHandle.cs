@@ -72,9 +72,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal AsyncOperationStatus Status;
         internal bool IsDone;
         internal int References = 1;
-        internal Exception OperationException;
-        internal object Key;
-        internal Action OnRelease;
 
         internal bool IsValid => References > 0;
     }
@@ -84,11 +81,10 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal TObject Result;
         private readonly List<Action<AsyncOperationHandle<TObject>>> m_Completed = new List<Action<AsyncOperationHandle<TObject>>>();
 
-        internal void Complete(TObject result, bool succeeded, Exception exception)
+        internal void Complete(TObject result, bool succeeded)
         {
             Result = result;
             Status = succeeded ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
-            OperationException = exception;
             IsDone = true;
             var handlers = m_Completed.ToArray();
             m_Completed.Clear();
@@ -167,11 +163,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             m_Operation = operation;
         }
 
-        internal AsyncOperationBase Operation => m_Operation;
-
         public bool IsValid() => m_Operation != null && m_Operation.IsValid;
-
-        public AsyncOperationStatus Status => IsValid() ? m_Operation.Status : throw new Exception("Attempting to use an invalid operation handle");
 
         public bool IsDone => !IsValid() || m_Operation.IsDone;
 

@@ -194,9 +194,6 @@ namespace StandIn.Server
 
             public static Reply Error(int status, string code, string message) =>
                 Json(status, new JObject { ["code"] = code, ["message"] = message });
-
-            public static Reply Text(int status, string text, string contentType = "text/plain; charset=utf-8") =>
-                new Reply { Status = status, Body = Encoding.UTF8.GetBytes(text), ContentType = contentType };
         }
 
         void Handle(HttpListenerContext ctx)
@@ -228,11 +225,8 @@ namespace StandIn.Server
             {
                 _requests.Add(new ServerRequest
                 {
-                    Method = method,
-                    Host = req.Headers["X-StandIn-Host"] ?? req.Url.Host,
                     Path = path,
-                    Fields = fields,
-                    StatusCode = reply.Status
+                    Fields = fields
                 });
             }
 
@@ -241,8 +235,8 @@ namespace StandIn.Server
                 HttpListenerResponse resp = ctx.Response;
                 resp.StatusCode = reply.Status;
                 resp.ContentType = reply.ContentType;
-                resp.ContentLength64 = method == "HEAD" ? 0 : reply.Body.Length;
-                if (method != "HEAD") resp.OutputStream.Write(reply.Body, 0, reply.Body.Length);
+                resp.ContentLength64 = reply.Body.Length;
+                resp.OutputStream.Write(reply.Body, 0, reply.Body.Length);
                 resp.Close();
             }
             catch (Exception)
@@ -273,7 +267,7 @@ namespace StandIn.Server
                 if (r != null) return r;
             }
 
-            if (method == "GET" || method == "HEAD")
+            if (method == "GET")
             {
                 byte[] data;
                 if (TryGetFile(path, out data))

@@ -48,19 +48,15 @@ namespace SimpleSQL
 
     public class SimpleDataRow
     {
-        private readonly List<SimpleDataColumn> m_Columns;
         private readonly object[] m_Fields;
 
-        internal SimpleDataRow(List<SimpleDataColumn> columns, object[] fields)
+        internal SimpleDataRow(object[] fields)
         {
-            m_Columns = columns;
             m_Fields = fields;
         }
 
         /// <summary>The field's value as SQLite gives it (long, double, string, byte[]), DBNull.Value for NULL.</summary>
         public object this[int index] => m_Fields[index];
-
-        public object this[string column] => m_Fields[m_Columns.FindIndex(c => string.Equals(c.name, column, StringComparison.OrdinalIgnoreCase))];
     }
 
     /// <summary>The rows and columns of a query whose result has no class of its own.</summary>
@@ -177,7 +173,7 @@ namespace SimpleSQL
                     {
                         var fields = new object[reader.FieldCount];
                         reader.GetValues(fields);
-                        table.rows.Add(new SimpleDataRow(table.columns, fields));
+                        table.rows.Add(new SimpleDataRow(fields));
                     }
                 }
             }

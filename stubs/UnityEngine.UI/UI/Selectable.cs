@@ -1,15 +1,14 @@
 // Stand-in for Unity's UnityEngine.UI.Selectable: the base of every control that can be selected and navigated.
-// interactable (and any parent CanvasGroup's interactable) gates the control; Select hands it the EventSystem's
-// selection; OnMove follows the Navigation: the explicit neighbour, or in Automatic/Horizontal/Vertical mode the
-// nearest interactable Selectable lying in the move's direction. Visual transitions are not drawn.
+// interactable (and any parent CanvasGroup's interactable) gates the control; OnMove follows the Navigation: the
+// explicit neighbour, or in Automatic/Horizontal/Vertical mode the nearest interactable Selectable lying in the move's
+// direction. Visual transitions are not drawn.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour,
-        IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
-        ISelectHandler, IDeselectHandler
+        IMoveHandler, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
     {
         private static readonly List<Selectable> s_Selectables = new List<Selectable>();
 
@@ -69,13 +68,6 @@ namespace UnityEngine.UI
                 if (!group.interactable) return false;
             }
             return true;
-        }
-
-        public virtual void Select()
-        {
-            var es = EventSystem.current;
-            if (es == null || es.alreadySelecting) return;
-            es.SetSelectedGameObject(gameObject);
         }
 
         public virtual void OnMove(AxisEventData eventData)
@@ -171,8 +163,6 @@ namespace UnityEngine.UI
             isPointerDown = false;
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
-        public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
         public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
         public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
     }

@@ -27,7 +27,6 @@ namespace UnityEngine.StandIn
         public static IReadOnlyList<string> Errors => s_Errors;
         public static event Action<float> PhysicsStep;
         public static event Action FrameEnd;
-        public static event Action<string, string, LogType> LogReceived;
 
         public static string PersistentDataPath
         {
@@ -37,10 +36,9 @@ namespace UnityEngine.StandIn
 
         public static void RunOnMainThread(Action a) { if (a != null) s_MainThread.Enqueue(a); }
 
-        internal static void OnLog(string message, string stack, LogType type)
+        internal static void OnLog(string message, LogType type)
         {
             if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) lock (s_Errors) s_Errors.Add(message);
-            LogReceived?.Invoke(message, stack, type);
         }
 
         static IEnumerable<MonoBehaviour> Ordered() =>
@@ -109,8 +107,6 @@ namespace UnityEngine.StandIn
             World.ProcessDestroys();
             SceneManager.ProcessPending();
             World.ProcessDestroys();
-            Input.EndFrame();
-            Time.EndFrame();
             int left = (int)((Paced ? FrameTime * 1000 : MinFrameMilliseconds) - wall.ElapsedMilliseconds);
             if (left > 0) System.Threading.Thread.Sleep(left);
         }
@@ -158,15 +154,6 @@ namespace UnityEngine.StandIn
 
         /// <summary>Presses a key for the next frame (Input.GetKeyDown answers true in it).</summary>
         public static void PressKey(KeyCode key) => Input.Press(key);
-
-        /// <summary>Calls each static method marked [RuntimeInitializeOnLoadMethod] in the given assembly, as the player does at start.</summary>
-        public static void RunInitializeOnLoadMethods(Assembly assembly)
-        {
-            foreach (var t in assembly.GetTypes())
-                foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() != null && m.GetParameters().Length == 0)
-                        try { m.Invoke(null, null); } catch (TargetInvocationException ex) { Messages.Report(ex.InnerException, null); }
-        }
     }
 }
 
@@ -174,24 +161,13 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float s_Time, s_Delta, s_FixedTime, s_Unscaled, s_UnscaledDelta, s_LevelLoad;
-        static int s_Frame;
+        static float s_Time, s_Delta, s_FixedTime, s_Unscaled, s_UnscaledDelta;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static float maximumDeltaTime = 0.3333333f;
         public static float time => StandIn.Frames.InFixedStep ? s_FixedTime : s_Time;
         public static float deltaTime => StandIn.Frames.InFixedStep ? fixedDeltaTime : s_Delta;
-        public static float fixedTime => s_FixedTime;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float unscaledTime => s_Unscaled;
         public static float unscaledDeltaTime => s_UnscaledDelta;
-        public static float smoothDeltaTime => s_Delta;
         public static float realtimeSinceStartup => s_Unscaled;
-        public static double realtimeSinceStartupAsDouble => s_Unscaled;
-        public static double timeAsDouble => s_Time;
-        public static float timeSinceLevelLoad => s_Time - s_LevelLoad;
-        public static int frameCount => s_Frame;
-        public static bool inFixedTimeStep => StandIn.Frames.InFixedStep;
 
         internal static void Advance(float dt)
         {
@@ -199,8 +175,6 @@ namespace UnityEngine
             s_Delta = dt * timeScale; s_Time += s_Delta;
         }
         internal static void AdvanceFixed() { s_FixedTime += fixedDeltaTime; }
-        internal static void EndFrame() { s_Frame++; }
-        internal static void SceneLoaded() { s_LevelLoad = s_Time; }
-        internal static void ResetAll() { s_Time = s_Delta = s_FixedTime = s_Unscaled = s_UnscaledDelta = s_LevelLoad = 0; s_Frame = 0; timeScale = 1f; fixedDeltaTime = 0.02f; }
+        internal static void ResetAll() { s_Time = s_Delta = s_FixedTime = s_Unscaled = s_UnscaledDelta = 0; timeScale = 1f; fixedDeltaTime = 0.02f; }
     }
 }

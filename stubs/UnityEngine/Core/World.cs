@@ -18,7 +18,7 @@ namespace UnityEngine.StandIn
         static readonly List<Component> s_Deferred = new List<Component>();
         internal static bool BuildingPrefab;
         internal static Scene CreationScene => SceneManager.s_BuildingScene ?? SceneManager.GetActiveScene();
-        internal static readonly Scene DontDestroyScene = new Scene("DontDestroyOnLoad", -1);
+        internal static readonly Scene DontDestroyScene = new Scene("DontDestroyOnLoad");
 
         internal static object Create(Type type)
         {
@@ -28,8 +28,6 @@ namespace UnityEngine.StandIn
         internal static void Register(GameObject go) { Objects.Add(go); }
 
         internal static IEnumerable<GameObject> LiveObjects() => Objects.Where(g => !g.m_Destroyed).ToArray();
-
-        internal static int RootIndex(Transform t) => Objects.Where(g => !g.m_Destroyed && g.transform.m_Parent == null && g.scene == t.gameObject.scene).ToList().IndexOf(t.gameObject);
 
         internal static IEnumerable<GameObject> SelfAndDescendants(GameObject go)
         {
@@ -218,7 +216,7 @@ namespace UnityEngine.StandIn
                 Deactivate(mb);
                 if (mb.m_Awoken) Messages.Send(mb, "OnDestroy", null);
                 Scheduler.StopAll(mb);
-                Scheduler.CancelInvoke(mb, null);
+                Scheduler.CancelInvoke(mb);
                 Behaviours.Remove(mb);
             }
             else Messages.Send(c, "OnDestroy", null);

@@ -1,7 +1,7 @@
-// Stand-in for Unity's UnityEngine.Rigidbody, ForceMode, RigidbodyConstraints, RigidbodyInterpolation and
-// CollisionDetectionMode: the body keeps its settings and is integrated at each fixed step (gravity, forces in each
-// ForceMode, drag, constraints), writing its transform; a body with a sphere collider stops at colliders without a
-// rigidbody (Physics.Contact); bodies do not collide with each other (raycasts, sphere casts and triggers: Physics.cs).
+// Stand-in for Unity's UnityEngine.Rigidbody, ForceMode and RigidbodyConstraints: the body keeps its settings and is
+// integrated at each fixed step (gravity, forces in each ForceMode, drag, constraints), writing its transform; a body
+// with a sphere collider stops at colliders without a rigidbody (Physics.Contact); bodies do not collide with each
+// other (raycasts, sphere casts and triggers: Physics.cs).
 using System;
 using System.Collections.Generic;
 
@@ -25,14 +25,8 @@ namespace UnityEngine
         FreezeRotationX = 16,
         FreezeRotationY = 32,
         FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
         FreezeAll = 126
     }
-
-    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-
-    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
 
     public class Rigidbody : Component
     {
@@ -53,10 +47,7 @@ namespace UnityEngine
         Vector3 _force;          // accumulated Force-mode forces, applied at the next step
         Vector3 _acceleration;   // accumulated Acceleration-mode accelerations
         Vector3 _deltaV;         // accumulated Impulse/VelocityChange, applied at the next step
-        Vector3 _torque;
-        Vector3 _deltaW;
         bool _sleeping;
-        Vector3? _movePosition;
 
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
@@ -65,8 +56,6 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public bool detectCollisions { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
-        public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
         public float maxAngularVelocity { get; set; } = 7f;
 
         public Vector3 velocity
@@ -87,12 +76,6 @@ namespace UnityEngine
             set => transform.position = value;
         }
 
-        public Quaternion rotation
-        {
-            get => transform.rotation;
-            set => transform.rotation = value;
-        }
-
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 
         public void AddForce(Vector3 force, ForceMode mode)
@@ -108,33 +91,14 @@ namespace UnityEngine
             _sleeping = false;
         }
 
-        // Torque acts through a unit inertia tensor (the stand-in has no shapes to derive one from).
-        public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-
-        public void AddTorque(Vector3 torque, ForceMode mode)
-        {
-            if (isKinematic) return;
-            float m = mode == ForceMode.Force || mode == ForceMode.Impulse ? (mass > 0f ? mass : 1f) : 1f;
-            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) _torque += torque / m;
-            else _deltaW += torque / m;
-            _sleeping = false;
-        }
-
-        public void MovePosition(Vector3 position)
-        {
-            _movePosition = position;
-            if (!isKinematic) this.position = position;
-        }
-
         public void Sleep()
         {
             _sleeping = true;
             _velocity = Vector3.zero;
             _angularVelocity = Vector3.zero;
-            _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
+            _force = _acceleration = _deltaV = Vector3.zero;
         }
 
-        public void WakeUp() { _sleeping = false; }
         public bool IsSleeping() => _sleeping;
 
         internal bool Simulated => this != null && gameObject != null && gameObject.activeInHierarchy;
@@ -164,12 +128,9 @@ namespace UnityEngine
         {
             if (isKinematic)
             {
-                if (_movePosition.HasValue) position = _movePosition.Value;
-                _movePosition = null;
-                _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
+                _force = _acceleration = _deltaV = Vector3.zero;
                 return;
             }
-            _movePosition = null;
             if (_sleeping) return;
 
             float invMass = mass > 0f ? 1f / mass : 1f;
@@ -179,14 +140,14 @@ namespace UnityEngine
             v *= 1f / (1f + drag * dt);
             v = Freeze(v, constraints, RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
 
-            Vector3 w = _angularVelocity + _deltaW + _torque * dt;
+            Vector3 w = _angularVelocity;
             w *= 1f / (1f + angularDrag * dt);
             w = Freeze(w, constraints, RigidbodyConstraints.FreezeRotationX, RigidbodyConstraints.FreezeRotationY, RigidbodyConstraints.FreezeRotationZ);
             if (w.magnitude > maxAngularVelocity) w = w.normalized * maxAngularVelocity;
 
             _velocity = v;
             _angularVelocity = w;
-            _force = _acceleration = _deltaV = _torque = _deltaW = Vector3.zero;
+            _force = _acceleration = _deltaV = Vector3.zero;
 
             Vector3 motion = v * dt;
             SphereCollider sphere = detectCollisions ? GetComponent<SphereCollider>() : null;
