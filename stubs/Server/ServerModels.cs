@@ -58,6 +58,8 @@ namespace StandIn.Server
         public string UserUuid;
         /// <summary>The "activity" member of the content (e.g. "Login"), or null.</summary>
         public string Activity;
+        /// <summary>The JSON text of the activity record as posted.</summary>
+        public string Content;
     }
 
     public sealed class SentMail
@@ -69,6 +71,7 @@ namespace StandIn.Server
     public sealed class ServerRequest
     {
         public string Path;
+        public string Host;
         public Dictionary<string, string> Fields;
     }
 }

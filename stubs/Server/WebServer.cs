@@ -194,6 +194,8 @@ namespace StandIn.Server
 
             public static Reply Error(int status, string code, string message) =>
                 Json(status, new JObject { ["code"] = code, ["message"] = message });
+            public static Reply Text(int status, string text, string contentType = "text/plain; charset=utf-8") =>
+                new Reply { Status = status, Body = Encoding.UTF8.GetBytes(text), ContentType = contentType };
         }
 
         void Handle(HttpListenerContext ctx)
@@ -226,6 +228,7 @@ namespace StandIn.Server
                 _requests.Add(new ServerRequest
                 {
                     Path = path,
+                    Host = req.Headers["X-StandIn-Host"] ?? req.Url.Host,
                     Fields = fields
                 });
             }

@@ -41,7 +41,7 @@ namespace Program.Tests
 
             // The model for other settings, from the same tee down the range: a shot aimed 10° right with spin tilted right
             // lands right of the line, and the tour balls carry further.
-            var forward = Vector3.ProjectOnPlane(predicted - tee, Vector3.up).normalized;
+            var forward = new Vector3(predicted.x - tee.x, 0, predicted.z - tee.z).normalized;
             var right = Vector3.Cross(Vector3.up, forward);
             var target = tee + forward * 100f;
             phy.sim_flight(tee, target, Time.fixedDeltaTime, 60f, 12f, 10f, 3000f, 20f, 0, 0, 0, 0, false);

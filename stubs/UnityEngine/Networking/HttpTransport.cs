@@ -104,6 +104,8 @@ namespace UnityEngine.StandIn
                     using (HttpRequestMessage msg = build(target))
                     {
                         msg.Options.Set(ConnectTimeoutKey, connectTimeout);
+                        // Tells the stand-in server which host the game's code asked for.
+                        if (mapped) msg.Headers.TryAddWithoutValidation("X-StandIn-Host", uri.Host);
                         using (HttpResponseMessage resp = await _client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead, linked.Token).ConfigureAwait(false))
                         {
                             result.StatusCode = (int)resp.StatusCode;
