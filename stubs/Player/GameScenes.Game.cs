@@ -1,9 +1,10 @@
 // Part of the player stand-in: scene "Game" (18-hole stroke play) as the authored scene holds what IVGameSystem relies on
 // (the four player assets and balls, the cameras and cube faces, the hole cup with its triggers, the score board and
-// the winner frames), and the course content: the thumbnail atlas, and for each hole of the catalogue's courses the
-// Addressables hole asset built from its description file (PlayerData/Holes/<key>.txt: tees, cup, centre points,
-// the one-mesh as quads whose material names give the lies, the OB boundary, hazards and their escape poles, the
-// photo spots). Each spot's images are blank ones served by the stand-in server where IVSpotFinder looks for them.
+// the winner frames, the in-game HUD), and the course content: the thumbnail atlas, and for each hole of the catalogue's
+// courses the Addressables hole asset built from its description file (PlayerData/Holes/<key>.txt: tees, cup, centre
+// points, the one-mesh as quads whose material names give the lies, the OB boundary, hazards and their escape poles, the
+// photo spots, the minimap layers). Each spot's images are blank ones served by the stand-in server where IVSpotFinder
+// looks for them; each minimap layer is a blank JPEG.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,6 +24,7 @@ namespace StandIn.Player
         static readonly HashSet<(object, string)> s_Served = new HashSet<(object, string)>();
         static byte[][] s_CubeImage;
         static byte[] s_PanoramaImage;
+        static byte[] s_MinimapImage;
 
         static partial void RegisterGame()
         {
@@ -55,6 +57,11 @@ namespace StandIn.Player
                 var ball = Child(root, "Ball" + (i + 1), typeof(MeshRenderer), typeof(SphereCollider), typeof(Rigidbody),
                     typeof(TrailRenderer), typeof(IVShot), typeof(IVBallController));
                 ball.GetComponent<SphereCollider>().radius = 0.0215f;
+                // A golf ball's mass (the weight the flight model divides by), no engine gravity (the model adds it).
+                var body = ball.GetComponent<Rigidbody>();
+                body.mass = 0.04593f;
+                body.useGravity = false;
+                ball.GetComponent<IVShot>().rb = body;
                 Mat(ball, "Ball"); Mat(ball, "Trail", typeof(TrailRenderer));
                 var controller = ball.GetComponent<IVBallController>();
                 Set(controller, "_trailRenderer", ball.GetComponent<TrailRenderer>());
@@ -69,7 +76,8 @@ namespace StandIn.Player
 
             // The shot and bound cameras turn under their rigs; each cube has its six faces.
             var shotRig = Child(root, "ShotCamRig");
-            Set(system, "_shotCam", Child(shotRig, "ShotCam", typeof(Camera)).GetComponent<Camera>());
+            var shotCam = Child(shotRig, "ShotCam", typeof(Camera)).GetComponent<Camera>();
+            Set(system, "_shotCam", shotCam);
             var boundRig = Child(root, "BoundCamRig");
             Set(system, "_boundCam", Child(boundRig, "BoundCam", typeof(Camera)).GetComponent<Camera>());
             var shotCube = Child(root, "ShotCube");
@@ -81,21 +89,16 @@ namespace StandIn.Player
             Set(system, "_UICanvas", canvas.GetComponent<Canvas>());
             Child(root, "ImageDownloader", typeof(IVImageDownloader));
 
-            // The hole cup: the cup sphere that lets a slow ball drop, the hole-in trigger below the surface, the concede ring.
-            var cupRoot = Child(root, "HoleCupRoot");
-            cupRoot.transform.position = new Vector3(0f, -100f, 0f);
+            // The hole cup, as the practice green's; its box (the green round the cup) is on the layer "Hole", which the lie reads
+            // as green while the one-mesh's collider is off for the ball to drop.
+            HoleCup(out var cupRoot, out var cup, out var box, out var rim, out var holeIn, out var concede);
+            box.layer = LayerMask.NameToLayer("Hole");
             Set(system, "_holecupRoot", cupRoot);
-            // The cup's box (its floor 10 cm down) and the cup mesh (its rim), 10.8 cm across.
-            var box = Child(cupRoot, "HoleBox", typeof(MeshFilter), typeof(MeshCollider));
-            box.GetComponent<MeshFilter>().sharedMesh = Quads(new List<(float, float, float, float, float)> { (-0.054f, -0.054f, 0.054f, 0.054f, -0.1f) });
             Set(system, "_holeBox", box);
-            var cup = Child(cupRoot, "HoleCup", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider));
-            cup.GetComponent<MeshFilter>().sharedMesh = Quads(new List<(float, float, float, float, float)> { (-0.054f, -0.054f, 0.054f, 0.054f, 0f) });
-            Mat(cup, "HoleCup");
             Set(system, "_holeCup", cup);
-            Set(system, "_holecupCol", Trigger(cupRoot, "HoleCupTrigger", 0.1f, 0f));
-            Set(system, "_holeInCol", Trigger(cupRoot, "HoleInTrigger", 0.05f, -0.08f));
-            Set(system, "_concedeCol", Trigger(cupRoot, "ConcedeTrigger", 0f, 0f));
+            Set(system, "_holecupCol", rim);
+            Set(system, "_holeInCol", holeIn);
+            Set(system, "_concedeCol", concede);
 
             Set(system, "_360Renderer", Mat(Child(root, "Screen360", typeof(MeshRenderer)), "Screen360"));
             var ready = Child(root, "ReadyBall", typeof(MeshRenderer), typeof(TrailRenderer));
@@ -126,6 +129,54 @@ namespace StandIn.Player
             Set(winner, "_frames", Enumerable.Range(0, 4).Select(i => Child(winner.gameObject, "Frame" + i, typeof(RectTransform), typeof(IVWinnerFrame)).GetComponent<IVWinnerFrame>()).ToArray());
             Set(winner, "_canvas", canvas.GetComponent<Canvas>());
             Set(system, "_winnerUI", winner);
+            GameHud(canvas, system, shotCam, cupRoot);
+        }
+
+        /// <summary>The in-game HUD: the lie panel, the club indicator, the shot panel and its value rows, the hole-cup marker
+        /// (its label on the canvas, the marker over the flag), the ready indicators, the mulligan button, the sensor icons.</summary>
+        static void GameHud(GameObject canvas, IVGameSystem system, Camera shotCam, GameObject cupRoot)
+        {
+            var lie = Child(canvas, "Field Layer", typeof(RectTransform), typeof(Image), typeof(Button), typeof(IVFieldLayerUI)).GetComponent<IVFieldLayerUI>();
+            GameObject[] Items(string name, int count) => Enumerable.Range(0, count).Select(i => Child(lie.gameObject, name + i, typeof(RectTransform))).ToArray();
+            Set(lie, "_layerImages", Items("Image", 5));
+            Set(lie, "_layerNames", Items("Name", 10));
+            Set(lie, "_panelty", Items("Penalty", 3));
+            Child(canvas, "Club", typeof(RectTransform), typeof(Image), typeof(Button), typeof(IVClubUI));
+
+            // The shot panel; its rows show a value with its unit label.
+            var info = Child(canvas, "Play Info", typeof(RectTransform), typeof(CanvasGroup), typeof(IVPlayInfoUIInGame));
+            foreach (var key in new[] { IVGameData.GameDataEnum.Ball_speed, IVGameData.GameDataEnum.Carry, IVGameData.GameDataEnum.Distance_To_Hole })
+            {
+                var row = Child(info, key.ToString(), typeof(RectTransform), typeof(IVPlayInfoValueItem)).GetComponent<IVPlayInfoValueItem>();
+                row._gamedataEnum = key;
+                Child(row.gameObject, "Unit", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(IVPlayInfoUnitItem)).GetComponent<IVPlayInfoUnitItem>().key = key;
+            }
+            foreach (var (key, format) in new[] { (IVGameData.GameDataEnum.Run, "N1"), (IVGameData.GameDataEnum.Back_spin, "N0") })
+            {
+                var row = Child(info, key.ToString(), typeof(RectTransform), typeof(IVGameDataUI)).GetComponent<IVGameDataUI>();
+                (row._gamedataEnum, row._format) = (key, format);
+            }
+
+            // The hole-cup marker: the label and its line on the canvas, the marker sprite over the flagstick.
+            var label = Child(canvas, "HoleCupMarker", typeof(RectTransform), typeof(IVHoleCupMarkerUI));
+            var marker = Child(cupRoot, "HoleCupMarker2D", typeof(SpriteRenderer), typeof(IVHoleCupMarker2D)).GetComponent<IVHoleCupMarker2D>();
+            Set(marker, "_UICanvas", canvas.GetComponent<Canvas>());
+            Set(marker, "_holeCupMarkerUI", label.GetComponent<RectTransform>());
+            Set(marker, "ConnectionLine", Child(canvas, "ConnectionLine", typeof(RectTransform), typeof(Image)));
+            Set(marker, "HoleCup", cupRoot);
+            var flag = Child(cupRoot, "FlagGroup");
+            Child(flag, "stick", typeof(MeshRenderer));
+            Set(marker, "FlagGroup", flag);
+
+            Child(canvas, "ReadyUI", typeof(RectTransform), typeof(IVReadyUI)).GetComponent<IVReadyUI>()._camera = shotCam;
+            Child(canvas, "ReadyZone", typeof(RectTransform), typeof(CanvasGroup), typeof(IVReadyZoneUI));
+
+            var mulligan = Child(canvas, "Mulligan", typeof(RectTransform), typeof(IVMulliganUI)).GetComponent<IVMulliganUI>();
+            mulligan._ivGameSystem = system;
+            mulligan._parentUI = Child(mulligan.gameObject, "Button", typeof(RectTransform), typeof(Image), typeof(Button));
+            Set(system, "_mulliganBtn", mulligan._parentUI);
+
+            Child(canvas, "Sensor", typeof(RectTransform), typeof(IVBatteryInGameUI), typeof(IVBluetoothUIGame));
         }
 
         static Renderer[] Faces(GameObject cube) =>
@@ -137,16 +188,6 @@ namespace StandIn.Player
             var renderer = (Renderer)go.GetComponent(type ?? typeof(MeshRenderer));
             renderer.sharedMaterial = new Material((Shader)null) { name = name };
             return renderer;
-        }
-
-        static HoleCup Trigger(GameObject parent, string name, float radius, float y)
-        {
-            var go = Child(parent, name, typeof(SphereCollider), typeof(HoleCup));
-            go.transform.localPosition = new Vector3(0f, y, 0f);
-            var sphere = go.GetComponent<SphereCollider>();
-            sphere.isTrigger = true;
-            sphere.radius = radius;
-            return go.GetComponent<HoleCup>();
         }
 
         // ---- Holes ----
@@ -162,13 +203,13 @@ namespace StandIn.Player
                 .Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToList();
             string name = key.ToUpperInvariant();
             GameObject[] parts = null;
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < 6; i++)
             {
                 int part = i;
                 AddressableContent.Register(key, () => (parts != null && parts[part] ? parts : parts = BuildHole(name, rows))[part]);
             }
             foreach (var r in rows.Where(r => r[0] == "minimap"))
-                AddressableContent.Register(key, () => new TextAsset("minimap") { name = r[1] });
+                AddressableContent.Register(key, () => new TextAsset(MinimapImage()) { name = r[1] });
 
             var folder = rows.FirstOrDefault(r => r[0] == "folder");
             if (folder == null || Host.Server == null || s_Served.Contains((Host.Server, key))) return;
@@ -200,7 +241,7 @@ namespace StandIn.Player
         }
 
         /// <summary>The hole's prefabs, as the hole asset holds them: "<KEY>_info" (Tee/1..3, Hole), "<KEY>_centerpoint", the
-        /// one-mesh, the OB mesh and the hazards' escape poles.</summary>
+        /// one-mesh, the OB mesh, the hazards' escape poles and the minimap's boundary lines.</summary>
         static GameObject[] BuildHole(string name, List<string[]> rows)
         {
             var info = Placeholders.MakePrefab(name + "_info");
@@ -208,6 +249,9 @@ namespace StandIn.Player
             var center = Placeholders.MakePrefab(name + "_centerpoint");
             var obmesh = Placeholders.MakePrefab(name + "_obmesh");
             var escapes = Placeholders.MakePrefab(name + "_escape");
+            // The minimap's boundary lines: a child per line ("OB", "Hazard"), its children the vertices in order.
+            var poles = Placeholders.MakePrefab(name + "_poleline");
+            poles.tag = "Pole_line";
             var quads = new List<(string material, float x0, float z0, float x1, float z1, float y)>();
             foreach (var r in rows)
                 switch (r[0])
@@ -218,11 +262,16 @@ namespace StandIn.Player
                     case "quad": quads.Add((r[1], F(r[2]), F(r[3]), F(r[4]), F(r[5]), r.Length > 6 ? F(r[6]) : 0f)); break;
                     case "map":
                     case "hazard":
-                        // The OB mesh: the playable area tagged "Map" and each hazard tagged "Hazard", a little above it.
+                        // The OB mesh: the playable area tagged "Map" and each hazard tagged "Hazard", a little above it; the code
+                        // casts rays at it, the ball rolls on the one-mesh only.
                         var part = Placeholders.MakePrefabChild(obmesh, r[0] + obmesh.transform.childCount, typeof(MeshCollider));
                         part.layer = LayerMask.NameToLayer("OBmesh");
                         part.tag = r[0] == "map" ? "Map" : "Hazard";
+                        part.GetComponent<MeshCollider>().isTrigger = true;
                         part.GetComponent<MeshCollider>().sharedMesh = Quads(new List<(float, float, float, float, float)> { (F(r[1]), F(r[2]), F(r[3]), F(r[4]), r[0] == "map" ? 0f : 0.01f) });
+                        var line = Placeholders.MakePrefabChild(poles, (r[0] == "map" ? "OB" : "Hazard") + poles.transform.childCount);
+                        foreach (var (x, z) in new[] { (1, 2), (1, 4), (3, 4), (3, 2), (1, 2) })
+                            Placeholders.MakePrefabChild(line, "Vertex" + line.transform.childCount).transform.position = new Vector3(F(r[x]), 0f, F(r[z]));
                         break;
                     case "escape":
                         var pole = Placeholders.MakePrefabChild(escapes, "Pole" + escapes.transform.childCount);
@@ -238,7 +287,7 @@ namespace StandIn.Player
             onemesh.GetComponent<MeshFilter>().sharedMesh = mesh;
             onemesh.GetComponent<MeshCollider>().sharedMesh = mesh;
             onemesh.GetComponent<MeshRenderer>().sharedMaterials = quads.Select(q => new Material((Shader)null) { name = q.material }).ToArray();
-            return new[] { info, center, onemesh, obmesh, escapes };
+            return new[] { info, center, onemesh, obmesh, escapes, poles };
         }
 
         static Mesh Quads(List<(float x0, float z0, float x1, float z1, float y)> quads)
@@ -262,6 +311,9 @@ namespace StandIn.Player
         }
 
         // ---- Blank photo images, in the layouts the image controllers read ----
+
+        /// <summary>A minimap layer (plain, zoom or height): a blank 2048x2048 JPEG, the size that IVMinimap indexes.</summary>
+        static byte[] MinimapImage() => s_MinimapImage ??= BlankJpeg(2048, 2048);
 
         /// <summary>A section as the image controllers decompress it: a zip archive holding the data.</summary>
         static byte[] Zip(int length)

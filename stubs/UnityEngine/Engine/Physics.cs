@@ -174,7 +174,8 @@ namespace UnityEngine
             foreach ((Collider a, Collider b) in before)
             {
                 if (now.Contains((a, b)) || now.Contains((b, a))) continue;
-                if (a == null || b == null) continue;
+                // As in Unity, a collider deactivated, disabled or destroyed inside a trigger sends no exit.
+                if (!live.Contains(a) || !live.Contains(b)) continue;
                 Send(a, "OnTriggerExit", b);
                 Send(b, "OnTriggerExit", a);
             }
