@@ -94,7 +94,8 @@ namespace StandIn.Player
             float seconds = args.Length > 1 && float.TryParse(args[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s) ? s : float.PositiveInfinity;
             bool stop = false;
             Console.CancelKeyPress += (o, e) => { e.Cancel = true; stop = true; };
-            var persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Program-player");
+            // Where Unity's Linux player keeps it (~/.config/unity3d/<company>/<product>).
+            var persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", "Company", "Program");
             Host.Start(persistent);
             if (!Scenes.Has(scene)) { Console.Error.WriteLine("No scene named " + scene); return 2; }
             Debug.Log($"[Player] server {Host.Server.BaseAddress}, data {persistent}, scene {scene}");

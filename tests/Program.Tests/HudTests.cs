@@ -132,7 +132,7 @@ namespace Program.Tests
             Wait(() => !system._isReadyToCamera, "the view tilted to the ball");
             var zone = Hud<IVReadyZoneUI>();
             Assert.True(zone._ballIconRect.gameObject.activeSelf);
-            Assert.Equal((-2f, -8f), (Mathf.Round(zone._ballIconRect.anchoredPosition.x), Mathf.Round(zone._ballIconRect.anchoredPosition.y)));
+            Assert.Equal((-2f, -8f), (MathF.Round(zone._ballIconRect.anchoredPosition.x), MathF.Round(zone._ballIconRect.anchoredPosition.y)));
             Look(1f);
             ReadyZone(1);
             Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.SetReadyUI), "the view tilting back");
