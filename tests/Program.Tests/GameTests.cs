@@ -85,6 +85,13 @@ namespace Program.Tests
         /// course TST, the entrance popup, the loading scene and the Game scene.</summary>
         internal static IVGameSystem StartRound(int distanceUnit = 0)
         {
+            var system = EnterGame(distanceUnit);
+            RunUntil(() => system._shotReady, 60f, "the first tee");
+            return system;
+        }
+
+        static IVGameSystem EnterGame(int distanceUnit = 0)
+        {
             var main = SignIn();
             Find<IVBluetoothItem>().GetComponent<Button>().onClick.Invoke();
             Wait(() => Find<IVBluetoothPopup>() == null && IVConfig.CONNECTED_DEVICE_SERIALNUMBER == "SN0001" && IVUtil.CourseInfoDownloadSucess, "the sensor and the course catalogue");
@@ -109,9 +116,7 @@ namespace Program.Tests
             entrance._playButton.onClick.Invoke();
             Wait(() => Find<IVLoadingSystem>() != null, "the loading scene");
             Wait(() => Find<IVGameSystem>() != null, "the game scene", 60f);
-            var system = Find<IVGameSystem>();
-            RunUntil(() => system._shotReady, 60f, "the first tee");
-            return system;
+            return Find<IVGameSystem>();
         }
 
         /// <summary>A shot as the sensor sends it (event 2: speed, angle, direction in hundredths, spin rate, axis, back and side
@@ -235,6 +240,29 @@ namespace Program.Tests
             Assert.All(players, p => Assert.Contains(rows, r => r.StartsWith(p.nickName) && r.Split("  ").Length == 20));
             RunUntil(() => Host.Server.GetActivityPosts().Any(a => a.Activity == "Game End"), 10f, "the game end activity");
             Assert.True(Frames.Errors.Count == 0, string.Join("\n", Frames.Errors));
+        }
+
+        [Fact]
+        public void ABrokenSpotListShowsTheErrorPopupAndRetryOpensTheHole()
+        {
+            // The first hole's list of photo spots on the CDN is damaged: the hole can't be set up.
+            string list = "live/AssetData/maps/games/test/h01/map_p/h01.json";
+            string good;
+            using (var http = new System.Net.Http.HttpClient()) good = http.GetStringAsync(Host.Server.BaseAddress + list).Result;
+            Host.Server.PutFile("/" + list, "<html>");
+            _system = EnterGame();
+            RunUntil(() => Find<IVErrorPopup>() != null, 30f, "the error popup");
+            Frames.Step(2);
+            var popup = Find<IVErrorPopup>();
+            Assert.Equal("Server error", Field<IVLocalizedText>(popup, "_titleText").text);
+            Assert.Equal("The server did not answer. Try again. [E304]", Field<IVLocalizedText>(popup, "_contentText").text);
+
+            // Mended on the server, Retry sets the hole up again: the first tee.
+            Host.Server.PutFile("/" + list, good);
+            Field<Button>(popup, "_retryButton").onClick.Invoke();
+            RunUntil(() => _system._shotReady, 60f, "the first tee");
+            Assert.Equal(0, _system._holenum);
+            Assert.Null(Find<IVErrorPopup>());
         }
     }
 }
