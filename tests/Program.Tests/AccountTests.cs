@@ -119,7 +119,7 @@ namespace Program.Tests
             Assert.False(Host.Server.GetUser(name).SignedIn);
             Assert.Equal(name, Find<IVLoginPopup>()._idInputTPL._inputField.text);
             // The sign-out is posted while the session still stands, with the region that the start chose.
-            User.Wait(() => Host.Server.GetActivityPosts().Any(a => a.UserUuid == uuid && a.Activity == "Logout"), "the logout activity");
+            GameTest.Wait(() => Host.Server.GetActivityPosts().Any(a => a.UserUuid == uuid && a.Activity == "Logout"), "the logout activity");
             Assert.Matches("\"server location\":\"(USA|Europe|Asia)\"", Host.Server.GetActivityPosts().Single(a => a.UserUuid == uuid && a.Activity == "Logout").Content);
         }
 

@@ -10,47 +10,9 @@ using static StandIn.Player.Host;
 
 namespace Program.Tests
 {
-    /// <summary>A test that signs in, buys or changes settings: the store and the settings (the process's statics) are put back after it.</summary>
-    public abstract class SessionTest : GameTest
-    {
-        readonly (FieldInfo field, object value)[] _settings = typeof(IVGameSetting).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-            .Where(f => !f.IsLiteral && !f.IsInitOnly && !typeof(System.Delegate).IsAssignableFrom(f.FieldType)).Select(f => (f, f.GetValue(null))).ToArray();
-
-        protected SessionTest() => CreditTests.ResetStore();
-
-        /// <summary>Runs frames until the condition holds, bounded in real time: the stand-in server answers in real time, not game time.</summary>
-        protected static void Wait(System.Func<bool> condition, string what)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition() && clock.Elapsed.TotalSeconds < 20)
-            {
-                Frames.Step();
-                System.Threading.Thread.Sleep(1);
-            }
-            Assert.True(condition(), "timed out waiting for " + what);
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            foreach (var (field, value) in _settings) field.SetValue(null, value);
-            CreditTests.ResetStore();
-        }
-    }
-
     /// <summary>Wallet and credit display, coupons, the store through the billing stand-in, the game entrance gate.</summary>
-    public class CreditTests : SessionTest
+    public class CreditTests : GameTest
     {
-
-        /// <summary>The store connection and the device serial are the process's statics too; each test starts as a new process.</summary>
-        internal static void ResetStore()
-        {
-            typeof(IVIAPManager).GetField("_storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            IVConfig.IV_GET_IAP_DATA = false;
-            IVConfig.CONNECTED_DEVICE_SERIALNUMBER = "";
-            StandIn.Billing.Reset();
-        }
-
         /// <summary>Opens the main menu from the start and signs in a new account with the given wallet.</summary>
         internal static void SignIn(int credit = 0)
         {

@@ -9,7 +9,7 @@ using static StandIn.Player.Host;
 namespace Program.Tests
 {
     /// <summary>The local settings database, and the asset validation that the intro runs.</summary>
-    public class DataTests : SessionTest
+    public class DataTests : GameTest
     {
         [Fact]
         public void DatabaseKeepsTheGuestsSettingsAcrossARestart()

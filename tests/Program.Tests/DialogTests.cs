@@ -17,7 +17,7 @@ namespace Program.Tests
             OpenMainMenu();
             string name = User.NewAccount();
             User.SignIn(name);
-            User.Wait(() => Find<IVTutorialPopup>() != null, "the tutorial offer");
+            GameTest.Wait(() => Find<IVTutorialPopup>() != null, "the tutorial offer");
             Frames.Step(2);
             GetPrivate<UnityEngine.UI.Button>(Find<IVTutorialPopup>(), "_okButton").onClick.Invoke();
             Frames.Step(2);
@@ -33,9 +33,9 @@ namespace Program.Tests
             IVUtil.GetIVMain()._logOutButton.onClick.Invoke();
             Frames.Step(2);
             Find<IVConfirmPopup>()._rightButton.onClick.Invoke();
-            User.Wait(() => !VELSALIO.Model.Me.Instance.IsLogin && Find<IVLoginPopup>() != null, "the login popup");
+            GameTest.Wait(() => !VELSALIO.Model.Me.Instance.IsLogin && Find<IVLoginPopup>() != null, "the login popup");
             User.SignIn(name);
-            User.Wait(() => Find<IVBluetoothPopup>() != null, "the pairing");
+            GameTest.Wait(() => Find<IVBluetoothPopup>() != null, "the pairing");
             Assert.Null(Find<IVTutorialPopup>());
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using StandIn.Player;
 using UnityEngine;
@@ -16,12 +15,15 @@ namespace Program.Tests
     public abstract class GameTest : IDisposable
     {
         protected readonly string DataPath;
+        /// <summary>What the game published on its data bus (IVGameData) during the test, in order.</summary>
+        protected readonly List<(IVGameData.GameDataEnum key, object value)> DataBus = new List<(IVGameData.GameDataEnum, object)>();
 
         protected GameTest()
         {
             Frames.Reset();
             Frames.Paced = false;
             ResetSession();
+            IVGameData._gameDataDelegate += (key, value) => DataBus.Add((key, value));
             // A user's folder as on Windows (…\AppData\LocalLow\Company\Product): the session report goes to Downloads four levels up.
             DataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"), "AppData", "LocalLow", "Company", "Product");
             Host.Start(DataPath);
@@ -75,6 +77,15 @@ namespace Program.Tests
         }
 
         protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+        /// <summary>Runs frames at the real pace until the condition holds: the server, the sensor and image loading answer from
+        /// other threads in real time.</summary>
+        internal static void Wait(Func<bool> condition, string what, float seconds = 20f)
+        {
+            Frames.Paced = true;
+            try { RunUntil(condition, seconds, what); }
+            finally { Frames.Paced = false; }
+        }
 
         /// <summary>Runs frames until the condition holds, failing the test when the game time runs out.</summary>
         protected static void RunUntil(Func<bool> condition, float seconds = 20f, string what = "condition")

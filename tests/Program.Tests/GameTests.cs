@@ -43,14 +43,6 @@ namespace Program.Tests
         float Value(IVGameData.GameDataEnum key) => Convert.ToSingle(_data.Last(d => d.key == key).value);
         IVPlayerInfoSO Current => _system._currentPlayer;
 
-        /// <summary>Runs frames at the real pace: the server's and the sensor's replies come from other threads.</summary>
-        internal static void Wait(Func<bool> condition, string what, float seconds = 20f)
-        {
-            Frames.Paced = true;
-            try { RunUntil(condition, seconds, what); }
-            finally { Frames.Paced = false; }
-        }
-
         /// <summary>The player looks at the view for a while (real time: the minimap's images decode on their own threads).</summary>
         internal static void Look(float seconds)
         {

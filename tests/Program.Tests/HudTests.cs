@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using StandIn.Player;
 using StandIn.Sensor;
@@ -16,23 +15,9 @@ namespace Program.Tests
     /// <summary>The game panel's player setup and course list, and the in-game HUD of the Game scene, each as the player reaches it.</summary>
     public class HudTests : GameTest
     {
-        readonly List<(IVGameData.GameDataEnum key, object value)> _data = new List<(IVGameData.GameDataEnum, object)>();
-
-        public HudTests() => IVGameData._gameDataDelegate += Record;
-
-        public override void Dispose()
-        {
-            IVGameData._gameDataDelegate -= Record;
-            base.Dispose();
-        }
-
         Action _onShotDone;
 
-        void Record(IVGameData.GameDataEnum key, object value)
-        {
-            if (key == IVGameData.GameDataEnum.Shot_Done) _onShotDone?.Invoke();
-            _data.Add((key, value));
-        }
+        public HudTests() => IVGameData._gameDataDelegate += (key, value) => { if (key == IVGameData.GameDataEnum.Shot_Done) _onShotDone?.Invoke(); };
 
         static string Text(object target, string field) => Field<TMP_Text>(target, field).text;
         static bool[] Rows(GameObject[] rows) => rows.Select(r => r.activeSelf).ToArray();
@@ -106,7 +91,7 @@ namespace Program.Tests
             Assert.True(club.gameObject.activeSelf);
             Assert.Equal(IVUtil.GetClubShortName(), club._clubText.text);
             var label = Hud<IVHoleCupMarkerUI>();
-            float toHole = Convert.ToSingle(_data.Last(d => d.key == IVGameData.GameDataEnum.Distance_To_Hole).value);
+            float toHole = Convert.ToSingle(DataBus.Last(d => d.key == IVGameData.GameDataEnum.Distance_To_Hole).value);
             Assert.Equal((IVUtil.ConvertMeterToYardOrFeet(toHole, Setting.yd).ToString("N1"), " yd"), (label._markerDistanceValue.text, label._markerDistanceUnit.text));
             var marker = UnityEngine.Object.FindObjectOfType<IVHoleCupMarker2D>();
             Frames.Step(2);
@@ -135,7 +120,7 @@ namespace Program.Tests
             Assert.Equal((-2f, -8f), (MathF.Round(zone._ballIconRect.anchoredPosition.x), MathF.Round(zone._ballIconRect.anchoredPosition.y)));
             Look(1f);
             ReadyZone(1);
-            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.SetReadyUI), "the view tilting back");
+            Wait(() => DataBus.Any(d => d.key == IVGameData.GameDataEnum.SetReadyUI), "the view tilting back");
             Assert.False(Field<GameObject>(Hud<IVReadyUI>(), "_readyUI").activeSelf);
             Wait(() => system._isReadyToCamera && mulligan._parentUI.activeSelf, "the view back");
 
@@ -160,8 +145,8 @@ namespace Program.Tests
             _onShotDone = () => flying ??= (club.gameObject.activeSelf, mulligan._parentUI.activeSelf, info.GetComponent<CanvasGroup>().alpha);
             Play(system, 24f, 30f, 0f, 3000);
             Assert.Equal((false, false, 1f), flying);
-            float carry = Convert.ToSingle(_data.Last(d => d.key == IVGameData.GameDataEnum.Carry).value);
-            float run = Convert.ToSingle(_data.Last(d => d.key == IVGameData.GameDataEnum.Run).value);
+            float carry = Convert.ToSingle(DataBus.Last(d => d.key == IVGameData.GameDataEnum.Carry).value);
+            float run = Convert.ToSingle(DataBus.Last(d => d.key == IVGameData.GameDataEnum.Run).value);
             Assert.Equal(("24.0", IVUtil.ConvertMeterToYardOrFeet(carry, Setting.yd).ToString("N1")), (values[IVGameData.GameDataEnum.Ball_speed]._value.text, values[IVGameData.GameDataEnum.Carry]._value.text));
             Assert.Equal(IVUtil.ConvertMeterToYardOrFeet(carry, Setting.yd).ToString("N1"), Text(info, "_carryValue"));
             Assert.StartsWith(IVUtil.ConvertMeterToYardOrFeet(run, Setting.yd).ToString("N1"), rows[IVGameData.GameDataEnum.Run]._value.text);

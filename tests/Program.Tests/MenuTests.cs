@@ -91,17 +91,9 @@ namespace Program.Tests
             Frames.Step(2);
             Assert.False(Frames.QuitRequested);
             User.Remote(IVInputManager.Event.Power);
-            try
-            {
-                Find<IVConfirmPopup>()._rightButton.onClick.Invoke();
-                Frames.Step(2);
-                Assert.True(Frames.QuitRequested);
-            }
-            finally
-            {
-                // The game's singletons stop making instances once the application quits; later tests start anew.
-                typeof(SingletonMonoBehaviour).GetProperty("Quitting").SetValue(null, false);
-            }
+            Find<IVConfirmPopup>()._rightButton.onClick.Invoke();
+            Frames.Step(2);
+            Assert.True(Frames.QuitRequested);
         }
 
         [Fact]

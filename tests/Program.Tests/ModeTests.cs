@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using StandIn.Player;
 using StandIn.Sensor;
@@ -18,35 +17,12 @@ namespace Program.Tests
     /// the loading screen), with shots arriving from the sensor.</summary>
     public class ModeTests : GameTest
     {
-        readonly List<(IVGameData.GameDataEnum key, object value)> _events = new List<(IVGameData.GameDataEnum, object)>();
-
-        public ModeTests()
-        {
-            IVGameData._gameDataDelegate += Record;
-        }
-
-        public override void Dispose()
-        {
-            IVGameData._gameDataDelegate -= Record;
-            base.Dispose();
-        }
-
-        void Record(IVGameData.GameDataEnum key, object value) => _events.Add((key, value));
-
-        int Count(IVGameData.GameDataEnum key) => _events.FindAll(e => e.key == key).Count;
+        int Count(IVGameData.GameDataEnum key) => DataBus.FindAll(e => e.key == key).Count;
 
         static float Data(IVGameData.GameDataEnum key) => IVUtil.GetGameData(key);
 
         /// <summary>The last value published on the data bus under a key (those that IVGameData keeps no field for).</summary>
-        object Published(IVGameData.GameDataEnum key) => _events.FindLast(e => e.key == key).value;
-
-        /// <summary>Runs frames at the real pace until the condition holds: the server, image loading and pairing run on other threads.</summary>
-        internal static void Wait(Func<bool> condition, string what)
-        {
-            Frames.Paced = true;
-            try { RunUntil(condition, 20f, what); }
-            finally { Frames.Paced = false; }
-        }
+        object Published(IVGameData.GameDataEnum key) => DataBus.FindLast(e => e.key == key).value;
 
         /// <summary>The player's start up to the home menu: the sensor scene that the intro adds, the main menu, signing in as a
         /// new user who skips the tutorial, which leaves the Bluetooth popup open.</summary>

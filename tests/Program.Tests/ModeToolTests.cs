@@ -32,14 +32,14 @@ namespace Program.Tests
 
             // Connected: the charge is asked for every 2 s and the screen stays until the sensor answers.
             float start = Time.time;
-            Await(() => VirtualSensor.GetCommands().Count(c => c[0] == 0x86) == 3, 10f, "three charge requests");
+            Wait(() => VirtualSensor.GetCommands().Count(c => c[0] == 0x86) == 3, "three charge requests", 10f);
             Assert.InRange(Time.time - start, 3.5f, 6f);
             Assert.True(SceneManager.GetSceneByName("LoadingScene").isLoaded);
             Assert.InRange(int.Parse(texts["SliderText"].text.TrimEnd('%')), 80, 98);
             Assert.Equal("", texts["ErrorText"].text);
 
             VirtualSensor.InjectMessage(VirtualSensor.EventMessage, 6, 0, 1);
-            Await(() => !SceneManager.GetSceneByName("LoadingScene").isLoaded, 5f, "the loading scene to unload");
+            Wait(() => !SceneManager.GetSceneByName("LoadingScene").isLoaded, "the loading scene to unload", 5f);
             Assert.Equal(1f, IVUtil._loadingProgressValue);
             Assert.True(SceneManager.GetSceneByName("PuttingDataMode").isLoaded);
         }
@@ -59,7 +59,7 @@ namespace Program.Tests
             main._drivingRangesPanel.GetComponent<IVMainMenuPanel>()._graphicModeButton.onClick.Invoke();
             RunUntil(() => Find<IVLoadingSystem>() != null, 10f, "the loading screen");
             var error = Find<IVLoadingSystem>().GetComponentsInChildren<TMPro.TMP_Text>(true).First(t => t.name == "ErrorText");
-            Await(() => error.text != "", 10f, "the error code");
+            Wait(() => error.text != "", "the error code", 10f);
             Assert.Equal("E402", error.text); // the cubemap faces do not decompress
         }
 
@@ -70,7 +70,7 @@ namespace Program.Tests
         {
             var main = ModeTests.SignInAndPair();
             ModeTests.EnterMode(main, h => h._drivingRangesButton);
-            Await(() => Find<IVDrivingRangesSystem>()._shotReady, 10f, "the driving range");
+            Wait(() => Find<IVDrivingRangesSystem>()._shotReady, "the driving range", 10f);
             return OpenGameMenu();
         }
 
@@ -107,7 +107,7 @@ namespace Program.Tests
                 ModeTests.SensorShot(speed, 12f, 0f, 3000f, 0f);
                 RunUntil(() => done == 1, 30f, "the shot");
                 IVGameData._gameDataDelegate -= count;
-                Await(() => Find<IVDrivingRangesSystem>()._shotReady, 10f, "the next shot");
+                Wait(() => Find<IVDrivingRangesSystem>()._shotReady, "the next shot", 10f);
             }
 
             // Export Data: the report in Downloads\DorvoRix four levels above the persistent data, and the session popup.
@@ -167,7 +167,7 @@ namespace Program.Tests
             Assert.Equal(2f, IVUtil.GetGameData(IVGameData.GameDataEnum.Launch_direction));
             Assert.Equal(3000f, IVUtil.GetGameData(IVGameData.GameDataEnum.Spin_rate)); // the shot took the typed spin
 
-            Await(() => Find<IVDrivingRangesSystem>()._shotReady, 10f, "the next shot");
+            Wait(() => Find<IVDrivingRangesSystem>()._shotReady, "the next shot", 10f);
             panel.Preset((int)IVClubData.ClubType.S_Wedge);
             Assert.Equal("10,000", panel._spinInput.text);
             Assert.Equal(10000f, IVUtil.GetGameData(IVGameData.GameDataEnum.Launch_spin));
@@ -220,13 +220,6 @@ namespace Program.Tests
         // ---- Helpers ----
 
         /// <summary>Runs frames at the clock's pace (so that the server's and the sensor's threads keep up) until the condition holds.</summary>
-        static void Await(Func<bool> condition, float seconds, string what)
-        {
-            Frames.Paced = true;
-            try { RunUntil(condition, seconds, what); }
-            finally { Frames.Paced = false; }
-        }
-
         static string Relative(string url) => url.Substring(Host.Server.BaseAddress.Length - 1);
         static void Put(string path, string text) => Host.Server.PutFile(path, Encoding.UTF8.GetBytes(text));
 

@@ -8,7 +8,7 @@ using static StandIn.Player.Host;
 namespace Program.Tests
 {
     /// <summary>Notices: the start-up notice, the list in the user's language, read marks, the badge, detail paging, the urgent notice.</summary>
-    public class NoticeTests : SessionTest
+    public class NoticeTests : GameTest
     {
         const string Notices = "[" +
             "{\"language\":\"en\",\"category\":\"notice\",\"_id\":\"n-0001\",\"title\":\"Welcome\",\"content\":\"Thank you.\",\"createdAt\":\"2026-11-02T09:00:00.000Z\"}," +

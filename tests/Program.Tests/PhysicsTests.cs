@@ -14,7 +14,7 @@ namespace Program.Tests
             var main = ModeTests.SignInAndPair();
             ModeTests.EnterMode(main, h => h._drivingRangesButton);
             var range = Find<IVDrivingRangesSystem>();
-            ModeTests.Wait(() => range._shotReady, "the driving range");
+            Wait(() => range._shotReady, "the driving range");
             var ball = range._ball;
             var phy = ball.GetComponent<IVShot>()._phy;
 

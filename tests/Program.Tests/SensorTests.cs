@@ -17,22 +17,7 @@ namespace Program.Tests
     /// Bluetooth popup): pairing, on-connect reads, messages, commands, firmware, aiming stick, battery, remote keys.</summary>
     public class SensorTests : GameTest
     {
-        readonly List<(IVGameData.GameDataEnum key, object value)> _data = new List<(IVGameData.GameDataEnum, object)>();
-
-        public SensorTests()
-        {
-            IVGameData._gameDataDelegate += Record;
-        }
-
-        public override void Dispose()
-        {
-            IVGameData._gameDataDelegate -= Record;
-            base.Dispose();
-        }
-
-        void Record(IVGameData.GameDataEnum key, object value) => _data.Add((key, value));
-
-        T Last<T>(IVGameData.GameDataEnum key) => (T)_data.Last(d => d.key == key).value;
+        T Last<T>(IVGameData.GameDataEnum key) => (T)DataBus.Last(d => d.key == key).value;
 
         static string Text(Component c, string name) => c.GetComponentsInChildren<TMP_Text>(true).First(t => t.gameObject.name == name).text;
 
@@ -44,8 +29,6 @@ namespace Program.Tests
         }
 
         /// <summary>Waits in real time for what the sensor link and the server do on their own threads.</summary>
-        static void Wait(Func<bool> condition, string what) => ModeTests.Wait(condition, what);
-
         static void Inject(byte type, params byte[] payload) => Assert.Equal(VirtualSensor.Delivered, VirtualSensor.InjectMessage(type, payload));
 
         /// <summary>An event message: event type, a sequence byte, then the values.</summary>
@@ -173,22 +156,22 @@ namespace Program.Tests
             ModeTests.SignInAndPair();
             IVClubData.currentClub = IVClubData.ClubType.driver;
             int shift = IVClubData._clubInfoList[0].GetClub_Sel_Num().Item1 <= 3 ? 1 : 0; // club selection 0..3 counts the zone from 1
-            _data.Clear();
+            DataBus.Clear();
 
             Event(1, new byte[] { 2, 1 }.Concat(I32(1234, -250, 0)).ToArray());
-            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.Mqtt_ReadyZone), "the ready zone");
+            Wait(() => DataBus.Any(d => d.key == IVGameData.GameDataEnum.Mqtt_ReadyZone), "the ready zone");
             Assert.Equal(2, Last<int>(IVGameData.GameDataEnum.Mqtt_Ready));
             var zone = Last<ReadyZoneData>(IVGameData.GameDataEnum.Mqtt_ReadyZone);
             Assert.Equal((2 + shift, 1 + shift, 12.34f, -2.5f), (zone.status, zone.bfind, zone.bx, zone.by));
 
             Event(2, I16(6543, 1250, -310, 3200, -1575, 3100, short.MinValue));
-            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.Shot), "the shot");
+            Wait(() => DataBus.Any(d => d.key == IVGameData.GameDataEnum.Shot), "the shot");
             var shot = Last<IVGameData.ShotData>(IVGameData.GameDataEnum.Shot);
             Assert.Equal((65.43f, 12.5f, -3.1f, 3200f, -15.75f, 3100f, -9999f), (shot.speed, shot.angle, shot.dir, shot.srate, shot.saxis, shot.backspin, shot.sidespin));
             Wait(() => Commands(0x87).Count == 1, "the club data request after the shot");
 
             Event(7, I16(-150, 220, -410, 1800));
-            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.SetClubData), "the club data");
+            Wait(() => DataBus.Any(d => d.key == IVGameData.GameDataEnum.SetClubData), "the club data");
             var club = Last<IVGameData.ClubData>(IVGameData.GameDataEnum.SetClubData);
             Assert.Equal((-1.5f, 2.2f, -4.1f, 18f), (club.club_path, club.club_face_angle, club.club_attack_angle, club.club_dynamic_loft));
             Assert.Equal(-1.5f, IVGameData._club_path_write_only);
@@ -196,7 +179,7 @@ namespace Program.Tests
             Event(3, (byte)IVShotManager.HG_STATUS.HG_STATUS_READY);
             Wait(() => IVShotManager.Instance._hg_status == IVShotManager.HG_STATUS.HG_STATUS_READY, "the status");
             Event(6, 1);
-            Wait(() => _data.Any(d => d.key == IVGameData.GameDataEnum.Mqtt_Charge), "the charge");
+            Wait(() => DataBus.Any(d => d.key == IVGameData.GameDataEnum.Mqtt_Charge), "the charge");
             Assert.Equal(1, Last<int>(IVGameData.GameDataEnum.Mqtt_Charge));
         }
 

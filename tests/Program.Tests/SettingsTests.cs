@@ -41,13 +41,6 @@ namespace Program.Tests
         }
 
         /// <summary>Waits for an answer of the stand-in server: frames paced to the wall clock, so the game time does not run out first.</summary>
-        static void AwaitServer(Func<bool> condition, string what)
-        {
-            Frames.Paced = true;
-            try { RunUntil(condition, 10f, what); }
-            finally { Frames.Paced = false; }
-        }
-
         static void NoMissingTexts(Component root) =>
             Assert.DoesNotContain(root.GetComponentsInChildren<TMP_Text>(), t => t.text != null && t.text.Contains("No Key"));
 
@@ -168,7 +161,7 @@ namespace Program.Tests
             Assert.Equal(IVLocalizationManager.Language.japanese, IVLocalizationManager.Instance.CurrentLanguage);
             Assert.Equal("設定", main._title.text);
             Assert.Equal("言語", Row(Key.Language)._nameText.text);
-            AwaitServer(() => Host.Server.GetRequestLog().Skip(before).Any(r => r.Path.Contains("notice") && r.Fields.TryGetValue("lang", out var l) && l == "jp"), "the notices in Japanese");
+            Wait(() => Host.Server.GetRequestLog().Skip(before).Any(r => r.Path.Contains("notice") && r.Fields.TryGetValue("lang", out var l) && l == "jp"), "the notices in Japanese", 10f);
         }
 
         [Fact]
@@ -197,7 +190,7 @@ namespace Program.Tests
             Assert.Equal(10, IVUtil.GetGameSetting(Key.Driver));
             Assert.StartsWith("10_190_180", (string)IVUtil.GetGameSetting(Key.Distance_by_Club));
             // As on the account page, the distances are the profile's: the server keeps them for the next sign-in.
-            AwaitServer(() => Host.Server.GetUser(name).Settings.Contains("\"distance_by_club\":\"10_190_180"), "the profile");
+            Wait(() => Host.Server.GetUser(name).Settings.Contains("\"distance_by_club\":\"10_190_180"), "the profile", 10f);
         }
 
         [Fact]
@@ -223,7 +216,7 @@ namespace Program.Tests
             Assert.Equal("Animal2", IVUtil.GetGameSetting(Key.Emoji__p1));
             Assert.Equal("Animal2", Me.Instance.Emoji);
             Assert.Null(Find<IVSettingPopup_ver2>());
-            AwaitServer(() => Host.Server.GetUser(name).Emoji == "Animal2", "the profile");
+            Wait(() => Host.Server.GetUser(name).Emoji == "Animal2", "the profile", 10f);
         }
 
         [Fact]
@@ -295,7 +288,7 @@ namespace Program.Tests
             Host.Server.PutFile("/common/Localization.csv", csv.Replace("Scene.Main.Header.Settings.Title,Settings,", "Scene.Main.Header.Settings.Title,Preferences,"));
             var main = OpenMainMenu();
             main._settingsButton.onClick.Invoke();
-            AwaitServer(() => main._title.text == "Preferences", "the downloaded table");
+            Wait(() => main._title.text == "Preferences", "the downloaded table", 10f);
 
             // Without the server's table, the cached copy is read at the next start.
             Host.Server.RemoveFile("/common/Localization.csv");
@@ -303,7 +296,7 @@ namespace Program.Tests
             Host.Start(DataPath);
             main = OpenMainMenu();
             main._settingsButton.onClick.Invoke();
-            AwaitServer(() => main._title.text == "Preferences", "the cached table");
+            Wait(() => main._title.text == "Preferences", "the cached table", 10f);
         }
 
         [Fact]
@@ -331,7 +324,7 @@ namespace Program.Tests
             RunUntil(() => SceneManager.GetSceneByName("DrivingRange").isLoaded, 20f, "the driving range");
             // The loading screen stays until the sensor answers its charge request.
             StandIn.Sensor.VirtualSensor.InjectMessage(0x11, 6, 0, 1);
-            User.Wait(() => !SceneManager.GetSceneByName("LoadingScene").isLoaded, "the loading screen to close");
+            GameTest.Wait(() => !SceneManager.GetSceneByName("LoadingScene").isLoaded, "the loading screen to close");
             Frames.Step(10);
             var menu = new List<object>();
             IVGameData.GameDataDelegate listen = (key, value) => { if (key == IVGameData.GameDataEnum.GameMenu) menu.Add(value); };

@@ -20,13 +20,9 @@ namespace Program.Tests
             var alert = Find<IVMiniAlertPopup>();
             Assert.Equal("Unsupported Windows", alert._title.text);
             Assert.Equal("This program needs Windows 10 version 2004 (build 19041) or later.", alert._description.text);
-            try
-            {
-                alert._rightButton.onClick.Invoke();
-                Frames.Step(2);
-                Assert.True(Frames.QuitRequested);
-            }
-            finally { typeof(SingletonMonoBehaviour).GetProperty("Quitting").SetValue(null, false); }
+            alert._rightButton.onClick.Invoke();
+            Frames.Step(2);
+            Assert.True(Frames.QuitRequested);
             // The steps after the gate never ran: no sensor scene, no config request.
             Assert.Null(Find<DRANOFENConnector>());
             Assert.DoesNotContain(Host.Server.GetRequestLog(), r => r.Path.StartsWith("/v1/config"));
@@ -49,7 +45,7 @@ namespace Program.Tests
             // The public-address lookup that the intro makes after its Windows gate answers this machine's address.
             string address = null;
             IVUtil.GetPublicIPAddress(a => address = a);
-            User.Wait(() => address != null, "the public address");
+            GameTest.Wait(() => address != null, "the public address");
             Assert.Equal("127.0.0.1", address);
             Assert.Contains(Host.Server.GetRequestLog(), r => r.Host == "api.ipify.org");
         }
@@ -70,18 +66,6 @@ namespace Program.Tests
             return name;
         }
 
-        /// <summary>Runs frames until the condition holds, bounded in real time (the server and the sensor answer in real time).</summary>
-        internal static void Wait(Func<bool> condition, string what)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition() && clock.Elapsed.TotalSeconds < 20)
-            {
-                Frames.Step();
-                System.Threading.Thread.Sleep(1);
-            }
-            Assert.True(condition(), "timed out waiting for " + what);
-        }
-
         /// <summary>Types into an input template's field and leaves it.</summary>
         internal static void Type(IVInputfieldTemplate field, string text)
         {
@@ -93,7 +77,7 @@ namespace Program.Tests
         /// <summary>Closes the notice that the main menu shows once at start (over the login popup), then signs in through the login popup.</summary>
         internal static void SignIn(string name, string password = Password)
         {
-            Wait(() => UnityEngine.Object.FindObjectOfType<IVNoticeManager>()?.requestFinished == true, "the notices");
+            GameTest.Wait(() => UnityEngine.Object.FindObjectOfType<IVNoticeManager>()?.requestFinished == true, "the notices");
             Frames.Step(2);
             if (UnityEngine.Object.FindObjectOfType<IVNoticePopup>() != null)
                 Private<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<IVNoticePopup>(), "_OKButton").onClick.Invoke();
@@ -101,21 +85,21 @@ namespace Program.Tests
             Type(popup._idInputTPL, name);
             Type(popup._pwInputTPL, password);
             popup._loginButton.onClick.Invoke();
-            Wait(() => Me.Instance.IsLogin && !popup, "the sign-in");
+            GameTest.Wait(() => Me.Instance.IsLogin && !popup, "the sign-in");
         }
 
         /// <summary>After the sign-in: skips the tutorial offer, then taps the sensor in the pairing popup that follows.</summary>
         internal static void SkipTutorialAndPair()
         {
            
-            Wait(() => UnityEngine.Object.FindObjectOfType<IVTutorialPopup>() != null, "the tutorial offer");
+            GameTest.Wait(() => UnityEngine.Object.FindObjectOfType<IVTutorialPopup>() != null, "the tutorial offer");
             Frames.Step(2);
             Private<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<IVTutorialPopup>(), "_skipButton").onClick.Invoke();
-            Wait(() => UnityEngine.Object.FindObjectOfType<IVBluetoothPopup>()?._devices.Count > 0, "the sensor in the pairing list");
+            GameTest.Wait(() => UnityEngine.Object.FindObjectOfType<IVBluetoothPopup>()?._devices.Count > 0, "the sensor in the pairing list");
             var pairing = UnityEngine.Object.FindObjectOfType<IVBluetoothPopup>();
             Frames.Step(2);
             pairing._container.GetComponentsInChildren<IVBluetoothItem>().First().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Wait(() => !pairing && VirtualSensor.IsNotifying(), "the pairing");
+            GameTest.Wait(() => !pairing && VirtualSensor.IsNotifying(), "the pairing");
             Frames.Step(5);
         }
 
