@@ -942,15 +942,15 @@ public class IVDrivingRangesSystem : IVSceneManager
     {
         Vector3 startToTarget = targetPosition - startPosition;
         // This projects the landing point onto the tee-to-target line. Side error is the
-        // horizontal distance from that point. For example, with the target straight down x, a
-        // landing 5 m off in z gives 5. The target and start must differ or the division is by
-        // zero.
+        // horizontal distance from that point, positive right of the line and negative left of it.
+        // For example, with the target straight down z, a landing 5 m off in -x gives -5. The
+        // target and start must differ or the division is by zero.
         float t = Vector3.Dot(landingPosition - startPosition, startToTarget) / startToTarget.sqrMagnitude;
         Vector3 intersectionPoint = startPosition + (startToTarget * t);
         Vector3 intersectionToLanding = landingPosition - intersectionPoint;
         // Height is dropped so a ball resting on raised ground does not add to the side error.
         intersectionToLanding.y = 0;
-        return intersectionToLanding.magnitude;
+        return intersectionToLanding.magnitude * Mathf.Sign(Vector3.Dot(Vector3.Cross(Vector3.up, startToTarget), intersectionToLanding));
     }
 
     IEnumerator CoTrySoundPlayForShotWaitTime()

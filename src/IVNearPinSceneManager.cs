@@ -1352,14 +1352,15 @@ public partial class IVNearPinSceneManager : IVSceneManager
         var aim = targetPosition - startPosition;
         var landing = landingPosition - startPosition;
         // The landing point is projected onto the aim line. This fraction is the position along
-        // start-to-target. A target equal to the start gives division by zero.
+        // start-to-target. A target equal to the start gives division by zero. The side error is
+        // positive right of the aim line and negative left of it.
         var padding = Vector3.Dot(landing, aim) / aim.sqrMagnitude;
         var stepOnLine = startPosition + aim * padding;
 
         var sideError = landingPosition - stepOnLine;
         sideError.y = 0;
 
-        return sideError.magnitude;
+        return sideError.magnitude * Mathf.Sign(Vector3.Dot(Vector3.Cross(Vector3.up, aim), sideError));
     }
 
     IEnumerator CoTrySoundPlayForShotWaitTime()

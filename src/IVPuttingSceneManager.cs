@@ -642,7 +642,7 @@ public class IVPuttingSceneManager : IVSceneManager
         Vector3 projectedPoint = startPosition + shotDirection * projection;
         Vector3 sideErrorVector = landingPosition - projectedPoint;
         sideErrorVector.y = 0;
-        return sideErrorVector.magnitude;
+        return sideErrorVector.magnitude * Mathf.Sign(Vector3.Dot(Vector3.Cross(Vector3.up, shotDirection), sideErrorVector));
     }
 
     public void ShootBall(float speed, float angle, float dir, float srate, float saxis)

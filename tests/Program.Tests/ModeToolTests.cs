@@ -99,12 +99,12 @@ namespace Program.Tests
             var menu = DrivingRangeMenu();
             menu._closeButton.onClick.Invoke();
             Frames.Step(2);
-            foreach (var speed in new[] { 60f, 64f })
+            foreach (var (speed, dir) in new[] { (60f, 0f), (64f, -6f) })
             {
                 int done = 0;
                 IVGameData.GameDataDelegate count = (key, value) => done += key == IVGameData.GameDataEnum.Shot_Done ? 1 : 0;
                 IVGameData._gameDataDelegate += count;
-                ModeTests.SensorShot(speed, 12f, 0f, 3000f, 0f);
+                ModeTests.SensorShot(speed, 12f, dir, 3000f, 0f);
                 RunUntil(() => done == 1, 30f, "the shot");
                 IVGameData._gameDataDelegate -= count;
                 Wait(() => Find<IVDrivingRangesSystem>()._shotReady, "the next shot", 10f);
@@ -124,6 +124,9 @@ namespace Program.Tests
             Assert.StartsWith(club + ",0,60.0,", lines[3]);
             Assert.StartsWith(club + ",1,64.0,", lines[4]);
             Assert.StartsWith(",Average,62.0,", lines[5]);
+            // The second shot, launched 6 degrees left, rests left of the tee-to-target line.
+            string offline = lines[4].Split(',')[Array.IndexOf(lines[2].Split(','), "Offline(m)")];
+            Assert.Matches(@"^[1-9][0-9]*\.[0-9]L$", offline);
 
             // Edit Data loads the last report; the next export appends it after the session's own rows.
             var menu2 = Find<VELSALIO.IVGameMenuPopup>();
