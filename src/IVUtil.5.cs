@@ -296,6 +296,10 @@ public sealed partial class IVUtil
 					"180", "190", "200"
 				};
 				break;
+			case IVGameSetting.GameSettingEnum.Number_of_players__mt:
+				// The setting holds the count itself, so entry i reads i, up to the top of its range.
+				list = Enumerable.Range(0, IVUtil.GetGameSettingRange(key).Item2 + 1).Select(n => n.ToString()).ToList();
+				break;
 		}
 		return list != null;
 	}

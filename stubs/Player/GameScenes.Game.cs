@@ -35,7 +35,8 @@ namespace StandIn.Player
                 RegisterHole(Path.GetFileNameWithoutExtension(file), File.ReadAllLines(file));
         }
 
-        /// <summary>The game scene: IVGameSystem with the objects that the authored scene gives it.</summary>
+        /// <summary>The game scene (and the Multi scene, which runs the same IVGameSystem): IVGameSystem with the objects that
+        /// the authored scene gives it.</summary>
         static void BuildGame()
         {
             var canvas = Ui();

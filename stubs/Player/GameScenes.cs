@@ -46,7 +46,7 @@ namespace StandIn.Player
             Scenes.Register("Mode_NearPin", BuildNearPin);
             Scenes.Register("NearPinDataMode", () => BuildDataMode("NearPinDataModeSystem", typeof(IVNearPinDataModeSystem)));
             Scenes.Register("Game", BuildGame);
-            Scenes.Register("Multi", () => { Ui(); Child(Root("GameSystem"), "System", typeof(IVGameSystem)); });
+            Scenes.Register("Multi", BuildGame);
         }
 
         // Each part of the player registers the prefabs and scene details that its jobs rely on (GameScenes.<Part>.cs).

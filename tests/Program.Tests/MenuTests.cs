@@ -97,7 +97,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void MultiOpensTheCreateAGamePopupWhoseContinueCreatesTheChannel()
+        public void MultiOpensTheCreateAGamePopupWhoseContinueCreatesTheChannelAndStartsTheRound()
         {
             var main = OpenMainMenu();
             User.SignIn(User.NewAccount());
@@ -113,14 +113,25 @@ namespace Program.Tests
             Assert.Null(TNet.TNManager.lastCreatedChannel);
             Assert.True(popup);
 
-            // No editor offers the number of players (its row opens an empty one): the setting stands for it.
-            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Number_of_players__mt, 3);
+            // The players row opens its up/down editor; one step up and save make two players.
+            popup._numOfPlayers_setting.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Frames.Step(2);
+            var editor = Find<IVSettingPopup_ver2>();
+            Assert.True(editor._updownContainer.activeSelf);
+            Assert.Equal("1", editor._dataValue.text);
+            editor._upButton.onClick.Invoke();
+            editor._updownSaveButton.onClick.Invoke();
+            Frames.Step(2);
+            Assert.Equal("2", popup._numOfPlayers_setting._valueText.text);
+
             popup._continue_button.onClick.Invoke();
             var channel = TNet.TNManager.lastCreatedChannel;
-            Assert.Equal(3, channel.playerLimit);
+            Assert.Equal(2, channel.playerLimit);
             Assert.Equal(IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Number_of_holes).ToString(), IVUtil.ParseLevelStr("holes", channel.level));
             RunUntil(() => SceneManager.GetActiveScene().name == "Multi", 10f, "the multiplayer scene");
             Assert.Equal(channel.id, TNet.TNManager.lastChannelID);
+            var system = Find<IVGameSystem>();
+            RunUntil(() => system._shotReady, 60f, "the first tee of the Multi round");
         }
     }
 }
