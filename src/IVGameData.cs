@@ -94,13 +94,17 @@ public static class IVGameData
         Approve_Panal
     }
 
-    // Values sent with GameDataEnum.After_Shot: 1 for a shot in flight (2 is sent for a putt).
+    /// <summary>
+    /// Values sent with GameDataEnum.After_Shot: 1 for a shot in flight (2 is sent for a putt).
+    /// </summary>
     public enum AfterShot
     {
         Doing = 1
     }
 
-    // Value sent with GameDataEnum.Shot_Done once the shot's results are set.
+    /// <summary>
+    /// Value sent with GameDataEnum.Shot_Done once the shot's results are set.
+    /// </summary>
     public enum ShotDone
     {
         Calculated = 1

@@ -174,9 +174,14 @@ public class IVNearPinDataModeSystem : IVDataModeSystem
         if (distance >= 0) {
             var unit = (int) IVUtil.GetGameSetting (IVGameSetting.GameSettingEnum.Distance_unit);
             var unit_list = IVUtil.GetGameSettingUnitList (IVGameSetting.GameSettingEnum.Distance_unit);
-            // The distance is shown with the label of the unit setting.
-            this.GetText((int) IVDataModeModel.Part.BottomRunningResultYard).text =
-                $"{distance.ToString()}{unit_list[unit]}";
+            // A nonzero unit setting shows the yard label, zero shows the metre label.
+            if (unit != 0) {
+                this.GetText((int) IVDataModeModel.Part.BottomRunningResultYard).text =
+                    $"{distance.ToString()}{unit_list[1]}";
+            } else {
+                this.GetText((int) IVDataModeModel.Part.BottomRunningResultYard).text =
+                    $"{distance.ToString()}{unit_list[0]}";
+            }
             _targetDistance = distance;
             // Stored as shared game data so other parts can read the distance to the hole.
             IVUtil.SetGameData(IVGameData.GameDataEnum.Distance_To_Hole, _targetDistance);

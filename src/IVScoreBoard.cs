@@ -18,8 +18,7 @@ public class IVScoreBoard : MonoBehaviour
 
     void Awake()
     {
-        if (_closeButton != null)
-            _closeButton.onClick.AddListener(Close);
+        _closeButton.onClick.AddListener(Close);
 
         if (!_opened)
             gameObject.SetActive(false);
@@ -62,8 +61,7 @@ public class IVScoreBoard : MonoBehaviour
         for (; row < _rows.Length; row++)
             _rows[row].gameObject.SetActive(false);
 
-        if (_closeButton != null)
-            IVUtil.SetSelectedGameObject(_closeButton.gameObject);
+        IVUtil.SetSelectedGameObject(_closeButton.gameObject);
     }
 
     public void Close()

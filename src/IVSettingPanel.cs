@@ -36,9 +36,20 @@ public class IVSettingPanel : MonoBehaviour
             Instantiate(_aspectRatioSettingPopupPrefab);
         });
 
-        _clubDistanceButton.onClick.AddListener(() => IVUtil.ShowClubDistanceSettingPopup());
-        _environmentButton.onClick.AddListener(() => IVUtil.ShowEnvironmentSettingPopup());
-        _configurationsButton.onClick.AddListener(() => IVUtil.ShowConfigurationsSettingPopup());
+        _clubDistanceButton.onClick.AddListener(() =>
+        {
+            IVUtil.ShowClubDistanceSettingPopup();
+        });
+
+        _environmentButton.onClick.AddListener(() =>
+        {
+            IVUtil.ShowEnvironmentSettingPopup();
+        });
+
+        _configurationsButton.onClick.AddListener(() =>
+        {
+            IVUtil.ShowConfigurationsSettingPopup();
+        });
 
         _tutorialButton.onClick.AddListener(() =>
         {

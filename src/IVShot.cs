@@ -7,19 +7,25 @@ using System.Collections;
 
 public class IVShot : MonoBehaviour
 {
-    // Passed as Shot's player_level by putting practice; Shot does not use the level.
+    /// <summary>
+    /// Passed as Shot's player_level by putting practice; Shot does not use the level.
+    /// </summary>
     public enum HitType
     {
         HT_PUTTING
     }
 
-    // Mqtt_Setup value sent when play resumes after a setup popup closes.
+    /// <summary>
+    /// Mqtt_Setup value sent when play resumes after a setup popup closes.
+    /// </summary>
     public enum ShotResult
     {
         Normal = 1
     }
 
-    // After_Shot value sent when the ball is played from the green (a putt).
+    /// <summary>
+    /// After_Shot value sent when the ball is played from the green (a putt).
+    /// </summary>
     public enum LandingPosition
     {
         Green = 2

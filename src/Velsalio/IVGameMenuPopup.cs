@@ -42,8 +42,15 @@ namespace VELSALIO
         GameObject.Find("Test Mode UI")?.GetComponent<IVTestMode>()?.ActiveButton();
       });
 
-      _exportDataButton.onClick.AddListener(() => FindObjectOfType<IVShotLogger>().SaveSession("Session.csv", message => IVUtil.ShowSessionPopup(true, message)));
-      _editDataButton.onClick.AddListener(() => FindObjectOfType<IVShotLogger>().LoadSession("", message => IVUtil.ShowSessionPopup(false, message)));
+      _exportDataButton.onClick.AddListener(() =>
+      {
+        FindObjectOfType<IVShotLogger>().SaveSession("Session.csv", message => IVUtil.ShowSessionPopup(true, message));
+      });
+
+      _editDataButton.onClick.AddListener(() =>
+      {
+        FindObjectOfType<IVShotLogger>().LoadSession("", message => IVUtil.ShowSessionPopup(false, message));
+      });
 
     }
   }

@@ -1,5 +1,5 @@
 // Stand-in for the Grid2 component (an outside asset that projects a dotted grid on the green): it keeps its spacing
-// and projector object, counts Draw calls and draws nothing.
+// and projector object and draws nothing.
 using UnityEngine;
 
 public class Grid2 : MonoBehaviour
@@ -8,9 +8,6 @@ public class Grid2 : MonoBehaviour
     public float GridSpacing = 1f;
     /// <summary>The object that carries the projector; a child named "Projector" is made when none is set.</summary>
     public GameObject projector;
-
-    /// <summary>Stand-in hook: how many times Draw was called (nothing is drawn).</summary>
-    public int DrawCount { get; private set; }
 
     public Transform Transform => transform;
 
@@ -23,5 +20,5 @@ public class Grid2 : MonoBehaviour
         }
     }
 
-    public void Draw() { DrawCount++; }
+    public void Draw() { }
 }

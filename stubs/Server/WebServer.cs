@@ -23,7 +23,7 @@ namespace StandIn.Server
         public static readonly string[] GameHosts =
         {
             "api.example", "notice.example", "cdn.example", "config.example", "assets.example",
-            "assets.cdn.example", "cdn-assets.example", "203.0.113.10",
+            "assets.cdn.example", "cdn-assets.example",
             // The server choice pings one host per region; the public-address lookups ask two services.
             "dynamodb.us-west-1.amazonaws.com", "dynamodb.eu-central-1.amazonaws.com", "dynamodb.ap-northeast-2.amazonaws.com",
             "api.ipify.org", "checkip.dyndns.org"
@@ -156,7 +156,7 @@ namespace StandIn.Server
             lock (_lock)
             {
                 if (_files.TryGetValue(path, out data)) return true;
-                // The file-share root of the local network (\\203.0.113.10\Storage\live\...) holds the CDN's "/live/" tree.
+                // The file-share root of the local network (Storage/live/..., where the player points it) holds the CDN's "/live/" tree.
                 if (path.StartsWith("/Storage/", StringComparison.Ordinal) && _files.TryGetValue(path.Substring("/Storage".Length), out data)) return true;
                 if (_removed.Contains(path)) return false;
                 foreach (var d in _directories)

@@ -1,7 +1,7 @@
 // Stand-in for TextMeshPro's TMPro.TMP_InputField: an input field driven by code, tests or the player (no keyboard).
 // Setting text shows it in textComponent and sends onValueChanged when it changes.
 // Selecting the field sends onSelect and focuses it; deselecting it, or disabling it while focused, ends the edit:
-// onEndEdit, then onDeselect. A submit on an unfocused field focuses it.
+// onEndEdit. A submit on an unfocused field focuses it.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -19,17 +19,14 @@ namespace TMPro
         [SerializeField] private TMP_Text m_TextComponent;
         [SerializeField] private Graphic m_Placeholder;
         private string m_Text = string.Empty;
-        private int m_CaretPosition;
         private bool m_Focused;
         private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         private SubmitEvent m_OnEndEdit = new SubmitEvent();
         private SelectionEvent m_OnSelect = new SelectionEvent();
-        private SelectionEvent m_OnDeselect = new SelectionEvent();
 
         public OnChangeEvent onValueChanged { get => m_OnValueChanged ??= new OnChangeEvent(); set => m_OnValueChanged = value; }
         public SubmitEvent onEndEdit { get => m_OnEndEdit ??= new SubmitEvent(); set => m_OnEndEdit = value; }
         public SelectionEvent onSelect { get => m_OnSelect ??= new SelectionEvent(); set => m_OnSelect = value; }
-        public SelectionEvent onDeselect { get => m_OnDeselect ??= new SelectionEvent(); set => m_OnDeselect = value; }
 
         public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; UpdateLabel(); } }
 
@@ -41,7 +38,6 @@ namespace TMPro
                 string v = value ?? string.Empty;
                 if (v == m_Text) return;
                 m_Text = v;
-                m_CaretPosition = Mathf.Clamp(m_CaretPosition, 0, m_Text.Length);
                 UpdateLabel();
                 onValueChanged.Invoke(m_Text);
             }
@@ -54,7 +50,7 @@ namespace TMPro
             if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }
 
-        public void MoveTextEnd(bool shift) => m_CaretPosition = m_Text.Length;
+        public void MoveTextEnd(bool shift) { }
 
         public void ActivateInputField()
         {
@@ -92,7 +88,6 @@ namespace TMPro
         {
             DeactivateInputField();
             base.OnDeselect(eventData);
-            onDeselect.Invoke(m_Text);
         }
 
         public virtual void OnSubmit(BaseEventData eventData)

@@ -8,16 +8,12 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour,
-        IMoveHandler, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
+        IMoveHandler, IPointerDownHandler, ISelectHandler, IDeselectHandler
     {
         private static readonly List<Selectable> s_Selectables = new List<Selectable>();
 
         private Navigation m_Navigation = Navigation.defaultNavigation;
         private bool m_Interactable = true;
-
-        protected bool isPointerInside { get; set; }
-        protected bool isPointerDown { get; set; }
-        protected bool hasSelection { get; set; }
 
         public Navigation navigation
         {
@@ -43,16 +39,11 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             if (!s_Selectables.Contains(this)) s_Selectables.Add(this);
-            var es = EventSystem.current;
-            hasSelection = es != null && es.currentSelectedGameObject == gameObject;
         }
 
         protected override void OnDisable()
         {
             s_Selectables.Remove(this);
-            isPointerInside = false;
-            isPointerDown = false;
-            hasSelection = false;
             base.OnDisable();
         }
 
@@ -154,16 +145,9 @@ namespace UnityEngine.UI
             var es = EventSystem.current;
             if (IsInteractable() && m_Navigation.mode != Navigation.Mode.None && es != null)
                 es.SetSelectedGameObject(gameObject, eventData);
-            isPointerDown = true;
         }
 
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
-            isPointerDown = false;
-        }
-
-        public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
-        public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnDeselect(BaseEventData eventData) { }
     }
 }

@@ -163,8 +163,6 @@ namespace UnityEngine
             Buffer.BlockCopy(data, 0, _data, 0, size);
         }
 
-        public byte[] GetRawTextureData() => (byte[])_data.Clone();
-
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
 
