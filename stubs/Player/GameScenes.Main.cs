@@ -11,15 +11,18 @@ namespace StandIn.Player
     {
         static void BuildMain()
         {
-            IntroDatabase();
-            // What the intro leaves when the player starts here: the persistent scene it adds and the notice manager it makes.
+            // What the intro leaves when the player starts here: the Database, the managers and settings that its Start loads
+            // (the Database persists, so none means no intro ran), the persistent scene it adds and the notice manager it makes.
+            if (GameObject.FindGameObjectWithTag("Database") == null) { IntroDatabase(); Root("IntroStart", typeof(IntroStart)); }
             BuildSensorConnect();
             if (Object.FindObjectOfType<IVNoticeManager>() == null) Root("IVNoticeManager", typeof(IVNoticeManager));
             var canvas = Ui();
             SensorHeader(canvas);
             var panels = Child(canvas, "Main Panels", typeof(RectTransform));
             var main = panels.AddComponent<IVMain>();
+            // Hidden until a user (not a guest) signs in, as the authored scene holds it.
             var credit = Child(panels, "CreditButton", typeof(RectTransform), typeof(Image), typeof(Button));
+            credit.SetActive(false);
             var creditText = Child(credit, "CreditText", typeof(RectTransform), typeof(TextMeshProUGUI));
             main._creditButton = credit.GetComponent<Button>();
             main._creditUI = new[] { creditText.GetComponent<TMP_Text>() };
@@ -34,6 +37,16 @@ namespace StandIn.Player
             MainMenu(main, home);
             MainCredits(main);
             BuildAccountPage(panels, main);
+        }
+
+        /// <summary>What the intro's Start runs before its gate, once the Database is awake (it wakes first, before the menu).</summary>
+        sealed class IntroStart : MonoBehaviour
+        {
+            void Awake()
+            {
+                IVManagers.Init();
+                IVGameSetting.Init();
+            }
         }
 
         /// <summary>The login popup prefab: its input templates carry the titles that their localization keys are made from.</summary>

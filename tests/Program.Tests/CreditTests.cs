@@ -196,9 +196,14 @@ namespace Program.Tests
         [Fact]
         public void PlayNeedsEighteenCreditsPerPlayer()
         {
-            Server.SetDeviceWallet("SN0001", 8);
-            SignIn(credit: 10);
+            // The player starts at the main menu, without the intro; a user with 3 credits is refused.
+            Server.SetDeviceWallet("SN0001", 15);
+            var credit = OpenMainMenu(intro: false)._creditButton.gameObject;
+            Assert.False(credit.activeSelf, "no credit button before the sign-in");
+            User.SignIn(User.NewAccount(credit: 3));
+            Assert.True(credit.activeSelf, "the credit button after the sign-in");
             var popup = OpenEntrancePopup();
+            Assert.Equal("3", popup._yourCreditsText.text);
             Assert.False(popup._playButton.interactable);
             Assert.True(popup._creditAlert.activeSelf);
             popup._cancelButton.onClick.Invoke();
@@ -206,7 +211,7 @@ namespace Program.Tests
             Assert.Equal(IVConfig.LANDINGPAGE.GAME_PAGE, IVConfig._landingPage);
 
             ConnectSensor();
-            Wait(() => Me.Instance.Device_CreditBalance == 8, "the device wallet");
+            Wait(() => Me.Instance.Device_CreditBalance == 15, "the device wallet");
             popup = OpenEntrancePopup();
             Assert.Equal("18", popup._yourCreditsText.text);
             Assert.True(popup._playButton.interactable);

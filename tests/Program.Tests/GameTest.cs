@@ -65,11 +65,15 @@ namespace Program.Tests
             foreach (var (field, value) in s_Initial) field.SetValue(null, Copy(value));
         }
 
-        /// <summary>The intro makes the database and loads the settings, then the main menu starts with its login popup.</summary>
-        protected static IVMain OpenMainMenu()
+        /// <summary>The intro makes the database and loads the settings, then the main menu starts with its login popup; without
+        /// the intro, the player starts at the main menu (the README's way to it).</summary>
+        protected static IVMain OpenMainMenu(bool intro = true)
         {
-            Scenes.Load("Intro");
-            Frames.Step(5);
+            if (intro)
+            {
+                Scenes.Load("Intro");
+                Frames.Step(5);
+            }
             Scenes.Load("Main");
             RunUntil(() => UnityEngine.Object.FindObjectOfType<VELSALIO.IVLoginPopup>() != null, 10f, "the login popup");
             Frames.Step(2);
