@@ -18,7 +18,7 @@ public class IVBatteryInGameUI : MonoBehaviour
     private static uint _currentLevel = 999;
     private static uint _currentChargingStaus = 99;
 
-    private DRANOFENConnector.ConnectionStatus connectionStatus;
+    private DRANOFENConnector.ConnectionStatus connectionStatus = DRANOFENConnector.ConnectionStatus.CONNECTED;
 
     void Awake()
     {
