@@ -2,7 +2,8 @@
 // relies on: the game panel's four player rows (login, nickname, level, tee, handed, emoji, remove) and its course list
 // (a ScrollRect whose content carries the infinite scroll and its controller, the category buttons under "Tab" wired to
 // the sorts, the course row prefab with "Item/Data (0..3)" and five level stars each), the player-setting popup's four
-// rows, the tutorial's pages, and the choose-data popup's section and toggle-row templates.
+// rows, the tutorial's pages and buttons, and the choose-data popup's section and toggle-row templates.
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -161,6 +162,34 @@ namespace StandIn.Player
                 ((Button)typeof(IVTutorial).GetField(paging, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(tutorial)).gameObject.SetActive(false);
             var next = (Button)typeof(IVTutorial).GetField("_nextButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(tutorial);
             Placeholders.MakePrefabChild(next.gameObject, "Label", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(IVLocalizedText));
+            // The home page's section buttons, the paging buttons and the exit, with the calls the prefab gives them.
+            T Field<T>(string name) => (T)typeof(IVTutorial).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(tutorial);
+            var calls = prefab.AddComponent<TutorialButtonCalls>();
+            calls.tutorial = tutorial;
+            calls.sections = new[] { "ConnectingDeviceButton", "UsingLaunchMonitorButton", "UsingSwingStickButton" }
+                .Select(n => Placeholders.MakePrefabChild(Field<GameObject>("_homePage"), n, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>()).ToArray();
+            calls.previous = Field<Button>("_prevButton");
+            calls.next = next;
+            calls.exit = Field<IVLocalizedText>("_exit").gameObject.AddComponent<Button>();
+        }
+    }
+
+    /// <summary>The calls that the tutorial prefab's buttons make, as Unity keeps them with the prefab: each copy's buttons call that
+    /// copy (the three sections, previous and next page, close).</summary>
+    public class TutorialButtonCalls : MonoBehaviour
+    {
+        public IVTutorial tutorial;
+        public Button[] sections;
+        public Button previous, next, exit;
+
+        void Awake()
+        {
+            sections[0].onClick.AddListener(tutorial.OpenConnectingDevicePage);
+            sections[1].onClick.AddListener(tutorial.OpenUsingLaunchMonitorPage);
+            sections[2].onClick.AddListener(tutorial.OpenUsingSwingStickage);
+            previous.onClick.AddListener(tutorial.PreviousPage);
+            next.onClick.AddListener(tutorial.NextPage);
+            exit.onClick.AddListener(tutorial.Close);
         }
     }
 }

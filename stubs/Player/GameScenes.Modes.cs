@@ -1,8 +1,9 @@
 // Part of the player stand-in: the practice modes' scenes (driving range, putting, near-pin and the three data modes)
 // as the authored scenes hold them for the game's code: the ground and green meshes the ball physics ray-casts
 // against (layer "Onemesh", sub-meshes named after their surface), the ball with its rigidbody and shot component,
-// and the mode's root component with the fields that the code reads. The map images that the asset download leaves
-// under the persistent folder (AssetData/maps/<mode>/default/map_c) are written there, blank, when missing.
+// the mode's root component with the fields that the code reads, and the driving range's floor button. The map images
+// that the asset download leaves under the persistent folder (AssetData/maps/<mode>/default/map_c) are written there,
+// blank, when missing.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -22,7 +23,8 @@ namespace StandIn.Player
 
         public static void BuildDrivingRange()
         {
-            PracticeTools(Ui());
+            var canvas = Ui();
+            PracticeTools(canvas);
             MapImages("dr", "dr_4608_3072_0_436.1171_11.0335_347_m", "dr_4608_3072_0_436.1171_17.5435_347_m");
             Ground("DrivingRange_onemesh", "Onemesh", "fairway", new Vector3(250f, 9.42f - 0.02135f, 347f), 800f);
             var ball = Ball();
@@ -33,6 +35,8 @@ namespace StandIn.Player
             system._ivShot = ball.GetComponent<IVShot>();
             system._teeCube = Cube("TeeCube", out system._teeCubeRender);
             system._boundCube = Cube("BoundCube", out system._boundCubeRender);
+            // The floor button, wired in the authored scene to the system's handler.
+            Child(canvas, "FloorButton", typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(system.ChangeFloorButtonEvent);
         }
 
         public static void BuildPutting()

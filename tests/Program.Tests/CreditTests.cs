@@ -138,14 +138,18 @@ namespace Program.Tests
         [Fact]
         public void TestModeSendsNoActivity()
         {
-            IVConfig.TEST_MODE = true;
-            try
-            {
-                SignIn();
-                Frames.Step(30);
-                Assert.Empty(Activities());
-            }
-            finally { IVConfig.TEST_MODE = false; }
+            SignIn();
+            Wait(() => Activities().Contains("Login"), "the sign-in activity");
+            string uuid = Me.Instance.Uuid;
+            User.TestMode();
+            IVUtil.GetIVMain()._logOutButton.onClick.Invoke();
+            Frames.Step(2);
+            Find<VELSALIO.IVConfirmPopup>()._rightButton.onClick.Invoke();
+            Wait(() => !Me.Instance.IsLogin && Find<VELSALIO.IVLoginPopup>() != null, "the logout");
+            Frames.Paced = true;
+            Frames.RunFor(1);
+            Frames.Paced = false;
+            Assert.Equal(new[] { "Login" }, Server.GetActivityPosts().Where(a => a.UserUuid == uuid).Select(a => a.Activity));
         }
 
         static IVPaymentConfirmPopup Buy(string productId)

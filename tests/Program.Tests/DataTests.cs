@@ -18,8 +18,8 @@ namespace Program.Tests
             Assert.True(File.Exists(Path.Combine(DataPath, "DorvoRixDB.bytes")));
             Find<IVLoginPopup>()._guestButton.onClick.Invoke();
             Frames.Step(2);
-            var db = SingletonMonoBehaviour<IVDatabase>.Instance;
-            Assert.Equal("0", db.DBReturnVar("SELECT Distance_unit FROM DorvoRixDB WHERE ID = 'Guest'"));
+            var db = SingletonMonoBehaviour<IVDatabase>.Instance._SQLManager;
+            Assert.Equal(0, db.Query<DorvoRixDB>("SELECT * FROM DorvoRixDB WHERE ID = ?", "Guest").Single().Distance_unit);
 
             // The guest picks yards on the settings page; the database row follows.
             main._settingsButton.onClick.Invoke();
@@ -30,7 +30,7 @@ namespace Program.Tests
             Frames.Step(2);
             Find<IVSettingPopup_ver2>()._toggleGroup.GetComponentsInChildren<IVSelectData>()[1]._toggle.isOn = true;
             Frames.Step(2);
-            Assert.Equal("1", db.DBReturnVar("SELECT Distance_unit FROM DorvoRixDB WHERE ID = 'Guest'"));
+            Assert.Equal(1, db.Query<DorvoRixDB>("SELECT * FROM DorvoRixDB WHERE ID = ?", "Guest").Single().Distance_unit);
 
             Frames.Reset();
             ResetSession();
@@ -39,7 +39,7 @@ namespace Program.Tests
             Find<IVLoginPopup>()._guestButton.onClick.Invoke();
             Frames.Step(2);
             Assert.Equal(1, (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Distance_unit));
-            Assert.Single(SingletonMonoBehaviour<IVDatabase>.Instance._SQLManager.Query<DorvoRixDB>("SELECT * FROM DorvoRixDB WHERE ID = 'Guest'"));
+            Assert.Single(SingletonMonoBehaviour<IVDatabase>.Instance._SQLManager.Query<DorvoRixDB>("SELECT * FROM DorvoRixDB WHERE ID = ?", "Guest"));
         }
 
         /// <summary>Runs the intro's validator (the intro reaches it after the Windows gate): the error channel it shares

@@ -11,6 +11,9 @@ namespace Program.Tests
     {
         static T GetPrivate<T>(object target, string field) => User.Private<T>(target, field);
 
+        /// <summary>The tutorial's exit button, which carries its label.</summary>
+        static UnityEngine.UI.Button Exit(IVTutorial tutorial) => GetPrivate<IVLocalizedText>(tutorial, "_exit").GetComponent<UnityEngine.UI.Button>();
+
         [Fact]
         public void FirstSignInOffersTheTutorialOnceThenThePairing()
         {
@@ -21,10 +24,10 @@ namespace Program.Tests
             Frames.Step(2);
             GetPrivate<UnityEngine.UI.Button>(Find<IVTutorialPopup>(), "_okButton").onClick.Invoke();
             Frames.Step(2);
-            var tutorial = Find<IVTutorial>();
             Assert.Equal(1, PlayerPrefs.GetInt("Tutorial", 0));
-            tutorial.Close();
+            Exit(Find<IVTutorial>()).onClick.Invoke();
             Frames.Step(2);
+            Assert.Null(Find<IVTutorial>());
             Assert.NotNull(Find<IVBluetoothPopup>());
 
             // The next sign-in goes straight to the pairing.
@@ -50,22 +53,23 @@ namespace Program.Tests
             var tutorial = Find<IVTutorial>();
             var title = GetPrivate<IVLocalizedText>(tutorial, "_title");
             var next = GetPrivate<UnityEngine.UI.Button>(tutorial, "_nextButton");
+            var previous = GetPrivate<UnityEngine.UI.Button>(tutorial, "_prevButton");
             var pages = GetPrivate<GameObject[]>(tutorial, "_usingLaunchMonitorPages");
-            tutorial.OpenUsingLaunchMonitorPage();
+            ModeTests.Part<UnityEngine.UI.Button>(tutorial, "UsingLaunchMonitorButton").onClick.Invoke();
             Assert.Equal("Place the ball", title.GetComponent<TMPro.TMP_Text>().text);
             Assert.True(next.gameObject.activeSelf && !GetPrivate<IVLocalizedText>(tutorial, "_exit").gameObject.activeSelf);
-            tutorial.NextPage();
-            tutorial.NextPage();
+            next.onClick.Invoke();
+            next.onClick.Invoke();
             Assert.Equal(("Tutorial.UsingLaunchMonitor.Title3", "Common.OK"), (title.LocalizationKey, next.GetComponentInChildren<IVLocalizedText>().LocalizationKey));
             Assert.Equal(new[] { false, false, true }, pages.Select(p => p.activeSelf));
-            tutorial.PreviousPage();
+            previous.onClick.Invoke();
             Assert.Equal(("Tutorial.UsingLaunchMonitor.Title2", "Next"), (title.LocalizationKey, next.GetComponentInChildren<TMPro.TMP_Text>().text));
-            tutorial.NextPage();
-            tutorial.NextPage();
+            next.onClick.Invoke();
+            next.onClick.Invoke();
             Assert.Equal("Tutorial", title.GetComponent<TMPro.TMP_Text>().text);
             Assert.True(GetPrivate<GameObject>(tutorial, "_homePage").activeSelf && !next.gameObject.activeSelf);
 
-            tutorial.Close();
+            Exit(tutorial).onClick.Invoke();
             Frames.Step();
             Assert.Null(Find<IVTutorial>());
         }

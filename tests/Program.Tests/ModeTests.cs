@@ -274,7 +274,10 @@ namespace Program.Tests
             GameObject.Find("Setting").GetComponent<Button>().onClick.Invoke();
             RunUntil(() => Find<IVEditSettingPopup>() != null, 2f, "the in-game settings");
             Frames.Step(2);
-            Setting(IVGameSetting.GameSettingEnum.Distance_unit, 1);
+            Find<IVEditSettingPopup>().GetComponentsInChildren<IVSettingOption>().First(o => o._settingKey == IVGameSetting.GameSettingEnum.Distance_unit).GetComponent<Button>().onClick.Invoke();
+            Frames.Step(2);
+            Find<IVSettingPopup_ver2>()._toggleGroup.GetComponentsInChildren<IVSelectData>()[1]._toggle.isOn = true;
+            Frames.Step(2);
             Find<IVEditSettingPopup>()._backbutton.onClick.Invoke();
             RunUntil(() => Text("TargetDistanceValue").text == "30 yd", 5f, "the target in yards");
             Assert.Empty(Frames.Errors);
@@ -327,7 +330,7 @@ namespace Program.Tests
             Assert.Equal(tee, range._ball.transform.position);
 
             // The floor button moves the tee to the upper deck, and distances are measured from there.
-            range.ChangeFloorButtonEvent();
+            GameObject.Find("FloorButton").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(1, (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Floor));
             Assert.Equal(15.93f, range._ball.transform.position.y, 2);
             SensorShot(55f, 14f, 8f, 3500f, 15f);

@@ -65,10 +65,12 @@ namespace Program.Tests
 
         // ---- Session report and the game menu ----
 
-        /// <summary>The driving range from the home menu, and the game menu that its menu button opens.</summary>
-        static VELSALIO.IVGameMenuPopup DrivingRangeMenu()
+        /// <summary>The driving range from the home menu (test mode first turned on, if asked), and the game menu that its menu
+        /// button opens.</summary>
+        static VELSALIO.IVGameMenuPopup DrivingRangeMenu(bool testMode = false)
         {
             var main = ModeTests.SignInAndPair();
+            if (testMode) User.TestMode();
             ModeTests.EnterMode(main, h => h._drivingRangesButton);
             Wait(() => Find<IVDrivingRangesSystem>()._shotReady, "the driving range", 10f);
             return OpenGameMenu();
@@ -146,7 +148,7 @@ namespace Program.Tests
         [Fact]
         public void TestModePanelShootsTheTypedShotAndTheClubPresets()
         {
-            var menu = DrivingRangeMenu();
+            var menu = DrivingRangeMenu(testMode: true);
             var panel = GameObject.Find("Test Mode UI").GetComponent<IVTestMode>();
             var group = panel.GetComponent<CanvasGroup>();
             Assert.Equal(0f, group.alpha);
@@ -182,17 +184,9 @@ namespace Program.Tests
             bool done = false;
             IVGameData.GameDataDelegate onData = (key, value) => done |= key == IVGameData.GameDataEnum.Shot_Done;
             IVGameData._gameDataDelegate += onData;
-            IVConfig.TEST_MODE = true;
-            try
-            {
-                Frames.PressKey(KeyCode.Space);
-                RunUntil(() => done, 30f, "the shot");
-            }
-            finally
-            {
-                IVConfig.TEST_MODE = false;
-                IVGameData._gameDataDelegate -= onData;
-            }
+            Frames.PressKey(KeyCode.Space);
+            RunUntil(() => done, 30f, "the shot");
+            IVGameData._gameDataDelegate -= onData;
             return IVUtil.GetGameData(IVGameData.GameDataEnum.Distance);
         }
 

@@ -21,11 +21,18 @@ namespace Program.Tests
 
         static string Text(Component c, string name) => c.GetComponentsInChildren<TMP_Text>(true).First(t => t.gameObject.name == name).text;
 
-        /// <summary>Connects again as the connector does, and waits until the sensor's messages reach the game.</summary>
-        static void Connect(string name = "DRANOFEN_SN0001AB")
+        /// <summary>Pairs again as a user does once the header reads No device: its Bluetooth button opens the pairing popup, and
+        /// a tap on the sensor that the scan lists connects it; then the sensor's messages reach the game.</summary>
+        static void Connect()
         {
-            DRANOFENConnector.Instance.ConnectBLE(name);
-            Wait(() => VirtualSensor.IsNotifying(), "notification on the message characteristic");
+            var header = Find<IVBluetoothUI>();
+            Wait(() => Text(header, "_bluetoothText") == "No device", "No device in the header");
+            User.Private<Button>(header, "_bluetoothButton").onClick.Invoke();
+            var popup = Find<IVBluetoothPopup>();
+            Wait(() => popup._devices.Count == 1, "the sensor listed");
+            Frames.Step(5);
+            popup._container.GetComponentInChildren<IVBluetoothItem>().GetComponent<Button>().onClick.Invoke();
+            Wait(() => !popup && VirtualSensor.IsNotifying(), "notification on the message characteristic");
         }
 
         /// <summary>Waits in real time for what the sensor link and the server do on their own threads.</summary>
@@ -213,7 +220,9 @@ namespace Program.Tests
             Inject(VirtualSensor.BatteryMessage, 10, 1);
             Wait(() => low.color.a == 1, "the in-game icon blinking at 10 %");
             VirtualSensor.DropLink();
-            Wait(() => low.color.a == 0 && noLink.color.a == 1, "the icons telling the link dropped");
+            Wait(() => noLink.color.a == 1, "the no-link icon");
+            // The battery icon goes out and stays out: it does not blink on again within two seconds (a blink takes 1.5 s).
+            Assert.False(Frames.RunUntil(() => low.color.a != 0, 2f), "the battery icon blinked after the drop");
         }
 
         [Fact]

@@ -103,6 +103,21 @@ namespace Program.Tests
             Frames.Step(5);
         }
 
+        /// <summary>Turns test mode on as a user does: types its code on the settings page (a key a frame), then goes home.</summary>
+        internal static void TestMode()
+        {
+            var main = IVUtil.GetIVMain();
+            main._settingsButton.onClick.Invoke();
+            Frames.Step(2);
+            foreach (char c in "velsalio522")
+            {
+                Frames.PressKey((UnityEngine.KeyCode)c);
+                Frames.Step(2);
+            }
+            main._homeButton.onClick.Invoke();
+            Frames.Step(2);
+        }
+
         /// <summary>A serialized private field of a component, as its prefab wired it.</summary>
         internal static T Private<T>(object o, string field) =>
             (T)o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);

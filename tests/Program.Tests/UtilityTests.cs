@@ -35,9 +35,10 @@ namespace Program.Tests
         [Fact]
         public void SoundDataLoadsFromTheShippedXml()
         {
-            var data = new IVDataManager();
-            data.Init();
-            Assert.Equal("Sounds/effect_click_menu", data.Sound.effect_click_menu);
+            // The intro starts the managers; their data manager holds the sound data.
+            UnityEngine.StandIn.Scenes.Load("Intro");
+            UnityEngine.StandIn.Frames.Step(2);
+            Assert.Equal("Sounds/effect_click_menu", IVManagers.Data.Sound.effect_click_menu);
         }
     }
 }
