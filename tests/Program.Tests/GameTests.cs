@@ -140,6 +140,29 @@ namespace Program.Tests
             else Play(system, lo, 45f, 0f, 6000);
         }
 
+        /// <summary>The current player's pitch (45°) to come to rest at p, aimed with the game's own model as the shot gives it
+        /// its inputs (the level's bonus, then the wind; the game's pre-shot simulation reads the wind of the shot before): the
+        /// speed for the distance, then the sensor's direction for the side, in turn.</summary>
+        static void PitchTo(IVGameSystem system, Vector3 p)
+        {
+            var player = system._currentPlayer;
+            var ball = player.ball.transform.position;
+            var phy = new IV_Ball_Physics(player.ivShot);
+            phy.init();
+            float windDir = (float)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Wind_direction), speed = 0f, dir = 0f;
+            float Yaw(Vector3 v) => Mathf.Atan2(v.x - ball.x, v.z - ball.z) * Mathf.Rad2Deg;
+            for (int n = 0; n < 4; n++, dir += Yaw(p) - Yaw(phy._sim_total))
+                for (float lo = 5f, hi = 60f, i = 0; i < 25; i++)
+                {
+                    float s = speed = (lo + hi) / 2, a = 45f, d = dir, spin = 6000f, axis = 0f, wind = (float)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Wind_speed);
+                    player.ivShot.LevelBonus(player.ball.GetComponent<Rigidbody>(), player.targetPos, ref s, ref a, ref d, ref spin, ref axis, ref wind, false, player.level);
+                    phy.set_Input(Vector3.zero, spin, axis, wind, windDir, s, false);
+                    phy.sim_flight(ball, player.targetPos, Time.fixedDeltaTime, s, a, d, spin, axis, wind, windDir, system._localDir, 0, true);
+                    if (IVUtil.Get2DDistance(ball, phy._sim_total) < IVUtil.Get2DDistance(ball, p)) lo = speed; else hi = speed;
+                }
+            Play(system, speed, 45f, dir, 6000);
+        }
+
         /// <summary>A key of the remote as the sensor relays it (IR message: the code, then a press).</summary>
         internal static void Key(uint code) => Assert.Equal(VirtualSensor.Delivered, VirtualSensor.InjectMessage(VirtualSensor.IRMessage, BitConverter.GetBytes(code).Concat(new byte[] { 0 }).ToArray()));
 
@@ -232,6 +255,30 @@ namespace Program.Tests
             Assert.All(players, p => Assert.Contains(rows, r => r.StartsWith(p.nickName) && r.Split("  ").Length == 20));
             RunUntil(() => Host.Server.GetActivityPosts().Any(a => a.Activity == "Game End"), 10f, "the game end activity");
             Assert.True(Frames.Errors.Count == 0, string.Join("\n", Frames.Errors));
+        }
+
+        [Fact]
+        public void AnApproachThatStopsBetweenPhotoSpotsIsShownWhereItStopped()
+        {
+            // The first hole's photo spots as the server lists them; the point on the green a few metres short of the cup that
+            // lies farthest from them all.
+            _system = StartRound();
+            string list;
+            using (var http = new System.Net.Http.HttpClient()) list = http.GetStringAsync(Host.Server.BaseAddress + "live/AssetData/maps/games/test/h01/map_p/h01.json").Result;
+            var spots = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, List<string>>>(list).Values.SelectMany(l => l).Select(n => n.Split('_'))
+                .Select(n => new Vector3(float.Parse(n[3]), 0f, float.Parse(n[5]))).ToList();
+            var cup = _system._holecup_pos;
+            var stop = (from x in Enumerable.Range(-20, 41) from z in Enumerable.Range(30, 21) select new Vector3(cup.x + x / 10f, 0f, cup.z - z / 10f))
+                .Where(q => IVFieldChecker.GetFieldMask(q) == (int)IVFieldChecker.MaskType.MT_GREEN)
+                .OrderByDescending(q => spots.Min(s => IVUtil.Get2DDistance(s, q))).First();
+
+            // The approach stops there; at its putt the ball and the cup are shown as far apart as the HUD says they are.
+            var putter = Current;
+            PitchTo(_system, stop);
+            for (int i = 0; i < 8 && Current != putter; i++) PlayToTheHole(_system);
+            Assert.True(Current == putter && putter.isPutt && IVUtil.Get2DDistance(putter.stopBallPos, stop) < 0.5f);
+            Assert.Equal(putter.yardage, IVUtil.Get2DDistance(putter.ball.transform.position, putter.newholePos), 2);
+            Assert.Equal(putter.yardage, Value(IVGameData.GameDataEnum.Distance_To_Hole), 3);
         }
 
         [Fact]
