@@ -2,6 +2,7 @@
 // the input templates, from which their localization keys are made; one terms button and toggle row per language in the
 // sign-up popup; the nickname popup's bad-word list), the account page and greeting of the main menu, and the Database
 // object that the intro leaves for the main menu when the player starts there.
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -40,6 +41,9 @@ namespace StandIn.Player
                 group.interactable = false;
                 group.alpha = 0.8f;
                 p._toggle1.isOn = false;
+                // Its buttons and toggle are those and nothing else (the popup asks the selected object whether it is an input field).
+                foreach (var control in new Selectable[] { p._signupButton, p._loginButton, p._backButton, p._toggle1 }.Concat(p._termsButtons1).Concat(p._termsButtons2))
+                    Placeholders.Complete(control.gameObject);
             };
             Placeholders.PrefabBuilders["Popup2/IVFindIDPopup"] = go => Titles(go.GetComponent<IVFindIDPopup>()._emailInputTPL, "Email");
             Placeholders.PrefabBuilders["Popup2/IVFindPWPopup"] = go =>

@@ -2,8 +2,9 @@
 // the header tabs (shared by IVMain and IVHome), the home, notice, settings, account and credit containers under the home
 // panel, the mode buttons with their highlight animators, the weather panel, the four mode panels (IVMainMenuPanel, each
 // with the player setup of GameScenes.Hud.cs that its home button resets), the settings page (IVSettingPanel with its setting rows and the aspect-ratio popup prefab),
-// and the setting editor prefab IVSettingPopup_ver2 (option template, emoji grid, club-distance rows). The in-game
-// setting popups (IVSettingIn...Popup and the three settings-page popups) carry IVEditSettingPopup.
+// and the setting editor prefab IVSettingPopup_ver2 (option template, emoji grid, club-distance rows in a column). The in-game
+// setting popups (IVSettingIn...Popup and the three settings-page popups) carry IVEditSettingPopup, with their rows, back and
+// quit buttons; the confirm popup that their quit opens selects its first button.
 using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -45,6 +46,7 @@ namespace StandIn.Player
             Placeholders.PrefabBuilders["Popup2/IVSettingPopup_ver2"] = SettingPopupPrefab;
             foreach (var (name, keys) in s_EditSettingPopups)
                 Placeholders.PrefabBuilders["Popup2/" + name] = p => EditSettingPopupPrefab(p, keys);
+            Placeholders.PrefabBuilders["Popup2/IVConfirmPopup"] = ConfirmPopupPrefab;
         }
 
         /// <summary>Tabs, containers, mode buttons and panels, and the settings page of the main menu.</summary>
@@ -146,6 +148,7 @@ namespace StandIn.Player
             for (int i = 0; i < keys.Length; i++)
             {
                 rows[i] = Option(content, keys[i], inPrefab: true).GetComponent<Button>();
+                Placeholders.Complete(rows[i].gameObject);
                 rows[i].navigation = new Navigation { mode = Navigation.Mode.Explicit };
                 var rect = rows[i].GetComponent<RectTransform>();
                 rect.anchoredPosition = new Vector2(0f, -100f * i);
@@ -157,6 +160,28 @@ namespace StandIn.Player
             }
             Column(rows);
             popup.m_firstSelectedObject = rows[0].gameObject;
+            // Its back and quit buttons are buttons and nothing else (the popup asks the selected object whether it is a row).
+            popup._backbutton = PrefabButton(prefab, "BackButton");
+            popup._quitbutton = PrefabButton(prefab, "QuitButton");
+        }
+
+        /// <summary>A button of a prefab as authored: an image and a button, holding no other component.</summary>
+        static Button PrefabButton(GameObject prefab, string name)
+        {
+            var go = Placeholders.MakePrefabChild(prefab, name, typeof(RectTransform), typeof(Image), typeof(Button));
+            Placeholders.Complete(go);
+            return go.GetComponent<Button>();
+        }
+
+        /// <summary>The confirm popup (the quit question of the setting popups, among others): its buttons are buttons and
+        /// nothing else, and its first button (No, or the single OK) is selected at opening.</summary>
+        static void ConfirmPopupPrefab(GameObject prefab)
+        {
+            var popup = prefab.GetComponent<VELSALIO.IVConfirmPopup>();
+            foreach (var button in new[] { popup._leftButton, popup._rightButton, popup._buttonEtc })
+                Placeholders.Complete(button.gameObject);
+            Object.DestroyImmediate(popup.m_firstSelectedObject);
+            popup.m_firstSelectedObject = popup._leftButton.gameObject;
         }
 
         /// <summary>A header tab or menu button: a button with the canvas group that the menu dims.</summary>
@@ -250,6 +275,9 @@ namespace StandIn.Player
             {
                 var row = Placeholders.MakePrefabChild(content, ClubRows[i].ToString(), typeof(RectTransform), typeof(Button), typeof(IVClubSettingButtonAnim));
                 Placeholders.Complete(row);
+                // One row under another from the top of the list, 100 high as the editor's scroll expects: the remote's Up and
+                // Down find the neighbours.
+                row.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -50f - 100f * i);
                 var item = row.GetComponent<IVClubSettingButtonAnim>();
                 item._club = ClubRows[i];
                 item._valueText = Placeholders.MakePrefabChild(row, "Value", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();

@@ -185,6 +185,10 @@ namespace Program.Tests
             Assert.Equal("10", driver._valueText.text);
             Assert.Equal(200, IVUtil.GetGameSetting(Key.Driver));
 
+            User.Remote(IVInputManager.Event.Down);
+            Assert.Equal(popup._clubItems[1].gameObject, EventSystem.current.currentSelectedGameObject);
+            User.Remote(IVInputManager.Event.Up);
+            Assert.Equal(driver.gameObject, EventSystem.current.currentSelectedGameObject);
             User.Remote(IVInputManager.Event.Select);
             Assert.False(IVMain._remoteflag_DistanceByClub);
             Assert.Equal(10, IVUtil.GetGameSetting(Key.Driver));
@@ -348,8 +352,14 @@ namespace Program.Tests
                 Assert.Equal(new object[] { 1, 0 }, menu);
 
                 User.Remote(IVInputManager.Event.Menu);
-                Find<IVEditSettingPopup>()._quitbutton.onClick.Invoke();
+                var settings = Find<IVEditSettingPopup>();
+                settings._quitbutton.onClick.Invoke();
                 Frames.Step(2);
+                // The question selects No; No leaves the quit button selected, and Select on it asks again (no setting editor opens).
+                User.Remote(IVInputManager.Event.Select);
+                Assert.Equal(settings._quitbutton.gameObject, EventSystem.current.currentSelectedGameObject);
+                User.Remote(IVInputManager.Event.Select);
+                Assert.Null(Find<IVSettingPopup_ver2>());
                 var confirm = Find<IVConfirmPopup>();
                 Assert.Equal("Popup.GoMain", confirm._titleText.GetComponent<IVLocalizedText>().LocalizationKey);
                 confirm._rightButton.onClick.Invoke();
