@@ -79,6 +79,7 @@ namespace Program.Tests
         {
             var system = EnterGame(distanceUnit);
             RunUntil(() => system._shotReady, 60f, "the first tee");
+            SeeTheMinimap(null);
             return system;
         }
 
@@ -115,11 +116,19 @@ namespace Program.Tests
         /// spin), then the turn to its end: the next shot ready, or the game's end.</summary>
         internal static void Play(IVGameSystem system, float speed, float angle, float dir, int spin)
         {
+            var view = MinimapView();
             var values = new[] { (int)(speed * 100), (int)(angle * 100), (int)(dir * 100), spin, 0, spin, 0 }.SelectMany(v => BitConverter.GetBytes((short)v));
             Assert.Equal(VirtualSensor.Delivered, VirtualSensor.InjectMessage(VirtualSensor.EventMessage, new byte[] { 2, 0 }.Concat(values).ToArray()));
             Wait(() => !system._shotReady, "the shot");
             RunUntil(() => system._shotReady || system._holenum >= 18, 90f, "the next turn");
+            if (system._holenum < 18) SeeTheMinimap(view);
         }
+
+        static Sprite MinimapView() => Find<IVMinimap>()._minimapImage.sprite;
+
+        /// <summary>The player looks at the turn's view until its minimap is drawn anew (real time: its images decode on their own
+        /// threads while a turn begins, as a player's look at the view gives them time to).</summary>
+        static void SeeTheMinimap(Sprite before) => Wait(() => MinimapView() != before, "the turn's minimap");
 
         /// <summary>The current player's next stroke aimed with the game's own models: on the green the putt speed that rolls
         /// a little past the cup, elsewhere the pitch (45°) whose flight and roll end at the cup.</summary>
@@ -205,9 +214,11 @@ namespace Program.Tests
             Frames.Step(2);
             var mulligan = Find<IVMulliganPopup>();
             Assert.Equal("3", mulligan._countValueText.text);
+            var view = MinimapView();
             mulligan._useButton.onClick.Invoke();
             Frames.RunFor(5f); // the view of the restored lie loads
             RunUntil(() => _system._shotReady, 30f, "the stroke restored");
+            SeeTheMinimap(view);
             Assert.Equal(0, second.shot);
             Assert.Equal(2, second.mulligan);
 
