@@ -100,13 +100,15 @@ namespace StandIn.Player
         /// The Database object that the intro makes and that stays through every later scene; made here as the intro
         /// would have left it when the player starts at the main menu (the sign-in writes the settings into it).
         /// </summary>
-        static void IntroDatabase()
+        static void IntroDatabase() => Object.Instantiate(DatabasePrefab()).name = "Database";
+
+        /// <summary>The intro's Database prefab: IVDatabase, tagged, with its SimpleSQL manager.</summary>
+        static GameObject DatabasePrefab()
         {
-            if (GameObject.FindGameObjectWithTag("Database") != null) return;
             var prefab = Placeholders.MakePrefab("Database", typeof(IVDatabase));
             prefab.tag = "Database";
             Placeholders.MakePrefabChild(prefab, "SimpleSQL", typeof(SimpleSQL.SimpleSQLManager));
-            Object.Instantiate(prefab).name = "Database";
+            return prefab;
         }
 
         static IVInputfieldTemplate Get(object popup, string field)

@@ -24,10 +24,7 @@ namespace StandIn.Player
             {
                 Ui();
                 var intro = Root("Intro", typeof(IVIntro));
-                var database = Placeholders.MakePrefab("Database", typeof(IVDatabase));
-                database.tag = "Database";
-                Placeholders.MakePrefabChild(database, "SimpleSQL", typeof(SimpleSQL.SimpleSQLManager));
-                Set(intro.GetComponent<IVIntro>(), "Database", database);
+                Set(intro.GetComponent<IVIntro>(), "Database", DatabasePrefab());
                 // The validator and the intro share one error channel asset; the validator's progress text is localized.
                 var channel = ScriptableObject.CreateInstance<IVErrorEventChannelSO>();
                 var validator = Child(intro, "Validator", typeof(IVAssetDataValidator)).GetComponent<IVAssetDataValidator>();
