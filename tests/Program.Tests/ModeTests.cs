@@ -51,6 +51,8 @@ namespace Program.Tests
             Frames.Step(5);
             popup._container.GetComponentInChildren<IVBluetoothItem>().GetComponent<Button>().onClick.Invoke();
             Wait(() => !popup && DRANOFENConnector.Instance.IsBLEConnected && VirtualSensor.IsNotifying(), "the sensor paired");
+            // The connector sends the club again 2 and 3 s after the link (RetrySetClub); a user's first shot comes later.
+            Frames.RunFor(3.5f);
             return main;
         }
 
