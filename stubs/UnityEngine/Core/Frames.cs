@@ -36,6 +36,13 @@ namespace UnityEngine.StandIn
 
         public static void RunOnMainThread(Action a) { if (a != null) s_MainThread.Enqueue(a); }
 
+        /// <summary>As Unity's player does, an await in the game's code resumes on the main thread, at the start of a frame.</summary>
+        sealed class MainThreadContext : System.Threading.SynchronizationContext
+        {
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => RunOnMainThread(() => d(state));
+        }
+        static readonly MainThreadContext s_Context = new MainThreadContext();
+
         internal static void OnLog(string message, LogType type)
         {
             if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) lock (s_Errors) s_Errors.Add(message);
@@ -76,6 +83,14 @@ namespace UnityEngine.StandIn
         }
 
         static void StepOne()
+        {
+            var caller = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(s_Context);
+            try { StepFrame(); }
+            finally { System.Threading.SynchronizationContext.SetSynchronizationContext(caller); }
+        }
+
+        static void StepFrame()
         {
             var wall = System.Diagnostics.Stopwatch.StartNew();
             for (int n = s_MainThread.Count; n > 0 && s_MainThread.TryDequeue(out var a); n--)
