@@ -51,8 +51,6 @@ namespace Program.Tests
             Frames.Step(5);
             popup._container.GetComponentInChildren<IVBluetoothItem>().GetComponent<Button>().onClick.Invoke();
             Wait(() => !popup && DRANOFENConnector.Instance.IsBLEConnected && VirtualSensor.IsNotifying(), "the sensor paired");
-            // The connector sends the club again 2 and 3 s after the link (RetrySetClub); a user's first shot comes later.
-            Frames.RunFor(3.5f);
             return main;
         }
 
@@ -130,6 +128,8 @@ namespace Program.Tests
             Wait(() => Count(IVGameData.GameDataEnum.Mqtt_Setup) > 0, "the data mode to be ready");
 
             SensorShot(60f, 12f, -3f, 3000f, -5f);
+            // The sensor measures the club after the ball: its data follows the shot.
+            Wait(() => Count(IVGameData.GameDataEnum.Shot) == 1, "the shot");
             SensorClub(2.5f, -1.5f, -3f, 14f);
             RunUntil(() => Count(IVGameData.GameDataEnum.After_Shot) == 1, 5f, "the replay");
             float distance = Data(IVGameData.GameDataEnum.Distance), carry = Data(IVGameData.GameDataEnum.Carry);
