@@ -197,7 +197,6 @@ public class AssetDataValidator : MonoBehaviour
                     }
                     else
                     {
-                        onFinishedCallback(false);
                         _validatorErrorChannel.RaiseEvent(IVErrorCode.E201);
                         throw new FileNotFoundException($"Downloaded file not found at {temporaryDownloadLocalFilePath}");
                     }
@@ -213,11 +212,11 @@ public class AssetDataValidator : MonoBehaviour
                 if (!File.Exists(s_assetDataMetaFilePath))
                 {
                     Debug.LogError("Downloaded file not found at " + s_assetDataMetaFilePath);
-                    onFinishedCallback(false);
                     throw new Exception($"Unable to download AssetDataMetaFilename.");
                 }
             }catch (Exception ex)
             {
+                onFinishedCallback(false);
                 _validatorErrorChannel.RaiseEvent(IVErrorCode.E201);
                 throw new FileNotFoundException($"Asset meta file replace error [Online]: {ex.Message}");
             }
