@@ -441,6 +441,7 @@ public sealed partial class IVUtil {
 
         Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
         bool completed = false;
+        bool connected = false;
         System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
 
         SocketAsyncEventArgs eventArgs = new SocketAsyncEventArgs();
@@ -449,7 +450,13 @@ public sealed partial class IVUtil {
             // falls back to the first address DNS returns.
             eventArgs.RemoteEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(host), port);
         } catch (System.FormatException) {
-            eventArgs.RemoteEndPoint = new System.Net.IPEndPoint(System.Net.Dns.GetHostAddresses(host)[0], port);
+            try {
+                eventArgs.RemoteEndPoint = new System.Net.IPEndPoint(System.Net.Dns.GetHostAddresses(host)[0], port);
+            } catch (Exception) {
+                sock.Close();
+                callback(false, timeout);
+                yield break;
+            }
         } catch (Exception) {
             // On any other lookup failure the callback gets the full, unspent timeout as its
             // second value.
@@ -459,6 +466,7 @@ public sealed partial class IVUtil {
 
 		eventArgs.Completed += delegate (object sender, SocketAsyncEventArgs e) {
             stopwatch.Stop();
+            connected = e.SocketError == SocketError.Success;
 
             sock.Close();
 			completed = true;
@@ -474,7 +482,7 @@ public sealed partial class IVUtil {
                 stopwatch.Stop();
 
                 sock.Close();
-                callback(true, stopwatch.Elapsed.TotalMilliseconds);
+                callback(eventArgs.SocketError == SocketError.Success, stopwatch.Elapsed.TotalMilliseconds);
                 yield break;
             }
 		} catch (Exception) {
@@ -493,7 +501,7 @@ public sealed partial class IVUtil {
         }
 
         if (completed) {
-            callback(true, stopwatch.Elapsed.TotalMilliseconds);
+            callback(connected, stopwatch.Elapsed.TotalMilliseconds);
         } else {
             stopwatch.Stop();
 
