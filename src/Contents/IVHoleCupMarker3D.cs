@@ -56,12 +56,15 @@ namespace Contents
             }
         }
         /// <summary>
-        /// The marker's anchoredPosition3D is used as a screen position. Its z becomes the distance
-        /// in front of the camera, so a z of 0 puts the line on the camera position.
+        /// The marker's screen position is taken from its RectTransform. The distance in front of
+        /// the camera is taken from this object's position.
         /// </summary>
         void ProcessBody(Vector3 viewportPos, RectTransform canvasRect)
         {
-            ConnectionLine.transform.position = Camera.main.ScreenToWorldPoint(_holeCupMarkerUI.anchoredPosition3D);
+            Camera uiCamera = _UICanvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : _UICanvas.worldCamera;
+            Vector3 screenPos = RectTransformUtility.WorldToScreenPoint(uiCamera, _holeCupMarkerUI.position);
+            screenPos.z = Camera.main.WorldToScreenPoint(transform.position).z;
+            ConnectionLine.transform.position = Camera.main.ScreenToWorldPoint(screenPos);
         }
     }
 }

@@ -120,6 +120,13 @@ namespace UnityEngine
             return ToWorld(l);
         }
 
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 v = WorldToViewportPoint(position);
+            Rect p = pixelRect;
+            return new Vector3(p.x + v.x * p.width, p.y + v.y * p.height, v.z);
+        }
+
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             return ViewportToWorldPoint(ScreenToViewportPoint(position));

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.RectTransform: a Transform with anchors, pivot and size.
+// Stand-in for Unity's UnityEngine.RectTransform: a Transform with anchors, pivot and size, and RectTransformUtility.WorldToScreenPoint.
 // The rectangle follows Unity's layout rule: size = (anchorMax - anchorMin) * parent size + sizeDelta, and
 // anchoredPosition is the pivot's offset from the anchor point (the anchors interpolated by the pivot).
 // localPosition is the one stored value; anchoredPosition is read from it and written into it.
@@ -90,6 +90,15 @@ namespace UnityEngine
             float ax = m_AnchorMin.x + (m_AnchorMax.x - m_AnchorMin.x) * m_Pivot.x;
             float ay = m_AnchorMin.y + (m_AnchorMax.y - m_AnchorMin.y) * m_Pivot.y;
             return new Vector2(pr.x + ax * pr.width, pr.y + ay * pr.height);
+        }
+    }
+
+    // A world point on the screen: through the camera, or with no camera (an overlay canvas) the point's x and y.
+    public static class RectTransformUtility
+    {
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+        {
+            return cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
         }
     }
 }
