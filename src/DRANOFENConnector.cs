@@ -268,6 +268,7 @@ public class DRANOFENConnector : SingletonMonoBehaviour<DRANOFENConnector>
 
         #if UNITY_IOS
         iosContainer.CallClientFunction("Connect:iOSCallback:", address);
+        ret = 0;
         #else
         ret = BLEClient.ClientWrapper.Connect(address);
         #endif
