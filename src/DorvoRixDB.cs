@@ -334,13 +334,14 @@ public class IVDatabase : SingletonMonoBehaviour<IVDatabase>
     public void CreateUser(string id)
     {
        
-        // Row existence is checked for the given id, but the inserted row always uses GetUser's ID
-        // from Default().
+        // Row existence is checked for the given id, and the inserted row uses that same id.
         SingletonMonoBehaviour<IVDatabase>.Instance._SQLManager.QueryFirstRecord<DorvoRixDB>(out var exists, "SELECT * FROM DorvoRixDB WHERE ID = ?", id);
 
         if (!exists)
         {
-            SingletonMonoBehaviour<IVDatabase>.Instance._SQLManager.Insert(DorvoRixDB.Default());
+            var row = DorvoRixDB.Default();
+            row.ID = id;
+            SingletonMonoBehaviour<IVDatabase>.Instance._SQLManager.Insert(row);
         }
     }
 
