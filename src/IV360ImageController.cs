@@ -194,8 +194,9 @@ public class IV360ImageController : MonoBehaviour
     IEnumerator RotateCoroutine(bool isRight, Vector3 ballPos, int holenum, int dir, float rotY, Camera camera,
         Renderer renderer)
     {
-        // Waits until the current view is decoded before shifting the window.
-        while (!_readyImage[1])
+        // Waits until the current view and the incoming neighbour are decoded before shifting the
+        // window.
+        while (!_readyImage[1] || !_readyImage[isRight ? 2 : 0])
         {
             yield return null;
         }
@@ -502,6 +503,7 @@ public class IV360ImageController : MonoBehaviour
 
     async Task Decode(int srcIndex, int destIndex)
     {
+        int startIndex = _index;
         // On ASTC devices the compressed data is used directly and this assignment is the whole
         // decode.
         _decodedColorBuffer[destIndex] = _colorBuffer[srcIndex];
@@ -510,16 +512,19 @@ public class IV360ImageController : MonoBehaviour
         {
             if (!_astcFormatSupport)
             {
+                byte[] decoded = null;
                 await Task.Run(() =>
                 {
                     IVUtil.ImageDecodeScreen_RGBA_astc(_colorBuffer[srcIndex], (result) =>
                     {
-                        if (result != null)
-                        {
-                            _decodedColorBuffer[destIndex] = result;
-                        }
+                        decoded = result;
                     });
                 });
+
+                if (decoded != null && _index == startIndex)
+                {
+                    _decodedColorBuffer[destIndex] = decoded;
+                }
             }
         }
         catch (Exception ex)
@@ -532,7 +537,10 @@ public class IV360ImageController : MonoBehaviour
         // Marks decoded even after an exception, so waiting loops continue after the error handler
         // runs.
         _state = ImageState.Decoded;
-        _readyImage[destIndex] = true;
+        if (_index == startIndex)
+        {
+            _readyImage[destIndex] = true;
+        }
     }
 
     void OnRequestFinished(int index, HTTPRequest request, HTTPResponse response)
