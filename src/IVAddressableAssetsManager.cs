@@ -77,10 +77,12 @@ public class IVAddressableAssetsManager : SingletonMonoBehaviour<IVAddressableAs
 
         if(textAssets != null && textAssets.Count != 0)
         {
+            if (textAssets.Count > _minimapName.Length)
+                Array.Resize(ref _minimapName, textAssets.Count);
+
             for (int i = 0; i < textAssets.Count; i++)
             {
-                // Only three slots exist, so a key holding more than three text assets throws
-                // here.
+                // The array grows above when a key holds more text assets than it has slots.
                 _minimapName[i] = loadTextAssets.Result[i].name;
             }
         }
