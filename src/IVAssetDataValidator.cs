@@ -45,6 +45,7 @@ public class IVAssetDataValidator : MonoBehaviour
 
         if (!validateFiles.IsCompletedSuccessfully)
         {
+            onFinishedCallback(false);
             _validatorErrorChannel.RaiseEvent(IVErrorCode.E203);
             _progressMessage.GetComponent<IVLocalizedText>()
                 .UpdateLocalizeKey("Network.AssetData.Validating.Failed");
