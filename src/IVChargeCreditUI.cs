@@ -95,11 +95,23 @@ public class IVChargeCreditUI : MonoBehaviour
             {
                 Debug.Log(" @[IAP] Get Product fail : " + res.statuscode.ToString());
 
-                // Each retry blocks the calling thread for a second and retries with no limit.
-                System.Threading.Thread.Sleep(1000);
-                GetIAPData();
+                // Each retry waits a second without blocking and retries with no limit while enabled.
+                if (isActiveAndEnabled)
+                {
+                    StartCoroutine(RetryGetIAPData());
+                }
+                else
+                {
+                    IVUtil.CloseWaitingPopup();
+                }
             }
         });
+    }
+
+    private System.Collections.IEnumerator RetryGetIAPData()
+    {
+        yield return new WaitForSeconds(1f);
+        GetIAPData();
     }
 
     void Init()
