@@ -196,7 +196,7 @@ public class IVClubChangePopup : IVBasePopup
         }
         else
         {
-            _upText.text = IVUtil.GetClubFullName_ver2(_clubOrder[_clubOrderNum - 1]);
+            _upText.text = _clubOrderNum < 1 ? "-" : IVUtil.GetClubFullName_ver2(_clubOrder[_clubOrderNum - 1]);
             _downText.text = IVUtil.GetClubFullName_ver2(_clubOrder[_clubOrderNum + 1]);
         }
 
@@ -205,7 +205,10 @@ public class IVClubChangePopup : IVBasePopup
 
     public void OnSelectClubChange()
     {
-        IVUtil.ChangeClub(_clubOrder[_clubOrderNum]);
+        if (_clubOrderNum >= 0)
+        {
+            IVUtil.ChangeClub(_clubOrder[_clubOrderNum]);
+        }
         IVSoundHelper.PlayMenuClick();
         Close();
     }
