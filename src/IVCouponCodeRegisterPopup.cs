@@ -31,6 +31,9 @@ public class IVCouponCodeRegisterPopup : IVBasePopup
         // Selecting the field clears it, so each edit starts from an empty code.
         _input._inputField.onSelect.AddListener(delegate(string value)
         {
+            _hyphen1 = false;
+            _hyphen2 = false;
+            _hyphen3 = false;
             _input._inputField.text = "";
         });
         _input._inputField.onEndEdit.AddListener(OnEndEdit);
