@@ -86,9 +86,9 @@ public class IVCourseItemInfiniteScroll : MonoBehaviour
         // courses.
         _instantateItemCount = IVUtil._golfcourse_dic.Count;
 
-        // Sizes the content to count times the row height without spacing, so with non-zero
-        // _spacing the last rows extend past the content bottom.
-        Vector2 _tmpVal = new Vector2(_itemListSize.sizeDelta.x, _instantateItemCount * _GolfCourseItem.GetComponent<RectTransform>().sizeDelta.y);
+        // Sizes the content to count times the row height plus spacing, so every row lies inside
+        // the content.
+        Vector2 _tmpVal = new Vector2(_itemListSize.sizeDelta.x, _instantateItemCount * (_GolfCourseItem.GetComponent<RectTransform>().sizeDelta.y + _spacing));
         _itemListSize.sizeDelta = _tmpVal;
 
         var list = GetComponents<MonoBehaviour>().Where((item) => item is IVInfiniteScrollSetup).Select((item) => item as IVInfiniteScrollSetup).ToList();
@@ -293,8 +293,8 @@ public class IVCourseItemInfiniteScroll : MonoBehaviour
         for (int i = 0; i < _itemList.Count; i++)
         {
             _itemList[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -_itemScale * i);
-            // A fresh Navigation is built, so the last row gets no down link to OK, unlike the
-            // wiring in OnEnable.
+            // A fresh Navigation is built; the last row links down to OK, like the wiring in
+            // OnEnable.
             Navigation navi = new Navigation();
             navi.mode = Navigation.Mode.Explicit;
             if (i > 0)
@@ -310,6 +310,10 @@ public class IVCourseItemInfiniteScroll : MonoBehaviour
             if (i < _itemList.Count - 1)
             {
                 navi.selectOnDown = _itemList[i + 1].GetComponent<Button>();
+            }
+            else
+            {
+                navi.selectOnDown = _okbtn;
             }
 
             _itemList[i].GetComponent<Button>().navigation = navi;
