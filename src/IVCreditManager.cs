@@ -69,7 +69,7 @@ public class IVCreditManager
                     break;
                 // The request finished with an unexpected error. The request's Exception property may contain more info about the error.
                 default:
-                    Debug.Log(string.Format("Received: Error [{0}]", res.StatusCode));
+                    Debug.Log(string.Format("Received: Error [{0}]", res != null ? res.StatusCode.ToString() : req.State.ToString()));
                     break;
             }
         }, true);
