@@ -335,7 +335,7 @@ public class IVCubemapImageController : MonoBehaviour
 
         if (_response0 == null || _response1 == null || _response0.Data.Length < 3000 || _response1.Data.Length < 3000)
         {
-            HandleException(IVErrorCode.E105);
+            HandleException(IVErrorCode.E105, true);
             yield break;
         }
         try
@@ -434,18 +434,19 @@ public class IVCubemapImageController : MonoBehaviour
                     {
                         int width = _textures[_index].depthTexture[i].width;
                         int height = _textures[_index].depthTexture[i].height;
-                        // RGHalf texels are four bytes, but this array uses three per texel, with
-                        // the two half-depth bytes followed by a zero.
-                        byte[] initD = new byte[3 * width * height];
+                        // RGHalf texels are four bytes: the two half-depth bytes followed by two
+                        // zero bytes.
+                        byte[] initD = new byte[4 * width * height];
                         int cnt = 0;
                         byte[] bufferDepth = _depthBuffer[i];
                         for (int y = 0; y < height; y++)
                         {
                             for (int x = 0; x < width; x++)
                             {
-                                initD[y * width * 3 + 3 * x] = bufferDepth[2 * cnt];
-                                initD[y * width * 3 + 3 * x + 1] = bufferDepth[2 * cnt + 1];
-                                initD[y * width * 3 + 3 * x + 2] = 0;
+                                initD[y * width * 4 + 4 * x] = bufferDepth[2 * cnt];
+                                initD[y * width * 4 + 4 * x + 1] = bufferDepth[2 * cnt + 1];
+                                initD[y * width * 4 + 4 * x + 2] = 0;
+                                initD[y * width * 4 + 4 * x + 3] = 0;
                                 cnt++;
                             }
                         }
@@ -484,16 +485,17 @@ public class IVCubemapImageController : MonoBehaviour
                     {
                         int width = _textures[_index].depthTexture[i].width;
                         int height = _textures[_index].depthTexture[i].height;
-                        byte[] initD = new byte[3 * width * height];
+                        byte[] initD = new byte[4 * width * height];
                         int cnt = 0;
                         byte[] bufferDepth = _DGCDepthBuffer[i];
                         for (int y = 0; y < height; y++)
                         {
                             for (int x = 0; x < width; x++)
                             {
-                                initD[y * width * 3 + 3 * x] = bufferDepth[2 * cnt];
-                                initD[y * width * 3 + 3 * x + 1] = bufferDepth[2 * cnt + 1];
-                                initD[y * width * 3 + 3 * x + 2] = 0;
+                                initD[y * width * 4 + 4 * x] = bufferDepth[2 * cnt];
+                                initD[y * width * 4 + 4 * x + 1] = bufferDepth[2 * cnt + 1];
+                                initD[y * width * 4 + 4 * x + 2] = 0;
+                                initD[y * width * 4 + 4 * x + 3] = 0;
                                 cnt++;
                             }
                         }
