@@ -21,9 +21,15 @@ public class IVData : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Both events are subscribed here and never removed in this class.
+        // Both events are subscribed here and removed in OnDestroy.
         IVGameData._changeSelectDataDelegate += ChangeSelectData;
         IVGameData._gameDataDelegate += UpdateGameData;
+    }
+
+    void OnDestroy()
+    {
+        IVGameData._changeSelectDataDelegate -= ChangeSelectData;
+        IVGameData._gameDataDelegate -= UpdateGameData;
     }
 
     public void Set(IVGameData.GameDataEnum gameData)
