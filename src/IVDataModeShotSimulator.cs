@@ -131,10 +131,9 @@ public class IVDataModeShotSimulator
 
         IVGameData.ClubData clubData = new IVGameData.ClubData();
         clubData.club_speed = speed;
-        // Club path and face angle are written as fixed -5 values, not the measured ones read
-        // above.
-        clubData.club_path = -5f;
-        clubData.club_face_angle = -5f;
+        // Club path and face angle are written from the measured values read above.
+        clubData.club_path = intoOut;
+        clubData.club_face_angle = faceAngle;
         clubData.club_attack_angle = descending;
         clubData.club_dynamic_loft = dynamicLoft;
         IVUtil.SetGameData(IVGameData.GameDataEnum.SetClubData, clubData);
