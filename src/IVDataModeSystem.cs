@@ -1867,11 +1867,12 @@ public class IVDataModeSystem : MonoBehaviour
 		var yValue = pos_last.y / yDistance;
 
 		// The total text must start with a number followed by a space, for example "150.0 yd".
-		// float.Parse throws a FormatException on anything else.
+		// Anything else is read as 0.
 		string[] playTotalValues = GetText((int)Texts.Total).text.Split(' ');
 		// Lateral miss equals the trace's lateral-to-downrange ratio times the total distance. For
 		// example, a last point of (100, 10) with a total of 150 gives 15.
-		float TotalDistanceOutValue = (lastBallPosCanvas.y / lastBallPosCanvas.x) * float.Parse(playTotalValues[0]);
+		float.TryParse(playTotalValues[0], out float playTotalValue);
+		float TotalDistanceOutValue = (lastBallPosCanvas.y / lastBallPosCanvas.x) * playTotalValue;
 		if ((int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Distance_unit) == 0)
 		{
 			GetText((int)Texts.SideErrorValue).text = $"{Mathf.Abs(TotalDistanceOutValue):F1}m";
@@ -1908,6 +1909,7 @@ public class IVDataModeSystem : MonoBehaviour
 
 		// shotCount별 백라인 select or create
 		_topDistanceVectorLines.TryGetValue(DataModeShotSimulator.ShotCount, out var line);
+		if (line != null && line.points2 != points) VectorLine.Destroy(ref line);
 		if (line == null)
 		{
 			// The VectorLine holds this list itself, so points added to it on later calls appear
@@ -1940,6 +1942,7 @@ public class IVDataModeSystem : MonoBehaviour
 
 		// shotCount별 백라인 select or create
 		_sideDistanceVectorLines.TryGetValue(DataModeShotSimulator.ShotCount, out var line);
+		if (line != null && line.points2 != points) VectorLine.Destroy(ref line);
 		if (line == null)
 		{
 			line = new VectorLine(VectorLineName, _sideDistanceDrawPositions[DataModeShotSimulator.TotalShotCount], null, _lineWidth, LineType.Continuous, Joins.Fill);
