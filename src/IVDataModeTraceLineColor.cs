@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class IVDataModeTraceLineColor
 {
-    private float[] rgb = {128, 128, 128};
+    private float[] rgb = {128f / 255f, 128f / 255f, 128f / 255f};
     private float[] alpha = {1f, 0.8f, 0.6f, 0.2f, 0f};
 
     public Color GetColor(int alphaIndex)
