@@ -22,11 +22,11 @@ public class IVDebugManager : MonoBehaviour
 
     void Awake()
     {
-        // A second instance destroys the existing Instance component (not its GameObject) and
-        // leaves Instance unassigned.
+        // A second instance destroys its own component (not its GameObject) and leaves the
+        // existing Instance in place.
         if (Instance != null && Instance != this)
         {
-            GameObject.Destroy(Instance);
+            GameObject.Destroy(this);
             return;
         }
 
@@ -55,7 +55,8 @@ public class IVDebugManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        _commandQueue.Clear();
+        if (Instance == this)
+            _commandQueue.Clear();
     }
 
     private void Update()
