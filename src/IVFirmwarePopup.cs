@@ -30,6 +30,7 @@ public class IVFirmwarePopup : IVBasePopup
     private bool _camDownloadFinished;
 
     private bool _success;
+    private bool _failed;
     public Action<bool> _onFinish;
 
     private string _mmi_DownloadURL;
@@ -81,7 +82,7 @@ public class IVFirmwarePopup : IVBasePopup
             else
             {
                 if (_onFinish != null)
-                    _onFinish(true);
+                    _onFinish(_success || !_failed);
                 Close();
             }
         });
@@ -157,6 +158,11 @@ public class IVFirmwarePopup : IVBasePopup
                     }
                 }
             }
+            else
+            {
+                httpRequestFinished = true;
+                OnDownloadFail();
+            }
         });
         request.OnDownloadProgress = OnDownloadProgress;
         request.Send();
@@ -209,6 +215,7 @@ public class IVFirmwarePopup : IVBasePopup
         _updateBtnText.GetComponent<IVLocalizedText>().UpdateLocalizeKey("Common.Cancel");
         _mmiDownloadFinished = true;
         _camDownloadFinished = true;
+        _failed = true;
         _sliderFill.color = IVUtil.IV_COLOR_ACCENT_RED;
     }
 
