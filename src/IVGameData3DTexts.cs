@@ -9,11 +9,12 @@ public class IVGameData3DTexts : MonoBehaviour
     public string _format;
 
     /// <summary>
-    /// Subscribes on every call, so calling this more than once adds the handler again and each
-    /// change updates the text that many times; OnDestroy removes only one subscription.
+    /// Subscribes once; calling this again replaces the earlier subscription rather than adding
+    /// another, so OnDestroy removes the only subscription.
     /// </summary>
     public void SetGameData(IVGameData.GameDataEnum gamedataEnum, string format="N1")
     {
+        IVGameData._gameDataDelegate -= GameDataEvent;
         IVGameData._gameDataDelegate += GameDataEvent;
 
         _gamedataEnum = gamedataEnum;
