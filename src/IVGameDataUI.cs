@@ -48,9 +48,9 @@ public class IVGameDataUI : MonoBehaviour
     {
         if (_gamedataEnum == key)
         {
-            // -9999 marks a missing reading and shows a dash. This check unboxes to float first,
-            // so a boxed int value throws here before the Field_Layer branch is reached.
-            if (-9999 == (float)value || -9999 == (float)value)
+            // -9999 marks a missing reading and shows a dash. The value may be boxed as a float
+            // or an int, so it is converted rather than unboxed.
+            if (-9999 == System.Convert.ToSingle(value))
             {
                 _value.text = "-";
                 return;
