@@ -83,6 +83,9 @@ public class IVGamePlayerPanel : MonoBehaviour
         {
             _playerList[i].SetActive(i < _playerCount);
         }
+
+        if (_playerSettingButton[0].Nickname != null)
+            PlayerContainerNavigation();
     }
 
     void Start()
@@ -324,7 +327,7 @@ public class IVGamePlayerPanel : MonoBehaviour
                 {
                     // In the course list, Select on a tab submits that tab instead of confirming;
                     // this relies on tabs sitting two levels under an object named "Tab".
-                    if(EventSystem.current.currentSelectedGameObject.transform.parent.parent.name == "Tab")
+                    if(EventSystem.current.currentSelectedGameObject != null && EventSystem.current.currentSelectedGameObject.transform.parent.parent.name == "Tab")
                     {
                         ExecuteEvents.Execute<ISubmitHandler>(EventSystem.current.currentSelectedGameObject, null, ExecuteEvents.submitHandler);
                         return;
