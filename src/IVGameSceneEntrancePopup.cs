@@ -32,12 +32,12 @@ public class IVGameSceneEntrancePopup : IVBasePopup
 
         _cancelButton.onClick.AddListener(() =>
         {
-            callback(false);
+            callback?.Invoke(false);
             Close();
         });
         _playButton.onClick.AddListener(() =>
         {
-            callback(true);
+            callback?.Invoke(true);
         });
 
         if((VELSALIO.Model.Me.Instance.CreditBalance + VELSALIO.Model.Me.Instance.Device_CreditBalance) < (18 * (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Number_of_players__gm)))
