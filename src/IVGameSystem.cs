@@ -244,6 +244,8 @@ public class IVGameSystem : IVSceneManager
 
     bool _repeatInput;
 
+    bool _retryHoleSetup;
+
     #region Mono
     void Awake()
     {
@@ -427,7 +429,9 @@ public class IVGameSystem : IVSceneManager
         _concedeCol.gameObject.SetActive(false);
         _holeInCol.gameObject.SetActive(false);
         _puttRelay = false;
-        if (_holenum >= 0)
+        bool closeHole = _holenum >= 0 && !_retryHoleSetup;
+        _retryHoleSetup = false;
+        if (closeHole)
         {
             for (int i = 0; i < (int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Number_of_players__gm); i++)
             {
@@ -475,6 +479,7 @@ public class IVGameSystem : IVSceneManager
             {
                 // Steps back so the retry reopens the same hole.
                 _holenum--;
+                _retryHoleSetup = true;
                 ChangeHole();
                 IVUtil.ShowWaitingPopup();
             });
