@@ -33,6 +33,11 @@ public class IVHoleCupMarkerUI : MonoBehaviour
         _updownRect = _updownDirector.GetComponent<RectTransform>();
     }
 
+    void OnEnable()
+    {
+        StartCoroutine(UpdateUnit(_isPutt));
+    }
+
     void OnDestroy()
     {
         IVGameData._gameDataDelegate -= GameDataEvent;
@@ -109,10 +114,12 @@ public class IVHoleCupMarkerUI : MonoBehaviour
                 getIsPutt = ((IVFieldChecker.MaskType)value == IVFieldChecker.MaskType.MT_APRON || (IVFieldChecker.MaskType)value == IVFieldChecker.MaskType.MT_GREEN);
                 if (getIsPutt != _isPutt)
                 {
-                    // StartCoroutine fails on an inactive object, so the unit refresh is skipped
-                    // while hidden.
-                    if (gameObject.activeSelf)
+                    // StartCoroutine fails on an inactive object, so while hidden only the flag is
+                    // stored and the labels refresh when the object is enabled again.
+                    if (gameObject.activeInHierarchy)
                         StartCoroutine(UpdateUnit(getIsPutt));
+                    else
+                        _isPutt = getIsPutt;
                 }
                         
                 break;   
