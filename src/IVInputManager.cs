@@ -145,7 +145,7 @@ public class IVInputManager : SingletonMonoBehaviour<IVInputManager>
 
             if (_EventDelegate == null)
             {
-                Thread.Sleep(150);
+                yield return new WaitForSeconds(0.15f);
                 continue;
             }
 
