@@ -146,7 +146,7 @@ public class IVIntro : MonoBehaviour
                     latestVersion = _res.data["application"]["ios"]["version"].ToString();
                     IVConfig.IV_APP_UPDATE_STORE_PATH = _res.data["application"]["ios"]["store_url"].ToString();
                 }
-                else if (Application.platform == RuntimePlatform.WindowsEditor)
+                else if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer)
                 {
                     latestVersion = _res.data["application"]["windows"]["version"].ToString();
                     IVConfig.IV_APP_UPDATE_STORE_PATH = _res.data["application"]["windows"]["store_url"].ToString();

@@ -23,7 +23,7 @@ namespace StandIn.Player
         public static void Start(string persistentDataPath)
         {
             Frames.PersistentDataPath = persistentDataPath;
-            Application.version = "1.1.0"; // the Windows player's version, the latest that IVIntro names for it
+            Application.version = "1.1.0"; // the Windows player's version, not older than the server's config names
             if (Server == null)
             {
                 Server = new WebServer();
