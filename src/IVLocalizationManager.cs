@@ -115,7 +115,7 @@ public class IVLocalizationManager : SingletonMonoBehaviour<IVLocalizationManage
             // written as "[comma]" and restored as ", ".
             string[] lineArray = line.Split(",");
             string key = lineArray[0];
-            if (lineArray.Length >= langLength)
+            if (lineArray.Length > langLength)
             {
                 for (int i = 1; i <= langLength; i++)
                 {
@@ -124,7 +124,7 @@ public class IVLocalizationManager : SingletonMonoBehaviour<IVLocalizationManage
             }
 
             // Rows with an empty key are skipped. A repeated key throws in Dictionary.Add.
-            if (!string.IsNullOrEmpty(key) && key.Length > 0)
+            if (!string.IsNullOrEmpty(key) && key.Length > 0 && lineArray.Length > langLength)
             {
                 // The bounds are fixed to english..vietnamese, so adding a language means changing
                 // this loop and the keys array.
