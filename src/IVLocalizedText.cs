@@ -71,8 +71,8 @@ public class IVLocalizedText : MonoBehaviour
             _textComp = GetComponent<TMP_Text>();
         }
 
-        // Needs the manager instance; unlike Awake this call has no null check.
-        IVLocalizationManager.Instance.Localize(LocalizationKey, _textComp);
+        // Needs the manager instance; like Awake this call skips it when none exists.
+        IVLocalizationManager.Instance?.Localize(LocalizationKey, _textComp);
         if (!string.IsNullOrEmpty(variable))
         {
             _textComp.text = _textComp.text.Replace("[x]", variable);
