@@ -118,17 +118,17 @@ public class IVMinimap : MonoBehaviour
             {
                 filter = 2;
             }
-            _minimapRawData = SingletonMonoBehaviour<IVAddressableAssetsManager>.Instance.textAssets[filter].bytes;
+            byte[] minimapBytes = SingletonMonoBehaviour<IVAddressableAssetsManager>.Instance.textAssets[filter].bytes;
 
             // Decoding runs on a worker thread, and the coroutine polls IsAlive once per frame so
             // the main thread keeps rendering. If the decoder's callback passes null, the field
-            // keeps the bytes it already had.
+            // gets the encoded bytes.
             System.Threading.Thread decodingThread = new System.Threading.Thread(() =>
             {
-                IVUtil.ImageDecode4KRGB(_minimapRawData, (callback) => {
+                IVUtil.ImageDecode4KRGB(minimapBytes, (callback) => {
                     if (callback != null)
                     {
-                        _minimapRawData = callback;
+                        minimapBytes = callback;
                     }
                 });
             });
@@ -137,6 +137,7 @@ public class IVMinimap : MonoBehaviour
             {
                 yield return null;
             }
+            _minimapRawData = minimapBytes;
         }
 
         // The minimap asset name is split on '_'. Field 3 is taken as the centre X, field 4 as the
@@ -230,7 +231,7 @@ public class IVMinimap : MonoBehaviour
             else {
                 StartCoroutine(ShortLineDraw());
             }
-            if (distanceIP && distanceIP2Hole)
+            if (distanceIP && distanceIP2Hole && _ivGameSystem._loadCubeTexture)
             {
                 distanceIP.enabled = true;
                 distanceIP2Hole.enabled = false;
@@ -295,14 +296,14 @@ public class IVMinimap : MonoBehaviour
                 }
             }
 
-            _minimapZoomData = SingletonMonoBehaviour<IVAddressableAssetsManager>.Instance.textAssets[filter].bytes;
+            byte[] zoomData = SingletonMonoBehaviour<IVAddressableAssetsManager>.Instance.textAssets[filter].bytes;
 
             System.Threading.Thread decodingThread = new System.Threading.Thread(() =>
             {
-                IVUtil.ImageDecode4KRGB(_minimapZoomData, (callback) => {
+                IVUtil.ImageDecode4KRGB(zoomData, (callback) => {
                     if (callback != null)
                     {
-                        _minimapZoomData = callback;
+                        zoomData = callback;
                     }
                 });
             });
@@ -313,14 +314,14 @@ public class IVMinimap : MonoBehaviour
             }
 
             //////////////////filter 에 따라 height image 도 갖고 오자 여기서////////////////////////////////
-            _minimapHeightData = SingletonMonoBehaviour<IVAddressableAssetsManager>.Instance.textAssets[filter_height].bytes;
+            byte[] heightData = SingletonMonoBehaviour<IVAddressableAssetsManager>.Instance.textAssets[filter_height].bytes;
 
             System.Threading.Thread decodingThread_height = new System.Threading.Thread(() =>
             {
-                IVUtil.ImageDecode4KRGB_height(_minimapHeightData, (callback) => {
+                IVUtil.ImageDecode4KRGB_height(heightData, (callback) => {
                     if (callback != null)
                     {
-                        _minimapHeightData = callback;
+                        heightData = callback;
                     }
                 });
             });
@@ -333,15 +334,17 @@ public class IVMinimap : MonoBehaviour
             // Overlays height-image pixels onto the zoom image wherever their weighted brightness
             // (0.2 R + 0.7 G + 0.1 B) reaches 25. Darker pixels leave the colour image showing.
             // Both decoded buffers are indexed together, so they must be the same length.
-            for (int i = 0; i < _minimapHeightData.Length; i += 3)
+            for (int i = 0; i < heightData.Length; i += 3)
             {
-                if ( _minimapHeightData[i] * 0.2f + _minimapHeightData[i+1] * 0.7f + _minimapHeightData[i+2] * 0.1f >= 25)
+                if ( heightData[i] * 0.2f + heightData[i+1] * 0.7f + heightData[i+2] * 0.1f >= 25)
                 {
-                    _minimapZoomData[i] = _minimapHeightData[i];
-                    _minimapZoomData[i + 1] = _minimapHeightData[i + 1];
-                    _minimapZoomData[i + 2] = _minimapHeightData[i + 2];
+                    zoomData[i] = heightData[i];
+                    zoomData[i + 1] = heightData[i + 1];
+                    zoomData[i + 2] = heightData[i + 2];
                 }
             }
+            _minimapHeightData = heightData;
+            _minimapZoomData = zoomData;
             ////////////////////////////////////////////////////////////////////////////////////
         }
 
@@ -778,13 +781,7 @@ public class IVMinimap : MonoBehaviour
             }
 
             float linelen = distanceElement;
-            // A unit setting of 1 or more converts the to-hole distance and the height to yards.
-            // linelen is passed as is.
-            if ((int)IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Distance_unit) >= 1)
-            {
-                distance = IVUtil.ConvertMeterToYardOrFeet(distance, IVGameSetting.GameSettingEnum.yd);
-                height2 = IVUtil.ConvertMeterToYardOrFeet(height2, IVGameSetting.GameSettingEnum.yd);
-            }
+            // linelen, the to-hole distance and the height are all passed in metres.
 
             distanceIP.text = $"{IVUtil.GetDistanceUIText(linelen, _ivGameSystem._currentPlayer.isPutt)}";
             distanceIP2Hole.text = $"{IVUtil.GetDistanceUIText(distance, _ivGameSystem._currentPlayer.isPutt)}";
