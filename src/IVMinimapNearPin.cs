@@ -114,13 +114,13 @@ public class IVMinimapNearPin : MonoBehaviour {
 		// recompute positions.
 		if(_minimapZoomData == null) {
 			//--------------------------------------- Zoom --------------------------------------
-			_minimapZoomData = _minimapZoom.bytes;
+			byte[] zoomData = _minimapZoom.bytes;
 
 			// The decode runs on a worker thread so the frame does not stall; the coroutine polls
 			// IsAlive each frame rather than blocking.
-			Thread tr = new Thread(() => IVUtil.ImageDecode4KRGB(_minimapZoomData, callback => {
+			Thread tr = new Thread(() => IVUtil.ImageDecode4KRGB(zoomData, callback => {
 				// If the decoder hands back null the raw file bytes stay in place.
-				if(callback != null) _minimapZoomData = callback;
+				if(callback != null) zoomData = callback;
 			}));
 			tr.Start();
 
@@ -129,10 +129,10 @@ public class IVMinimapNearPin : MonoBehaviour {
 			}
 
 			//---------------------- Zoom_height(높이를 나타낸 레이어 - 물/해저드)  -------------
-			_minimapHeightData = _minimapHeight.bytes;
+			byte[] heightData = _minimapHeight.bytes;
 
-			tr = new Thread(() => IVUtil.ImageDecode4KRGB_height(_minimapHeightData, callback => {
-				if(callback != null) _minimapHeightData = callback;
+			tr = new Thread(() => IVUtil.ImageDecode4KRGB_height(heightData, callback => {
+				if(callback != null) heightData = callback;
 			}));
 			tr.Start();
 
@@ -141,16 +141,18 @@ public class IVMinimapNearPin : MonoBehaviour {
 			}
 
 			//---------------------- Zoom 과 Zoom_height 합치기  -------------
-			for(int i = 0; i < _minimapHeightData.Length; i += 3) {
+			for(int i = 0; i < heightData.Length; i += 3) {
 				// Weights 0.2/0.7/0.1 sum to 1, so val runs 0..255; e.g. (0,40,0) gives 28 and is
 				// copied.
-				var val = (_minimapHeightData[i] * 0.2f) + (_minimapHeightData[i + 1] * 0.7f) + (_minimapHeightData[i + 2] * 0.1f);
+				var val = (heightData[i] * 0.2f) + (heightData[i + 1] * 0.7f) + (heightData[i + 2] * 0.1f);
 				if(val >= 25) {
-					_minimapZoomData[i] = _minimapHeightData[i];
-					_minimapZoomData[i + 1] = _minimapHeightData[i + 1];
-					_minimapZoomData[i + 2] = _minimapHeightData[i + 2];
+					zoomData[i] = heightData[i];
+					zoomData[i + 1] = heightData[i + 1];
+					zoomData[i + 2] = heightData[i + 2];
 				}
 			}
+			_minimapHeightData = heightData;
+			_minimapZoomData = zoomData;
 		}
 
 		// 현재 Hole은 무조건 센터에 있기때문에 좌표계 바로 계산해도 됨.
