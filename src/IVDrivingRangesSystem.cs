@@ -378,7 +378,8 @@ public class IVDrivingRangesSystem : IVSceneManager
         Vector3 camPosition = _ballCam.GetComponent<Camera>().transform.position;
         _totalDistance = (_carryPositionOneStepBefore - camPosition).magnitude;
 
-        _coSoundPlayWhileBallFlight = StartCoroutine(CoSoundPlayWhileBallFlight());
+        if (_coSoundPlayWhileBallFlight == null)
+            _coSoundPlayWhileBallFlight = StartCoroutine(CoSoundPlayWhileBallFlight());
 
         Debug.Log("[##]::Shot(" + System.DateTime.Now.ToString("hh-mm-ss-fff") + ")" +
                   "\n > BallPosition: (" + _ball.transform.position.x.ToString("N6") + ", " + _ball.transform.position.y.ToString("N6") + ", " + _ball.transform.position.z.ToString("N6") + ")" +

@@ -215,8 +215,8 @@ public partial class IVNearPinSceneManager : IVSceneManager
                 {
                     _listOfShotImageList.Add(textSplit[i]);
                 }
-                // The green camera section ends the same way. Every line after its separator,
-                // blank ones included, becomes a bound image.
+                // The green camera section ends the same way. Every non-blank line after its
+                // separator becomes a bound image.
                 while (textSplit[++i].StartsWith("np"))
                 {
                     _listOfGreenCameraImageList.Add(textSplit[i]);
@@ -224,7 +224,8 @@ public partial class IVNearPinSceneManager : IVSceneManager
 
                 while (++i < textSplit.Length)
                 {
-                    _listOfBoundImageList.Add(textSplit[i]);
+                    if (!string.IsNullOrWhiteSpace(textSplit[i]))
+                        _listOfBoundImageList.Add(textSplit[i]);
                 }
             }
 
@@ -550,9 +551,9 @@ public partial class IVNearPinSceneManager : IVSceneManager
             _cameraWorkCoroutine = StartCoroutine(CameraWork());
         }
 
-        // This starts a second flight-sound loop each shot, overwriting the handle that OnDestroy
-        // stops.
-        _coSoundPlayWhileBallFlight = StartCoroutine(CoSoundPlayWhileBallFlight());
+        // The flight-sound loop is started only if it is not already running.
+        if (_coSoundPlayWhileBallFlight == null)
+            _coSoundPlayWhileBallFlight = StartCoroutine(CoSoundPlayWhileBallFlight());
         _gameDataDelegate(GameDataEnum.After_Shot, 1);
     }
 
