@@ -43,7 +43,7 @@ public class IVNotification : MonoBehaviour {
 		}
 
 		int count = 0;
-		for(int i = 0; i < SingletonMonoBehaviour<IVNoticeManager>.Instance.notice.notices.Length; i++) {
+		for(int i = 0; SingletonMonoBehaviour<IVNoticeManager>.Instance.notice.notices != null && i < SingletonMonoBehaviour<IVNoticeManager>.Instance.notice.notices.Length; i++) {
 			RectTransform rect = Instantiate(_notificationItem, _container.transform);
 			rect.name = (i).ToString();
 			rect.anchoredPosition = new Vector2(0, -_itemScale * count);
