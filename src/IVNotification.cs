@@ -44,6 +44,8 @@ public class IVNotification : MonoBehaviour {
 
 		int count = 0;
 		for(int i = 0; SingletonMonoBehaviour<IVNoticeManager>.Instance.notice.notices != null && i < SingletonMonoBehaviour<IVNoticeManager>.Instance.notice.notices.Length; i++) {
+			if(SingletonMonoBehaviour<IVNoticeManager>.Instance.notice.notices[i].category == "urgent")
+				continue;
 			RectTransform rect = Instantiate(_notificationItem, _container.transform);
 			rect.name = (i).ToString();
 			rect.anchoredPosition = new Vector2(0, -_itemScale * count);

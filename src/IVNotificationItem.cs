@@ -36,7 +36,11 @@ public class IVNotificationItem : MonoBehaviour, IBeginDragHandler, IDragHandler
 
 
         if (notice.notices[num].category == "urgent")
+        {
+            gameObject.SetActive(false);
             return;
+        }
+        gameObject.SetActive(true);
 
         _notice = notice.notices[num];
 
