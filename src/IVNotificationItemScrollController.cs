@@ -49,7 +49,7 @@ public class IVNotificationItemScrollController : UIBehaviour, IVInfiniteScrollS
         var rect = GetComponent<RectTransform>();
         var sizeDelta = rect.sizeDelta;
         // Height assumes 86 units per notice, independent of _itemScale.
-        sizeDelta.y = 86 * SingletonMonoBehaviour<IVNoticeManager>.Instance.notice.notices.Length;
+        sizeDelta.y = 86 * (SingletonMonoBehaviour<IVNoticeManager>.Instance.notice.notices?.Length ?? 0);
 
         rect.sizeDelta = sizeDelta;
 
@@ -64,7 +64,7 @@ public class IVNotificationItemScrollController : UIBehaviour, IVInfiniteScrollS
         var item = obj.GetComponent<IVNotificationItem>();
 
         // Rows past the number of notices are hidden.
-        if (itemCount < 0 || itemCount >= SingletonMonoBehaviour<IVNoticeManager>.Instance.notice.notices.Length)
+        if (itemCount < 0 || itemCount >= (SingletonMonoBehaviour<IVNoticeManager>.Instance.notice.notices?.Length ?? 0))
         {
             obj.SetActive(false);
         }
