@@ -69,6 +69,11 @@ public class IVShadowProjector : MonoBehaviour
 
     void Update()
     {
+        if (_targetObject == null)
+        {
+            Destroy(gameObject);
+            return;
+        }
         if (_targetObject.gameObject.activeSelf)
         {
             transform.position = _targetObject.position + Vector3.up * 10.0f;
