@@ -424,7 +424,7 @@ public class IVShotLogger : MonoBehaviour
     public SHOTDATA convert_dg(SHOTDATA dg, int mode, int distunit) {
         // Ball speed and carry are always converted to mph and yards, whatever distunit is. Only
         // total, dist-to-hole and offline depend on it. Putting with distunit 1 uses feet for all
-        // three, and other modes use yards with offline in feet.
+        // three, and other modes use yards for all three.
         SHOTDATA res = dg;
 
         // bs
@@ -443,7 +443,7 @@ public class IVShotLogger : MonoBehaviour
             else {
                 res.td = IVUtil.ConvertMeterToYardOrFeet(dg.td, IVGameSetting.GameSettingEnum.yd);
                 res.dh = IVUtil.ConvertMeterToYardOrFeet(dg.dh, IVGameSetting.GameSettingEnum.yd);
-                res.ol = IVUtil.ConvertMeterToYardOrFeet(dg.ol, IVGameSetting.GameSettingEnum.ft);
+                res.ol = IVUtil.ConvertMeterToYardOrFeet(dg.ol, IVGameSetting.GameSettingEnum.yd);
             }
         }
         // distunit == 0 or 2
@@ -462,9 +462,11 @@ public class IVShotLogger : MonoBehaviour
     public void print_log(string fdate, int mode, int distunit, int speedunit, int ptype, int cnt, SHOTLOG dg) {
 
         // 단위로 변환
+        float bsms = dg.sd.bs;
         if(distunit != 0) {
             dg.sd = convert_dg(dg.sd, mode, distunit);
         }
+        dg.sd.bs = speedunit == 0 ? bsms : IVUtil.ConvertMsToMph(bsms, IVGameSetting.GameSettingEnum.Mph);
 
         // dist to hole or offline : 별도 컬럼에 넣지않고 여기서 한방에
         float wfi = mode==0 ? dg.sd.ol : dg.sd.dh;
@@ -623,9 +625,8 @@ public class IVShotLogger : MonoBehaviour
     public int sort_and_report(string fname, string fdate, int mode, int distunit, int speedunit, int num, SHOTLOG[] dg, Action<string> callback = null) {
         
         int i,j,k,l ;
-        // Fixed to 1024 entries, so a session longer than 1024 shots overflows this array while
-        // sorting.
-        int[] sortIdx = new int[1024];
+        // Sized to the shot count, since each shot is placed at most once while sorting.
+        int[] sortIdx = new int[num];
         SHOTADD skot;
         SHOTLOG aver = new SHOTLOG();
 
@@ -695,8 +696,8 @@ public class IVShotLogger : MonoBehaviour
             // target dist sordted by idx
             k = 0;
             // Near-pin targets are grouped only at 10, 15, ..., 200. tdst is stored as a whole
-            // number, so a target such as 37 matches no step and, like an unknown club, is left
-            // out of sortIdx.
+            // number, so a target such as 37 matches no step and is appended after the grid
+            // targets, grouped by its value.
             for(i=10;i<=200;i += 5) {  // club * range count
                 for(j=0;j<num;++j) {
                     // cub index가 있으면
@@ -706,6 +707,8 @@ public class IVShotLogger : MonoBehaviour
                     }
                 }  
             }
+
+            k = append_rest(dg, sortIdx, k, num);
 
             // Output Descrition Info
             print_log(fdate, mode,distunit,speedunit, 0, 0, aver);
@@ -739,7 +742,7 @@ public class IVShotLogger : MonoBehaviour
             // distunit -> 0 ( m)인경우 2~15
             if(distunit == 0) {
                 // Putting targets in metres are grouped at every whole value 2..15, and in other
-                // units at 10, 15, ..., 50. Values outside these steps are left out the same way.
+                // units at 10, 15, ..., 50. Values outside these steps are appended afterward.
                 for(i=2;i<=15;++i) {
                     for(j=0;j<num;++j) {
                         // cub index가 있으면
@@ -763,6 +766,8 @@ public class IVShotLogger : MonoBehaviour
 
             }
             
+            k = append_rest(dg, sortIdx, k, num);
+
             // Output Descrition Info 
             print_log(fdate, mode,distunit,speedunit, 0, 0, aver);
 
@@ -805,6 +810,21 @@ public class IVShotLogger : MonoBehaviour
 
 
     //--------------------------------------------------------------------
+    private int append_rest(SHOTLOG[] dg, int[] sortIdx, int k, int num)
+    {
+        bool[] used = new bool[num];
+        for(int m = 0; m < k; ++m) used[sortIdx[m]] = true;
+        int s = k;
+        for(int j = 0; j < num; ++j) {
+            if(used[j]) continue;
+            int p = k;
+            while(p > s && dg[sortIdx[p-1]].tdst > dg[j].tdst) { sortIdx[p] = sortIdx[p-1]; --p; }
+            sortIdx[p] = j;
+            k += 1;
+        }
+        return k;
+    }
+
     private SHOTDATA gen_shot_data()
     {
         SHOTDATA data;
@@ -921,13 +941,14 @@ public class IVShotLogger : MonoBehaviour
         // Reports from another mode are rejected.
         if(FileValidation() == false || _loadedData.Length == 0) {
             if(callback != null) callback("Fail to Loaded Session.\nThe File is Invalid.\n" + paths[0]);
+            _isLoaded = false;
             return;           
         }
 
         if(callback != null) callback("Loaded Session.\n\n" + paths[0]);
         // _loadedData has already been replaced even when validation fails, but it is only
-        // appended once this flag is set. A failed load after a successful one still leaves the
-        // flag true, so the failed file's text would be appended.
+        // appended once this flag is set. A failed load clears the flag, so the failed file's
+        // text is not appended.
         _isLoaded = true;
     }
 
