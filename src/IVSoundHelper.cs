@@ -499,7 +499,7 @@ public static class IVSoundHelper
             float maxVolume = 0.75f;
             // The ratio speed/distance is used as the Lerp factor, clamped by Lerp to 0..1,
             // mapping to 0.075..0.75; speed 20 at distance 40 gives t 0.5, about 0.41.
-            float complexVolume = Mathf.Clamp(Mathf.Lerp(ball.GetComponent<Rigidbody>().velocity.magnitude / distance, minVolume, maxVolume), minVolume, maxVolume);
+            float complexVolume = Mathf.Clamp(Mathf.Lerp(minVolume, maxVolume, ball.GetComponent<Rigidbody>().velocity.magnitude / distance), minVolume, maxVolume);
 
             switch (hitMask)
             {
