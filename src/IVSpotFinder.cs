@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using System.Text;
 using UnityEngine;
 using System.Linq;
+using System.Globalization;
 
 
 /// <summary>
@@ -341,7 +342,7 @@ public class IVSpotFinder : IVSingleton<IVSpotFinder>
                         string vector_z_str = vector_pos[5];
 
                      
-                        Vector3 v = new Vector3(float.Parse(vector_x_str), float.Parse(vector_y_str), float.Parse(vector_z_str));
+                        Vector3 v = new Vector3(float.Parse(vector_x_str, CultureInfo.InvariantCulture), float.Parse(vector_y_str, CultureInfo.InvariantCulture), float.Parse(vector_z_str, CultureInfo.InvariantCulture));
 
                         string k = IVUtil.GetSpotKey(v);
 
