@@ -220,7 +220,7 @@ public class IVTreeManager : MonoBehaviour
                 case "Conifer_Desktop_bark":
                     _instantiate_Tree = _high_tree_Conifer_Desktop_bark2;
                     break;
-                case "Wheeping_Willow_Hero_bark2":
+                case "Weeping_Willow_Hero_bark2":
                     _instantiate_Tree = _high_tree_Weeping_Willow_Hero;
                     break;
                 case "White_Oak_Hero_bark2":
