@@ -621,8 +621,8 @@ public class IV360ImageController : MonoBehaviour
                     {
                         { "imageType", "360" },
                         { "url", request.Uri.ToString().Replace("\\", "/") ?? "" },
-                        { "request", _requestTime.ToString("hh:mm:ss:fff") ?? "" },
-                        { "response", _responseTime.ToString("hh:mm:ss:fff") ?? "" },
+                        { "request", _requestTime.ToString("HH:mm:ss:fff") ?? "" },
+                        { "response", _responseTime.ToString("HH:mm:ss:fff") ?? "" },
                         { "spent", $"{(_responseTime - _requestTime).TotalMilliseconds}ms"},
                         { "size", $"{response.Data.Length}" },
                         { "ip", IVConfig.UserPublicIP },

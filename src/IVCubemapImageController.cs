@@ -275,8 +275,8 @@ public class IVCubemapImageController : MonoBehaviour
                 {
                     { "imageType", "Cube"},
                     { "url", url.Replace("\\", "/") ?? ""},
-                    { "request", _requestTime.ToString("hh:mm:ss:fff") ?? ""},
-                    { "response", _responseTime.ToString("hh:mm:ss:fff") ?? ""},
+                    { "request", _requestTime.ToString("HH:mm:ss:fff") ?? ""},
+                    { "response", _responseTime.ToString("HH:mm:ss:fff") ?? ""},
                     { "spent", string.Format("{0}ms", (_responseTime - _requestTime).TotalMilliseconds)},
                     { "size", string.Format("{0}",data.Length)},
                     { "ip", IVConfig.UserPublicIP},

@@ -58,7 +58,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
     {
         var userActivity = new IVUserActivity();
         userActivity.activity = isLogin ? "Login" : "Logout";
-        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         userActivity.AddMessage("ip", IVConfig.UserPublicIP);
         userActivity.AddMessage("server location", IVConfig.IV_GET_MAP_CDN_TEXT);
         userActivity.AddMessage("app version", UnityEngine.Application.version);
@@ -74,7 +74,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         var userActivity = new IVUserActivity();
         userActivity.activity = "Device Connect";
-        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         userActivity.AddMessage("serial number", IVConfig.CONNECTED_DEVICE_SERIALNUMBER);
         userActivity.AddMessage("mmi version", IVConfig.CONNECTED_DEVICE_MMI_VERSION);
         userActivity.AddMessage("lm version", IVConfig.CONNECTED_DEVICE_LM_VERSION);
@@ -98,7 +98,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         var userActivity = new IVUserActivity();
         userActivity.activity = "Scene Change";
-        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         userActivity.AddMessage("from", _prev.ToString());
         userActivity.AddMessage("to", IVConfig._landingPage.ToString());
         // Uses the Hours, Minutes and Seconds parts of the span, e.g. 3,903 seconds reads as 1
@@ -120,7 +120,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         var userActivity = new IVUserActivity();
         userActivity.activity = "Image Download";
-        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         // Each entry is stored as a JSON string under Image0, Image1, and so on. An empty list
         // still uploads a record whose message is null.
         for (int i = 0; i < downloadLog.Count; i++)
@@ -139,7 +139,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         var userActivity = new IVUserActivity();
         userActivity.activity = "Fail to Resister Coupon";
-        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         userActivity.AddMessage("error_code", stateCode);
         VELSALIO.Web.Api.UploadUserActivity(VELSALIO.Model.Me.Instance.Uuid, userActivity, null);
     }
@@ -151,7 +151,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
     {
         var userActivity = new IVUserActivity();
         userActivity.activity = "Credit Changed";
-        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         userActivity.AddMessage("type", isDeviceCredit ? "Device" : "Charged");
         userActivity.AddMessage("previous", previous.ToString());
         userActivity.AddMessage("current", current.ToString());
@@ -166,7 +166,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         var userActivity = new IVUserActivity();
         userActivity.activity = "Game End";
-        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        userActivity.at = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         userActivity.AddMessage("downloaded addressable size", downloadAddressableSize.ToString());
         userActivity.AddMessage("downloaded cubemap image size", downloadCubeSize.ToString());
         userActivity.AddMessage("downloaded cubemap image count", downloadCubeCount.ToString());
