@@ -110,7 +110,7 @@ public sealed partial class IVUtil
             if (null == res)
             {
                 Debug.Log("[FindID ERROR] Network Error");
-                callback?.Invoke(res.statuscode, res);
+                callback?.Invoke(0, res);
                 return;
             }
 
@@ -210,7 +210,7 @@ public sealed partial class IVUtil
 
                     int statusCode = res.statuscode;
 
-                    callback?.Invoke(false);
+                    callback?.Invoke(statusCode == 200 || statusCode == 201);
                 }
             );
             return;
@@ -226,7 +226,7 @@ public sealed partial class IVUtil
 
                 int statusCode = res.statuscode;
 
-                callback?.Invoke(false);
+                callback?.Invoke(statusCode == 200 || statusCode == 201);
             }
         );
     }
@@ -262,6 +262,8 @@ public sealed partial class IVUtil
             callback?.Invoke(false);
                 return;
             }
+
+            callback?.Invoke(true);
         });
     }
     
@@ -285,6 +287,8 @@ public sealed partial class IVUtil
                 callback?.Invoke(false);
                 return;
             }
+
+            callback?.Invoke(true);
         });
     }
 
@@ -975,9 +979,9 @@ public sealed partial class IVUtil
         if (flag)
             return false;
 
-        for (ri = -2; ri <= 2; ri++)
+        for (ri = -4; ri <= 4; ri++)
         {
-            for (ro = -2; ro <= 2; ro++)
+            for (ro = -4; ro <= 4; ro++)
             {
                 if (ri >= -2 && ri <= 2 && ro >= -2 && ro <= 2)
                 {
