@@ -430,8 +430,8 @@ public sealed partial class IVUtil
                 break;
             case 2:
                 // Index 2 is always labelled yd, even when toUnit is ft. ConvertMeterToYardOrFeet
-                // leaves a ft request in metres under this index.
-                ret = ConvertMeterToYardOrFeet(meter, toUnit).ToString("N1") + " yd";
+                // leaves a ft request in metres under this index, so the value is converted as yd.
+                ret = ConvertMeterToYardOrFeet(meter, GameSettingEnum.yd).ToString("N1") + " yd";
                 break;
         }
 
