@@ -423,11 +423,12 @@ public sealed partial class IVUtil
 					// back from offset 0 in that order.
 					int csize = BitConverter.ToInt32(data, data.Length - 16);      // LZMA : 원래 크기 (이미지]
 					int asize = BitConverter.ToInt32(data, data.Length - 12);   // 알파   :원래 크기
+					int wsize = BitConverter.ToInt32(data, data.Length - 8);
 					int dsize = BitConverter.ToInt32(data, data.Length - 4);
 
 					// This rejects negative sizes and blocks that together exceed the received
 					// length before any array is allocated or copied.
-					if (!IsPackedSizeValid(data.Length, csize, asize, dsize))
+					if (!IsPackedSizeValid(data.Length, csize, asize, wsize, dsize))
 					{
 						req_state = true;
 						break;
@@ -442,7 +443,7 @@ public sealed partial class IVUtil
 					if (dsize != 0)
 					{
 						ddata = new byte[dsize];
-						Array.Copy(data, csize + asize, ddata, 0, dsize);
+						Array.Copy(data, csize + asize + wsize, ddata, 0, dsize);
 
 
 						IVADLUtil.CompressType ct = IVADLUtil.CheckDataHeader(ddata);
@@ -532,12 +533,15 @@ public sealed partial class IVUtil
 			cube[i].material.SetTexture("_AlphaTex", alphaTex);
 		}
 
-		depthTex.LoadRawTextureData(ddata);
-		depthTex.Apply();
-
-		for (int i = 0; i < cube.Length; i++)
+		if (ddata != null)
 		{
-			cube[i].material.SetTexture("_DepthTexture", depthTex);
+			depthTex.LoadRawTextureData(ddata);
+			depthTex.Apply();
+
+			for (int i = 0; i < cube.Length; i++)
+			{
+				cube[i].material.SetTexture("_DepthTexture", depthTex);
+			}
 		}
 
 
@@ -651,12 +655,15 @@ public sealed partial class IVUtil
 			cube[i].material.SetTexture("_MainTex", mainTex);
 		}
 
-		depthTex.LoadRawTextureData(ddata);
-		depthTex.Apply();
-
-		for (int i = 0; i < cube.Length; i++)
+		if (ddata != null)
 		{
-			cube[i].material.SetTexture("_DepthTexture", depthTex);
+			depthTex.LoadRawTextureData(ddata);
+			depthTex.Apply();
+
+			for (int i = 0; i < cube.Length; i++)
+			{
+				cube[i].material.SetTexture("_DepthTexture", depthTex);
+			}
 		}
 	}
 
@@ -791,6 +798,7 @@ public sealed partial class IVUtil
 						req_state = true;
 						break;
 					default:
+						req_state = true;
 						break;
 				}
 
@@ -827,9 +835,9 @@ public sealed partial class IVUtil
 				yield return null;
 			}
 
-			// The material gets the new textures only for the exact requested direction. The other
-			// directions go only into the deque.
-			if (dir == imageDir)
+			// The material gets the new textures only for the requested direction rounded down to
+			// its 10-degree step. The other directions go only into the deque.
+			if ((dir / 10) * 10 == imageDir)
 			{
 				mainTex.LoadRawTextureData(data);
 				mainTex.Apply();
@@ -837,14 +845,17 @@ public sealed partial class IVUtil
 			}
 			IVDeque.InsertColor(data, dqNum);
 
-			if (dir == imageDir)
+			if ((dir / 10) * 10 == imageDir)
 			{
 				waterTex.LoadRawTextureData(wdata);
 				waterTex.Apply();
 				renderer.material.SetTexture("_WaterMaskTex", waterTex);
-				depthTex.LoadRawTextureData(ddata);
-				depthTex.Apply();
-				renderer.material.SetTexture("_DepthTexture", depthTex);
+				if (ddata != null)
+				{
+					depthTex.LoadRawTextureData(ddata);
+					depthTex.Apply();
+					renderer.material.SetTexture("_DepthTexture", depthTex);
+				}
 			}
 			IVDeque.InsertWater(wdata, dqNum);
 			IVDeque.InsertDepth(ddata, dqNum);
