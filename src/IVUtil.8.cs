@@ -135,6 +135,7 @@ public sealed partial class IVUtil {
         byte[] ddata = null;
 
         bool req_state = false;
+        bool req_done = false;
 
         int convertedRotValue = 0;
         if(rightRotate)
@@ -183,15 +184,16 @@ public sealed partial class IVUtil {
 
         var request = new BestHTTP.HTTPRequest(new Uri(path), (req, resp) =>
         {
+            req_done = true;
             if(req.State == BestHTTP.HTTPRequestStates.Finished)
             {
                 data = resp.Data;
 
                 if (data == null || data.Length < 16)
                 {
-                    // Returning here leaves req_state false, so the waiting loop below never ends
-                    // and the coroutine stays suspended; the same holds for every early return in
-                    // this callback.
+                    // Returning here leaves req_state false, so the coroutine ends after the
+                    // waiting loop below without inserting a frame; the same holds for every early
+                    // return in this callback.
                     return;
                 }
 
@@ -267,9 +269,14 @@ public sealed partial class IVUtil {
         });
         request.Send();
 
-        while (!req_state)
+        while (!req_done)
         {
             yield return null;
+        }
+
+        if (!req_state)
+        {
+            yield break;
         }
 
         // JPEG decoding runs on a worker thread so the frame loop keeps running; the coroutine
@@ -601,7 +608,7 @@ public sealed partial class IVUtil {
                 for (int i = 1; i < lines.Count; i++)
                 {
                     infos = lines[i].Split(',');
-                    if (infos.Length >= 2)
+                    if (infos.Length >= 19)
                     {
                         IVUtil.GolfCourseInfo one = new IVUtil.GolfCourseInfo();
 
