@@ -16,6 +16,7 @@ public class IVWinnerFrame : MonoBehaviour
     {
 
         PlayerNameText.text = name;
+        ScoreText.text = score.ToString();
         ProfileImage.sprite = profileImage;
         ProfileColorCircle.color = playerColor;
     }
