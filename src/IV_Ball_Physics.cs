@@ -922,9 +922,6 @@ public class IV_Ball_Physics
         float agz = _ROE_COEFF * cr * cosx * cosz * Mathf.Cos(thetav) + (_ROE_COEFF * cosx * sinz);
         float agy = -9.81f;
 
-        agx += 9.81f * Mathf.Sin(thetax);
-        agz += 9.81f * Mathf.Sin(thetaz);
-
         Vector3 nf;
         agx *= _gfp.bmass;
         agz *= _gfp.bmass;
@@ -1414,8 +1411,8 @@ public class IV_Ball_Physics
     }
 
     /// <summary>
-    /// Putting variant: 13 (water, by MaskType order) reflects at 15 % speed. A ground mask goes
-    /// through the full bounce.
+    /// Putting variant: a ground mask goes through the full bounce; any other mask reflects at 15 %
+    /// speed with half the spin.
     /// </summary>
     int check_collision_putting(Vector3 p, Vector3 v, float w, float dt, bool simulation = false)
     {
@@ -1450,10 +1447,10 @@ public class IV_Ball_Physics
             if (mask >= 0 && mask <= 7)
             {
                 // 충돌이 일어나면 calc_bounce_ext에서 반사위치, 비율 수치, 회전 수치가 정의됨
-                calc_bounce_ext(_col.iv, _col.iw, _saxis, _hit.normal, mask, ref _col.bv, ref _col.bw, ref _col.ba);
+                calc_bounce_ext(_col.iv, _col.iw, _saxis, hitted.normal, mask, ref _col.bv, ref _col.bw, ref _col.ba);
                 _bound_cnt++;
             }
-            if(mask == 13)
+            else
             {
                 var dir = _col.iv;
                 dir = dir.normalized;
@@ -1915,7 +1912,7 @@ public class IV_Ball_Physics
                 {
                     af = calc_force_roll
                     (
-                        bpos // 현재좌표
+                        _simRb.position // 현재좌표
                         , nf // 현재 velocity
                         , w // backspin
                         , saxis // saxis
@@ -2209,7 +2206,7 @@ public class IV_Ball_Physics
 
                     af = calc_force_roll
                         (
-                        bpos // 현재좌표
+                        _simRb.position // 현재좌표
                         , nf // 현재 velocity
                         , w // backspin
                         , saxis // saxis
