@@ -72,9 +72,9 @@ public class ScreenStreamRenderer : MonoBehaviour
             IVDeque.InsertWater(_frame._waterBuffer.GetData(), dqNum);
             IVDeque.InsertDepth(_frame._depthBuffer.GetData(), dqNum);
 
-            // Only the view exactly matching dir is shown, so a dir that is not a multiple of 10
-            // loads nothing onto the renderer here.
-            if(dir == dirCorrection)
+            // Only the centre view, dir rounded down to a multiple of 10, is shown on the
+            // renderer.
+            if(i == 0)
             { 
                 _frame.Load();
 
