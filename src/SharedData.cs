@@ -47,7 +47,7 @@ public class SharedData : MonoBehaviour
         {
             ta = Resources.Load<TextAsset>(path + exts[i]);
 
-            if (ta)
+            if (ta && !IFLTextData.ContainsKey(path + exts[i]))
             {
                 IFLTextData.Add(path + exts[i], ta);
                 continue;
