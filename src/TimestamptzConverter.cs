@@ -1,6 +1,7 @@
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Writes timestamps with offset text such as "2020-01-02 03:04:05.000000+00".
@@ -12,9 +13,9 @@ public class TimestamptzConverter : DateTimeConverterBase
         if (reader.Value == null)
             return null;
 
-        // Parsing uses the current culture and yields a local or unspecified kind, so reading back
+        // Parsing uses the invariant culture and yields a local or unspecified kind, so reading back
         // is not forced to UTC.
-        return DateTime.Parse((string)reader.Value);
+        return DateTime.Parse((string)reader.Value, CultureInfo.InvariantCulture);
     }
 
     public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
@@ -28,6 +29,6 @@ public class TimestamptzConverter : DateTimeConverterBase
         var date = (DateTime)value;
         // Unspecified kinds are treated as local by ToUniversalTime before shifting.
         var utcDate = date.ToUniversalTime();
-        writer.WriteValue(utcDate.ToString("yyyy-MM-dd HH:mm:ss.ffffff+00"));
+        writer.WriteValue(utcDate.ToString("yyyy-MM-dd HH:mm:ss.ffffff+00", CultureInfo.InvariantCulture));
     }
 }
