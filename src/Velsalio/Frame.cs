@@ -469,8 +469,9 @@ namespace Velsalio
                         }
                         else
                         {
-                            // This throw leaves httpRequestFinished false, so the waiting loop
-                            // below never ends for this frame.
+                            // httpRequestFinished is set before the throw, so the waiting loop
+                            // below still ends for this frame.
+                            httpRequestFinished = true;
                             throw new Exception("Unknown error while downloading image.");
                         }
                     }
@@ -525,14 +526,18 @@ namespace Velsalio
                             ddata = IVADLUtil.Decompress(tempdata, IVADLUtil.CompressType.lzma);
                         }
 
-                        // If either segment is missing, httpRequestFinished is never set and the
-                        // coroutine waits forever.
+                        // If either segment is missing, httpRequestFinished is still set, and
+                        // _downloadSuccessful stays false.
                         if (cdata != null && ddata != null)
                         {
                             _colorBuffer = new Buffer(cdata, csize);
                             _depthBuffer = new Buffer(ddata, dsize);
 
                             _downloadSuccessful = true;
+                            httpRequestFinished = true;
+                        }
+                        else
+                        {
                             httpRequestFinished = true;
                         }
                     }
