@@ -48,7 +48,7 @@ namespace VELSALIO
             // assigned, no word check is applied.
             if (_badwords != null)
             {
-                var tempList = _badwords.text.Split("\r\n");
+                var tempList = _badwords.text.Split("\r\n", StringSplitOptions.RemoveEmptyEntries);
                 foreach (var badwrods in tempList)
                 {
                     badwordList.Add(badwrods);
@@ -120,6 +120,7 @@ namespace VELSALIO
                     _input._description.gameObject.SetActive(true);
                     return;
                 }
+                _newNickname = _input._inputField.text;
             }
 
             // The waiting popup is closed at the top of the callback, before either outcome is
