@@ -56,7 +56,10 @@ namespace VELSALIO
            {
                // Set must run before Save is pressed, because the toggle group is only fetched
                // there.
-               var toggle = _toggleGroup.ActiveToggles().FirstOrDefault().GetComponent<IVSelectData>();
+               var activeToggle = _toggleGroup.ActiveToggles().FirstOrDefault();
+               if (activeToggle == null)
+                   return;
+               var toggle = activeToggle.GetComponent<IVSelectData>();
                var dataKey = toggle._dataKey;
 
                _changeSelectDataDelegate.Invoke(_removeGameData, dataKey);
