@@ -199,6 +199,8 @@ namespace VELSALIO
 
         public void OnPWInput(string inputText)
         {
+            if (inputText != _signPW) _signPW = "";
+
             if (inputText.Contains(" "))
             {
                 _pwInputTPL._filed.color = (IVUtil.IV_COLOR_ACCENT_RED);
@@ -224,8 +226,8 @@ namespace VELSALIO
         {
             _signPW = "";
 
-            // A confirmation entered before the password is changed is not checked again. Editing
-            // the first field leaves the stored password as it was.
+            // A confirmation entered before the password is changed is not checked again. Changing
+            // the first field clears the stored password until the confirmation is entered again.
             if (inputText != _pwInputTPL._inputField.text)
             {
                 _pwconfirmInputTPL._filed.color = (IVUtil.IV_COLOR_ACCENT_RED);
