@@ -304,6 +304,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LocalizationReadsATableWithARowNotYetInEveryLanguage()
+        {
+            var csv = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Localization_lorrovex.csv"));
+            // A row added before its Vietnamese text: key, English, Korean, Japanese.
+            Host.Server.PutFile("/common/Localization.csv", csv.Replace("Common.OK,", "Common.New,New,새,新\nCommon.OK,"));
+            var main = OpenMainMenu();
+            main._settingsButton.onClick.Invoke();
+            Wait(() => main._title.text == "Settings", "the downloaded table", 10f);
+        }
+
+        [Fact]
         public void WeatherPanelRollsTheWind()
         {
             OpenMainMenu();
