@@ -173,6 +173,32 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SignupRegistersThePasswordThatTheFieldShows()
+        {
+            var login = OpenMain();
+            login._createButton.onClick.Invoke();
+            var signup = Opened<IVSignupPopup>();
+            signup._toggle1.isOn = true;
+            string name = "new" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Type(signup._idInputTPL, name);
+            Checked(signup._idInputTPL);
+            Type(signup._pwInputTPL, "password7");
+            Type(signup._pwconfirmInputTPL, "password7");
+            Type(signup._emailInputTPL, name + "@mail.test");
+            Checked(signup._emailInputTPL);
+
+            // The password is changed after its confirmation: the sign-up waits for the confirmation again.
+            Type(signup._pwInputTPL, Password);
+            signup._signupButton.onClick.Invoke();
+            Frames.Step(2);
+            Assert.True(signup._pwInputTPL._filed.color == IVUtil.IV_COLOR_ACCENT_RED);
+            Type(signup._pwconfirmInputTPL, Password);
+            signup._signupButton.onClick.Invoke();
+            Opened<IVConfirmAndDescriptionPopup>()._leftButton.onClick.Invoke();
+            Assert.Equal(StandIn.Server.WebServer.HashPassword(Password), Host.Server.GetUser(name).PasswordHash);
+        }
+
+        [Fact]
         public void FindIdAndPasswordAnswerSentOrTheError()
         {
             string name = NewUser();
