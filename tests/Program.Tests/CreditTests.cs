@@ -103,6 +103,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CouponCodeTypedAgainGetsItsHyphensAgain()
+        {
+            SignIn();
+            var popup = OpenCouponPopup();
+            Type(popup._input._inputField, "ABCD1234EFGH5678");
+            Assert.Equal("ABCD-1234-EFGH-5678", popup._input._inputField.text);
+            // Selecting the field again clears it; the code typed anew is as the first time.
+            Type(popup._input._inputField, "ABCD1234EFGH5678");
+            Assert.Equal("ABCD-1234-EFGH-5678", popup._input._inputField.text);
+        }
+
+        [Fact]
         public void CouponRefusalsShowTheirMessages()
         {
             Server.AddCoupon("BOUND", 10, onlyForDevice: "SN0999");
