@@ -158,6 +158,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AFirmwareDownloadThatCannotReachItsHostFailsWithTheMessageAndCancelCloses()
+        {
+            Host.Server.SetConfig(FirmwareConfig("1.2.0").Replace("https://cdn.example/live/Firmware/mmi.bin", "http://127.0.0.1:1/mmi.bin"));
+            VirtualSensor.SetFirmware("1.0.0", "2.0.0");
+            ModeTests.SignInAndPair();
+            Wait(() => Find<IVFirmwarePopup>() != null, "the firmware popup");
+            var popup = Find<IVFirmwarePopup>();
+            Frames.Step(2);
+            popup._updateBtn.onClick.Invoke();
+            Wait(() => popup._progressText.GetComponent<IVLocalizedText>().LocalizationKey == "Popup.FirmwareUpdate.Fail", "the failure message");
+            Assert.Equal("Common.Cancel", popup._updateBtnText.GetComponent<IVLocalizedText>().LocalizationKey);
+            popup._updateBtn.onClick.Invoke();
+            Wait(() => !popup, "the popup closing");
+        }
+
+        [Fact]
         public void SensorEventsReachTheGameData()
         {
             ModeTests.SignInAndPair();
