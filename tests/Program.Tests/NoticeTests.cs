@@ -81,6 +81,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void UrgentNoticeIsLeftOutOfTheList()
+        {
+            Server.SetNotices(null, Notices.Replace("\"category\":\"update\"", "\"category\":\"urgent\""));
+            var main = OpenMainMenu();
+            Frames.RunFor(1.5f);
+            main._notificationButton.onClick.Invoke();
+            Frames.Step(2);
+            var list = Find<IVNotification>();
+            var rows = list._container.GetComponentsInChildren<IVNotificationItem>();
+            Assert.Equal(new[] { "Welcome", "Winter credits" }, rows.Select(r => r._titleText.text));
+            Assert.Equal(-list._itemScale, rows[1].GetComponent<RectTransform>().anchoredPosition.y);
+            Assert.Equal(rows[1].GetComponent<UnityEngine.UI.Button>(), rows[0].GetComponent<UnityEngine.UI.Button>().navigation.selectOnDown);
+        }
+
+        [Fact]
         public void UrgentNoticeIsFoundInTheUsersLanguage()
         {
             Server.SetNotices("vt", "[{\"category\":\"notice\",\"_id\":\"v1\",\"title\":\"A\",\"content\":\"a\",\"createdAt\":\"2026-12-01T00:00:00Z\"}," +
