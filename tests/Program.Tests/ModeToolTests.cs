@@ -146,6 +146,34 @@ namespace Program.Tests
             Assert.Empty(Frames.Errors);
         }
 
+        [Fact]
+        public void ARefusedReportAfterALoadedOneIsNotAppendedToTheExport()
+        {
+            IVConfig._landingPage = IVConfig.LANDINGPAGE.NONE;
+            DrivingRangeMenu()._closeButton.onClick.Invoke();
+            Frames.Step(2);
+            bool done = false;
+            IVGameData.GameDataDelegate onData = (key, value) => done |= key == IVGameData.GameDataEnum.Shot_Done;
+            IVGameData._gameDataDelegate += onData;
+            ModeTests.SensorShot(60f, 12f, 0f, 3000f, 0f);
+            RunUntil(() => done, 30f, "the shot");
+            IVGameData._gameDataDelegate -= onData;
+
+            // A report exported and loaded back, then a putting report refused: the next export holds no putting text.
+            string folder = Path.Combine(Path.GetFullPath(Path.Combine(DataPath, "../../../..")), "Downloads\\DorvoRix");
+            var menu = OpenGameMenu();
+            menu._exportDataButton.onClick.Invoke();
+            SessionMessage();
+            menu._editDataButton.onClick.Invoke();
+            Assert.StartsWith("Loaded Session.", SessionMessage());
+            File.WriteAllText(Path.Combine(folder, "putting.csv"), "Dates,20260101,Place,Putting\n");
+            menu._editDataButton.onClick.Invoke();
+            Assert.StartsWith("Fail to Loaded Session.", SessionMessage());
+            menu._exportDataButton.onClick.Invoke();
+            SessionMessage();
+            Assert.DoesNotContain("Place,Putting", File.ReadAllText(Path.Combine(folder, "Session.csv")));
+        }
+
         // ---- Test-mode panel ----
 
         [Fact]
