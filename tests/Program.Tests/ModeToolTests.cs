@@ -174,6 +174,33 @@ namespace Program.Tests
             Assert.DoesNotContain("Place,Putting", File.ReadAllText(Path.Combine(folder, "Session.csv")));
         }
 
+        [Fact]
+        public void PuttingReportInYardsListsEachPuttOfATargetOffTheFiveSteps()
+        {
+            // Yards (unit 2), a fixed 5 yd putt: logged as 5, below the report's steps of 10, 15, ... 50.
+            var main = ModeTests.SignInAndPair();
+            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Distance_unit, 2);
+            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Distance_Mode__pt, 0);
+            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Distance_Fixed__pt, 3);
+            ModeTests.EnterMode(main, h => h._puttingPracticeButton);
+            int Count(IVGameData.GameDataEnum key) => DataBus.Count(d => d.key == key);
+            Wait(() => Count(IVGameData.GameDataEnum.Mqtt_Setup) > 0, "the green to be ready");
+            foreach (var speed in new[] { 1f, 1.2f })
+            {
+                int setups = Count(IVGameData.GameDataEnum.Mqtt_Setup), done = Count(IVGameData.GameDataEnum.Shot_Done);
+                ModeTests.SensorShot(speed, 0f, 0f, 0f, 0f);
+                RunUntil(() => Count(IVGameData.GameDataEnum.Shot_Done) > done && Count(IVGameData.GameDataEnum.Mqtt_Setup) > setups, 30f, "the next putt");
+            }
+
+            OpenGameMenu()._exportDataButton.onClick.Invoke();
+            SessionMessage();
+            string folder = Path.Combine(Path.GetFullPath(Path.Combine(DataPath, "../../../..")), "Downloads\\DorvoRix");
+            string[] lines = File.ReadAllLines(Path.Combine(folder, "Session.csv"));
+            Assert.StartsWith("Target Distance(yd),Index,Green Speed,Ball speed(m/s)", lines[2]);
+            Assert.Matches(@"^5,0,[0-9.]+,1\.0,", lines[3]);
+            Assert.Matches(@"^5,1,[0-9.]+,1\.2,", lines[4]);
+        }
+
         // ---- Test-mode panel ----
 
         [Fact]
