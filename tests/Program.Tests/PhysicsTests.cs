@@ -5,7 +5,7 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>Flight and putt model: a sensor shot on the driving range flown by IVShot on the ball's rigidbody against
-    /// IV_Ball_Physics's prediction, direction and the ball-type setting, and the club chosen for a distance.</summary>
+    /// IV_Ball_Physics's prediction, direction and the ball-type setting, a putt across a tilted green, and the club chosen for a distance.</summary>
     public class PhysicsTests : GameTest
     {
         [Fact]
@@ -54,6 +54,36 @@ namespace Program.Tests
             IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.BallType, 2);
             float tour10 = Flight();
             Assert.True(standard < tour5 && tour5 < tour10, $"ball speed gains 2.6 % and 5.3 %: {standard} {tour5} {tour10}");
+            Assert.Empty(Frames.Errors);
+        }
+
+        [Fact]
+        public void PuttOnATiltedGreenBreaksDownhill()
+        {
+            var main = ModeTests.SignInAndPair();
+            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Distance_Mode__pt, 1);
+            IVUtil.SetGameSetting(IVGameSetting.GameSettingEnum.Distance_Min__pt, 2);
+            ModeTests.EnterMode(main, h => h._puttingPracticeButton);
+            var putting = Find<IVPuttingSceneManager>();
+            Wait(() => DataBus.Exists(e => e.key == IVGameData.GameDataEnum.Mqtt_Setup), "the green to be ready");
+            var ball = putting._ball;
+            var start = ball.transform.position;
+            var hole = putting._holecupRoot.transform.position;
+            var aim = new Vector3(hole.x - start.x, 0f, hole.z - start.z).normalized;
+            var right = Vector3.Cross(Vector3.up, aim);
+
+            // The green's surface mesh tilted 2° across the line, as the scene manager's TestSlope tilts it.
+            GameObject.Find("Putting_onemesh").transform.Rotate(aim, 2f, Space.World);
+            Assert.True(Physics.Raycast(start + Vector3.up * 500f, Vector3.down, out var hit, 1000f, IVUtil.FindLayerMask("Onemesh")));
+            float downhill = Mathf.Sign(Vector3.Dot(hit.normal, right));
+            Vector3? rest = null;
+            IVGameData.GameDataDelegate record = (key, value) => { if (key == IVGameData.GameDataEnum.Shot_Done) rest = ball.transform.position; };
+            IVGameData._gameDataDelegate += record;
+            ModeTests.SensorShot(1.5f, 0f, 0f, 0f, 0f);
+            RunUntil(() => rest != null, 30f, "the ball to stop");
+            IVGameData._gameDataDelegate -= record;
+            float side = Vector3.Dot(rest.Value - start, right) * downhill;
+            Assert.True(side > 0.1f, $"the putt breaks {side} m downhill");
             Assert.Empty(Frames.Errors);
         }
 
