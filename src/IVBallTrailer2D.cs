@@ -117,17 +117,17 @@ public class IVBallTrailer2D : MonoBehaviour
             }
             else
             {
-                Vector3 ppp = currentCam.WorldToViewportPoint(points[i].Item2);
+                Vector3 viewportPoint = currentCam.WorldToViewportPoint(points[i].Item2);
                 // A negative z means the point is behind the camera, so it has no valid
                 // projection.
-                if (ppp.z < 0)
+                if (viewportPoint.z < 0)
                 {
                     continue;
                 }
 
                 // Scales the viewport coordinates about the centre to fit the camera's sub-rect.
                 // The result is kept only if it lies inside that rect.
-                Vector2 vsp = ConvertCoord(ppp.x, ppp.y, Screen.width, Screen.height, vW, vH);
+                Vector2 vsp = ConvertCoord(viewportPoint.x, viewportPoint.y, Screen.width, Screen.height, vW, vH);
                 if (vpRect.Contains(vsp))
                 {
                     screenPoints.Add(vsp);

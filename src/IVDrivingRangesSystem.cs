@@ -571,8 +571,8 @@ public class IVDrivingRangesSystem : IVSceneManager
         switch (key)
         {
             case IVGameData.GameDataEnum.Shot:
-                IVGameData.ShotData sot = (IVGameData.ShotData)value;
-                ShootBallButtonEvent(sot.speed, sot.angle, sot.dir, sot.srate, sot.saxis, sot.backspin, sot.sidespin);
+                IVGameData.ShotData shot = (IVGameData.ShotData)value;
+                ShootBallButtonEvent(shot.speed, shot.angle, shot.dir, shot.srate, shot.saxis, shot.backspin, shot.sidespin);
                 break;
             case IVGameData.GameDataEnum.Mqtt_Ready:
                 // A value of 0 draws the ball at 30% opacity; any other value draws it fully

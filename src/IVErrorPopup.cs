@@ -24,9 +24,9 @@ public class IVErrorPopup : MonoBehaviour
         _quitButton.onClick.AddListener(Close);
     }
 
-    public void Set(string titleLocalizationEky, string contentLocalizationKey, IVErrorCode errorCode, UnityAction retryCallback, UnityAction _quitCallback)
+    public void Set(string titleLocalizationKey, string contentLocalizationKey, IVErrorCode errorCode, UnityAction retryCallback, UnityAction _quitCallback)
     {
-        _titleText.UpdateLocalizeKey(titleLocalizationEky);
+        _titleText.UpdateLocalizeKey(titleLocalizationKey);
         _contentText.UpdateLocalizeKey(contentLocalizationKey);
         _contentText.text+=string.Format(" [{0}]", errorCode);
 
@@ -34,9 +34,9 @@ public class IVErrorPopup : MonoBehaviour
 
         _quitButton.onClick.AddListener(_quitCallback);
     }
-    public void Set(string titleLocalizationEky, string contentLocalizationKey, string contentValue, UnityAction retryCallback, UnityAction _quitCallback)
+    public void Set(string titleLocalizationKey, string contentLocalizationKey, string contentValue, UnityAction retryCallback, UnityAction _quitCallback)
     {
-        _titleText.UpdateLocalizeKey(titleLocalizationEky);
+        _titleText.UpdateLocalizeKey(titleLocalizationKey);
         _contentText.UpdateLocalizeKey(contentLocalizationKey);
         _contentText.UpdateValue(contentValue);
 

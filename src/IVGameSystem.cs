@@ -1550,8 +1550,7 @@ public class IVGameSystem : IVSceneManager
 
                 Vector3 balltemp = _OBPos;
 
-                string tpos = " balltemp transform pos : ";
-                Debug.Log(tpos + balltemp);
+                Debug.Log(" balltemp transform pos : " + balltemp);
 
                 // Drop direction runs from the first hazard contact towards the nearest escape
                 // pole, measured flat on the map.

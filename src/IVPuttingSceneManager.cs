@@ -352,13 +352,13 @@ public class IVPuttingSceneManager : IVSceneManager
         // save set distance info for report
         if (units == 1)
         {
-            float distToMeter = IVUtil.ConvertMeterToYardOrFeet(_distance, IVGameSetting.GameSettingEnum.ft);
-            IVUtil.SetGameData(IVGameData.GameDataEnum.Distance_To_Hole_PtOnly, distToMeter);
+            float distInUnit = IVUtil.ConvertMeterToYardOrFeet(_distance, IVGameSetting.GameSettingEnum.ft);
+            IVUtil.SetGameData(IVGameData.GameDataEnum.Distance_To_Hole_PtOnly, distInUnit);
         }
         else if (units == 2)
         {
-            float distToMeter = IVUtil.ConvertMeterToYardOrFeet(_distance, IVGameSetting.GameSettingEnum.yd);
-            IVUtil.SetGameData(IVGameData.GameDataEnum.Distance_To_Hole_PtOnly, distToMeter);
+            float distInUnit = IVUtil.ConvertMeterToYardOrFeet(_distance, IVGameSetting.GameSettingEnum.yd);
+            IVUtil.SetGameData(IVGameData.GameDataEnum.Distance_To_Hole_PtOnly, distInUnit);
         }
         else
         {
@@ -572,9 +572,9 @@ public class IVPuttingSceneManager : IVSceneManager
         }
 
         Vector3 sideTargetPos = new Vector3(_holeCup.transform.position.x, _ball.transform.position.y, _holeCup.transform.position.z);
-        var test = CalculateSideError(sideTargetPos, _startBallPos, _ball.transform.position);
+        var sideError = CalculateSideError(sideTargetPos, _startBallPos, _ball.transform.position);
 
-        IVUtil.SetGameData(IVGameData.GameDataEnum.SideError, test);
+        IVUtil.SetGameData(IVGameData.GameDataEnum.SideError, sideError);
 
         yield return new WaitForSeconds(3f);
 

@@ -924,14 +924,14 @@ public sealed partial class IVUtil {
 
         // The lowest time wins and ties go to the lower index. Index order must match the region
         // keys below: 0 us_west, 1 eu_central, 2 kr_northeast.
-        int sleastIndex = Array.IndexOf(replytime, replytime.Min());
+        int fastestIndex = Array.IndexOf(replytime, replytime.Min());
         string cdnurl;
-        if (sleastIndex == 0)
+        if (fastestIndex == 0)
         {
             cdnurl = res.data["cdn_url"]["us_west"]["url"].ToString();
             IVConfig.IV_GET_MAP_CDN_TEXT = "USA";
         }
-        else if (sleastIndex == 1)
+        else if (fastestIndex == 1)
         {
             cdnurl = res.data["cdn_url"]["eu_central"]["url"].ToString();
             IVConfig.IV_GET_MAP_CDN_TEXT = "Europe";
