@@ -65,8 +65,8 @@ public static class IVClubData
         {
             // The putter follows the putt mode and other clubs follow the club mode: mode 0 picks
             // virtualSel and mode 1 picks realSel. Any other mode returns (0, 0).
-            int clubMode = (int)IVUtil.GetClubMode();
-            int puttMode = (int)IVUtil.GetPuttMode();
+            int clubMode = IVUtil.GetClubMode();
+            int puttMode = IVUtil.GetPuttMode();
             (int, int) sel_num = default((int, int));
             if (clubType == ClubType.putter)
             {

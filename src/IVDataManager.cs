@@ -33,7 +33,7 @@ public class IVDataManager
         try
         {
             XmlSerializer serializer = new XmlSerializer(typeof(SoundData));
-            TextAsset _xmlFile = Resources.Load<TextAsset>("Data/" + name) as TextAsset;
+            TextAsset _xmlFile = Resources.Load<TextAsset>("Data/" + name);
             using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(_xmlFile.text)))
                 return serializer.Deserialize(stream) as SoundData;
         }
@@ -51,7 +51,7 @@ public class IVDataManager
     private Loader LoadXml<Loader, Key, Item>(string name) where Loader : ILoader<Key, Item>, new()
     {
         XmlSerializer serializer = new XmlSerializer(typeof(Loader));
-        TextAsset _xmlFile = Resources.Load<TextAsset>("Data/" + name) as TextAsset;
+        TextAsset _xmlFile = Resources.Load<TextAsset>("Data/" + name);
         using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(_xmlFile.text)))
             return (Loader)serializer.Deserialize(stream);
     }

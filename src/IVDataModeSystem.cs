@@ -1582,11 +1582,11 @@ public class IVDataModeSystem : MonoBehaviour
 	{
 		float defY = 1920 * Offset.x / 2;
 		float defX = 1080 * Offset.y / 2;
-		float deltaX = -460 * Offset.x;
-		float deltaY = 151 * Offset.y;
+		float deltaX = TopViewDeltaX * Offset.x;
+		float deltaY = TopViewDeltaY * Offset.y;
 		_screenCenterPositionsForDrivers.Add(new Vector2(defY + deltaX, defX + deltaY));
-		float deltaX2 = -460 * Offset.x;
-		float deltaY2 = -345 * Offset.y;
+		float deltaX2 = SideViewDeltaX * Offset.x;
+		float deltaY2 = SideViewDeltaY * Offset.y;
 		_screenCenterPositionsForDrivers.Add(new Vector2(defY + deltaX2, defX + deltaY2));
 	}
 

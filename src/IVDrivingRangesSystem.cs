@@ -682,14 +682,14 @@ public class IVDrivingRangesSystem : IVSceneManager
 
                     // Shot input setup is turned off while the settings popup is open and back on
                     // when it closes.
-                    IVUtil.SetGameData(IVGameData.GameDataEnum.Mqtt_Setup, (int)0);
+                    IVUtil.SetGameData(IVGameData.GameDataEnum.Mqtt_Setup, 0);
                     IVUtil.ShowSettingInGamePopup(() =>
                     {
                         _ballCam.gameObject.SetActive(true);
                         _UICanvas.worldCamera = _ballCam;
                         _uiCam.gameObject.SetActive(false);
                         _menuflag = false;
-                        IVUtil.SetGameData(IVGameData.GameDataEnum.Mqtt_Setup, (int)1);
+                        IVUtil.SetGameData(IVGameData.GameDataEnum.Mqtt_Setup, 1);
                     });
                 }
                 break;
@@ -779,7 +779,7 @@ public class IVDrivingRangesSystem : IVSceneManager
             {
                 if (res)
                 {
-                    IVGameData._gameDataDelegate(IVGameData.GameDataEnum.Mqtt_Setup, (int)1);
+                    IVGameData._gameDataDelegate(IVGameData.GameDataEnum.Mqtt_Setup, 1);
                 }
             });
         }

@@ -876,7 +876,7 @@ public class IVShotLogger : MonoBehaviour
         data.club = club;
         data.gspd = _greenSpeed;
         data.sd = gen_shot_data();
-        data.tdst = (int)tdst;  
+        data.tdst = tdst;  
 
         return data;
     }

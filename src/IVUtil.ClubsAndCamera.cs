@@ -272,7 +272,7 @@ public sealed partial class IVUtil
             camera = Camera.main;
         }
         float h = (float)Screen.height / (float)Screen.width;
-        float ch = (float)9f / (float)16f;
+        float ch = 9f / 16f;
         if (h <= ch)
         {
             h = ch;
@@ -311,7 +311,7 @@ public sealed partial class IVUtil
         }
 
         float h = (float)Screen.height / (float)Screen.width;
-        float ch = (float)9f / (float)16f;
+        float ch = 9f / 16f;
         if (h <= ch)
         {
             h = ch;
@@ -352,7 +352,7 @@ public sealed partial class IVUtil
 
     public static string GetPath()
     {
-        return (string)Application.persistentDataPath;
+        return Application.persistentDataPath;
     }
 
     /// <summary>

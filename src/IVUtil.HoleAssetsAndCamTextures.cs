@@ -675,7 +675,7 @@ public sealed partial class IVUtil
 		if (dir >= 360)
 			dir = 0;
 		// The requested direction is rounded down to a 10-degree step. For example, 47 becomes 40.
-		int imageDir = (int)((dir + 0) / 10) * 10;
+		int imageDir = dir / 10 * 10;
 
 		// The deque holds seven slots. Slot 3 is the base direction, and slots 0 to 6 run from 30
 		// degrees below it to 30 degrees above it.

@@ -681,8 +681,8 @@ public sealed partial class IVUtil {
         Vector2 targetVertex = new Vector2(0.0f, 0.0f);
         int _radius = (Velsalio.IVPuttingSettings.CourseType == Velsalio.CourseType.FRONT) ? 0 : 180;
 
-        targetVertex.x = (float)centerPoint.x + radius * Mathf.Sin(Mathf.Deg2Rad * _radius);
-        targetVertex.y = (float)centerPoint.y + radius * Mathf.Cos(Mathf.Deg2Rad * _radius);
+        targetVertex.x = centerPoint.x + radius * Mathf.Sin(Mathf.Deg2Rad * _radius);
+        targetVertex.y = centerPoint.y + radius * Mathf.Cos(Mathf.Deg2Rad * _radius);
 
         return targetVertex;
     }
@@ -693,8 +693,8 @@ public sealed partial class IVUtil {
         Vector2 targetVertex = new Vector2(0.0f, 0.0f);
         float _radius = angle;
 
-        targetVertex.x = (float)centerPoint.x + radius * Mathf.Sin(Mathf.Deg2Rad * _radius);
-        targetVertex.y = (float)centerPoint.y + radius * Mathf.Cos(Mathf.Deg2Rad * _radius);
+        targetVertex.x = centerPoint.x + radius * Mathf.Sin(Mathf.Deg2Rad * _radius);
+        targetVertex.y = centerPoint.y + radius * Mathf.Cos(Mathf.Deg2Rad * _radius);
 
         return targetVertex;
     }

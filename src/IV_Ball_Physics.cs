@@ -1714,9 +1714,9 @@ public class IV_Ball_Physics
             return;
         }
 
-        a.x = (float)n.x / l;
-        a.y = (float)n.y / l;
-        a.z = (float)n.z / l;
+        a.x = n.x / l;
+        a.y = n.y / l;
+        a.z = n.z / l;
 
         b.x = 0f;
         b.y = 1.0f;
