@@ -46,7 +46,7 @@ namespace StandIn.Player
             Scenes.Register("Multi", BuildGame);
         }
 
-        // Each part of the player registers the prefabs and scene details that its jobs rely on (GameScenes.<Part>.cs).
+        // Each part of the player registers the prefabs and scene details that its code relies on (GameScenes.<Part>.cs).
         static partial void RegisterAccounts();
         static partial void RegisterCredits();
         static partial void RegisterSensor();

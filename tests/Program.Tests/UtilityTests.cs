@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>The small jobs that stand on their own: encryption, download counting, sound data.</summary>
+    /// <summary>The small parts that stand on their own: encryption, download counting, sound data.</summary>
     public class UtilityTests : GameTest
     {
         [Fact]
