@@ -797,7 +797,7 @@ public sealed partial class IVUtil {
         return 0;
     }
 
-    public static string SHA256Encrypt(string text)
+    public static string SHA256Hash(string text)
     {
         // ASCII encoding turns each non-ASCII character into '?' before hashing. The output is
         // lowercase hex, 64 characters long.

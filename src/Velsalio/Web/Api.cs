@@ -192,7 +192,7 @@ namespace VELSALIO.Web {
             var request = new Request("auth/signin/") {
                 fields = {
                     ["username"] = username,
-                    ["password"] = IVUtil.SHA256Encrypt(password),
+                    ["password"] = IVUtil.SHA256Hash(password),
                 }
             };
 
@@ -212,7 +212,7 @@ namespace VELSALIO.Web {
             var request = new Request("user/") {
                 fields = {
                     ["username"] = username,
-                    ["password"] = IVUtil.SHA256Encrypt(password),
+                    ["password"] = IVUtil.SHA256Hash(password),
                     ["email"] = email
                 }
             };
@@ -388,8 +388,8 @@ namespace VELSALIO.Web {
             var request = new Request("user/") {
                 fields = {
                     ["uuid"] = uuid,
-                    ["password"] = IVUtil.SHA256Encrypt(password),
-                    ["new_password"] = IVUtil.SHA256Encrypt(new_password),
+                    ["password"] = IVUtil.SHA256Hash(password),
+                    ["new_password"] = IVUtil.SHA256Hash(new_password),
                 }
             };
 
@@ -423,7 +423,7 @@ namespace VELSALIO.Web {
             var request = new Request("user/") {
                 fields = {
                     ["uuid"] = uuid,
-                    ["password"] = IVUtil.SHA256Encrypt(password),
+                    ["password"] = IVUtil.SHA256Hash(password),
                     ["email"] = email
                 }
             };
