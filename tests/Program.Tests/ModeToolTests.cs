@@ -83,6 +83,9 @@ namespace Program.Tests
             return Find<VELSALIO.IVGameMenuPopup>();
         }
 
+        /// <summary>The session report's folder: Downloads\DorvoRix four levels above the persistent data.</summary>
+        string ReportFolder => Path.Combine(Path.GetFullPath(Path.Combine(DataPath, "../../../..")), "Downloads\\DorvoRix");
+
         /// <summary>The message of the session popup that the last export or load opened, then its OK.</summary>
         static string SessionMessage()
         {
@@ -113,7 +116,7 @@ namespace Program.Tests
             }
 
             // Export Data: the report in Downloads\DorvoRix four levels above the persistent data, and the session popup.
-            string folder = Path.Combine(Path.GetFullPath(Path.Combine(DataPath, "../../../..")), "Downloads\\DorvoRix");
+            string folder = ReportFolder;
             string report = Path.Combine(folder, "Session.csv");
             OpenGameMenu()._exportDataButton.onClick.Invoke();
             Assert.Equal("Saved Session.\n\n" + report, SessionMessage());
@@ -160,7 +163,7 @@ namespace Program.Tests
             IVGameData._gameDataDelegate -= onData;
 
             // A report exported and loaded back, then a putting report refused: the next export holds no putting text.
-            string folder = Path.Combine(Path.GetFullPath(Path.Combine(DataPath, "../../../..")), "Downloads\\DorvoRix");
+            string folder = ReportFolder;
             var menu = OpenGameMenu();
             menu._exportDataButton.onClick.Invoke();
             SessionMessage();
@@ -194,8 +197,7 @@ namespace Program.Tests
 
             OpenGameMenu()._exportDataButton.onClick.Invoke();
             SessionMessage();
-            string folder = Path.Combine(Path.GetFullPath(Path.Combine(DataPath, "../../../..")), "Downloads\\DorvoRix");
-            string[] lines = File.ReadAllLines(Path.Combine(folder, "Session.csv"));
+            string[] lines = File.ReadAllLines(Path.Combine(ReportFolder, "Session.csv"));
             Assert.StartsWith("Target Distance(yd),Index,Green Speed,Ball speed(m/s)", lines[2]);
             Assert.Matches(@"^5,0,[0-9.]+,1\.0,", lines[3]);
             Assert.Matches(@"^5,1,[0-9.]+,1\.2,", lines[4]);
