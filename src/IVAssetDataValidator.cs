@@ -21,6 +21,7 @@ public class IVAssetDataValidator : MonoBehaviour
     private List<string> _downloadList = new List<string>();
     private List<string> _removeList = new List<string>();
     private int _downloadCount;
+    private int _failedCount;
 
     public IEnumerator ValidateAssetData(Action<bool> onFinishedCallback)
     {
@@ -64,7 +65,16 @@ public class IVAssetDataValidator : MonoBehaviour
                 yield return null;
             }
 
-            yield return new WaitUntil(() => _downloadCount == _downloadList.Count);
+            yield return new WaitUntil(() => _downloadCount + _failedCount == _downloadList.Count);
+
+            if (_failedCount > 0)
+            {
+                onFinishedCallback(false);
+                _validatorErrorChannel.RaiseEvent(IVErrorCode.E102);
+                _progressMessage.GetComponent<IVLocalizedText>()
+                    .UpdateLocalizeKey("Network.AssetData.Validating.Failed");
+                yield break;
+            }
         }
 
         onFinishedCallback(true);
@@ -157,7 +167,7 @@ public class IVAssetDataValidator : MonoBehaviour
         }
     }
 
-    private void DownloadAssetData(string fileName)
+    private void DownloadAssetData(string fileName, int attempt = 0)
     {
         var localFilePath = Path.Combine(Application.persistentDataPath, fileName.Replace("\\", "/"));
         if (!IsWithinDataPath(localFilePath))
@@ -200,14 +210,16 @@ public class IVAssetDataValidator : MonoBehaviour
                         {
                             Debug.Log(
                                 $"Fail to Download {fileName} with status code : {response?.StatusCode}");
-                            Task.Run(() => { DownloadAssetData(fileName); });
+                            if (attempt < 2) Task.Run(() => { DownloadAssetData(fileName, attempt + 1); });
+                            else Interlocked.Increment(ref _failedCount);
                         }
 
                         break;
                     default:
 
                         Debug.Log($"Fail to Download {fileName} with status code : {request.State}");
-                        Task.Run(() => { DownloadAssetData(fileName); });
+                        if (attempt < 2) Task.Run(() => { DownloadAssetData(fileName, attempt + 1); });
+                        else Interlocked.Increment(ref _failedCount);
 
                         break;
                 }

@@ -87,6 +87,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AssetValidationTriesAFileTheServerLacksThreeTimesThenFailsWithE102()
+        {
+            Server.RemoveFile("/live/AssetData/version.txt");
+            var (ok, error, _) = Validate();
+            Assert.False(ok);
+            Assert.Equal(IVErrorCode.E102, error);
+            Assert.Equal(3, Server.GetRequestLog().Count(r => r.Path == "/live/AssetData/version.txt"));
+        }
+
+        [Fact]
         public void AssetValidationWithoutAMetaFileRaisesE101()
         {
             Server.RemoveFile("/live/AssetData/assets_meta_v1.5.json");
