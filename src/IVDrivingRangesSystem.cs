@@ -878,7 +878,7 @@ public class IVDrivingRangesSystem : IVSceneManager
         while (true)
         {
             float distance = Vector3.Distance(teePos, _ball.transform.position);
-            float diff = distance - Vector3.Distance(teePos, _ball.transform.position);
+            float diff = distance - Vector3.Distance(teePos, _targetpos);
             IVUtil.SetGameData(IVGameData.GameDataEnum.Distance, distance);
 
             // The apex is the first frame where the ball is lower than on the previous frame.

@@ -327,6 +327,8 @@ namespace Program.Tests
             Assert.InRange((float)Published(IVGameData.GameDataEnum.Apex), 15f, 25f);
             Assert.Equal(distance - carry, Data(IVGameData.GameDataEnum.Run), 2);
             Assert.True(distance > carry);
+            // The range's target stands 266.62 m from the lower tee: the distance to it is how far short or long the ball is.
+            Assert.Equal(Math.Abs(distance - 266.62f), Data(IVGameData.GameDataEnum.Distance_To_Hole), 1);
             Assert.InRange(Data(IVGameData.GameDataEnum.SideError), 0f, 1f);
             Wait(() => range._shotReady, "the next shot");
             Assert.Equal(tee, range._ball.transform.position);
