@@ -35,9 +35,9 @@ public class IVBluetoothUIGame : MonoBehaviour
     void Start()
     {
 
-        // Starts hidden and assumes a connection until a state change says otherwise.
-        connectionStatus = DRANOFENConnector.ConnectionStatus.CONNECTED;
-        OnConnected();
+        // Starts from the sensor's link as it is now; later state changes update it.
+        connectionStatus = DRANOFENConnector.Instance?.IsBLEConnected == false ? DRANOFENConnector.ConnectionStatus.DISCONNECTED : DRANOFENConnector.ConnectionStatus.CONNECTED;
+        if (connectionStatus == DRANOFENConnector.ConnectionStatus.CONNECTED) OnConnected(); else OnDisconnected();
     }
 
     private void OnConnectionStateChanged(int state)

@@ -6,6 +6,7 @@ using StandIn.Sensor;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using VELSALIO;
@@ -239,6 +240,19 @@ namespace Program.Tests
             Wait(() => noLink.color.a == 1, "the no-link icon");
             // The battery icon goes out and stays out: it does not blink on again within two seconds (a blink takes 1.5 s).
             Assert.False(Frames.RunUntil(() => low.color.a != 0, 2f), "the battery icon blinked after the drop");
+
+            // A mode entered again while the link is still down shows the no-link icon from its start.
+            Find<IVPuttingMainPanel>().GetComponent<Button>().onClick.Invoke();
+            Frames.Step(2);
+            Find<VELSALIO.IVGameMenuPopup>()._backToHomeButton.onClick.Invoke();
+            Wait(() => SceneManager.GetActiveScene().name == "Main", "the main menu");
+            Frames.Step(5);
+            main = IVUtil.GetIVMain();
+            main._homePanel.GetComponent<IVHome>()._drivingRangesButton.onClick.Invoke();
+            Frames.Step(2);
+            main._drivingRangesPanel.GetComponent<IVMainMenuPanel>()._graphicModeButton.onClick.Invoke();
+            Wait(() => SceneManager.GetActiveScene().name == "DrivingRange" && !SceneManager.GetSceneByName("LoadingScene").isLoaded, "the driving range");
+            Assert.Equal(1f, Child<Image>(Find<IVBluetoothUIGame>(), "_bluetoothImage").color.a);
         }
 
         [Fact]
