@@ -66,11 +66,14 @@ public class IVUsersettings : MonoBehaviour
         // 핸드 설정
         string handed = IVUtil.GetGameSetting(IVGameSetting.GameSettingEnum.Handed).Equals(0) ? "Account.Right.Hander" : "Account.Left.Hander";
         _handerValue.GetComponent<IVLocalizedText>().UpdateLocalizeKey(handed);
+        // MainData의 데이터를 UI에 초기화
+        UpdateUIFromME();
+
         // 로그인에 따른 섹션 버튼과 텍스트 초기값
         if (VELSALIO.Model.Me.Instance.IsLogin)
         {
-            // When logged in, the texts are not reset here because UpdateUIFromME fills them just
-            // below.
+            // When logged in, the texts are not reset here because UpdateUIFromME has filled them
+            // just above.
             for (int i = 0; i < _sectionButtons.Length; i++)
             {
                 _sectionButtons[i].alpha = 1.0f;
@@ -88,9 +91,6 @@ public class IVUsersettings : MonoBehaviour
                 _sectionTexts[i].text = "-";                    // 텍스트 설정
             }
         }
-
-        // MainData의 데이터를 UI에 초기화
-        UpdateUIFromME();
     }
 
     private void Start()

@@ -103,7 +103,9 @@ namespace Program.Tests
             Assert.False(main._gameButton.interactable);
             main._myAccountButton.onClick.Invoke();
             Frames.Step(2);
-            Assert.All(F<CanvasGroup[]>(Find<IVUsersettings>(), "_sectionButtons"), s => Assert.False(s.interactable));
+            var page = Find<IVUsersettings>();
+            Assert.All(F<CanvasGroup[]>(page, "_sectionButtons"), s => Assert.False(s.interactable));
+            Assert.All(F<TMPro.TMP_Text[]>(page, "_sectionTexts"), t => Assert.Equal("-", t.text));
         }
 
         [Fact]
