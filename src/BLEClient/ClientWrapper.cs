@@ -176,7 +176,7 @@ namespace BLEClient
         public delegate void NotificationHandler(
             [MarshalAs(UnmanagedType.LPWStr)] string uuid,
             int uuidLength,
-            [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] byte[] value,
+            [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] byte[] value,
             int valueLength);
 
         public delegate void DownloadProgressHandler(int state, int total, int current);
@@ -262,8 +262,8 @@ namespace BLEClient
                 value = new byte[responseBytes + 1];
                 requestBytes = _read(uuid, uuid.Length, ref value, ref responseBytes);
                 // The index is the second call's return value, so a result larger than the first
-                // count would go out of range.
-                value[requestBytes] = 0;
+                // count would go out of range. A negative result is an error and is returned as is.
+                if (requestBytes >= 0) value[requestBytes] = 0;
             }
             // The log prints the array's type name, not its bytes.
             Debug.Log(String.Format("ClientWrapper.Read: ({0}) bytes, {1}", requestBytes, value));
