@@ -768,17 +768,14 @@ public static class IVGameData
     public static ChangeSelectDataDelegate _changeSelectDataDelegate = ChangeSelectDataDelegateSetup;
 
     /// <summary>
-    /// Default handler for swaps of the displayed figures. The old key is removed first, then the
-    /// new key is appended at the end. So the new figure does not take the old one's slot, and the
-    /// order of the list changes with every swap.
+    /// Default handler for swaps of the displayed figures: the new key takes the old key's slot,
+    /// so the display order is kept.
     /// </summary>
     private static void ChangeSelectDataDelegateSetup(GameDataEnum preKey, GameDataEnum laterKey)
     {
-        // List.Remove takes out only the first match and does nothing if the key is absent. In
-        // that case the list grows by one instead of keeping its length.
-        _selectGameDataList.Remove(preKey);
-        // The key is added even if it is already in the list, so swapping to a figure that is
-        // already shown leaves it in the list twice.
-        _selectGameDataList.Add(laterKey);
+        // IndexOf finds only the first match. If the key is absent, the new key is appended.
+        int index = _selectGameDataList.IndexOf(preKey);
+        if (index >= 0) _selectGameDataList[index] = laterKey;
+        else _selectGameDataList.Add(laterKey);
     }
 }
