@@ -17,10 +17,11 @@ public sealed partial class IVUtil
     public static void SetGameSetting(GameSettingEnum key, object value)
     {
         // Any value whose text parses as an int is re-boxed as an int, so strings like "3" reach
-        // the int fields below. A float wind value with a fraction such as 2.5 fails the parse and
-        // stays a boxed float. A whole float such as 3f prints as "3", becomes a boxed int, and
-        // then fails the (float) unbox in the wind cases.
-        if (int.TryParse(value.ToString(), out int newValue))
+        // the int fields below. The password is text and keeps its digits as typed. A float wind
+        // value with a fraction such as 2.5 fails the parse and stays a boxed float. A whole float
+        // such as 3f prints as "3", becomes a boxed int, and then fails the (float) unbox in the
+        // wind cases.
+        if (key != GameSettingEnum.Password && int.TryParse(value.ToString(), out int newValue))
         {
             // After this the object holds a boxed int. The (int) casts below are unboxing
             // conversions that only succeed for a boxed int, so a value that neither parses nor
@@ -190,9 +191,7 @@ public sealed partial class IVUtil
                 IVGameSetting._tempo = (int)value;
                 break;
             case GameSettingEnum.Password:
-                // The password is stored as text. A purely numeric password passes through the int
-                // parse first and is then turned back into the same digits, except that leading
-                // zeros or a leading plus sign are lost, for example "0123" becomes "123".
+                // The password is stored as text, as given, so "0123" stays "0123".
                 IVGameSetting._password = value.ToString();
                 break;
             case GameSettingEnum.Stroke_point:
