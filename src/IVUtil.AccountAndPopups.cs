@@ -245,7 +245,7 @@ public sealed partial class IVUtil
                 return;
             }
             
-            callback?.Invoke(true);
+            callback?.Invoke(res.statuscode == 200 || res.statuscode == 201);
         });
     }
 
@@ -263,7 +263,7 @@ public sealed partial class IVUtil
                 return;
             }
 
-            callback?.Invoke(true);
+            callback?.Invoke(res.statuscode == 200 || res.statuscode == 201);
         });
     }
     
@@ -288,7 +288,7 @@ public sealed partial class IVUtil
                 return;
             }
 
-            callback?.Invoke(true);
+            callback?.Invoke(res.statuscode == 200 || res.statuscode == 201);
         });
     }
 
