@@ -35,9 +35,11 @@ public class IVBluetoothUIGame : MonoBehaviour
     void Start()
     {
 
-        // Starts from the sensor's link as it is now; later state changes update it.
-        connectionStatus = DRANOFENConnector.Instance?.IsBLEConnected == false ? DRANOFENConnector.ConnectionStatus.DISCONNECTED : DRANOFENConnector.ConnectionStatus.CONNECTED;
-        if (connectionStatus == DRANOFENConnector.ConnectionStatus.CONNECTED) OnConnected(); else OnDisconnected();
+        // Starts hidden and assumes a connection, then takes the sensor's link as it is now.
+        connectionStatus = DRANOFENConnector.ConnectionStatus.CONNECTED;
+        OnConnected();
+        if (DRANOFENConnector.Instance?.IsBLEConnected == false)
+            OnConnectionStateChanged((int)DRANOFENConnector.ConnectionStatus.DISCONNECTED);
     }
 
     private void OnConnectionStateChanged(int state)
